@@ -1,0 +1,10 @@
+namespace MidBossClassic
+{
+    public abstract class BlobTileset
+    {
+
+        protected BlobTileset()
+        {
+        }
+    }
+}

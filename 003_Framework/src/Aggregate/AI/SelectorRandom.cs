@@ -1,0 +1,6 @@
+namespace Galsavel.Framework.AI
+{
+    public abstract class SelectorRandom: BaseNode
+    {
+    }
+}

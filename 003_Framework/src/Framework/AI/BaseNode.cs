@@ -1,0 +1,34 @@
+using System;
+using Galsavel.Framework.Logical;
+
+namespace Galsavel.Framework.AI
+{
+    public delegate NodeState ActionSimpleDelegate();
+    public delegate void VisitingEventHandler(BaseNode node);
+    public delegate void RunningEventHandler(BaseNode node);
+    public delegate void SuccessEventHandler(BaseNode node);
+    public delegate void FailEventHandler(BaseNode node);
+    public delegate void ReadyEventHandler(BaseNode node);
+    public delegate bool NodeConditionDelegate();
+    public enum NodeState
+    {
+        Ready,
+        Visiting,
+        Running,
+        Failed,
+        Success        
+    }
+
+    public enum PrioritySelectorMode
+    {
+        AlwaysReset,
+        ContinuePrevious
+    }
+
+    public interface IAIOwner
+    {
+        string ToString();
+        string Name { get; }
+        System.Random Random { get; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Galsavel.Framework.IO
+{
+    public delegate void LineAddedDelegate(BufferLogger logger, string line);
+    public delegate void BufferChangeDelegate(BufferLogger logger);
+    public enum LogType
+    {
+        None,
+        Warning,
+        Error
+    }
+}

@@ -1,0 +1,45 @@
+using System.Text;
+using System.Runtime.Remoting.Metadata.W3cXsd2001;
+
+namespace Galsavel.Framework.IO
+{
+	public struct HexString {
+		private string val;
+		
+		public HexString(string str, Encoding encoding = null) {
+			if(encoding == null) {
+				encoding = Encoding.UTF8;
+			}
+			
+			val = GetString(encoding.GetBytes(str));
+		}
+		
+		public HexString(byte[] bytes) {
+			val = GetString(bytes);
+		}
+		
+		public static implicit operator HexString(string str) {
+			return new HexString(str);
+		}
+		
+		public static implicit operator HexString(byte[] bytes) {
+			return new HexString(bytes);
+		}
+		
+		#region Public static functions
+		public static byte[] GetBytes(string hexString) {
+			var val = SoapHexBinary.Parse(hexString);
+			return val.Value;
+		}
+		
+		public static string GetString(byte[] bytes) {
+			var val = new SoapHexBinary(bytes);
+			return val.ToString();
+		}
+		#endregion
+		
+		public override string ToString() {
+			return this.val;
+		}
+	}
+}

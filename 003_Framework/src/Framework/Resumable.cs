@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace Galsavel.Framework
+{
+    public interface IResumable
+    {
+        IEnumerable<int> Start();
+    }
+
+    public delegate void TickDelegate(Resumable resumable);
+}

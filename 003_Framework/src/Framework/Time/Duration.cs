@@ -1,0 +1,9 @@
+using Galsavel.Framework.Easing;
+using Galsavel.Framework.Logical;
+using Galsavel.Framework.Collections;
+
+namespace Galsavel.Framework.Time
+{
+    public delegate void DurationEndHandler(Duration dur);
+    public delegate void EaseValueDelegate(Duration dur);
+}

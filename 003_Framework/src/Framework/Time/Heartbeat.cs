@@ -1,0 +1,6 @@
+using System;
+
+namespace Galsavel.Framework.Time
+{
+    public delegate void HeartbeatDelegate(TimeSpan elapsed, TimeSpan currentTime);
+}

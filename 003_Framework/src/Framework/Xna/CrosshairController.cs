@@ -1,0 +1,29 @@
+using Galsavel.Framework.Collections;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Galsavel.Framework.Extensions;
+using Galsavel.Framework.Xna.Audio;
+using Galsavel.Framework.Xna.Input;
+using Galsavel.Framework.AI;
+using Galsavel.Framework.AI.AStar;
+using Galsavel.Framework.Physics;
+using Galsavel.Framework.Xna.Graphics;
+using Galsavel.Framework.Integration;
+using Galsavel.Framework.Xna.Cameras;
+
+
+namespace Galsavel.Framework.Xna
+{
+    public enum FullscreenMode
+    {
+        /// <summary>
+        /// Scales the image to the window, and leaves a black border on the top and bottom
+        /// </summary>
+        LetterBox,
+        /// <summary>
+        /// Scales the image to the window, and leaves a black border on the left and right
+        /// </summary>
+        PillarBox
+    }
+}

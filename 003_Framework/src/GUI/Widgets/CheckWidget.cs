@@ -1,0 +1,10 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Galsavel.Framework.Xna;
+using Galsavel.Framework.Xna.Input;
+using Galsavel.Framework.Xna.Graphics;
+
+namespace Galsavel.Framework.Xna.GUI.Widgets
+{
+    public delegate void CheckedEventHandler(Widget source, bool newValue);
+}

@@ -1,0 +1,28 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Galsavel.Framework.Xna;
+using Microsoft.Xna.Framework.Input;
+using Galsavel.Framework.Utilities;
+using Galsavel.Framework.Collections;
+using Galsavel.Framework.Xna.Input;
+using Galsavel.Framework.Xna.Text;
+using Galsavel.Framework.Xna.Graphics;
+
+namespace Galsavel.Framework.Xna.GUI.Widgets
+{    
+    /// <summary>
+    /// Generic delegate of a option change event handle.
+    /// </summary>
+    /// <param name="option">The resulting option change.</param>
+    public delegate void ResolutionOptionsChangeHandler(ResolutionOption option);
+
+    /// <summary>
+    /// Provides the window mode and resolution option of a fullscreen setting.
+    /// </summary>
+    public interface IFullscreenOption
+    {
+        WindowMode Mode { get; }
+
+        ResolutionOption ResolutionOption { get; set; }
+    }
+}

@@ -1,0 +1,41 @@
+using System;
+
+namespace Galsavel.Framework.AI
+{
+    public class ConditionWait : NodeCondition
+    {
+        TimeSpan minTime;
+        TimeSpan maxTime;
+        TimeSpan lastTime;
+        Random rnd;
+        TimeSpan targetTime;
+
+        public ConditionWait(TimeSpan time, Random random)
+            : this(time, time, random)
+        {
+        }
+        public ConditionWait(TimeSpan minTime, TimeSpan maxTime, Random random)
+            : base(null, true)
+        {
+            ConditionTest = Test;
+            this.minTime = minTime;
+            this.maxTime = maxTime;
+            rnd = random;
+        }
+
+        private bool Test()
+        {
+            if (State == NodeState.Visiting)
+            {
+                lastTime = CurrentTime;
+                targetTime = lastTime + minTime + new TimeSpan((long)((rnd.NextDouble() * (maxTime - minTime).Ticks)));
+
+                return false;
+            }
+            else if (CurrentTime < targetTime)
+                return false;
+            else
+                return true;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Galsavel.Framework.AI
+{
+    public class SelectorLoop : SelectorSequence
+    {
+        public SelectorLoop()
+        {
+            looping = true;
+        }
+    }
+}

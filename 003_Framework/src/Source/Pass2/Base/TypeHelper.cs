@@ -1,0 +1,46 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.Remoting;
+
+
+namespace Galsavel.Framework
+{
+	public static class TypeHelper
+	{
+		static Dictionary<string, Type> cachedTypes;
+
+		static TypeHelper()
+		{
+			if (cachedTypes == null)
+			{
+				cachedTypes = new Dictionary<string, Type>();
+			}
+		}
+
+		// Implements a two stage late-binding. We find the need for this because
+		// the .Net Reflection library fails to support late-binding generic classes
+		// without providing the Generic type itself.
+		public static object CreateInstance(string assemblyQualifiedName, params object[] args)
+		{
+			Type type = GetType(assemblyQualifiedName);
+			return Activator.CreateInstance(type, args);
+		}
+
+		public static Type GetType(string assemblyQualifiedName)
+		{
+			if (cachedTypes.ContainsKey(assemblyQualifiedName))
+				return cachedTypes[assemblyQualifiedName];
+
+			string[] assemblyPath = assemblyQualifiedName.Split(new char[] { ':' });
+			string assemblyName = assemblyPath[0];
+			string type = assemblyPath[1];
+
+			ObjectHandle handle = Activator.CreateInstance(assemblyName, type);
+			Type type2 = handle.Unwrap().GetType();
+
+			cachedTypes[assemblyQualifiedName] = type2;
+
+			return type2;
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace MidBoss.Attributes
+{
+	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property, AllowMultiple = false)]
+	public class ConvoCharacterAttribute : Attribute
+	{
+	}
+}

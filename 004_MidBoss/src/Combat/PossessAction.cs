@@ -1,0 +1,36 @@
+using System;
+using MidBoss.Entities;
+using MidBoss.Entities.Buffs;
+using Galsavel.Framework.Xna;
+
+namespace MidBoss.Combat
+{
+    public class PossessAction : PauseAction
+    {
+        private TimeSpan lerpStart;
+        private bool lerping;
+
+        public PossessAction(IMobile source) : base(source)
+        {
+            endedFunc = () => WindowClosed && (!lerping || Timing.GameTime >= lerpStart + LerpTime);
+        }
+
+        public bool WindowClosed { get; set; }
+
+        public bool Lerping
+        {
+            get
+            {
+                return lerping;
+            }
+
+            set
+            {
+                lerping = value;
+                lerpStart = Timing.GameTime;
+            }
+        }
+
+        public TimeSpan LerpTime { get; set; }
+    }
+}

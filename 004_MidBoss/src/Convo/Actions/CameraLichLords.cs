@@ -1,0 +1,27 @@
+using Galsavel.Framework;
+using Galsavel.Framework.Utilities;
+using MidBoss.Entities;
+using MidBoss.GameModes;
+using MidBoss.GUI;
+using Microsoft.Xna.Framework;
+using System.Collections.Generic;
+
+namespace MidBoss.Convo.Actions
+{
+    public class CameraLichLords : Camera
+    {
+        public CameraLichLords() : base()
+        {
+        }
+
+        public override void Start()
+        {
+            this.Entities = new List<IEntity>();
+            this.Entities.Add(Conversation.Game.FindCharacterEntity(Characters.TheFool));
+            this.Entities.Add(Conversation.Game.FindCharacterEntity(Characters.TheGeneral));
+            this.Entities.Add(Conversation.Game.FindCharacterEntity(Characters.TheMonarch));
+            this.Entities.Add(Engine.Player.Mobile);
+            base.Start();
+        }
+    }
+}

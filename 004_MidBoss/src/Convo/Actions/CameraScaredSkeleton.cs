@@ -1,0 +1,26 @@
+using Galsavel.Framework;
+using Galsavel.Framework.Utilities;
+using MidBoss.Entities;
+using MidBoss.GameModes;
+using MidBoss.GUI;
+using Microsoft.Xna.Framework;
+using System.Collections.Generic;
+
+namespace MidBoss.Convo.Actions
+{
+    public class CameraScaredSkeleton : Camera
+    {
+        public CameraScaredSkeleton() : base()
+        {
+        }
+
+        public override void Start()
+        {
+            this.Entities = new List<IEntity>();
+            this.Entities.Add(Conversation.Game.FindCharacterEntity(Characters.CutsceneSkeleton));
+            this.Entities.Add(Conversation.Game.FindCharacterEntity(Characters.CutsceneZombie));
+            this.Entities.Add(Engine.Player.Mobile);
+            base.Start();
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using System.Collections.Generic;
+
+using MidBoss.Combat;
+using MidBoss.Attributes;
+using MidBoss.Entities.Masteries;
+using MidBoss.Entities.StatusEffects;
+
+namespace MidBoss.Entities.Abilities
+{
+    [Ability(ItemPrefix = "Nightmarish")]
+    public class NightmareFuel : Ability
+    {
+        public NightmareFuel(IMobile owner)
+            : base(owner, "Nightmare Fuel", null, true, true, false, 0, 0, 0, false, false, true, false, true, true, 0)
+        {
+        }
+
+        public override void Equip(IMobile mobile)
+        {
+            base.Equip(mobile);
+
+            mobile.Buffs.Add(new StatusEffects.NightmareFuel());
+        }
+
+        public override void Unequip(IMobile mobile)
+        {
+            base.Unequip(mobile);
+
+            mobile.Buffs.Remove(new StatusEffects.NightmareFuel());
+        }
+
+        protected override string GetDesc()
+        {
+            return StatusEffects.NightmareFuel.BuffDesc;
+        }
+    }
+}

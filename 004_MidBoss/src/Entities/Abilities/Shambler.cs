@@ -1,0 +1,37 @@
+using System.Collections.Generic;
+
+using MidBoss.Combat;
+using MidBoss.Attributes;
+using MidBoss.Entities.Masteries;
+using MidBoss.Entities.StatusEffects;
+
+namespace MidBoss.Entities.Abilities
+{
+    [Ability(ItemPrefix = "Guardian's")]
+    public class Shambler : Ability
+    {
+        public Shambler(IMobile owner)
+            : base(owner, "Shambler", null, false, true, false, 0, 0, 0, false, false, true, false, true, true, 0)
+        {
+        }
+
+        public override void Equip(IMobile mobile)
+        {
+            base.Equip(mobile);
+
+            mobile.Buffs.Add(new StatusEffects.Shambler());
+        }
+
+        public override void Unequip(IMobile mobile)
+        {
+            base.Unequip(mobile);
+
+            mobile.Buffs.Remove(new StatusEffects.Shambler());
+        }
+
+        protected override string GetDesc()
+        {
+            return StatusEffects.Shambler.BuffDesc;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using MidBoss.Entities.Attributes;
+using Galsavel.Framework.Xna.Inheritable;
+
+namespace MidBoss.Entities.StatusEffects
+{
+	public class EntropyMod : AttributeMod
+	{
+		public EntropyMod() : 
+			base(ModifierType.Final,
+                Entropy.BuffName, -0.2, false, 1)
+		{
+		}
+	}
+}

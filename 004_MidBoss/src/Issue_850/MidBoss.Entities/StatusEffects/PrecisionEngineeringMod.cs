@@ -1,0 +1,14 @@
+using MidBoss.Entities.Attributes;
+using Galsavel.Framework.Xna.Inheritable;
+
+namespace MidBoss.Entities.StatusEffects
+{
+	public class PrecisionEngineeringMod : AttributeMod
+	{
+		public PrecisionEngineeringMod() : 
+			base(ModifierType.Final,
+                Entropy.BuffName, 0.1, false, 1)
+		{
+		}
+	}
+}

@@ -1,0 +1,4 @@
+namespace MidBoss.Items
+{
+	public delegate void ItemUsedHandler(IItem item, bool spent, bool takeTurn);
+}

@@ -1,0 +1,7 @@
+namespace MidBoss.Items.LootTables
+{
+	public interface ITutorialScaledLoot
+	{
+		LootTable ScaleForTutorial();
+	}
+}

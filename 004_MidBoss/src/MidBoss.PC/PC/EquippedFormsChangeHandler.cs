@@ -1,0 +1,4 @@
+namespace MidBoss.PC
+{
+	public delegate void EquippedFormsChangeHandler(Player player);
+}

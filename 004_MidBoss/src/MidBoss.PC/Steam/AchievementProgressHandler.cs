@@ -1,0 +1,4 @@
+namespace MidBoss.Steam
+{
+	public delegate void AchievementProgressHandler(Achievement achievement, UserAchievementStoredEvent e, bool isNewUnlock);
+}

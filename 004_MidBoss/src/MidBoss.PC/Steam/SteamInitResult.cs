@@ -1,0 +1,9 @@
+namespace MidBoss.Steam
+{
+	public enum SteamInitResult
+	{
+		OK,
+		RestartRequired,
+		Failed
+	}	
+}

@@ -1,0 +1,8 @@
+namespace MidBoss
+{
+    public enum Axis
+    {
+        NorthSouth,
+        EastWest
+    }
+}

@@ -1,0 +1,25 @@
+namespace MidBoss.Items.Equipment.Randomized {
+
+    public class RandomRareClothArmor : RandomArmor {
+        public RandomRareClothArmor() {
+        }
+
+        public override ItemRarity RarityCategory {
+            get {
+                return ItemRarity.Rare;
+            }
+        }
+
+        public override EquipmentType Type {
+            get {
+                return EquipmentType.Armor;
+            }
+        }
+
+        public override ArmorType ArmorType {
+            get {
+                return MidBoss.Items.Equipment.ArmorType.Cloth;
+            }
+        }
+    }
+}

@@ -1,0 +1,25 @@
+namespace MidBoss.Items.Equipment.Randomized {
+
+    public class RandomRareLightBoots : RandomBoots {
+        public RandomRareLightBoots() {
+        }
+
+        public override ItemRarity RarityCategory {
+            get {
+                return ItemRarity.Rare;
+            }
+        }
+
+        public override EquipmentType Type {
+            get {
+                return EquipmentType.Boots;
+            }
+        }
+
+        public override BootsType BootsType {
+            get {
+                return MidBoss.Items.Equipment.BootsType.Light;
+            }
+        }
+    }
+}

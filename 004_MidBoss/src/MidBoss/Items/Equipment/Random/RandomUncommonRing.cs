@@ -1,0 +1,25 @@
+namespace MidBoss.Items.Equipment.Randomized {
+
+    public class RandomUncommonRing : RandomAccessory {
+        public RandomUncommonRing() {
+        }
+
+        public override ItemRarity RarityCategory {
+            get {
+                return ItemRarity.Uncommon;
+            }
+        }
+
+        public override EquipmentType Type {
+            get {
+                return EquipmentType.Accessory;
+            }
+        }
+
+        public override AccessoryType AccessoryType {
+            get {
+                return MidBoss.Items.Equipment.AccessoryType.Ring;
+            }
+        }
+    }
+}

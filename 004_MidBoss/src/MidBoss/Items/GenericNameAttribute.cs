@@ -1,0 +1,7 @@
+using System;
+
+namespace MidBoss.Items {
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
+    public class GenericNameAttribute : Attribute {
+    }
+}

@@ -1,0 +1,16 @@
+namespace MidBoss.Items.LootTables
+{
+    public class GlobalTable : LootTable
+    {
+        public GlobalTable()
+            : base(byDefault: true)
+        {
+
+        }
+
+        protected override void AddEntries()
+        {
+            this.Add<Items.FloppyDisk>(Engine.Rarity.Unique);
+        }
+    }
+}

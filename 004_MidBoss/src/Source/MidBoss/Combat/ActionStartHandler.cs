@@ -1,0 +1,4 @@
+namespace MidBoss.Combat
+{
+    public delegate void ActionStartHandler(GameAction action);
+}

@@ -1,0 +1,6 @@
+using MidBoss.Entities;
+
+namespace MidBoss.Combat
+{
+    public delegate void CallbackActionDelegate(IMobile mobile, CallbackAction action, object extra);
+}

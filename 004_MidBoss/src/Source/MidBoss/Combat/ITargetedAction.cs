@@ -1,0 +1,8 @@
+namespace MidBoss.Combat
+{
+    public interface ITargetedAction
+    {
+        IAttackable Target { get; }
+        bool RemoveOnTargetDeath { get; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace MidBoss.Combat
+{
+    public delegate BaseAttack NewAoEAttack(MidBoss.Entities.IMobile source, IAttackable target);
+
+
+}

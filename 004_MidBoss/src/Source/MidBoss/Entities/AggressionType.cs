@@ -1,0 +1,9 @@
+namespace MidBoss.Entities
+{
+    public enum AggressionType
+    {
+        Hostile,
+        Neutral,
+        Friendly,
+    }
+}

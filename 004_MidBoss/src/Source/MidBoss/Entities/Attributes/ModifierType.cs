@@ -1,0 +1,10 @@
+using Galsavel.Framework.Utility;
+
+namespace MidBoss.Entities.Attributes
+{
+    public enum ModifierType
+    {
+        Base,
+        Final,
+    }
+}

@@ -1,0 +1,8 @@
+namespace MidBoss.Entities
+{
+	public interface IEntityBlocker
+	{
+		bool BlocksEntity(IEntity entity);
+	}
+
+}

@@ -1,0 +1,8 @@
+namespace MidBoss.Entities
+{
+    public interface IInteractible
+    {
+        void Interact();
+        bool CanInteract { get; }
+    }
+}

@@ -1,0 +1,5 @@
+namespace MidBoss.Entities
+{
+    public delegate void LoadHandler(IEntity entity);
+
+}

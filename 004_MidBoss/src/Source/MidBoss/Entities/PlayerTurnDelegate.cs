@@ -1,0 +1,4 @@
+namespace MidBoss.Entities
+{
+    public delegate void PlayerTurnDelegate();
+}

@@ -1,0 +1,4 @@
+namespace MidBoss.Entities.StatusEffects
+{
+	public delegate void StatusEffectExpireHandler(StatusEffect effect);
+}

@@ -1,0 +1,10 @@
+namespace MidBoss.Entities.StatusEffects
+{
+    public enum StatusStackType
+    {
+        Duration,
+        Intensity,
+        Replace,
+        None,
+    }
+}

@@ -1,0 +1,4 @@
+namespace MidBoss.Entities
+{
+	public delegate void TryPauseHandler(IMobile mobile, ref bool pause);
+}

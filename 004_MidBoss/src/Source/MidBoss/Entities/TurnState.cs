@@ -1,0 +1,9 @@
+namespace MidBoss.Entities
+{
+	public enum TurnState
+	{
+		Done,
+		Paused,
+		WaitingForInput,
+	}
+}

@@ -1,0 +1,8 @@
+namespace MidBoss.Environments
+{
+    public enum AnchorBehavior
+    {
+        PreferAnchor,
+        Exclusive,
+    }
+}

@@ -1,0 +1,10 @@
+namespace MidBoss.Environments
+{
+    public enum ClusterAnchor
+    {
+        Corner,
+        Wall,
+        Any,
+        Open,
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+
+namespace MidBoss.Environments
+{
+    public enum TileType : byte
+    {
+        Void,
+        Floor,
+        Wall,
+        Stairs,
+        ClosedDoor,
+        OpenDoor,
+        Impassable,
+        ClosedPortcullis,
+        OpenPortcullis,
+    }
+
+}

@@ -1,0 +1,11 @@
+using MidBoss.PC.Leaderboards;
+
+namespace MidBoss.Events
+{
+    public enum SocialPlatform
+    {
+        Unknown,
+        Twitter,
+    }
+
+}

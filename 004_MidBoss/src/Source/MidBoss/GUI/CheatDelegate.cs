@@ -1,0 +1,4 @@
+namespace MidBoss.GUI
+{
+	public delegate void CheatDelegate();
+}

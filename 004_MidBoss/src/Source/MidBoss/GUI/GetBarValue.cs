@@ -1,0 +1,7 @@
+using System.Collections.Generic;
+
+namespace MidBoss.GUI
+{
+	public delegate KeyValuePair<int, int> GetBarValue();
+
+}

@@ -1,0 +1,8 @@
+namespace MidBoss.GUI
+{
+    public interface IPrompt
+    {
+        void Accept();
+        void Cancel();
+    }
+}

@@ -1,0 +1,9 @@
+namespace MidBoss.GUI
+{
+    public enum ItemSlotType
+    {
+        Inventory,
+        Equipment,
+    }
+
+}

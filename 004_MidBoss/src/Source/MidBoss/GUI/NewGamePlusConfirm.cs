@@ -1,0 +1,7 @@
+using Galsavel.Framework.Utility;
+using MidBoss.PC;
+
+namespace MidBoss.GUI
+{
+	public delegate void NewGamePlusConfirm(bool keepItems, bool keepAbilities, int ngPlusBoost, bool randomizeSeed, bool resetLives);
+}

@@ -1,0 +1,5 @@
+namespace MidBoss.GUI
+{
+	public delegate void NotificationEndHandler(GameNotification notification);
+
+}

@@ -1,0 +1,9 @@
+namespace MidBoss.GUI.TutorialMessages
+{
+    public enum ExperienceLevel
+    {
+        Beginner,
+        Intermediate,
+        Advanced,
+    }
+}

@@ -1,0 +1,10 @@
+namespace MidBoss.GameModes
+{
+	public enum Cursor
+	{
+		Any,
+		Default,
+		Target,
+        Conversation,
+	}
+}

@@ -1,0 +1,5 @@
+using System;
+
+namespace MidBoss.Graphics {
+	public delegate void AnimationFinishedHandler(Animation anim, Boolean cancelled);
+}

@@ -1,0 +1,12 @@
+namespace MidBoss.Graphics
+{
+    public enum AnimationType
+    {
+        Scaled,
+        Movement,
+        Attack,
+        Idle,
+        Other,
+    }
+
+}

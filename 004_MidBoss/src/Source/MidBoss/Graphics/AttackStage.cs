@@ -1,0 +1,10 @@
+namespace MidBoss.Graphics
+{
+    public enum AttackStage
+    {
+        None,
+        WindUp,
+        Attack,
+        Recover,
+    }
+}

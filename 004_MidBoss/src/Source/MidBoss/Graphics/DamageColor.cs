@@ -1,0 +1,10 @@
+namespace MidBoss.Graphics
+{
+    public enum DamageColor
+    {
+        Health,
+        ManaGain,
+        Healing,
+    }
+
+}

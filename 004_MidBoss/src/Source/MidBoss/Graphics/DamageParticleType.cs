@@ -1,0 +1,9 @@
+namespace MidBoss.Graphics {
+	public enum DamageParticleType {
+		Damage,
+		Proc,
+		Reroll,
+		Status,
+	}
+
+}

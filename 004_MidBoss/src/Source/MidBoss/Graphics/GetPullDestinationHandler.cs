@@ -1,0 +1,6 @@
+using Microsoft.Xna.Framework;
+
+namespace MidBoss.Graphics
+{
+    public delegate Point GetPullDestinationHandler();
+}

@@ -1,0 +1,9 @@
+namespace MidBoss.Graphics
+{
+    public enum GraphicsFilter
+    {
+        None,
+        Retro,
+        Sketch,
+    }
+}

@@ -1,0 +1,8 @@
+namespace MidBoss.Graphics {
+
+	public enum HitSparkType {
+		Blunt,
+		Bladed,
+	}
+
+}

@@ -1,0 +1,8 @@
+namespace MidBoss.Graphics.Sprites
+{
+    public enum PivotPoint
+    {
+        Feet,
+        Center,
+    }
+}

@@ -1,0 +1,9 @@
+namespace MidBoss.Input
+{
+    public enum MoveState
+    {
+        Idle,
+        Started,
+        Busy,
+    }
+}

@@ -1,0 +1,6 @@
+using System;
+
+namespace MidBoss.Input
+{
+	public delegate void PlayerEndMovementDelegate(Direction lastDirection, Boolean wasBlocked);
+}

@@ -1,0 +1,7 @@
+using Galsavel.Framework.Utility;
+
+namespace MidBoss.Input
+{
+    public delegate void PlayerMovementDelegate();
+    public delegate void MovementBlockedDelegate();
+}

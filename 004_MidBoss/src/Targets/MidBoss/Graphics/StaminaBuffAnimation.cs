@@ -1,0 +1,15 @@
+using Microsoft.Xna.Framework;
+using Galsavel.Framework.Xna;
+using Galsavel.Framework.Xna.Particles;
+using MidBoss.Entities;
+using Color = Microsoft.Xna.Framework.Color;
+using Galsavel.Framework;
+using Galsavel.Framework.Extensions;
+
+namespace MidBoss.Graphics
+{
+	public class StaminaBuffAnimation : BuffAnimation
+	{
+		protected override Emitter CreateEmitter() => new StaminaEmitter(duration.Divide(2));
+	}
+}

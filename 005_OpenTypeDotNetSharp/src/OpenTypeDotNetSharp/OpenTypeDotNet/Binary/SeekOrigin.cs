@@ -1,0 +1,14 @@
+namespace OpenTypeDotNet.Binary
+{
+    /// <summary>
+    /// Specifies the position in a stream to seek from.
+    /// </summary>
+    public enum SeekOrigin
+    {
+        Begin,
+
+        Current,
+
+        End
+    }
+}
