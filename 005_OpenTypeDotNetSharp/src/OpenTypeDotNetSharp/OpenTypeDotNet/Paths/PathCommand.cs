@@ -29,4 +29,20 @@ namespace OpenTypeDotNet
         QuadraticCurve,
         Close
     }
+
+    /// <summary>
+    /// One command of a path: the end point (X, Y) and, for a quadratic curve, the control point (X1, Y1).
+    /// </summary>
+    public class PathCommand
+    {
+        public PathCommandType Type { get; set; }
+
+        public double X { get; set; }
+
+        public double Y { get; set; }
+
+        public double X1 { get; set; }
+
+        public double Y1 { get; set; }
+    }
 }
