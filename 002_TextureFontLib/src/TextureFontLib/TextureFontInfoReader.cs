@@ -4,9 +4,10 @@ using Microsoft.Xna.Framework.Content;
 namespace TextureFontLib
 {
     /// <summary>
-    /// Reads a <see cref="TextureFontInfo"/> from a font's .nfo content file (XNB reader name
-    /// "TextureFontLib.TextureFontInfoReader, TextureFontLib"): the name, spacing, style, sizes and offsets,
-    /// then the character and glyph rectangle and advance of each glyph.
+    /// Reads a <see cref="TextureFontInfo"/> from a font's .nfo content file, an XNB whose reader is
+    /// "TextureFontLib.TextureFontInfoReader, TextureFontLib". After the XNB header the font holds, little-endian:
+    /// string Name, int32 HSpace, int32 VSpace, bool Bold, bool Italic, float PointSize, int32 LineSize,
+    /// int32 XOffset, int32 YOffset, int32 CharNum, then per glyph uint16 character and int32 X, Y, Width, Height, Advance.
     /// </summary>
     public class TextureFontInfoReader : ContentTypeReader<TextureFontInfo>
     {
