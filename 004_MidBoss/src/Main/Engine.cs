@@ -576,8 +576,8 @@ namespace MidBoss
 		}
 
 		public static void LoadStats()
-		{	totalsStats = Statistics.Load(System.IO.Path.Combine(GetStatsPath(), TotalsStatsFile));
-			bestInGameStats = Statistics.Load(System.IO.Path.Combine(GetStatsPath(), BestInGameStatsFile));
+		{	totalsStats = Statistics.Load(System.IO.Path.Combine(GetStatsPath(), TotalsStatsFile), false);
+			bestInGameStats = Statistics.Load(System.IO.Path.Combine(GetStatsPath(), BestInGameStatsFile), false);
 		}
 		
 		#endregion

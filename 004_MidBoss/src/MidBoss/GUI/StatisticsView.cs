@@ -8,7 +8,6 @@ using Galsavel.Framework;
 using MidBoss.PC;
 using Galsavel.Framework.Easing;
 using Galsavel.Framework.Xna;
-using Galsavel.Framework.Xna.Gui;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using Galsavel.Framework.Time;
@@ -26,6 +25,50 @@ namespace MidBoss.GUI
 
         Padding padding;
         int currentTab;
+
+        /// <summary>
+        /// Creates the statistics window: totals and best game, and this game's statistics first when in game.
+        /// </summary>
+        /// <param name="inGame">Whether a game is being played (adds a tab for its statistics).</param>
+        /// <param name="content">Content to load the scroll buttons from.</param>
+        /// <param name="font">The font.</param>
+        public StatisticsView(bool inGame, ContentManagerEx content, Font font)
+            : base(Color.Black, 0, 0, 500, 400, 0.85f)
+        {
+            this.Font = font;
+            this.FontSize = font.DefaultSize;
+            this.padding = new Padding(8);
+            this.tabs = new List<TabControl>();
+            this.containers = new List<FrameWidget>();
+
+            if (inGame)
+            {
+                AddCategory("This game");
+            }
+            AddCategory("Totals");
+            AddCategory("Best game");
+
+            int tabWidth = (Width - padding.X - (tabs.Count - 1) * padding.Left) / tabs.Count;
+            for (int i = 0; i < tabs.Count; i++)
+            {
+                tabs[i].SetSize(tabWidth, tabs[i].Height);
+                tabs[i].SetPosition(padding.Left + i * (tabWidth + padding.Left), padding.Top);
+                tabs[i].OnClick += tab_OnClick;
+                AddChild(tabs[i]);
+                AddChild(containers[i]);
+            }
+
+            SourceTexture arrow = content.LoadTexture("widgets/scrollbutton");
+            var first = containers[0];
+            scrollUp = new ScrollButton(arrow, first.Right - arrow.Width - 2, first.Y + 2, ScrollButtonFacing.Up);
+            scrollDown = new ScrollButton(arrow, scrollUp.X, first.Bottom - arrow.Height - 2, ScrollButtonFacing.Down);
+            scrollUp.OnClick += scrollUp_OnClick;
+            scrollDown.OnClick += scrollDown_OnClick;
+            AddChild(scrollUp);
+            AddChild(scrollDown);
+
+            SelectCategory(0);
+        }
 
         protected override void Shown(ref bool cancel)
         {

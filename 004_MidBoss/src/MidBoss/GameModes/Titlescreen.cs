@@ -531,7 +531,7 @@ namespace MidBoss.GameModes {
 		/// </summary>
 		/// <param name="source">Source.</param>
 		private void Credits_OnClick(Widget source) {
-			manager.SwitchMode(new Credits(manager, new Titlescreen(manager)));
+			manager.SwitchMode(new Credits(manager, new Titlescreen(manager), false));
 			Engine.Music.StopAll();
 		}
 
