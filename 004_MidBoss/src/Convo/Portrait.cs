@@ -1,4 +1,3 @@
-using Galsavel.Framework.Graphics;
 using Galsavel.Framework.Xna;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

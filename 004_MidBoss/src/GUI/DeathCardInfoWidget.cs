@@ -1,5 +1,4 @@
 using System.IO;
-using Galsavel.Engine;
 using Galsavel.Framework;
 using Galsavel.Framework.Xna;
 using Galsavel.Framework.Xna.GUI.Widgets;

@@ -1,6 +1,5 @@
 using Galsavel.Framework;
 using Galsavel.Framework.Xna;
-using Galsavel.Framework.Xna.Templates;
 using Microsoft.Xna.Framework;
 using Galsavel.Framework.Xna.GUI;
 using System;

@@ -2,14 +2,11 @@ using Galsavel.Framework;
 using Galsavel.Framework.Xna;
 using Galsavel.Framework.Xna.Fonts;
 using Galsavel.Framework.Xna.GUI;
-using Galsavel.Framework.Xna.Templates;
 using Galsavel.Framework.Xna.Audio;
-using MidBoss.Players;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using Galsavel.Framework.Xna.GUI.Widgets;
 using System.Globalization;
-using Galsavel.Framework.Tweening;
 
 
 namespace MidBoss.GUI

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using Galsavel.Framework;
 using Galsavel.Framework.BitOps;
-using Galsavel.Framework.Geometry;
 using Galsavel.Framework.IO;
 using Galsavel.Framework.Random;
 using Galsavel.Framework.Xna;

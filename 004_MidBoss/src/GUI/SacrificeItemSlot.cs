@@ -4,11 +4,8 @@ using Galsavel.Framework.Xna.GUI;
 using Microsoft.Xna.Framework.Graphics;
 using Galsavel.Framework.Xna.Fonts;
 using MidBoss.Entities;
-using MidBoss.Entities.Items;
 using MidBoss.PC;
-using static MidBoss.PC.Side;
 using Galsavel.Framework;
-using MidBoss.World.Areas;
 
 namespace MidBoss.GUI {
 	public class SacrificeItemSlot : ItemSlot {

@@ -8,7 +8,7 @@ using Galsavel.Framework.Collections;
 using Galsavel.Framework.Xna;
 using Galsavel.Framework.Xna.GUI.Widgets;
 using Galsavel.Framework.Xna.Input;
-using Galsavel.Framework.Xna.Timing;
+using static Galsavel.Framework.Xna.Timing;
 using MidBoss.Convo;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

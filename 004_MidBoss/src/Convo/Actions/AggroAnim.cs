@@ -1,5 +1,4 @@
 using Galsavel.Framework;
-using Galsavel.Framework.Utilities;
 using MidBoss.Combat;
 using MidBoss.Entities;
 using MidBoss.GameModes;

@@ -1,4 +1,3 @@
-using Galsavel.Framework.Utilities;
 using MidBoss.Entities;
 using MidBoss.GameModes;
 using MidBoss.GUI;

@@ -1,6 +1,5 @@
 using Galsavel;
 using Galsavel.Framework.Networking;
-using MidBoss.Map;
 using MidBoss.PC;
 
 namespace MidBoss.Convo.Actions {

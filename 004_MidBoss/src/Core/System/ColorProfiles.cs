@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Galsavel.Framework;
-using Galsavel.Framework.Attributes;
 using Galsavel.Framework.Xna;
 using Microsoft.Xna.Framework;
 using MidBoss.Items;

@@ -94,5 +94,7 @@ namespace MidBoss.Graphics.Sprites
         public bool Mirrored { get; set; }
 
         public SourceTexture Portrait => textures.Values.FirstOrDefault().GetFrame();
+
+        public bool Animated => textures.Values.Concat(shortTextures.Values).Any(t => t is AnimatedTexture);
     }
 }

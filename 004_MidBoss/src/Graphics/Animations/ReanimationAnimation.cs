@@ -1,6 +1,5 @@
 using System;
 using Galsavel.Framework;
-using Galsavel.Framework.Audio;
 using Galsavel.Framework.Easing;
 using Galsavel.Framework.Xna;
 using Galsavel.Framework.Xna.Particles;

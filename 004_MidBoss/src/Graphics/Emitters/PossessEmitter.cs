@@ -1,7 +1,6 @@
 using System;
 using Galsavel.Framework;
 using Galsavel.Framework.Easing;
-using Galsavel.Framework.Particles;
 using Galsavel.Framework.Xna;
 using Galsavel.Framework.Xna.Particles;
 using Microsoft.Xna.Framework;

@@ -1,6 +1,5 @@
 using System;
 using Galsavel.Framework;
-using Galsavel.Framework.Particles;
 using Galsavel.Framework.Xna;
 using Galsavel.Framework.Xna.Particles;
 using Microsoft.Xna.Framework;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Galsavel.Framework;
-using Galsavel.Framework.ControlPaneInterface;
 using Galsavel.Framework.Easing;
 using Galsavel.Framework.Time;
 using Galsavel.Framework.Xna;

@@ -1,10 +1,7 @@
 using Galsavel.Framework.Xna;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using MidBoss.Game;
 using MidBoss.Graphics;
-using MidBoss.Language;
-using MidBoss.Sound;
 
 namespace MidBoss.GUI
 {

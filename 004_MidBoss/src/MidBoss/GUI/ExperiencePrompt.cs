@@ -1,7 +1,6 @@
 using Galsavel.Framework;
 using Galsavel.Framework.Xna.GUI;
 using Galsavel.Framework.Xna.GUI.Widgets;
-using Galsavel.MidBoss;
 using Microsoft.Xna.Framework;
 using System;
 

@@ -6,8 +6,6 @@ using Microsoft.Xna.Framework;
 using Galsavel.Framework;
 using Galsavel.Framework.Xna.GUI.Widgets;
 using Galsavel.Framework.Xna;
-using Galsavel.Framework.Xna.Gui;
-using Galsavel.Framework.Lifecycle.Gui;
 
 namespace MidBoss.GUI
 {

@@ -5,11 +5,9 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Galsavel.Framework.Xna.GUI;
 using MidBoss;
-using MidBoss.MBClassic;
 using MidBossClassic;
 using MidBoss.Steam;
 using System.Security;
-using MidBoss.MBClassic.Jobs;
 
 namespace MidBoss.GUI
 {

@@ -1,7 +1,6 @@
 using System;
 using MidBoss.GUI;
 using Galsavel.Framework;
-using Galsavel.Engine;
 using Galsavel.Framework.Xna;
 using Galsavel.Framework.Xna.GUI;
 using Galsavel.Framework.Xna.GUI.Widgets;

@@ -3,7 +3,6 @@ using Galsavel.Framework.Xna;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using TextureFontLib.GUI;
 
 namespace MidBoss.Graphics
 {

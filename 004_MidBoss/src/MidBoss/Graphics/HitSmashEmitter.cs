@@ -2,7 +2,6 @@ using System;
 using Galsavel.Framework;
 using Galsavel.Framework.Easing;
 using Galsavel.Framework.Xna;
-using Galsavel.Framework.Xna.Graphics;
 using Galsavel.Framework.Xna.Particles;
 using MidBoss.Entities;
 using Microsoft.Xna.Framework;

@@ -1,8 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
-using Galsavel.Framework.Atlas;
 using Galsavel.Framework.Xna;
-using Galsavel.Framework.Extensions;
 using MidBoss.Entities;
 using Galsavel.Framework;
 

@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using Galsavel.Framework;
 using Galsavel.Framework.Easing;
-using Galsavel.Framework.Input;
-using Galsavel.Framework.Xna.Graphics;
 using Galsavel.Framework.Xna.Particles;
 using MidBoss.Entities;
 using Microsoft.Xna.Framework;

@@ -1,9 +1,7 @@
 using System;
 using Galsavel.Framework;
 using Galsavel.Framework.Easing;
-using Galsavel.Framework.Input;
 using Galsavel.Framework.Xna;
-using Galsavel.Framework.Xna.Graphics;
 using MidBoss.Entities;
 using Microsoft.Xna.Framework.Graphics;
 

@@ -7,18 +7,11 @@ using Microsoft.Xna.Framework.Graphics;
 using Galsavel.Framework.Xna.GUI;
 using MidBoss.Items;
 using MidBoss.Entities;
-using MidBoss.Container;
 using MidBoss.Items.Equipment;
 using MidBoss.PC;
 using MidBoss.Steam;
-using MidBoss.Items.Upgrades;
-using MidBoss.Container.Projectile;
-using MidBoss.Entities.Projectiles;
 using Galsavel.Framework;
 using Galsavel.Framework.Xna;
-using MidBoss.Items.Consumables;
-using LiteDB;
-using MidBoss.World;
 
 namespace MidBoss.GUI
 {

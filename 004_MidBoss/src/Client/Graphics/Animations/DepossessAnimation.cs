@@ -1,12 +1,10 @@
 using Galsavel.Framework;
 using Galsavel.Framework.Easing;
-using Galsavel.Framework.SceneGraph;
 using Galsavel.Framework.Xna;
 using Galsavel.Framework.Xna.Audio;
 using MidBoss.Combat;
 using MidBoss.Entities;
 using Microsoft.Xna.Framework;
-using MidBoss.Scenes;
 using System;
 
 namespace MidBoss.Graphics

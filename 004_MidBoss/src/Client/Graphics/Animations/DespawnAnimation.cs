@@ -1,5 +1,4 @@
 using Galsavel.Framework;
-using Galsavel.Framework.SceneGraph;
 using System;
 using Microsoft.Xna.Framework;
 using MidBoss.Entities;

@@ -1,5 +1,4 @@
 using Galsavel.Framework;
-using Galsavel.Framework.SceneGraph;
 using MidBoss.Entities;
 using Microsoft.Xna.Framework;
 using System;

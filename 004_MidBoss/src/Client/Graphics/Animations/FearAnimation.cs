@@ -1,6 +1,5 @@
 using Galsavel.Framework;
 using Galsavel.Framework.Easing;
-using Galsavel.Framework.SceneGraph;
 using Galsavel.Framework.Xna;
 using MidBoss.Entities;
 using System;

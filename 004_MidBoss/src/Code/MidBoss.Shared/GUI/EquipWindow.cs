@@ -18,10 +18,7 @@ using MidBoss.GUI.TutorialMessages;
 using MidBoss.Items;
 using MidBoss.Items.Potions;
 using MidBoss.Items.Tomes;
-using MidBoss.Items.Upgrades;
 using MidBoss.PC;
-using GameLog = MidBoss.PC.GameLog;
-using Resources = MidBoss.PC.Resources;
 
 namespace MidBoss.GUI
 {

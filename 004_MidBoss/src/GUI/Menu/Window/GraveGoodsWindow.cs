@@ -11,7 +11,6 @@ using MidBoss.GameModes;
 using MidBoss.Items;
 using MidBoss.Items.Potions;
 using MidBoss.PC;
-using MidBoss.Items.Weapons;
 using TextureFontLib;
 using Galsavel;
 using Galsavel.Framework;

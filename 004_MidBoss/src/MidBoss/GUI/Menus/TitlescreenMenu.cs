@@ -1,6 +1,5 @@
 using System.Linq;
 
-using Galsavel.Content;
 using Galsavel.Framework.Xna;
 using Galsavel.Framework.Xna.Fonts;
 using Galsavel.Framework.Xna.GUI;

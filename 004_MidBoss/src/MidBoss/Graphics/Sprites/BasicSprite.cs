@@ -6,9 +6,11 @@ using Galsavel;
 using Galsavel.Framework;
 using Galsavel.Framework.Xna;
 
-namespace MidBoss {
-	public class BasicSprite : SourceTexture, Graphics.ISprite {
+namespace MidBoss.Graphics.Sprites {
+	public class BasicSprite : SourceTexture, ISprite, IHumanoidSprite {
 		bool _mirrored;
+		/// <summary>The texture drawn; itself unless a subclass swaps frames. Nothing is drawn when null.</summary>
+		protected SourceTexture texture;
 
 		public static BasicSprite FromSourceTexture(SourceTexture cloneFrom) {
 			var parent = cloneFrom.Parent;
@@ -24,6 +26,7 @@ namespace MidBoss {
 		}
 		public BasicSprite(SourceTexture texture, Rectangle source)
 			: base(texture, source) {
+			this.texture = this;
 		}
 
 		public BasicSprite(Texture2D texture)
@@ -31,20 +34,24 @@ namespace MidBoss {
 		}
 		public BasicSprite(Texture2D texture, Rectangle source)
 			: base(texture, source) {
+			this.texture = this;
 		}
 
 		public virtual void Render(SpriteBatch batch, Vector2 pos, Direction dir, Color color, bool occludes) {
-			batch.Draw(this, pos - new Vector2(Width / 2, Height), null, color, 0, Vector2.Zero, 1,
+			if(texture == null) return;
+			batch.Draw(texture, pos - new Vector2(Width / 2, Height), null, color, 0, Vector2.Zero, 1,
 				Mirrored ? SpriteEffects.FlipHorizontally : SpriteEffects.None, 0);
 		}
 
 		public virtual void Render(SpriteBatch batch, Vector2 pos, Direction dir, Color color, bool occludes, float z) {
-			batch.Draw(this, pos - new Vector2(Width / 2, Height), null, color, 0, Vector2.Zero, 1,
+			if(texture == null) return;
+			batch.Draw(texture, pos - new Vector2(Width / 2, Height), null, color, 0, Vector2.Zero, 1,
 				Mirrored ? SpriteEffects.FlipHorizontally : SpriteEffects.None, z);
 		}
 
 		public virtual void Render(SpriteBatch batch, PivotPoint pivot, Vector2 pos, Direction dir, Color color,
 			float rotation, bool occludes, float z) {
+			if(texture == null) return;
 			Vector2 pivotPos, posAdj;
 			if(pivot == PivotPoint.Feet) {
 				pivotPos = new Vector2(Width / 2, Height - Engine.TileHeight / 2);
@@ -53,12 +60,13 @@ namespace MidBoss {
 				pivotPos = new Vector2(Width / 2, Height / 2);
 				posAdj = new Vector2(0, Engine.TileHeight / 2 - pivotPos.Y);
 			}
-			batch.Draw(this, pos - new Vector2(0, Engine.TileHeight / 2) + posAdj, null, color,
+			batch.Draw(texture, pos - new Vector2(0, Engine.TileHeight / 2) + posAdj, null, color,
 				Mirrored ? -rotation : rotation, pivotPos, 1,
 				Mirrored ? SpriteEffects.FlipHorizontally : SpriteEffects.None, z);
 		}
 		public virtual void Render(SpriteRot rot, PivotPoint pivot, Vector2 pos, Direction dir, Color color,
 			float rotation, bool occludes, float z) {
+			if(texture == null) return;
 			Vector2 pivotPos, posAdj;
 			if(pivot == PivotPoint.Feet) {
 				pivotPos = new Vector2(Width / 2, Height - Engine.TileHeight / 2);
@@ -67,7 +75,7 @@ namespace MidBoss {
 				pivotPos = new Vector2(Width / 2, Height / 2);
 				posAdj = new Vector2(0, Engine.TileHeight / 2 - pivotPos.Y);
 			}
-			rot.DrawRotated(this, pos - new Vector2(0, Engine.TileHeight / 2) + posAdj,
+			rot.DrawRotated(texture, pos - new Vector2(0, Engine.TileHeight / 2) + posAdj,
 				Mirrored ? -rotation : rotation, pivotPos, color, Mirrored ? SpriteEffects.FlipHorizontally : SpriteEffects.None, -z);
 		}
 
@@ -76,11 +84,13 @@ namespace MidBoss {
 			return loc.Contains(mousePos);
 		}
 
-		public virtual Graphics.ISprite Clone() {
-			return FromSourceTexture(this);
+		public virtual ISprite Clone() {
+			var clone = FromSourceTexture(this);
+			if(clone != null) clone.MouthPosition = MouthPosition;
+			return clone;
 		}
 
-		public SourceTexture Portrait {
+		public virtual SourceTexture Portrait {
 			get {
 				return this;
 			}
@@ -89,7 +99,8 @@ namespace MidBoss {
 			get { return _mirrored; }
 			set { _mirrored = value; }
 		}
-		public bool Animated {
+		public Point? MouthPosition { get; set; }
+		public virtual bool Animated {
 			get { return false; }
 		}
 	}

@@ -177,5 +177,13 @@ namespace MidBoss.Graphics.Sprites
 			var sprites = new ContainerSprite(textures, openTextures);
 			return sprites;
 		}
+
+		public bool Animated
+		{
+			get
+			{
+				return false;
+			}
+		}
 	}
 }

@@ -33,7 +33,7 @@ namespace MidBoss.Graphics.Sprites
 			frame = textures.Length + 1;
 		}
 		
-		public override void Render(SpriteBatch batch, Vector2 pos, MidBoss.Graphics.Direction dir, Color color, bool occludes, float z)
+		public override void Render(SpriteBatch batch, Vector2 pos, Direction dir, Color color, bool occludes, float z)
 		{
 			if (this.animation == KingAnimation.Visible)
 			{

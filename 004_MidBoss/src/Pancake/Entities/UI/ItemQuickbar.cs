@@ -8,7 +8,6 @@ using Galsavel.Framework.Xna.GUI.Widgets;
 using Galsavel.Framework.Xna.Input;
 using MidBoss.Entities.Abilities;
 using MidBoss.Items;
-using MidBoss.Xml;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;

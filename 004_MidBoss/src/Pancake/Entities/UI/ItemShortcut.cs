@@ -10,7 +10,6 @@ using Galsavel.Framework.Xna.GUI.Widgets;
 using MidBoss.Entities;
 using MidBoss.Entities.Abilities;
 using MidBoss.Items;
-using MidBoss.Xml;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

@@ -4,7 +4,6 @@ namespace MidBoss.Graphics
     using Entities;
     using Galsavel.Framework;
     using Galsavel.Framework.Easing;
-    using Galsavel.Framework.Graphics;
     using Galsavel.Framework.Xna;
     using Galsavel.Framework.Xna.Particles;
     using Microsoft.Xna.Framework;

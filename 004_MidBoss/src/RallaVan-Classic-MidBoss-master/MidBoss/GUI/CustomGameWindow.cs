@@ -9,7 +9,6 @@ using Galsavel.Framework.Xna.GUI;
 using Galsavel.Framework.Xna.GUI.Widgets;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using MidBoss.Enemies.Bosses;
 using MidBoss.Items;
 using TextureFontLib;
 

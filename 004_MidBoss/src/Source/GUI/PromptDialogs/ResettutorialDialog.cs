@@ -5,8 +5,6 @@ using Microsoft.Xna.Framework.Input;
 using MidBoss.GUI;
 using Galsavel.Framework;
 using Galsavel.Framework.Xna;
-using Galsavel.Framework.Input.Mouse;
-using Galsavel.Framework.Utilities;
 using Galsavel.Framework.Xna.GUI;
 using Galsavel.Framework.Xna.GUI.Widgets;
 

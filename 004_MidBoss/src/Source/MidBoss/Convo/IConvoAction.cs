@@ -1,4 +1,3 @@
-using Galsavel.Framework.Utility;
 using Galsavel.Framework.Xna.Input;
 using Galsavel.Framework.Xml;
 using MidBoss.Entities;

@@ -1,4 +1,3 @@
-using Galsavel.Framework.Utility;
 using MidBoss.PC;
 
 namespace MidBoss.GUI

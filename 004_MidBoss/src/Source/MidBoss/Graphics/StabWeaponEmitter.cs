@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Galsavel.Framework.Graphics;
 using Galsavel.Framework.Xna;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -1,5 +1,4 @@
 using Galsavel.Framework.Xna;
-using Galsavel.Framework.Xna.ContentTypes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;

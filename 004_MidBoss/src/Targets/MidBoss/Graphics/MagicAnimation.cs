@@ -1,10 +1,8 @@
 using System;
 using Galsavel.Framework;
 using Microsoft.Xna.Framework;
-using Galsavel.Framework.Atlas;
 using Microsoft.Xna.Framework.Graphics;
 using Galsavel.Framework.Xna;
-using Galsavel.Framework.Extensions;
 using Galsavel.Framework.Xna.Particles;
 using MidBoss.Entities;
 using MidBoss.Combat;

@@ -4,7 +4,6 @@ using Galsavel.Framework.Xna;
 using Galsavel.Framework.Xna.Particles;
 using Microsoft.Xna.Framework.Graphics;
 using Galsavel.Framework;
-using Galsavel.Framework.Extensions;
 
 namespace MidBoss.Graphics
 {

@@ -3,7 +3,6 @@ using System.Linq;
 using Galsavel.Framework;
 using Microsoft.Xna.Framework;
 using Galsavel.Framework.Xna;
-using Galsavel.Framework.Extensions;
 using MidBoss.Entities;
 
 namespace MidBoss.Graphics

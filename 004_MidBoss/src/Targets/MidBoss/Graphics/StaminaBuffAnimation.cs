@@ -4,7 +4,6 @@ using Galsavel.Framework.Xna.Particles;
 using MidBoss.Entities;
 using Color = Microsoft.Xna.Framework.Color;
 using Galsavel.Framework;
-using Galsavel.Framework.Extensions;
 
 namespace MidBoss.Graphics
 {

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Galsavel.Framework.Xna;
 using Galsavel.Framework.Xna.Particles;
 using Microsoft.Xna.Framework.Graphics;
-using Galsavel.Framework.Extensions;
 using Galsavel.Framework;
 
 namespace MidBoss.Graphics

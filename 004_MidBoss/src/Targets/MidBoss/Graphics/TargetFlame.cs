@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Galsavel.Framework.Xna;
-using Galsavel.Framework.Extensions;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using Galsavel.Framework;

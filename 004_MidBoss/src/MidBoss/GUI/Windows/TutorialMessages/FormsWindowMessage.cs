@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Galsavel;
-using Galsavel.Collections;
 using Galsavel.Framework.Xna;
 using Galsavel.Framework.Xna.GUI;
 using Galsavel.Framework.Xna.GUI.Widgets;

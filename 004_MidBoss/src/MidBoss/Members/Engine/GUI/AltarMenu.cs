@@ -5,16 +5,11 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 
 using Galsavel.Framework;
-using Galsavel.Framework.ECS;
-using Galsavel.Framework.News;
 using Galsavel.Framework.Xna;
-using Galsavel.Framework.Xna.Graphics;
 using Galsavel.Framework.Xna.GUI;
 using Galsavel.Framework.Xna.GUI.Widgets;
 using Galsavel.Framework.Xna.Input;
 
-using MidBoss.Actors;
-using MidBoss.Actors.Adventurers;
 using MidBoss.Entities;
 
 namespace MidBoss.GUI

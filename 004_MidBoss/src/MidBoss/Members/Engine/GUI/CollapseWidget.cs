@@ -6,12 +6,10 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 
 using Galsavel.Framework.Xna;
-using Galsavel.Framework.Xna.Graphics;
 using Galsavel.Framework.Xna.GUI;
 using Galsavel.Framework.Xna.GUI.Widgets;
 using Galsavel.Framework.Xna.Input;
 
-using MidBoss.Actors.Adventurers;
 
 namespace MidBoss.GUI
 {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Galsavel.Framework.Xna.GUI.Widgets;
-using Galsavel.Framework.Xna.Gui;
-using Galsavel.Framework.Serialization.Json;
 using Galsavel.Framework.Xna;
 using Microsoft.Xna.Framework;
 using Galsavel.Framework.Time;

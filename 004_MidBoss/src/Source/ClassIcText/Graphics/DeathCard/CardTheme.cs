@@ -1,7 +1,6 @@
 using System;
 using Galsavel.Framework;
 using Galsavel.Framework.IO;
-using Galsavel.Framework.Math;
 using Galsavel.Framework.Xml;
 using Galsavel.Framework.Xna;
 using Microsoft.Xna.Framework;

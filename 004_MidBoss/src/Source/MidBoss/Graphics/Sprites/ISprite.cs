@@ -20,5 +20,7 @@ namespace MidBoss.Graphics.Sprites
         Boolean Mirrored { get; set; }
 
         ISprite Clone();
+
+        Boolean Animated { get; }
     }
 }

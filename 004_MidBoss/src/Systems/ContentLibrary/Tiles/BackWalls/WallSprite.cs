@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Galsavel.Framework.Xna;
-using Galsavel.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace MidBoss.Graphics.Sprites

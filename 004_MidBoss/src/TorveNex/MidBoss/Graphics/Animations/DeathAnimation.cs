@@ -1,6 +1,5 @@
 using Galsavel.Framework.Easing;
 using Galsavel.Framework.Random;
-using Galsavel.Framework.Xna.Timing;
 using Galsavel.Framework.Xna;
 using MidBoss.Combat;
 using MidBoss.Environments;

@@ -1,6 +1,5 @@
 using Galsavel.Framework;
 using Galsavel.Framework.Xna.Particles;
-using Galsavel.Framework.Xna.Timing;
 using MidBoss.Combat;
 using MidBoss.Entities;
 using MidBoss.Entities.Abilities;

@@ -1,5 +1,5 @@
 using Galsavel.Framework;
-using Galsavel.Framework.Xna.Timing;
+using static Galsavel.Framework.Xna.Timing;
 using Galsavel.Framework.Xna;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -1,5 +1,4 @@
 using System;
-using MidBoss.Items.Upgrades;
 
 namespace MidBoss.Convo.Actions
 {

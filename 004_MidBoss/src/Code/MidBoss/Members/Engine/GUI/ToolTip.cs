@@ -9,12 +9,9 @@ using Microsoft.Xna.Framework.Graphics;
 using Galsavel.Framework.Xna;
 using Galsavel.Framework.Xna.Fonts;
 using Galsavel.Framework.Xna.Input;
-using Galsavel.Framework.Xna.Graphics;
 using Galsavel.Framework.Xna.GUI;
 using Galsavel.Framework.Xna.GUI.Widgets;
-using Galsavel.Framework.News;
 
-using MidBoss.Cards;
 
 namespace MidBoss.GUI
 {
