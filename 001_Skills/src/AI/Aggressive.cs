@@ -9,10 +9,10 @@ namespace MidBossClassic.Ai
         public double ScanDist;
         public double DetectionChance;
 
-        public Aggressive(Mobs.Mobile parent, int scanDist = 7, double detectionChance = 0.25) : base(parent)
+        public Aggressive(Mobs.Mobile parent, int sightRange = 7, double aggression = 0.25) : base(parent)
         {
-            ScanDist = scanDist;
-            DetectionChance = detectionChance;
+            ScanDist = sightRange;
+            DetectionChance = aggression;
         }
 
         public override Activity Tick()

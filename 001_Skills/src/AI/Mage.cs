@@ -8,7 +8,7 @@ namespace MidBossClassic.Ai
     public class Mage : Aggressive
     {
 
-        public Mage(Mobs.Mobile parent, int scanDist = 7, double detectionChance = 0.5) : base(parent, scanDist, detectionChance)
+        public Mage(Mobs.Mobile mob, int sightRange = 7, double aggression = 0.5) : base(mob, sightRange, aggression)
         {
             SkillChance = 0.66;
         }

@@ -1,7 +1,6 @@
 using System;
 
 using MidBossClassic.Render;
-using MidBossClassic.Audio;
 
 namespace MidBossClassic.Ui
 {

@@ -1,5 +1,4 @@
 using MidBossClassic.Render;
-using MidBossClassic.Audio;
 using MidBossClassic.Pc;
 using MidBossClassic.Mobs;
 using MidBossClassic.Skills;

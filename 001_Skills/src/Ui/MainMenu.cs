@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using MidBossClassic.Render;
-using MidBossClassic.Audio;
 
 namespace MidBossClassic.Ui
 {

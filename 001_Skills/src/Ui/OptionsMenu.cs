@@ -287,18 +287,18 @@ namespace MidBossClassic.Ui
                 return;
             }
 
-            var pane = this.Content.GetImage("pane");
+            var pane = Content.GetImage("pane");
             if (!this.IsInGame())
             {
-                screen.Blit(this.Content.GetImage("tilebackground"), new POINT(0,0));
+                screen.Blit(Content.GetImage("tilebackground"), new POINT(0,0));
             }
-            screen.Blit(this.Content.GetImage("spotlight"), new POINT(0,0));
+            screen.Blit(Content.GetImage("spotlight"), new POINT(0,0));
             screen.Blit(pane, new POINT(11,30));
 
             var initX = 24;
             var initY = 34;
             var y = initY;
-            this.Font.DrawText(screen, "Options", 11, y, true, Align.Center, pane.Width);
+            Font.DrawText(screen, "Options", 11, y, true, Align.Center, pane.Width);
             y += 14;
             if (this.Config == null)
             {
@@ -312,13 +312,13 @@ namespace MidBossClassic.Ui
                 var key = i;
                 var option = this.Items[key] as MenuOption;
 
-                this.Font.DrawText(screen, option.Name, initX, y, true);
+                Font.DrawText(screen, option.Name, initX, y, true);
                 RenderOption(screen, option, initX, y, middleWidth);
                 if (i == this.CursorPos)
                 {
                     if (option.Type != OptionType.Key)
                     {
-                        screen.Blit(this.Content.GetImage("cursor"), new POINT(initX - 18, y));
+                        screen.Blit(Content.GetImage("cursor"), new POINT(initX - 18, y));
                     }
                     // Put cursor at where ever the pos is
                     else if(!this.Binding)
@@ -328,7 +328,7 @@ namespace MidBossClassic.Ui
                         {
                             pos += this.ColSize + this.ColPadding;
                         }
-                        screen.Blit(this.Content.GetImage("cursor"), new POINT(pos - 18, y));
+                        screen.Blit(Content.GetImage("cursor"), new POINT(pos - 18, y));
                     }
                 }
                 y += 14;
@@ -344,12 +344,12 @@ namespace MidBossClassic.Ui
         {
             if (option.Type == OptionType.Boolean)
             {
-                IImage image = option.Value == true ? this.Content.GetImage("checkon") : this.Content.GetImage("checkoff");
+                IImage image = option.Value == true ? Content.GetImage("checkon") : Content.GetImage("checkoff");
                 screen.Blit(image, new POINT(x + width - image.Width, y));
             }
             else if (option.Type == OptionType.Int)
             {
-                this.Font.DrawText(screen, PythonExtensions.ToStringInvariant(option.Value), 
+                Font.DrawText(screen, PythonExtensions.ToStringInvariant(option.Value), 
                     x, y, true, Align.Right, width);
             }
             else if (option.Type == OptionType.Key)

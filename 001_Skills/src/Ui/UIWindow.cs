@@ -1,5 +1,4 @@
 using MidBossClassic.Render;
-using MidBossClassic.Audio;
 
 namespace MidBossClassic.Ui
 {

@@ -1,4 +1,5 @@
 using MidBossClassic.Maps;
+using Blobator.Tileset;
 using System.Collections.Generic;
 
 namespace MidBossClassic

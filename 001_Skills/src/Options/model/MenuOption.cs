@@ -7,8 +7,8 @@ namespace MidBossClassic.Options
         public string CfgSection;
         public string Desc;
 
-        public object Value;
-        public object AltValue;
+        public dynamic Value;
+        public dynamic AltValue;
         public OptionType Type;
 
         public MenuOption(string name, string cfgName, string cfgSection, object value, OptionType optType, string desc)

@@ -1099,6 +1099,7 @@ namespace MidBossClassic
             }
 
             Renderer.Renderables.Remove(Level.Renderer);
+            Level.OnMobileDeath -= MobileDied;
             Engine.Player.Mobile.CleanUp();
 
             Level = Levels[Engine.Player.Floor - 1];
