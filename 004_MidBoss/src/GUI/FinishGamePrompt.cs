@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework.Graphics;
 
 using Galsavel.Framework.Xna.GUI;
 using Galsavel.Framework.Xna.GUI.Widgets;
+using Galsavel.Framework;
 
 namespace MidBoss.GUI
 {

@@ -13,6 +13,7 @@ using ControlCode = TextureFontLib.ControlCode;
 using MidBoss.Attributes;
 using Galsavel.Framework.Xna.GUI;
 using Galsavel.Framework.Xna.Input;
+using System.Reflection;
 
 namespace MidBoss.GUI {
 	public class PossessWindow : MidBossWindow {

@@ -26,7 +26,7 @@ namespace MidBoss.GUI {
             return base.Hide(false);
         }
 
-        public void Start(Action<ItemSlot> click, Action cancel, bool allowEquipClicks, Func<ItemSlot, bool> isEligibleItem) {
+        public void Start(Action<ItemSlot> click, Action cancel = null, bool allowEquipClicks = true, Func<ItemSlot, bool> isEligibleItem = null) {
             this.click = click;
             this.cancel = cancel;
             this.allowEquipClicks = allowEquipClicks;

@@ -14,7 +14,7 @@ namespace MidBoss.Graphics
         private Hop hop;
         private int originalHeight;
 
-        public AggroAnimation(IMobile mobile, Sound sound) 
+        public AggroAnimation(IMobile mobile, Sound sound = null) 
             : base(AnimationType.Other, mobile, TimeSpan.FromSeconds(0.8))
         {
             this.sound = sound;

@@ -45,7 +45,7 @@ namespace MidBoss.Graphics
 			lastTime = totalGameTime;
 			
 			if (!cancelled && !Ended) {
-				if (animType == AnimationType.Attack || animType == AnimationType.Size)
+				if (animType == AnimationType.Attack || animType == AnimationType.Scaled)
 					elapsed = elapsed.Multiply(Engine.AttackAnimSpeed);
 				Animate(elapsed);
 			}

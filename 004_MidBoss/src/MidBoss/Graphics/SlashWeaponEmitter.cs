@@ -34,7 +34,7 @@ namespace MidBoss.Graphics
 			}
 		}
 
-		public SlashWeaponEmitter(IEntity source, IEntity target, bool overhead)
+		public SlashWeaponEmitter(IEntity source, IEntity target, bool overhead = false)
 			: base(source, target, (AnimatedTexture)Resources.GetTexture("particle_slash"), overhead ? 0 : 0.1f)
 		{
 			SetProperties(overhead);

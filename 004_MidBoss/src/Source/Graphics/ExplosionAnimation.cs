@@ -41,7 +41,7 @@ namespace MidBoss.Graphics
 				this.emitter.Size = this.fireSize * 0.1f;
 				this.core.Size = this.coreSize * 0.1f;
 				this.emitter.Alpha = this.core.Alpha = 0.2f;
-				this.emitter.Position = this.core.Position = (Vector3D)this.Renderer.EntityToWorld(this.Parent) + new Vector3D(0, this.Renderer.EntityWorldHeight(this.Parent) * 0.4, 0);
+				this.emitter.Position = this.core.Position = (Vector3D)Renderer.EntityToWorld(this.Parent) + new Vector3D(0, Renderer.EntityWorldHeight(this.Parent) * 0.4, 0);
 				this.core.Start();
 				this.emitter.Start();
 				Sound sound = (Resources.GetSound("sound_furnace"));
@@ -82,7 +82,7 @@ namespace MidBoss.Graphics
 
 				new FireballSmokeEmitter
 				{
-					Position = (Vector3D)this.Renderer.EntityToWorld(this.Parent) + new Vector3D(0.1, this.Renderer.EntityWorldHeight(this.Parent) * 0.5, 0.1),
+					Position = (Vector3D)Renderer.EntityToWorld(this.Parent) + new Vector3D(0.1, Renderer.EntityWorldHeight(this.Parent) * 0.5, 0.1),
 					EmitDuration = ExplosionAnimation.stage1Time.Multiply(2)
 				}.Start();
 				

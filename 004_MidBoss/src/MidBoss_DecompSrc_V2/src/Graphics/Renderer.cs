@@ -1267,7 +1267,7 @@ namespace MidBoss.Graphics {
 			return new Vector3D(entity.DisplayPosition.X, (float)entity.Height / (float)Engine.TileHeight, entity.DisplayPosition.Y);
 		}
 
-		public static Vector3D PositionToWorld(Vector2D position, float height) {
+		public static Vector3D PositionToWorld(Vector2D position, float height = 0) {
 			return new Vector3D(position.X, height / Engine.TileHeight, position.Y);
 		}
 
@@ -1306,7 +1306,7 @@ namespace MidBoss.Graphics {
 			return height / Engine.TileHeight / (float)Math.Sqrt(2);
 		}
 
-		public float OrientParticle(Vector3 direction, float previousRotation) {
+		public float OrientParticle(Vector3 direction, float previousRotation = 0) {
 			if (direction.Length() == 0f)
 				return previousRotation;
 

@@ -6,6 +6,7 @@ using Galsavel.Framework.Easing;
 using Galsavel.Framework.Xna;
 using MidBoss.Entities;
 using MidBoss.Graphics.Sprites;
+using Galsavel.Framework;
 
 namespace MidBoss.Graphics
 {

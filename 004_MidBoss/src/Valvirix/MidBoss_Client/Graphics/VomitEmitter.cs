@@ -7,6 +7,7 @@ using Galsavel.Framework.Xna.Particles;
 using Galsavel.Framework.Xna;
 using MidBoss.Entities;
 using MidBoss.Graphics.Sprites;
+using Galsavel.Framework;
 
 namespace MidBoss.Graphics
 {

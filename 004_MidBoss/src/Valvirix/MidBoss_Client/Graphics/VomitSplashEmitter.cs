@@ -4,6 +4,7 @@ using Microsoft.Xna.Framework.Graphics;
 using MidBoss.Entities;
 using Galsavel.Framework.Xna.Particles;
 using Galsavel.Framework.Xna;
+using Galsavel.Framework;
 
 namespace MidBoss.Graphics
 {

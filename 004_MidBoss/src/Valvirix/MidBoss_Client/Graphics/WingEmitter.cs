@@ -5,6 +5,7 @@ using MidBoss.Entities;
 using Galsavel.Framework.Xna.Particles;
 using Galsavel.Framework.Easing;
 using Galsavel.Framework.Xna;
+using Galsavel.Framework;
 
 namespace MidBoss.Graphics
 {

@@ -9,6 +9,7 @@ using MidBoss.Combat;
 using MidBoss.Entities;
 using MidBoss.GUI;
 using MidBoss.Items;
+using MidBoss.Graphics.Sprites;
 
 namespace MidBoss.Graphics
 {

@@ -232,7 +232,7 @@ namespace MidBoss.GUI {
         protected Label lblBind;
         Font bindFont;
 
-        public OnscreenButton(Font font, Font bindFont, float ptSize, SourceTexture texture, int x, int y, bool showFrame = true)
+        public OnscreenButton(Font font, Font bindFont, float ptSize, SourceTexture texture, int x = 0, int y = 0, bool showFrame = true)
             : this(String.Empty, font, bindFont, ptSize, texture, x, y, showFrame) {
         }
 
