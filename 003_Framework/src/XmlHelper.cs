@@ -190,7 +190,7 @@ namespace Galsavel.Framework.Xml
 			return false;
 		}
 
-		public static void AddNameTo(XElement ele, string name)
+		public static void AddNameTo(this XElement ele, string name)
 		{
 			if (!string.IsNullOrEmpty(name))
 			{

@@ -7,9 +7,7 @@ using System.Reflection;
 using System.Xml.Linq;
 using Galsavel.Framework;
 using Galsavel.Framework.IO;
-using Galsavel.Framework.Utilities;
 using Galsavel.Framework.Xml;
-using Galsavel.Framework.Xna.Demo;
 using Galsavel.Framework.Xna.Fonts;
 using Galsavel.Framework.Xna.Input;
 

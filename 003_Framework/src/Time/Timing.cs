@@ -47,7 +47,7 @@ namespace Galsavel.Framework.Xna
 		/// <param name="autoRemove">Whether or not the duration should automatically be removed on ending.</param>
 		public static void Add(Duration duration, TimingType timingType, bool autoRemove = false)
 		{
-			if (timingType == TimingType.GameTime)
+			if (timingType == TimingType.Game)
 				gameTimeDurations.Add(duration, gameTime, autoRemove);
 			else
 				realTimeDurations.Add(duration, realTime, autoRemove);
@@ -61,7 +61,7 @@ namespace Galsavel.Framework.Xna
 		/// <returns>Whether or not the duration was removed.</returns>
 		public static bool Remove(Duration duration, TimingType timingType)
 		{
-			if (timingType == TimingType.GameTime)
+			if (timingType == TimingType.Game)
 				return gameTimeDurations.Remove(duration);
 			else
 				return realTimeDurations.Remove(duration);

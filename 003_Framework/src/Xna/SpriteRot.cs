@@ -113,8 +113,8 @@ namespace Galsavel.Framework.Xna
 				(scale *.9f) / (float)target.Width * 1f,
 				(scale *.9f) / (float)target.Height * 1f);
 
-			rotEffect.Parameters["SeekSize1"].SetValue(new Vector2(seekSize.X, 0).Rotate(-rotation));
-			rotEffect.Parameters["SeekSize2"].SetValue(new Vector2(0, seekSize.Y).Rotate(-rotation));
+			rotEffect.Parameters["SeekSize1"].SetValue(Vector2Extensions.Rotate(new Vector2(seekSize.X, 0), -rotation));
+			rotEffect.Parameters["SeekSize2"].SetValue(Vector2Extensions.Rotate(new Vector2(0, seekSize.Y), -rotation));
 
 			if (TransformMatrix != null)
 				spriteBatch.Begin(SpriteSortMode,

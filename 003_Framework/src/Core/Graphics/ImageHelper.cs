@@ -1,4 +1,7 @@
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using System.Security.Permissions;
 
 namespace Galsavel.Framework.Imaging
@@ -25,6 +28,31 @@ namespace Galsavel.Framework.Imaging
             }
             return true;
 
+        }
+
+        public static int BytesPerPixel(PixelFormat format)
+        {
+            return (Image.GetPixelFormatSize(format) + 7) / 8;
+        }
+
+        public static void SaveAsJpeg(Bitmap bitmap, string fileName, int quality)
+        {
+            ImageCodecInfo codec = ImageCodecInfo.GetImageEncoders().First(c => c.FormatID == ImageFormat.Jpeg.Guid);
+            using (var parameters = new EncoderParameters(1))
+            {
+                parameters.Param[0] = new EncoderParameter(Encoder.Quality, (long)quality);
+                bitmap.Save(fileName, codec, parameters);
+            }
+        }
+
+        public static void SaveAsPng(Bitmap bitmap, string fileName)
+        {
+            bitmap.Save(fileName, ImageFormat.Png);
+        }
+
+        public static void SaveAsGif(Bitmap bitmap, string fileName)
+        {
+            bitmap.Save(fileName, ImageFormat.Gif);
         }
     }
 }

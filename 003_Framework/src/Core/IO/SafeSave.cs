@@ -1,7 +1,5 @@
 using System.IO;
 using System.Security.Cryptography;
-using Galsavel.Framework.Compression.Zip;
-using Galsavel.Framework.Compression;
 using Galsavel.Framework.Collections;
 
 namespace Galsavel.Framework.IO

@@ -1,5 +1,4 @@
 using System;
-using Galsavel.Framework.Logical;
 
 namespace Galsavel.Framework.AI
 {

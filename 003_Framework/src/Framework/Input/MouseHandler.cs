@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Galsavel.Framework.Interaction;
 using Galsavel.Framework.IO;
 
 namespace Galsavel.Framework.Xna.Input

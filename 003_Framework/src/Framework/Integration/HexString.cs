@@ -1,5 +1,5 @@
 using System.Text;
-using System.Runtime.Remoting.Metadata.W3cXsd2001;
+using System;
 
 namespace Galsavel.Framework.IO
 {
@@ -28,13 +28,11 @@ namespace Galsavel.Framework.IO
 		
 		#region Public static functions
 		public static byte[] GetBytes(string hexString) {
-			var val = SoapHexBinary.Parse(hexString);
-			return val.Value;
+			return Convert.FromHexString(hexString);
 		}
 		
 		public static string GetString(byte[] bytes) {
-			var val = new SoapHexBinary(bytes);
-			return val.ToString();
+			return Convert.ToHexString(bytes);
 		}
 		#endregion
 		

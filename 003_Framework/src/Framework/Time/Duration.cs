@@ -1,5 +1,4 @@
 using Galsavel.Framework.Easing;
-using Galsavel.Framework.Logical;
 using Galsavel.Framework.Collections;
 
 namespace Galsavel.Framework.Time

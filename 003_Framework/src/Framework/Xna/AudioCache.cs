@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Xna.Framework.Audio;
-using Galsavel.Framework.Extensions;
 using Microsoft.Xna.Framework;
 
 namespace Galsavel.Framework.Xna.Audio

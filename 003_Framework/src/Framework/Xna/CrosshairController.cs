@@ -2,15 +2,12 @@ using Galsavel.Framework.Collections;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Galsavel.Framework.Extensions;
 using Galsavel.Framework.Xna.Audio;
 using Galsavel.Framework.Xna.Input;
 using Galsavel.Framework.AI;
 using Galsavel.Framework.AI.AStar;
 using Galsavel.Framework.Physics;
-using Galsavel.Framework.Xna.Graphics;
 using Galsavel.Framework.Integration;
-using Galsavel.Framework.Xna.Cameras;
 
 
 namespace Galsavel.Framework.Xna

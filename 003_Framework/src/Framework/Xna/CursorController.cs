@@ -1,9 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Galsavel.Framework.Extensions;
 using Galsavel.Framework.Xna.GUI;
-using Galsavel.Framework.Xna.Graphics;
 using Galsavel.Framework.Xna.Input;
 
 

@@ -10,7 +10,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
 using SDL2;
 using Galsavel.Framework.Xna.Audio;
-using Galsavel.Framework.Xna.Debug;
 using Galsavel.Framework.Xna.Fonts;
 using Galsavel.Framework.Xna.GUI;
 using Galsavel.Framework.Xna.GUI.Widgets;
@@ -116,7 +115,7 @@ namespace Galsavel.Framework.Xna {
                     }
                 }
                 if (bestMode == null) {
-                    if (fullscreenMode == FullscreenMode.Stretch) {
+                    if (fullscreenMode == FullscreenMode.LetterBox) {
                         foreach (DisplayMode displayMode in GraphicsDevice.Adapter.SupportedDisplayModes[SurfaceFormat.Color]) {
                             if (displayMode.Width == screenWidth && displayMode.Height >= screenHeight && Math.Round((double)displayMode.Width / displayMode.Height, 1, MidpointRounding.AwayFromZero) == aspectRatio) {
                                 bestMode = new Point(displayMode.Width, displayMode.Height);
@@ -269,6 +268,7 @@ namespace Galsavel.Framework.Xna {
 
         public void InitializeGUI(Font defaultFont) {
             gui = new GUIManager(this, defaultFont);
+            TextInputEXT.Attach(Window);
             gui.TextInput = new FNATextInput();
             gui.GetClipboardDataDelegate = SDL.SDL_GetClipboardText;
             gui.SetClipboardDataDelegate = text => {
@@ -493,7 +493,7 @@ namespace Galsavel.Framework.Xna {
         #region Keybinding
 
 
-        protected override void OnExiting(object sender, EventArgs args) {
+        protected override void OnExiting(object sender, ExitingEventArgs args) {
             StopCurrentMode();
 
             base.OnExiting(sender, args);

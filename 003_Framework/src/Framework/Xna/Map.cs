@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Galsavel.Framework.Xna.Graphics;
 using Galsavel.Framework.Integration;
 using Galsavel.Framework.Xna;
 

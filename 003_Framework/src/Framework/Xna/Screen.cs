@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Galsavel.Framework.Collections;
-using Galsavel.Framework.Extensions;
 
 namespace Galsavel.Framework.Xna
 {

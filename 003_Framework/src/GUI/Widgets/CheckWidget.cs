@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Galsavel.Framework.Xna;
 using Galsavel.Framework.Xna.Input;
-using Galsavel.Framework.Xna.Graphics;
 
 namespace Galsavel.Framework.Xna.GUI.Widgets
 {

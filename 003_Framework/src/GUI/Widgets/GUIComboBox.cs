@@ -1,10 +1,8 @@
-using Galsavel.Framework.Xna.Graphics;
 using Galsavel.Framework.Collections;
 using Microsoft.Xna.Framework;
 using Galsavel.Framework.Xna.Input;
 using System.Media;
 using Microsoft.Xna.Framework.Graphics;
-using Galsavel.Framework.Extensions;
 
 namespace Galsavel.Framework.Xna.GUI.Widgets
 {

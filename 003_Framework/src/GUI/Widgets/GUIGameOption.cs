@@ -1,9 +1,6 @@
-using Galsavel.Framework.Utilities;
 using Galsavel.Framework.Collections;
 using Microsoft.Xna.Framework.Graphics;
-using Galsavel.Framework.Xna.Graphics;
 using Galsavel.Framework.Xna.Input;
-using Galsavel.Framework.Extensions;
 using Microsoft.Xna.Framework;
 namespace Galsavel.Framework.Xna.GUI.Widgets
 {

@@ -1,11 +1,9 @@
-using Galsavel.Framework.Xna.Graphics;
 using Galsavel.Framework.Collections;
 using Microsoft.Xna.Framework;
 using Galsavel.Framework.Xna.Input;
 using System.Media;
 using Microsoft.Xna.Framework.Graphics;
 using Galsavel.Framework.Xna;
-using Galsavel.Framework.Utilities;
 
 namespace Galsavel.Framework.Xna.GUI.Widgets
 {

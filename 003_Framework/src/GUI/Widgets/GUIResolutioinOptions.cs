@@ -2,11 +2,8 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Galsavel.Framework.Xna;
 using Microsoft.Xna.Framework.Input;
-using Galsavel.Framework.Utilities;
 using Galsavel.Framework.Collections;
 using Galsavel.Framework.Xna.Input;
-using Galsavel.Framework.Xna.Text;
-using Galsavel.Framework.Xna.Graphics;
 
 namespace Galsavel.Framework.Xna.GUI.Widgets
 {    

@@ -2,9 +2,7 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Galsavel.Framework.Collections;
-using Galsavel.Framework.Xna.Graphics;
 using Galsavel.Framework.Xna.Input;
-using Galsavel.Framework.Extensions;
 
 namespace Galsavel.Framework.Xna.GUI.Widgets
 {

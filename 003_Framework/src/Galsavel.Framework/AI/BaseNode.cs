@@ -109,7 +109,7 @@ namespace Galsavel.Framework.AI
             get { return currentTime; }
             set { currentTime = value; }
         }
-        protected Random Random
+        protected System.Random Random
         {
             get { return Owner.Random; }
         }

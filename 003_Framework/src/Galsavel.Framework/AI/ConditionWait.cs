@@ -7,14 +7,14 @@ namespace Galsavel.Framework.AI
         TimeSpan minTime;
         TimeSpan maxTime;
         TimeSpan lastTime;
-        Random rnd;
+        System.Random rnd;
         TimeSpan targetTime;
 
-        public ConditionWait(TimeSpan time, Random random)
+        public ConditionWait(TimeSpan time, System.Random random)
             : this(time, time, random)
         {
         }
-        public ConditionWait(TimeSpan minTime, TimeSpan maxTime, Random random)
+        public ConditionWait(TimeSpan minTime, TimeSpan maxTime, System.Random random)
             : base(null, true)
         {
             ConditionTest = Test;

@@ -24,7 +24,7 @@ namespace Galsavel.Framework.AI
                 current = 0;
             else if (ret == NodeState.Running)
             {
-                if (mode == PrioritySelectorMode.Progressive)
+                if (mode == PrioritySelectorMode.AlwaysReset)
                     current = 0;
 
                 return ret;

@@ -243,16 +243,6 @@ namespace Galsavel.Framework.IO {
 		#endregion
 	}
 
-	/// <summary>
-	/// A type of event that occurs when a line is added to the buffer
-	/// </summary>
-	public delegate void LineAddedDelegate(object sender, string line);
-
-	/// <summary>
-	/// An event that occurs when the buffer changes
-	/// </summary>
-	public delegate void BufferChangeDelegate(object sender);
-
 	public class BufferLogger : Logger {
 		#region Events
 		private LineAddedDelegate lineAdded;

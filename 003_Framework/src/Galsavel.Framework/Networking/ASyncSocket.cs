@@ -5,7 +5,6 @@ using System.Linq;
 using Galsavel.Framework.Collections;
 using Galsavel.Framework.Threading;
 using Microsoft.Xna.Framework;
-using Galsavel.Framework.Cryptography;
 
 namespace Galsavel.Framework.Networking
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Galsavel.Framework.Reflection;
 using Galsavel.Framework.Time;
 using Microsoft.Xna.Framework;

@@ -43,11 +43,11 @@ namespace Galsavel.Framework.Random {
 
 		public Xorshift FromXml(XElement xml) {
 			return new Xorshift(
-				xml.AttributeToInt("seed"),
-				xml.AttributeToInt("x"),
-				xml.AttributeToInt("y"),
-				xml.AttributeToInt("z"),
-				xml.AttributeToInt("w")
+				xml.AttributeToInt("seed").Value,
+				xml.AttributeToInt("x").Value,
+				xml.AttributeToInt("y").Value,
+				xml.AttributeToInt("z").Value,
+				xml.AttributeToInt("w").Value
 			);
 		}
 
@@ -69,7 +69,7 @@ namespace Galsavel.Framework.Random {
 		}
 
 		public override int Next() {
-			return xor.Next();
+			return xor.Next() & int.MaxValue;
 		}
 
 		public override int Next(int maxValue) {

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework.Graphics;
 using Galsavel.Framework.Xna.Input;
-using Galsavel.Framework.Extensions;
 using Microsoft.Xna.Framework;
 
 namespace Galsavel.Framework.Xna.GUI

@@ -1,8 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Galsavel.Framework.Xna.Graphics;
-using Galsavel.Framework.Extensions;
 
 namespace Galsavel.Framework.Xna
 {

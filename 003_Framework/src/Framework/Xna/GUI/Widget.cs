@@ -4,8 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Galsavel.Framework.Collections;
 using Galsavel.Framework.Xna.Input;
-using Galsavel.Framework.Xna.Graphics;
-using Galsavel.Framework.Extensions;
 
 namespace Galsavel.Framework.Xna.GUI
 {

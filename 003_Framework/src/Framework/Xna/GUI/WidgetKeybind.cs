@@ -1,7 +1,5 @@
 using Microsoft.Xna.Framework.Graphics;
 using Galsavel.Framework.Xna.Input;
-using Galsavel.Framework.Xna.Graphics;
-using Galsavel.Framework.Extensions;
 
 namespace Galsavel.Framework.Xna.GUI.Widgets
 {

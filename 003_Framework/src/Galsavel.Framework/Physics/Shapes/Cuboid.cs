@@ -1,5 +1,4 @@
 using System;
-using Galsavel.Framework.Extensions;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 

@@ -133,7 +133,7 @@ namespace Galsavel.Framework.Xna.Particles
 
             switch (sortQuality)
             {
-                case ParticleSortQuality.Performance:
+                case ParticleSortQuality.None:
                     // First group by texture
                     // Then group by blend state
                     sorted = this.emitters.Where(e => e.Count > 0).OrderBy(e => e.Texture.Texture.GetHashCode()).ThenBy(e => e.Blend.GetIdentifier());
@@ -149,7 +149,7 @@ namespace Galsavel.Framework.Xna.Particles
                     throw new NotImplementedException("Unrecognized ParticleSortQuality '" + sortQuality.ToStringInvariant() + "'.");
             }
 
-            if (sortQuality == ParticleSortQuality.Performance || sortQuality == ParticleSortQuality.Emitter)
+            if (sortQuality == ParticleSortQuality.None || sortQuality == ParticleSortQuality.Emitter)
             {
                 this.Render2DByEmitter(sorted, transformFunc, depthState, effect);
             }

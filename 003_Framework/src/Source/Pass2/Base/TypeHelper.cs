@@ -42,5 +42,24 @@ namespace Galsavel.Framework
 
 			return type2;
 		}
+
+		/// <summary>
+		/// The name <see cref="GetType(string)"/> finds a type by: the assembly name and the full type name.
+		/// </summary>
+		public static string GetAssemblyQualifiedName(this Type type)
+		{
+			return type.Assembly.GetName().Name + ":" + type.FullName;
+		}
+
+		/// <summary>
+		/// The name of a type as it is written in C#, with its generic arguments: "List<Int32>".
+		/// </summary>
+		public static string GetFriendlyName(this Type type)
+		{
+			if (!type.IsGenericType)
+				return type.Name;
+			string name = type.Name.Substring(0, type.Name.IndexOf('`'));
+			return name + "<" + string.Join(", ", Array.ConvertAll(type.GetGenericArguments(), GetFriendlyName)) + ">";
+		}
 	}
 }

@@ -1,9 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Galsavel.Framework.Collections;
-using Galsavel.Framework.Xna.Graphics;
 using Galsavel.Framework.Xna.Input;
-using Galsavel.Framework.Extensions;
 
 namespace Galsavel.Framework.Xna.GUI.Widgets
 {

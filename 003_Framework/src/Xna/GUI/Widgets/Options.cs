@@ -51,7 +51,7 @@ namespace Galsavel.Framework.Xna.GUI.Widgets
 		}
 
 		public Keybind(Enum function, string text)
-			: this(function, text, null)
+			: this(function, text, (string)null)
 		{
 		}
 
@@ -308,6 +308,13 @@ namespace Galsavel.Framework.Xna.GUI.Widgets
 
 	public class WindowModeOption : GameOption<string>, IFullscreenOption
 	{
+		public WindowModeOption(string key, string defaultValue, OptionChangedHandler onChange, List<string> options, string description = null)
+			: base(key, defaultValue, onChange, options, description)
+		{
+			this.ApplyOnly = true;
+			this.ConfirmTimer = true;
+		}
+
 		public override object Value
 		{
 			get

@@ -2,12 +2,10 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Galsavel.Framework.Collections;
 using Galsavel.Framework.Xna.GUI;
-using Galsavel.Framework.Xna.Graphics;
 using Galsavel.Framework.Xna.Input;
 using Galsavel.Framework.AI;
 using Galsavel.Framework.AI.AStar;
 using Galsavel.Framework.Integration;
-using Galsavel.Framework.Logical;
 
 namespace Galsavel.Framework.Xna.GUI.Widgets
 {

@@ -2,7 +2,6 @@ using System;
 using System.Xml.Linq;
 using Galsavel.Framework.IO;
 using Galsavel.Framework.Xml;
-using Galsavel.Framework.Filters;
 
 namespace Galsavel.Framework.Xna.Input
 {

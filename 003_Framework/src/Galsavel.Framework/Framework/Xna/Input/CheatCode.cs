@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Galsavel.Framework.Debug;
 using Microsoft.Xna.Framework.Input;
 using Galsavel.Framework.IO;
 

@@ -30,7 +30,10 @@ namespace Galsavel.Framework.Xna.Input
         MouseButton4,
         MouseButton5,
         ScrollDown,
-        ScrollUp
+        ScrollUp,
+        Left = LMB,
+        Right = RMB,
+        Middle = MMB
     }
 
     public enum InputType : int

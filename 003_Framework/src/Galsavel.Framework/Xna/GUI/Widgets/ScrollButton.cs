@@ -1,9 +1,7 @@
 using System;
-using Galsavel.Framework.Debug;
 using Galsavel.Framework.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Galsavel.Framework.Xna.Graphics;
 using Galsavel.Framework.Xna.Input;
 
 namespace Galsavel.Framework.Xna.GUI.Widgets

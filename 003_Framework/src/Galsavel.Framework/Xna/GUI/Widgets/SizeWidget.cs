@@ -1,10 +1,8 @@
 using System;
 using Galsavel.Framework.Xna.Input;
-using Galsavel.Framework.Debug;
 using Galsavel.Framework.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Galsavel.Framework.Xna.Graphics;
 
 namespace Galsavel.Framework.Xna.GUI.Widgets
 {

@@ -93,7 +93,7 @@ namespace Galsavel.Framework.Xna
         {
             this.angle = Calc.Wrap(angle, -Math.PI, Math.PI);
             cameraPosition = cameraPos * terrainScale;
-            var v = new Vector2(0, 1).Rotate((float)angle);
+            var v = Vector2Extensions.Rotate(new Vector2(0, 1), (float)angle);
             cameraLookAt = new Vector3D(cameraPosition.X + v.X, cameraPosition.Y, cameraPosition.Z + v.Y);
         }
 

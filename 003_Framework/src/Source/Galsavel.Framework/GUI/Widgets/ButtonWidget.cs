@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Galsavel.Framework.Xna.Fonts;
 using Galsavel.Framework.Xna.Input;
 using Galsavel.Framework.Xna.Audio;
-using Galsavel.Framework.Xna.Extensions;
 
 namespace Galsavel.Framework.Xna.GUI.Widgets
 {

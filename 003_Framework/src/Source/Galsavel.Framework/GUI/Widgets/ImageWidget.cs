@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 
-using Galsavel.Framework.Xna.Extensions;
 
 namespace Galsavel.Framework.Xna.GUI.Widgets
 {

@@ -1,10 +1,8 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-using Galsavel.Framework.Interop;
 using Galsavel.Framework.IO;
 using Galsavel.Framework.Xna.Fonts;
-using Galsavel.Framework.Xna.Attributes;
 
 using Galsavel.Framework.Xna.Input;
 

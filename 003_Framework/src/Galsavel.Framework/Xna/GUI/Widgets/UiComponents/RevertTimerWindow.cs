@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Galsavel.Framework.Xna.GUI.Widgets;
-using Galsavel.Framework.Xna.Graphics.Text;
 
 namespace Galsavel.Framework.Xna.GUI.Widgets
 {

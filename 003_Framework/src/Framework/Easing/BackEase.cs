@@ -1,0 +1,23 @@
+using System;
+
+namespace Galsavel.Framework.Easing
+{
+    /// <summary>
+    /// Pulls back a little (by the amplitude) before it moves on.
+    /// </summary>
+    public class BackEase : EasingFormula
+    {
+        private double amplitude;
+
+        public BackEase(double amplitude, EaseMode mode = EaseMode.Out)
+            : base(mode)
+        {
+            this.amplitude = Math.Max(0.0, amplitude);
+        }
+
+        protected override double EaseIn(double progress)
+        {
+            return progress * progress * progress - progress * amplitude * Math.Sin(Math.PI * progress);
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using System.Globalization;
+using System.Text;
+
+namespace Galsavel.Framework
+{
+    public static class StringExtensions
+    {
+        public static bool IsNullOrEmpty(this string value)
+        {
+            return string.IsNullOrEmpty(value);
+        }
+
+        /// <summary>
+        /// Writes a value the same way whatever the culture of the machine.
+        /// </summary>
+        public static string ToStringInvariant(this object value)
+        {
+            return Convert.ToString(value, CultureInfo.InvariantCulture);
+        }
+
+        public static string ToBase64(this string value)
+        {
+            return Convert.ToBase64String(Encoding.UTF8.GetBytes(value));
+        }
+
+        public static string FromBase64(this string value)
+        {
+            return Encoding.UTF8.GetString(Convert.FromBase64String(value));
+        }
+    }
+}
