@@ -9,6 +9,7 @@ using Galsavel.Framework.Xna;
 using Galsavel.Framework.Xna.Input;
 using Galsavel.Framework.Xna.GUI;
 using Galsavel.Framework.Xna.GUI.Widgets;
+using Galsavel.Framework.Xna.Fonts;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
@@ -56,6 +57,110 @@ namespace MidBoss.GUI
 		private bool settingEquippedFormText;
 		private string noneString;
 		private string emptyAbilityComboText;
+
+		/// <summary>
+		/// The forms window: a strip of the known forms' portraits to scroll through, the progress towards the
+		/// shown form's next ability, its name, types, size and attribute multipliers on the left, and its
+		/// learned abilities and the three ability slots to equip on the right.
+		/// </summary>
+		public FormsWindow(Player player, Font font, float ptSize, ContentManager content, Color color)
+			: base(color, 0, 0, 1, 1)
+		{
+			const int columnWidth = 220;
+			const int equippedSlots = 3;
+			const int learnedRows = 8;
+
+			this.player = player;
+			Font = font;
+			FontSize = ptSize != 0f ? ptSize : font.DefaultSize;
+			padding = new Padding(8);
+			formWidth = 72;
+			formHeight = 80;
+			noneString = "(none)";
+			emptyAbilityComboText = "Empty slot";
+			starTexture = Resources.GetTexture("mastery_star");
+			lockTexture = Resources.GetTexture("mastery_lock");
+
+			int width = padding.Left + columnWidth * 2 + padding.Left + padding.Right;
+			int lineHeight = font.GetLineSize(FontSize) + 6;
+
+			var arrow = content.Load<Texture2D>(System.IO.Path.Combine("widgets", "collapse_lr"));
+			btnPrevForm = new ImageWidget(new SourceTexture(arrow), padding.Left, padding.Top);
+			btnPrevForm.SetY(padding.Top + (formHeight - btnPrevForm.Height) / 2);
+			btnNextForm = new ImageWidget(new SourceTexture(arrow), width - padding.Right - btnPrevForm.Width, btnPrevForm.Y);
+			foreach (var button in new[] { btnPrevForm, btnNextForm })
+			{
+				button.Color = Color.White * 0.67f;
+				AddChild(button);
+			}
+			btnPrevForm.OnClick += btnPrevForm_OnClick;
+			btnNextForm.OnClick += btnNextForm_OnClick;
+			btnPrevForm.OnMouseOver += btnPrevForm_OnMouseEnter;
+			btnPrevForm.OnMouseOut += btnPrevForm_OnMouseLeave;
+			btnNextForm.OnMouseOver += btnNextForm_OnMouseEnter;
+			btnNextForm.OnMouseOut += btnNextForm_OnMouseLeave;
+			OnMouseUp += FormsWindow_OnMouseUp;
+
+			int y = padding.Top + formHeight + padding.Top;
+			progress = new AbilityProgressWidget(font, FontSize, padding.Left, y, width - padding.Left - padding.Right);
+			AddChild(progress);
+			y = progress.Bottom + padding.Top;
+
+			int left = padding.Left;
+			int right = padding.Left + columnWidth + padding.Left;
+
+			lblFormName = new Label("", font, FontSize * 1.25f, left, y, columnWidth, lineHeight, Padding.Zero, false, true, false, false);
+			AddChild(lblFormName);
+			lblType = new Label("", font, FontSize, left, lblFormName.Bottom, columnWidth, lineHeight, Padding.Zero, false, false, true, false);
+			AddChild(lblType);
+			size = new KeyValueWidget<string>("Size", font, "Size", columnWidth, "", left, lblType.Bottom, new Padding(3), FontSize);
+			AddChild(size);
+			lblStats = new Label("Attributes", font, FontSize, left, size.Bottom + padding.Top, columnWidth, lineHeight, Padding.Zero, false, true, false, false);
+			AddChild(lblStats);
+
+			int attributeY = lblStats.Bottom;
+			KeyValueWidget<string> AddAttribute(string name)
+			{
+				var widget = new KeyValueWidget<string>(name, font, name, columnWidth, "", left, attributeY, new Padding(3), FontSize);
+				widget.ToolTipEnabled = true;
+				widget.OnShowToolTip += attribute_OnShowToolTip;
+				AddChild(widget);
+				attributeY = widget.Bottom;
+				return widget;
+			}
+			strength = AddAttribute("Strength");
+			power = AddAttribute("Sorcery");
+			focus = AddAttribute("Precision");
+			force = AddAttribute("Affliction");
+			toughness = AddAttribute("Toughness");
+			resistance = AddAttribute("Resistance");
+			constitution = AddAttribute("Constitution");
+			endurance = AddAttribute("Endurance");
+			spirit = AddAttribute("Spirit");
+
+			lblLearned = new Label("Learned abilities", font, FontSize, right, y, columnWidth, lineHeight, Padding.Zero, false, true, false, false);
+			AddChild(lblLearned);
+			lblEquipped = new Label("Equipped abilities", font, FontSize, right, lblLearned.Bottom + learnedRows * lineHeight + padding.Top, columnWidth, lineHeight, Padding.Zero, false, true, false, false);
+			AddChild(lblEquipped);
+
+			equipped = new ComboBox[equippedSlots];
+			int comboY = lblEquipped.Bottom;
+			for (var i = 0; i < equippedSlots; i++)
+			{
+				var combo = new ComboBox(font, FontSize, right, comboY, columnWidth, lineHeight);
+				combo.ToolTipEnabled = true;
+				combo.OnValueChanged += comboBox_OnValueChanged;
+				combo.OnShowItems += comboBox_OnShowItems;
+				combo.OnShowToolTip += comboBox_OnShowToolTip;
+				SetAbilityComboText(combo, emptyAbilityComboText);
+				AddChild(combo);
+				equipped[i] = combo;
+				comboY = combo.Bottom + 2;
+			}
+
+			player.OnEquippedFormsChange += player_OnEquippedFormsChange;
+			SetSize(width, Math.Max(attributeY, comboY) + padding.Bottom);
+		}
 
 		private void comboBox_OnShowToolTip(Widget source, ToolTip toolTip)
 		{

@@ -237,6 +237,54 @@ namespace MidBoss.GUI
         private MidBoss.PC.Equipment equipment;
         private bool throwable;
 
+        /// <summary>
+        /// A drop-down of the slots of an inventory and an equipment to pick an item from; items the filter
+        /// turns down are disabled, and a remove button picks no item.
+        /// </summary>
+        public ItemDropDown(MidBoss.PC.Inventory inventory, MidBoss.PC.Equipment equipment, Font font, bool showRemoveButton,
+            Color? fontColor = null, Func<MidBoss.Items.IItem, bool> filter = null, bool throwable = false)
+            : base(Engine.Colors.ItemsMenuBackground, 0, 0, 1, 1)
+        {
+            const int itemsX = 9;
+            const int padding = 6;
+            const int itemPadding = 2;
+
+            this.inventory = inventory;
+            this.equipment = equipment;
+            this.throwable = throwable;
+            Font = font;
+
+            if (fontColor != null)
+            {
+                FontColor = fontColor.Value;
+            }
+
+            SetSize(padding * 2 + itemsX * ItemSlot.BackgroundTexture.Width + (itemsX - 1) * itemPadding, 1);
+
+            int y = padding;
+
+            if (inventory != null)
+            {
+                AddInventoryItems(inventory, itemsX, "Inventory", padding, itemPadding, ref y, filter);
+            }
+
+            if (equipment != null)
+            {
+                AddInventoryItems(equipment, itemsX, "Equipment", padding, itemPadding, ref y, filter);
+            }
+
+            if (showRemoveButton)
+            {
+                removeButton = new ButtonWidget("Remove", font, 0, y);
+                removeButton.SetX((Width - removeButton.Width) / 2);
+                removeButton.OnClick += button_OnClick;
+                AddChild(removeButton);
+                y = removeButton.Bottom + padding;
+            }
+
+            SetSize(Width, y);
+        }
+
         void button_OnClick(Widget source)
         {
             SelectedItem = null;

@@ -93,6 +93,13 @@ namespace MidBoss.GUI {
 
 		#region Initialization
 
+		public GraveGoodsWindow(ContentManagerEx content, List<CardInfo> cards)
+			: base(Engine.Colors.ItemsMenuBackground, 0, 0, 1, 1) {
+			this.content = content;
+			this.cards = cards;
+			Initialize();
+		}
+
 		public void Initialize() {
 			padding = Options.Menu.Padding;
 			MainGame.InitializeGraphics(content.GetGraphicsDevice(), content);

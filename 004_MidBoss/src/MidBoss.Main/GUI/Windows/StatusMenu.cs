@@ -27,6 +27,80 @@ namespace MidBoss.GUI
         private MetaAttributeWidget adamancy;
         private Dictionary<string, Widget> equipStats;
 
+        /// <summary>
+        /// The status window: the four meta attributes (with buttons to spend stat points) across the top,
+        /// and below them the core attributes, the level and form progress, and the combat stats.
+        /// </summary>
+        public StatusMenu(Color color)
+            : base(color, 0, 0, 1, 1)
+        {
+            const int padding = 8;
+            const int columnWidth = 200;
+
+            equipStats = new Dictionary<string, Widget>();
+
+            violence = AddMeta("Violence", Engine.Colors.ViolenceWidget, "status_enrage", 0, padding);
+            cruelty = AddMeta("Cruelty", Engine.Colors.CrueltyWidget, "status_torment", 1, padding);
+            relentlessness = AddMeta("Relentlessness", Engine.Colors.RelentlessWidget, "status_regeneration", 2, padding);
+            adamancy = AddMeta("Adamancy", Engine.Colors.AdamancyWidget, "status_tough", 3, padding);
+
+            int top = violence.Bottom + padding;
+
+            statsContainer = new Widget(padding, top, columnWidth, 1);
+            foreach (var name in new[] { "Strength", "Sorcery", "Precision", "Affliction", "Toughness", "Resistance", "Constitution", "Endurance", "Spirit" })
+            {
+                AddToContainer(statsContainer, name, hasToolTip: true);
+            }
+
+            levelContainer = new Widget(statsContainer.Right + padding, top, columnWidth, 1);
+            WithToolTip(AddToContainer(levelContainer, "Level", name: "Level"), levels_OnShowToolTip);
+            WithToolTip(AddToContainer(levelContainer, "Experience", name: "Exp"), exp_OnShowToolTip);
+            AddToContainer(levelContainer, "Next level", name: "ExpToLevel");
+            AddToContainer(levelContainer, "Stat points", name: "StatPoints");
+            AddToContainer(levelContainer, "Form", name: "Form", yPadding: padding);
+            WithToolTip(AddToContainer(levelContainer, "Form points", name: "FormPts"), formExp_OnShowToolTip);
+            AddToContainer(levelContainer, "Next form level", name: "FormPtsToLevel");
+            WithToolTip(AddToContainer(levelContainer, "Turn", name: "Turn", yPadding: padding), turn_OnShowToolTip);
+
+            miscContainer = new Widget(levelContainer.Right + padding, top, columnWidth, 1);
+            AddToContainer(miscContainer, "Damage", name: "Dam", hasToolTip: true);
+            WithToolTip(AddToContainer(miscContainer, "Critical", name: "Critical"), crit_OnShowToolTip);
+            AddToContainer(miscContainer, "Size", name: "Size");
+            AddToContainer(miscContainer, "Accuracy", hasToolTip: true);
+            AddToContainer(miscContainer, "Evasion", hasToolTip: true);
+            AddToContainer(miscContainer, "Stealth", hasToolTip: true);
+            AddToContainer(miscContainer, "Speed", hasToolTip: true);
+            AddToContainer(miscContainer, "Physical DR", hasToolTip: true);
+            AddToContainer(miscContainer, "Magical DR", hasToolTip: true);
+
+            foreach (var container in new[] { statsContainer, levelContainer, miscContainer })
+            {
+                var last = container.Children[container.Children.Count - 1];
+                container.SetSize(container.Width, last.Bottom);
+                AddChild(container);
+            }
+
+            int width = Math.Max(miscContainer.Right, adamancy.Right) + padding;
+            int height = Math.Max(Math.Max(statsContainer.Bottom, levelContainer.Bottom), miscContainer.Bottom) + padding;
+            SetSize(width, height);
+        }
+
+        private static void WithToolTip(Widget widget, ShowToolTipHandler handler)
+        {
+            widget.ToolTipEnabled = true;
+            widget.OnShowToolTip += handler;
+        }
+
+        private MetaAttributeWidget AddMeta(string name, Color color, string texture, int index, int padding)
+        {
+            var widget = new MetaAttributeWidget(name, name, color, 0, padding, Resources.GetTexture(texture));
+            widget.SetX(padding + index * (widget.Width + padding));
+            widget.OnIncrease += meta_OnIncrease;
+            widget.OnDecrease += meta_OnDecrease;
+            AddChild(widget);
+            return widget;
+        }
+
         public IEnumerable<Widget> GetEquipStats()
         {
             foreach (var widget in equipStats.Values)
