@@ -51,6 +51,119 @@ namespace MidBoss.GUI
         #region Event
         public event Action OnClosedByPlayer;
         #endregion
+        #region Constructor
+        /// <summary>
+        /// The merchant's window: tabs to buy (buy back, upgrades, wares), sell, and pay for services
+        /// (identify, remove curses), each a scrolling list of items over a bar of its bulk actions,
+        /// with the player's money and a close button at the bottom.
+        /// </summary>
+        public ShopMenu(Microsoft.Xna.Framework.Content.ContentManager content, Galsavel.Framework.Xna.Fonts.Font font)
+            : base(Engine.Colors.MiscMenuBackground, 0, 0, 560, 440)
+        {
+            Font = font;
+            FontSize = font.DefaultSize;
+            padding = new Padding(8);
+            tabs = new List<TabControl>();
+            containers = new List<FrameWidget>();
+            infoBars = new List<Widget>();
+            sellAllButtons = new List<ButtonWidget>();
+
+            var arrow = content.LoadTexture("widgets/scrollbutton");
+            int lineHeight = font.GetLineSize() + 6;
+            int barHeight = lineHeight + 4;
+
+            AddCategory("Buy");
+            AddCategory("Sell");
+            AddCategory("Services");
+
+            int tabWidth = (Width - padding.X - (tabs.Count - 1) * padding.Left) / tabs.Count;
+            for (int i = 0; i < tabs.Count; i++)
+            {
+                tabs[i].SetSize(tabWidth, tabs[i].Height);
+                tabs[i].SetPosition(padding.Left + i * (tabWidth + padding.Left), padding.Top);
+                tabs[i].OnClick += tab_OnClick;
+
+                // Leave room on the right for the scroll buttons and below for the info bar and the bottom row.
+                containers[i].SetSize(Width - padding.X - arrow.Width - padding.Left,
+                    Height - tabs[i].Bottom - padding.Bottom - barHeight * 2 - padding.Y);
+                infoBars[i].SetPosition(padding.Left, containers[i].Bottom + padding.Top);
+                infoBars[i].SetSize(containers[i].Width, barHeight);
+
+                AddChild(tabs[i]);
+                AddChild(containers[i]);
+                AddChild(infoBars[i]);
+            }
+
+            var first = containers[0];
+            scrollUp = new ScrollButton(arrow, first.Right + padding.Left, first.Y, ScrollButtonFacing.Up);
+            scrollDown = new ScrollButton(arrow, scrollUp.X, first.Bottom - arrow.Height, ScrollButtonFacing.Down);
+            scrollUp.OnClick += scrollUp_OnClick;
+            scrollDown.OnClick += scrollDown_OnClick;
+            AddChild(scrollUp);
+            AddChild(scrollDown);
+
+            // Buy: what the merchant bought from the player, the upgrades, and the merchant's wares.
+            int buyWidth = containers[0].ClientWidth;
+            buybackLabel = new Label("Buy back", font, 0, 0, true, false, false);
+            buybackContainer = new Widget(0, buybackLabel.Bottom, buyWidth, 0);
+            upgradesLabel = new Label("Upgrades", font, 0, buybackContainer.Bottom, true, false, false);
+            upgradesContainer = new Widget(0, upgradesLabel.Bottom, buyWidth, 0);
+            merchLabel = new Label("Wares", font, 0, upgradesContainer.Bottom, true, false, false);
+            merchContainer = new Widget(0, merchLabel.Bottom, buyWidth, 0);
+            foreach (var widget in new Widget[] { buybackLabel, buybackContainer, upgradesLabel, upgradesContainer, merchLabel, merchContainer })
+            {
+                containers[0].AddChild(widget);
+            }
+
+            // Services: identifying on the left, removing curses on the right.
+            int serviceWidth = (containers[2].ClientWidth - padding.Left) / 2;
+            identifyLabel = new Label("Identify", font, 0, 0, true, false, false);
+            identifyContainer = new Widget(0, identifyLabel.Bottom, serviceWidth, containers[2].ClientHeight - identifyLabel.Bottom);
+            uncurseLabel = new Label("Remove curse", font, serviceWidth + padding.Left, 0, true, false, false);
+            uncurseContainer = new Widget(uncurseLabel.X, uncurseLabel.Bottom, serviceWidth, identifyContainer.Height);
+            foreach (var widget in new Widget[] { identifyLabel, identifyContainer, uncurseLabel, uncurseContainer })
+            {
+                containers[2].AddChild(widget);
+            }
+
+            // Bulk actions.
+            sellAllLabel = new Label("Sell all equipment:", font, 0, 0, false, false, false);
+            infoBars[1].AddChild(sellAllLabel);
+            int x = sellAllLabel.Right + padding.Left;
+            foreach (var rarity in new[] { ItemRarity.Common, ItemRarity.Uncommon, ItemRarity.Rare })
+            {
+                var button = new ButtonWidget(rarity.ToString(), font, FontSize, x, 0, font.CalcWidth(rarity.ToString(), FontSize) + 16, lineHeight);
+                button.OnClick += w => SellEquipment(rarity);
+                infoBars[1].AddChild(button);
+                sellAllButtons.Add(button);
+                x = button.Right + padding.Left;
+            }
+
+            identifyAllLabel = new Label("Identify all:", font, 0, 0, false, false, false);
+            identifyAllButton = new ButtonWidget("--", font, FontSize, identifyAllLabel.Right + padding.Left, 0, 60, lineHeight);
+            identifyAllButton.OnClick += IdentifyAll;
+            uncurseAllLabel = new Label("Remove all curses:", font, identifyAllButton.Right + padding.Left * 2, 0, false, false, false);
+            uncurseAllButton = new ButtonWidget("--", font, FontSize, uncurseAllLabel.Right + padding.Left, 0, 60, lineHeight);
+            uncurseAllButton.OnClick += UncurseAll;
+            foreach (var widget in new Widget[] { identifyAllLabel, identifyAllButton, uncurseAllLabel, uncurseAllButton })
+            {
+                infoBars[2].AddChild(widget);
+            }
+
+            // Bottom row: the player's money and the close button.
+            var closeButton = new ButtonWidget("Close", font, FontSize, 0, 0, font.CalcWidth("Close", FontSize) + 20, lineHeight);
+            closeButton.SetPosition(Width - padding.Right - closeButton.Width, Height - padding.Bottom - closeButton.Height);
+            closeButton.OnClick += closeButton_OnClick;
+            AddChild(closeButton);
+            currencyLabel = new Label("", font, padding.Left, closeButton.Y, false, false, false);
+            AddChild(currencyLabel);
+
+            OnHide += ShopMenu_OnHide;
+            OnShow += ShopMenu_OnShow;
+
+            SelectCategory(0);
+        }
+        #endregion
         #region Events
         void ShopMenu_OnHide(Widget source, ref bool cancel)
         {
