@@ -926,7 +926,7 @@ namespace MidBoss {
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="args"></param>
-        protected override void OnExiting(object sender, EventArgs args) {
+        protected override void OnExiting(object sender, ExitingEventArgs args) {
 
             // Make sure we turned off the music engine's fallbacks.
             MusicEngine.Exit();

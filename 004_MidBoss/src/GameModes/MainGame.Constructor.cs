@@ -41,5 +41,24 @@ namespace MidBoss.GameModes
 			spriteBatch = new SpriteBatch(GraphicsDevice);
 			screenshotName = Path.Combine(Engine.GetScreenshotPath(), "MidBoss");
 		}
+
+		/// <summary>
+		/// Opens a window for a conversation script ("open-menu: equip"): equip or forms.
+		/// </summary>
+		public void OpenMenu(string name)
+		{
+			switch (name.Trim().ToLowerInvariant())
+			{
+				case "equip":
+					ShowEquipWindow(true);
+					break;
+				case "forms":
+					ShowFormsWindow(true);
+					break;
+				default:
+					Log.WriteLine("Unknown menu '" + name + "' opened by a conversation");
+					break;
+			}
+		}
 	}
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using Galsavel.Framework;
 using Galsavel.Framework.Networking;
-using Galsavel.Framework.Native;
 using Galsavel.Framework.Xna;
 using Galsavel.Framework.Xna.Particles;
 using Galsavel.Framework.Xna.Audio;
@@ -14,29 +13,15 @@ using System.IO;
 using MidBoss.Combat;
 using MidBoss.Entities;
 using MidBoss.Graphics;
-using MidBoss.Interaction;
 using MidBoss.Items;
-using MidBoss.Items.Consumables;
-using MidBoss.PGen;
-using MidBoss.PGen.Algorithms;
-using MidBoss.PGen.Grid;
-using MidBoss.PGen.Grid.Placements;
-using MidBoss.PGen.Layer_Map;
 using MidBoss.PC;
-using MidBoss.Quests;
-using MidBoss.World;
 using SDL2;
 
 using MidBoss.GUI;
-using MidBoss.GUI.Menus;
-using MidBoss.Subsystems;
-using MidBoss.Subsystems.Achievements;
-using MidBoss.GUI.Menus.Options;
 using System.Xml.Linq;
 
 using MidBoss.Environments;
 using MidBoss.Audio;
-using BinEncoder;
 using System.IO.Compression;
 using MidBoss.Events;
 using Microsoft.Xna.Framework.Graphics;
@@ -44,12 +29,8 @@ using MidBoss.Entities.Attributes;
 using MidBoss.Entities.Masteries;
 using MidBoss.Steam;
 using MidBoss.Entities.AI;
-using MidBoss.Subsystems.Setups;
-using MBCE = MidBoss.Content.Entities;
 
 using XnaPoint = Microsoft.Xna.Framework.Point;
-using MidBoss.PGen.Grid.Renderers;
-using ContEnt = MidBoss.Content.Entities;
 
 namespace MidBoss
 {	public static class Engine

@@ -14,6 +14,7 @@ using Galsavel.Framework;
 using Galsavel.Framework.IO;
 using Galsavel.Framework.Networking;
 using Galsavel.Framework.Threading;
+using Lock = Galsavel.Framework.Threading.Lock;
 using MidBoss.Environments;
 using MidBoss.Graphics;
 using MidBoss.Graphics.DeathCard;

@@ -283,7 +283,7 @@ namespace MidBoss.GameModes
             if (!player.Flags.Contains(GameFlags.IntroSeen))
             {
                 save.StartSave(); save.FinishSave(); //to prevent Unsaved Progress exception if intro is SKIPPED and player dies
-                Conversation.Scenes.Intro(save); //play intro scene
+                Scenes.Intro(save); //play intro scene
             }
         }
 
