@@ -69,7 +69,7 @@ namespace Galsavel.Framework.Random {
 		}
 
 		public override int Next() {
-			return xor.Next() & int.MaxValue;
+			return xor.Next();
 		}
 
 		public override int Next(int maxValue) {
