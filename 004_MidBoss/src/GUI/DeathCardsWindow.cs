@@ -341,10 +341,8 @@ namespace MidBoss.GUI
 		{
 			var files = Directory.GetFiles(Engine.GetCardsPath(), "*.png").OrderBy(f => f, StringComparer.Ordinal).ToList();
 			var loaded = new List<CardInfo>();
-			using (var loader = new Resumable<CardsLoader>(new CardsLoader(files, loaded)))
-			{
-				loader.Run(null);
-			}
+			// Runs the loader to its end; it disposes of itself when done
+			new Resumable<CardsLoader>(new CardsLoader(files, loaded)).Run(null);
 			done(newestFirst ? loaded.OrderByDescending(c => c.Date).ToList() : loaded);
 		}
 
