@@ -12,6 +12,24 @@ namespace Galsavel.Framework
         }
 
         /// <summary>
+        /// The string, or an empty string for null.
+        /// </summary>
+        public static string NotEmpty(this string value)
+        {
+            return value ?? "";
+        }
+
+        public static bool EqualsIgnoreCase(this string value, string other)
+        {
+            return string.Equals(value, other, StringComparison.OrdinalIgnoreCase);
+        }
+
+        public static string FormatString(this string format, params object[] args)
+        {
+            return string.Format(format, args);
+        }
+
+        /// <summary>
         /// Writes a value the same way whatever the culture of the machine.
         /// </summary>
         public static string ToStringInvariant(this object value)
