@@ -84,10 +84,12 @@ namespace MidBoss.GUI
 			int width = padding.Left + columnWidth * 2 + padding.Left + padding.Right;
 			int lineHeight = font.GetLineSize(FontSize) + 6;
 
-			var arrow = content.Load<Texture2D>(System.IO.Path.Combine("widgets", "collapse_lr"));
-			btnPrevForm = new ImageWidget(new SourceTexture(arrow), padding.Left, padding.Top);
+			// The collapse arrows: the left one on the left half of the texture, the right one on the right half.
+			var arrows = content.Load<Texture2D>(System.IO.Path.Combine("widgets", "collapse_lr"));
+			int arrowSize = arrows.Height;
+			btnPrevForm = new ImageWidget(new SourceTexture(arrows, new Rectangle(0, 0, arrowSize, arrowSize)), padding.Left, padding.Top);
 			btnPrevForm.SetY(padding.Top + (formHeight - btnPrevForm.Height) / 2);
-			btnNextForm = new ImageWidget(new SourceTexture(arrow), width - padding.Right - btnPrevForm.Width, btnPrevForm.Y);
+			btnNextForm = new ImageWidget(new SourceTexture(arrows, new Rectangle(arrowSize, 0, arrowSize, arrowSize)), width - padding.Right - btnPrevForm.Width, btnPrevForm.Y);
 			foreach (var button in new[] { btnPrevForm, btnNextForm })
 			{
 				button.Color = Color.White * 0.67f;

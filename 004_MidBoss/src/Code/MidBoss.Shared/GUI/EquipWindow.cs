@@ -8,6 +8,8 @@ using Galsavel.Framework.Xna;
 using Galsavel.Framework.Xna.GUI;
 using Galsavel.Framework.Xna.GUI.Widgets;
 using Galsavel.Framework.Xna.Input;
+using Galsavel.Framework.Xna.Fonts;
+using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using MidBoss.Convo;
@@ -50,6 +52,139 @@ namespace MidBoss.GUI
         private Label lblInventory;
 
         private CollapseWidget collapseButton;
+
+        /// <summary>
+        /// The equipment window: the equipped forms, the equipment slots, the inventory (three rows, with
+        /// room for the slots the backpack and the bag of holding add), the favorite check, the money, and
+        /// on the right, behind the collapse button, the stats the equipment changes.
+        /// </summary>
+        public EquipWindow(Player target, Font font, float ptSize, ContentManager content, StatusMenu statusMenu, Color color, ItemQuickbar itemQuickbar)
+            : base(color, 0, 0, 1, 1)
+        {
+            const int slotPadding = 10;
+            const int formSlots = 4;
+            const int rows = 3;
+
+            this.target = target;
+            this.itemQuickbar = itemQuickbar;
+            itemQuickbar.EquipWindow = this;
+            Font = font;
+            FontSize = ptSize != 0f ? ptSize : font.DefaultSize;
+            padding = new Padding(8);
+            noneString = "(none)";
+            emptyFormComboText = "Empty slot";
+            capturer = new EquipWindowClickCapturer(this);
+            OnHide += EquipWindow_OnHide;
+
+            int slotWidth = ItemSlot.BackgroundTexture.Width;
+            int lineHeight = font.GetLineSize(FontSize) + 6;
+
+            // Room for every inventory slot the upgrades can add, three more each.
+            int maxSlots = target.Inventory.Length
+                + (target.Flags.Contains(GameFlags.Backpack) ? 0 : rows)
+                + (target.Flags.Contains(GameFlags.BagOfHolding) ? 0 : rows);
+            int columns = (maxSlots + rows - 1) / rows;
+            // The client is the whole window: the inventory and equipment are centered in it.
+            collapsedClientWidth = Math.Max(columns * (slotWidth + slotPadding) - slotPadding,
+                target.Equipment.Length * (slotWidth + slotPadding) - slotPadding) + padding.X;
+            collapsedWidth = collapsedClientWidth;
+
+            var lblForms = new Label("Forms", font, padding.Left, padding.Top, true, false, false);
+            AddChild(lblForms);
+            collapseButton = new CollapseWidget(content, collapsedWidth - padding.Right, padding.Top);
+            collapseButton.SetX(collapseButton.X - collapseButton.Width);
+            collapseButton.OnClick += collapseButton_OnClick;
+            AddChild(collapseButton);
+
+            forms = new ComboBox[formSlots];
+            int formWidth = (collapsedClientWidth - padding.X - padding.Left) / 2;
+            for (int i = 0; i < formSlots; i++)
+            {
+                var combo = new ComboBox(font, FontSize, padding.Left + (i % 2) * (formWidth + padding.Left),
+                    lblForms.Bottom + (i / 2) * (lineHeight + 2), formWidth, lineHeight, "form" + i);
+                combo.OnValueChanged += comboBox_OnValueChanged;
+                combo.OnShowItems += comboBox_OnShowItems;
+                SetFormComboText(combo, emptyFormComboText);
+                AddChild(combo);
+                forms[i] = combo;
+            }
+
+            var lblEquipment = new Label("Equipment", font, padding.Left, forms[formSlots - 1].Bottom + padding.Top, true, false, false);
+            AddChild(lblEquipment);
+            int equipX = (collapsedClientWidth - (target.Equipment.Length * (slotWidth + slotPadding) - slotPadding)) / 2;
+            for (int i = 0; i < target.Equipment.Length; i++)
+            {
+                var position = new Point(equipX + i * (slotWidth + slotPadding), lblEquipment.Bottom + slotPadding);
+                ItemSlot slot = target.Equipment.GetSlotType(i) == EquipmentSlot.OffHand
+                    ? new OffhandSlot("equip" + i, position)
+                    : new ItemSlot("equip" + i, position);
+                slot.SlotType = ItemSlotType.Equipment;
+                slot.SlotIndex = i;
+                slot.OnDoubleClick += equipSlot_OnActivate;
+                AddSlot(slot);
+            }
+
+            lblInventory = new Label("Inventory", font, padding.Left, lblEquipment.Bottom + slotPadding + slotWidth + padding.Top, true, false, false);
+            AddChild(lblInventory);
+            for (int i = 0; i < maxSlots; i++)
+            {
+                var slot = new ItemSlot("slot" + i, 0, 0);
+                slot.SlotType = ItemSlotType.Inventory;
+                slot.SlotIndex = i;
+                slot.OnDoubleClick += inventorySlot_OnActivate;
+                AddSlot(slot);
+
+                if (i >= target.Inventory.Length)
+                {
+                    slot.Hide(false);
+                }
+            }
+            RearrangeInventorySlots();
+
+            int bottomY = lblInventory.Bottom + slotPadding + rows * (slotWidth + slotPadding);
+            var chkFavorite = new CheckMark("chkFavorite", padding.Left, bottomY,
+                content.LoadTexture("widgets/checkoff"), content.LoadTexture("widgets/checkon"), false);
+            chkFavorite.SetSize(18, 18);
+            chkFavorite.OnCheck += chkFavorite_OnCheck;
+            AddChild(chkFavorite);
+            var lblFavorite = new Label("lblFavorite", "Favorite", font, chkFavorite.Right, chkFavorite.Y) { TextPadding = new Padding(4, 0, 0, 0) };
+            lblFavorite.OnClick += w => chkFavorite.Checked = !chkFavorite.Checked;
+            AddChild(lblFavorite);
+            var bindFont = Resources.GetFont("Bind Font");
+            AddChild(new Label("lblFavoriteKeybind", "", bindFont, lblFavorite.Right - (Engine.PixelFont ? 4 : 6), lblFavorite.Y) { TextPadding = Padding.Zero, ClickThrough = true });
+
+            currencyLabel = new Label("", font, 0, bottomY, false, false, false);
+            currencyLabel.ToolTipEnabled = true;
+            currencyLabel.OnShowToolTip += currencyLabel_OnShowToolTip;
+            AddChild(currencyLabel);
+            cratefishLabel = new Label("", font, 0, bottomY, false, false, false);
+            cratefishLabel.ToolTipEnabled = true;
+            cratefishLabel.OnShowToolTip += cratefishLabel_OnShowToolTip;
+            AddChild(cratefishLabel);
+
+            // The stats beside the window, shown when it is expanded.
+            int statsY = padding.Top;
+            int statsWidth = 0;
+            foreach (var stat in statusMenu.GetEquipStats())
+            {
+                stat.SetPosition(collapsedWidth, statsY);
+                AddChild(stat);
+                statsY = stat.Bottom;
+                statsWidth = Math.Max(statsWidth, stat.Width);
+            }
+            fullWidth = collapsedWidth + statsWidth + padding.Right;
+
+            SetSize(collapsedWidth, Math.Max(chkFavorite.Bottom, lblFavorite.Bottom) + padding.Bottom);
+            UpdateForms();
+        }
+
+        private void AddSlot(ItemSlot slot)
+        {
+            slot.OnMouseUp += slot_OnMouseUp;
+            slot.OnDropItem += slot_OnDrop;
+            slot.OnDragOutOfDeadZone += slot_OnDragOutOfDeadZone;
+            AddChild(slot);
+        }
 
         private void UpdateKeybinds()
         {

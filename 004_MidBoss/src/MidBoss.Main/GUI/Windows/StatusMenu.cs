@@ -63,15 +63,15 @@ namespace MidBoss.GUI
             WithToolTip(AddToContainer(levelContainer, "Turn", name: "Turn", yPadding: padding), turn_OnShowToolTip);
 
             miscContainer = new Widget(levelContainer.Right + padding, top, columnWidth, 1);
-            AddToContainer(miscContainer, "Damage", name: "Dam", hasToolTip: true);
-            WithToolTip(AddToContainer(miscContainer, "Critical", name: "Critical"), crit_OnShowToolTip);
+            AddToContainer(miscContainer, "Damage", name: "Dam", hasToolTip: true, isEquipStat: true);
+            WithToolTip(AddToContainer(miscContainer, "Critical", name: "Critical", isEquipStat: true), crit_OnShowToolTip);
             AddToContainer(miscContainer, "Size", name: "Size");
-            AddToContainer(miscContainer, "Accuracy", hasToolTip: true);
-            AddToContainer(miscContainer, "Evasion", hasToolTip: true);
-            AddToContainer(miscContainer, "Stealth", hasToolTip: true);
-            AddToContainer(miscContainer, "Speed", hasToolTip: true);
-            AddToContainer(miscContainer, "Physical DR", hasToolTip: true);
-            AddToContainer(miscContainer, "Magical DR", hasToolTip: true);
+            AddToContainer(miscContainer, "Accuracy", hasToolTip: true, isEquipStat: true);
+            AddToContainer(miscContainer, "Evasion", hasToolTip: true, isEquipStat: true);
+            AddToContainer(miscContainer, "Stealth", hasToolTip: true, isEquipStat: true);
+            AddToContainer(miscContainer, "Speed", hasToolTip: true, isEquipStat: true);
+            AddToContainer(miscContainer, "Physical DR", hasToolTip: true, isEquipStat: true);
+            AddToContainer(miscContainer, "Magical DR", hasToolTip: true, isEquipStat: true);
 
             foreach (var container in new[] { statsContainer, levelContainer, miscContainer })
             {
