@@ -1,0 +1,1 @@
+window.onload = function () { document.getElementsByName("text")[0].focus(); };
