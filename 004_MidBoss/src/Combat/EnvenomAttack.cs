@@ -1,6 +1,5 @@
 using Galsavel.Framework;
 using MidBoss.Entities;
-using MidBoss.Entities.Types;
 using MidBoss.Graphics;
 
 namespace MidBoss.Combat

@@ -1,7 +1,6 @@
 using System;
 using Galsavel.Framework;
 using MidBoss.Entities;
-using MidBoss.Entities.Items;
 using MidBoss.Graphics;
 using MidBoss.Items.Potions;
 

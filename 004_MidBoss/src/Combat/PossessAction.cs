@@ -1,6 +1,5 @@
 using System;
 using MidBoss.Entities;
-using MidBoss.Entities.Buffs;
 using Galsavel.Framework.Xna;
 
 namespace MidBoss.Combat

@@ -1,8 +1,6 @@
 using System;
 using Galsavel.Framework;
-using Galsavel.Tiled;
 using MidBoss.Combat;
-using MidBoss.Data;
 using MidBoss.Entities;
 using MidBoss.Graphics;
 using MidBoss.Items;

@@ -1,11 +1,8 @@
-using Galsavel.Framework.Utilities;
 using Galsavel.Framework.Xna;
-using Galsavel.Framework.Xna.Graphics;
 using Microsoft.Xna.Framework;
 using System;
 using MidBoss.Environments;
 using MidBoss.Entities;
-using MidBoss.Entities.States;
 using MidBoss.GUI;
 
 namespace MidBoss.Combat

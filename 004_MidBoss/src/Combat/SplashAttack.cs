@@ -1,11 +1,9 @@
 using Galsavel.Framework;
-using Galsavel.Framework.Utilities;
 using MidBoss.Entities;
 using MidBoss.Entities.StatusEffects;
 using MidBoss.GameModes;
 using MidBoss.Graphics;
 using MidBoss.Items;
-using MidBoss.Tiles;
 using Microsoft.Xna.Framework;
 using MidBoss.GUI;
 using MidBoss.Environments;

@@ -1,4 +1,3 @@
-using Galsavel.Framework.Xna.Graphics;
 using Galsavel.Framework.Xna;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna;
@@ -8,7 +7,6 @@ using MidBoss.Entities;
 using MidBoss.Entities.StatusEffects;
 using MidBoss.GUI;
 using MidBoss.Items;
-using MidBoss.Tiles;
 using System;
 
 namespace MidBoss.Combat

@@ -4,7 +4,6 @@ using MidBoss.Entities.StatusEffects;
 using MidBoss.GameModes;
 using MidBoss.GUI;
 using MidBoss.Items;
-using MidBoss.Tiles;
 using Microsoft.Xna.Framework;
 using System;
 using System.Collections.Generic;

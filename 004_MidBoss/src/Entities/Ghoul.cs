@@ -10,7 +10,7 @@ namespace MidBoss.Entities
 	using Xna;
 	
 	[FormColor(136, 161, 112, 255, true)]
-	[Hazard(HazardType.Disease)]
+	[Hazard(Combat.HazardLevel.Ghoul)]
 	[DeathSource(CustomFormat = "didn't plan for fast zombies!")]
 	[Spawnable("Ghoul")]
 	public class Ghoul : Mobile

@@ -9,7 +9,7 @@ namespace MidBoss.Entities
 	using Xna;
 	
 	[FormColor(130, 70, 0, 255, true)]
-	[Hazard(HazardType.Fire)]
+	[Hazard(Combat.HazardLevel.HellRat)]
 	[DeathSource(Verb = "burnt to a crisp", Adjective = "volatile")]
 	[Spawnable("Hell rat")]
 	public class HellRat : Mobile

@@ -2,8 +2,6 @@ using System;
 using Galsavel.Framework;
 using EventHandler = Galsavel.Framework.EventHandler;
 using Galsavel.Framework.Xml;
-using MidBoss.Entities.Equipment;
-using MidBoss.Graphics.Damage;
 
 namespace MidBoss.Entities
 {

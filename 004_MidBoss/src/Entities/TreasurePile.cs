@@ -11,7 +11,6 @@ using MidBoss.Entities.Attributes;
 using MidBoss.Items.Equipment;
 using Random=Galsavel.Framework.RNG;
 using MidBoss.Attributes;
-using MidBoss.Items.Consumables;
 
 namespace MidBoss.Entities
 {

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Galsavel.Framework.Extensions;
-using Galsavel.Framework.Graphics;
 using Galsavel.Framework.Integration;
-using Galsavel.Framework.Serialization;
 using MidBoss.Environments;
 using MidBoss.GUI;
 using Microsoft.Xna.Framework;

@@ -1,5 +1,4 @@
 using Galsavel.Framework;
-using Galsavel.Framework.Data;
 using Galsavel.Framework.Random;
 using Microsoft.Xna.Framework;
 using System.Collections.Generic;
@@ -288,15 +287,15 @@ namespace MidBoss.Environments
 			
 			// Connect to door up top.
 			for (int y = 0; y < height - 1; ++y) {
-				cells[1, y].Connect(CellConnection.Up);
-				cells[1, y + 1].ConnectedFrom(CellConnection.Up);
+				cells[1, y + 1].Connect(CellConnection.North);
+				cells[1, y].ConnectedFrom(CellConnection.North);
 			}
 			
 			// Connect the two rows of intermediate rooms.
 			for (int y = 4; y <= 5; ++y) {
 				for (int x = 0; x < width - 1; ++x) {
-					cells[x, y].Connect(CellConnection.Right);
-					cells[x + 1, y].ConnectedFrom(CellConnection.Right);
+					cells[x, y].Connect(CellConnection.East);
+					cells[x + 1, y].ConnectedFrom(CellConnection.East);
 				}
 			}
 			

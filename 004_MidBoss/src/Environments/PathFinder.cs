@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Galsavel.Framework.AI.AStar;
 using Galsavel.Framework.Integration;
-using Galsavel.Framework.Extensions;
 using System;
 using Microsoft.Xna.Framework;
 

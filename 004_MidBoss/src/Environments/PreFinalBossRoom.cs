@@ -1,5 +1,4 @@
 using Galsavel.Framework.Random;
-using Galsavel.Framework.Tilesets;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

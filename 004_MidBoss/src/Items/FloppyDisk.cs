@@ -1,5 +1,4 @@
 using MidBoss.Convo;
-using MidBoss.Entities.Messages;
 using MidBoss.Entities;
 using MidBoss.GUI.TutorialMessages;
 using MidBoss.GUI;

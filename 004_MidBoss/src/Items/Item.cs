@@ -14,7 +14,6 @@ using MidBoss.Environments;
 using MidBoss.Graphics.Sprites;
 using MidBoss.Graphics;
 using MidBoss.GUI;
-using MidBoss.Repositories;
 using System;
 using TextureFontLib;
 

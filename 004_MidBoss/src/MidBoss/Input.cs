@@ -1,15 +1,12 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Galsavel.Framework;
-using Galsavel.Framework.Input;
 using Galsavel.Framework.Input.Keyboard;
 using Galsavel.Framework.Input.Mouse;
 using Galsavel.Framework.Input.Joystick;
 using Galsavel.Framework.Input.Touch;
-using Galsavel.Framework.Utilities;
 using MidBoss.Audio;
 using Galsavel.Framework.Xna;
-using Galsavel.Framework.Json;
 using Galsavel.Framework.Collections;
 
 

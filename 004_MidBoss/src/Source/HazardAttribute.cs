@@ -1,6 +1,4 @@
 using System;
-using MidBoss.Collision;
-using MidBoss.Script;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 

@@ -1,4 +1,3 @@
-using Galsavel.Framework.Extensions;
 using Microsoft.Xna.Framework;
 using MidBoss.Entities.Attributes;
 using System;

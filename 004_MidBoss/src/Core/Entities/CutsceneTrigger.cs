@@ -1,6 +1,5 @@
 using Galsavel.Framework;
 using Galsavel.Framework.Integration;
-using Galsavel.Framework.Storage;
 using Galsavel.Framework.Xml;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

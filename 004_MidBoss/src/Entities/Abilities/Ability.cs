@@ -10,7 +10,6 @@ using Galsavel.Framework.Xna;
 using Galsavel.Framework.Xna.Audio;
 using MidBoss.Attributes;
 using MidBoss.Combat;
-using MidBoss.Effects;
 using MidBoss.Entities.Masteries;
 using MidBoss.Entities.StatusEffects;
 using MidBoss.GUI;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using MidBoss.Attributes;
-using MidBoss.Entities.Damage;
 using MidBoss.Entities.StatusEffects;
 
 namespace MidBoss.Entities.Abilities

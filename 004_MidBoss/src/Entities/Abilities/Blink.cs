@@ -7,7 +7,6 @@ using Galsavel.Framework.Time;
 using MidBoss.Attributes;
 using MidBoss.Graphics;
 using MidBoss.Combat;
-using MidBoss.Entities.Particles;
 using MidBoss.GUI;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using Galsavel.Framework;
-using Galsavel.Framework.Graphics;
 using Galsavel.Framework.Time;
 using Galsavel.Framework.Xna.Particles;
 using MidBoss.Attributes;
 using MidBoss.Combat;
-using MidBoss.Entities.Particles;
 using MidBoss.Entities.StatusEffects;
 using MidBoss.GUI;
 using Microsoft.Xna.Framework;

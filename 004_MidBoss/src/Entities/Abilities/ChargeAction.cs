@@ -1,5 +1,4 @@
 using System;
-using Galsavel.Graphics;
 using MidBoss.Combat;
 using MidBoss.Graphics;
 using Galsavel.Framework;

@@ -5,7 +5,6 @@ using Galsavel.Framework;
 using Galsavel.Framework.Xna;
 using MidBoss.Attributes;
 using MidBoss.Combat;
-using MidBoss.Entities.Damage;
 using MidBoss.GUI;
 using MidBoss.Graphics;
 using MidBoss.Items;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Galsavel.Framework;
 using Galsavel.Framework.Xna;
-using Galsavel.Graphics;
 using Microsoft.Xna.Framework;
 using MidBoss.Attributes;
 using MidBoss.Combat;

@@ -1,6 +1,5 @@
 using Galsavel.Framework;
 
-using MidBoss.Combat.Damage;
 using MidBoss.Entities.Abilities;
 using MidBoss.Entities.AI;
 using MidBoss.Graphics;

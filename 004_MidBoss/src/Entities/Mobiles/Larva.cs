@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 
 using Galsavel.Framework;
 
-using MidBoss.Combat.Damage;
 using MidBoss.Entities.Abilities;
 using MidBoss.Entities.AI;
 using MidBoss.Graphics;

@@ -1,4 +1,3 @@
-using MidBoss.OverworldObjects;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

@@ -4,7 +4,6 @@ using MidBoss.Graphics;
 using MidBoss.Graphics.Sprites;
 using MidBoss.Items;
 using MidBoss.Items.LootTables;
-using MidBoss.OverworldObjects;
 using Galsavel.Framework.Xna;
 using Galsavel.Framework;
 using Microsoft.Xna.Framework;

@@ -1,5 +1,4 @@
 using MidBoss.Graphics;
-using MidBoss.OverworldObjects;
 using Galsavel.Framework.Xna;
 using Microsoft.Xna.Framework;
 

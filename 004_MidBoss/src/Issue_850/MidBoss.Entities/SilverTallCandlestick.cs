@@ -3,7 +3,6 @@ using MidBoss.Graphics;
 using MidBoss.Graphics.Sprites;
 using MidBoss.Items;
 using MidBoss.Items.LootTables;
-using MidBoss.OverworldObjects;
 using Galsavel.Framework.Xna;
 using Galsavel.Framework.Xna.Particles;
 using Microsoft.Xna.Framework;

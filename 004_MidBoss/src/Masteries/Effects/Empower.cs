@@ -1,5 +1,4 @@
 using MidBoss.Combat;
-using MidBoss.Entities.Spells;
 
 namespace MidBoss.Entities.Masteries.Effects
 {

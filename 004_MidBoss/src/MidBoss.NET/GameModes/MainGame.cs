@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Galsavel.Framework.Xna;
 using Galsavel.Framework.Xna.GUI;
-using Galsavel.Framework.Xna.Text;
 using Galsavel.Framework.Xna.Audio;
 using Galsavel.Framework.AI.AStar;
 using MidBoss.Entities;

@@ -1,7 +1,6 @@
 using MidBoss.Entities.Abilities;
 using MidBoss.Entities.AI;
 using MidBoss.Entities.Masteries;
-using MidBoss.Entities.Passives;
 using MidBoss.Environments.LichLevel;
 using MidBoss.Items;
 using MidBoss.Items.Potions;

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using MidBoss.Entities.Abilities;
 using MidBoss.Entities.AI;
 using MidBoss.Entities.Masteries;
-using MidBoss.Entities.Passives;
 using MidBoss.Graphics;
 
 namespace MidBoss.Entities

@@ -1,9 +1,7 @@
 using Galsavel.Framework;
 using Microsoft.Xna.Framework;
 using Galsavel.Framework.Xna;
-using Galsavel.Framework.Maths;
 using Galsavel.Framework.Random;
-using Galsavel.Framework.Collision;
 using MidBoss.GUI;
 using MidBoss.Graphics;
 using Microsoft.Xna.Framework.Graphics;

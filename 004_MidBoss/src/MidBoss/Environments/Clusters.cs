@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using Galsavel.Framework;
 using Microsoft.Xna.Framework;
-using MidBoss.Entities.ParticleEffects;
 using MidBoss.Items;
-using MidBoss.Data;
 using MidBoss.Combat;
 using MidBoss.Graphics;
 using Engine;
 using Galsavel.Framework.Random;
-using MidBoss.Entities.Traps;
 using MidBoss.Entities;
 
 namespace MidBoss.Environments

@@ -704,11 +704,11 @@ namespace MidBoss.Environments
                 foreach (BaseRoom room in rooms)
                 {
                     var conn = path.Grid[room.X, room.Y].Connections;
-                    if (conn.Contains(CellConnection.Right))
+                    if (conn.Contains(CellConnection.East))
                     {
                         ConnectRooms(room, rooms[room.X + 1, room.Y]);
                     }
-                    if (conn.Contains(CellConnection.Down))
+                    if (conn.Contains(CellConnection.South))
                     {
                         ConnectRooms(room, rooms[room.X, room.Y + 1]);
                     }

@@ -1,12 +1,9 @@
 using System;
-using Galsavel.Engine;
 using Galsavel.Framework;
-using Galsavel.Framework.Extensions;
 using Microsoft.Xna.Framework;
 using Galsavel.Framework.Collections;
 using MidBoss.PC;
 using MidBoss.Entities;
-using MidBoss.Environments.Items;
 
 namespace MidBoss.Environments {
 	public class StairsRoom : BaseRoom {

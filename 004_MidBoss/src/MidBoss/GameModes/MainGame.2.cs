@@ -8,16 +8,11 @@ using MidBoss.Graphics;
 using MidBoss.Entities;
 using MidBoss.Environments;
 using MidBoss.Entities.Special;
-using MidBoss.Entities.Actions;
 using MidBoss.Behaviours.Actions;
 using MidBoss.Entities.Behaviours.Movement;
 using MidBoss.Entities.Behaviours.Weapons;
 using MidBoss.Entities.Behaviours.Actions;
-using MidBoss.Entities.Patterns;
-using Galsavel.Framework.VFX;
-using MidBoss.Joystick;
 using MidBoss.Entities.Actions.MuhammadAly;
-using MidBoss.Background;
 using Galsavel.Framework.Rendering.VFX;
 
 namespace MidBoss.GameModes

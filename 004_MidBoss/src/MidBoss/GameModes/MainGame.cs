@@ -10,36 +10,20 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
 using Galsavel.Framework;
-using Galsavel.Framework.Shapes;
-using Galsavel.Framework.Converters;
 using Galsavel.Framework.Xna;
 using Galsavel.Framework.Xna.Audio;
-using Galsavel.Framework.Xna.Graphics;
 using Galsavel.Framework.Xna.GUI;
 using Galsavel.Framework.Xna.GUI.Widgets;
-using Galsavel.Framework.Xna.GUI.Widgets.Forms;
-using Galsavel.Framework.Xna.GUI.Widgets.Menus;
-using Galsavel.Framework.Xna.GUI.Transitions;
 using Galsavel.Framework.Xna.Input;
-using Galsavel.Framework.Xna.Shapes;
-using Galsavel.Framework.OS;
 
 using MidBoss.Combat;
-using MidBoss.Data;
-using MidBoss.DataClasses;
-using MidBoss.Diagnostics;
-using MidBoss.Debugging;
 using MidBoss.Environments;
 using MidBoss.Entities;
 using MidBoss.Entities.Abilities;
-using MidBoss.Entities.Spells;
 using MidBoss.Graphics;
 using MidBoss.GUI;
-using MidBoss.GUI.Shared;
 using MidBoss.Input;
-using MidBoss.Input.Event;
 using MidBoss.Items;
-using MidBoss.Lights;
 using MidBoss.PC;
 
 namespace MidBoss.GameModes

@@ -1,14 +1,10 @@
 using Galsavel.Framework;
 using Galsavel.Framework.Collections;
-using Galsavel.Framework.Extensions;
 using Galsavel.Framework.IO;
 using Microsoft.Xna.Framework;
-using MidBoss.Brains;
-using MidBoss.Cards;
 using MidBoss.Entities;
 using MidBoss.Environments;
 using MidBoss.Items;
-using MidBossClassic.Classic.Dungeons;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,21 +1,18 @@
 using System;
 using Galsavel.Framework;
-using MidBoss.Entities.Positioning;
-using MidBoss.Dungeon;
 using MidBoss.Entities.AI;
 using MidBoss.Convo;
 using MidBoss.Entities.Abilities;
 using Microsoft.Xna.Framework;
 using MidBoss.Entities.StatusEffects;
 using MidBoss.Graphics;
-using MidBoss.Particles;
 
 
 namespace MidBoss.Entities
 {
 	[Spawnable("Lich lords", Plural = true)]
 	[FormColor(0, 0, 0)]
-	[Hazard(Housing.Special, Special = true)]
+	[Hazard(Combat.HazardLevel.MiniBoss, Special = true)]
 	public class LichLords : Mobile
 	{
 		public override string GraphicsResource { get { return "lichlords"; } }

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Microsoft.Xna.Framework.Input;
-using Galsavel.Layout;
 using MidBoss.GUI;
 using MidBoss.Items;
 

@@ -2,26 +2,21 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using Galsavel.EntitySystem;
 using Galsavel.Framework;
 using MidBoss.Combat;
 using Galsavel.Framework.IO;
-using Galsavel.Framework.Math;
 using Galsavel.Framework.Random;
 using Galsavel.Framework.Xna;
 using Galsavel.Framework.Xna.Particles;
 using Galsavel.Framework.Xml;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using MidBoss.Entities.Skills;
 using MidBoss.Entities.StatusEffects;
 using MidBoss.Environments;
 using MidBoss.Graphics;
 using MidBoss.Graphics.Sprites;
 using MidBoss.GUI;
 using MidBoss.Items;
-using MidBoss.Maths;
-using MidBoss.States;
 
 namespace MidBoss.Entities
 {

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using MidBoss.Audio;
 using MidBoss.Convo;
-using Galsavel.Framework.Utilities;
 
 namespace MidBoss.Entities
 {

@@ -2,13 +2,8 @@ using System;
 using MidBoss.Combat;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using MidBoss.Projectiles;
 using MidBoss.Items;
-using MidBoss.Tiles;
-using MidBoss.Maps;
 using Galsavel.Framework.AI;
-using MidBoss.ParticleFX;
-using MidBoss.Data;
 using MidBoss.Entities.Abilities;
 using MidBoss.Entities.Masteries;
 

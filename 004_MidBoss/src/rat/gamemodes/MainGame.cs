@@ -4,13 +4,10 @@ using System.Linq;
 using Galsavel.Framework.Xna;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using MidBoss.Actors;
 using MidBoss.Convo;
-using MidBoss.Engines;
 using MidBoss.Environments;
 using MidBoss.Graphics;
 using MidBoss.Graphics.Sprites;
-using MidBoss.Saving;
 namespace MidBoss.GameModes
 {
     public partial class MainGame:

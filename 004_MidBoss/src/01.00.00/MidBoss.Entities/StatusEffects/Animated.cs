@@ -1,6 +1,5 @@
 using System;
 using MidBoss.Combat;
-using MidBoss.Diagnostics;
 using MidBoss.Entities;
 using MidBoss.Entities.Attributes;
 using MidBoss.Graphics;

@@ -1,6 +1,5 @@
 using System;
 using Galsavel.Framework;
-using MidBoss.Fields;
 using MidBoss.Graphics;
 
 namespace MidBoss.Entities.Attributes

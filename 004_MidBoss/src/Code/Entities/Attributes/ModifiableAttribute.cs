@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Galsavel.Framework;
-using Galsavel.Framework.Generic;
 using Galsavel.Framework.Xml;
-using MidBoss.Fields;
 
 namespace MidBoss.Entities.Attributes
 {

@@ -1,9 +1,7 @@
 using System;
 using Galsavel.Framework;
-using Galsavel.Framework.Graphics;
 using Galsavel.Framework.Xml;
 using Microsoft.Xna.Framework;
-using MidBoss.Fields;
 
 namespace MidBoss.Entities.Attributes
 {

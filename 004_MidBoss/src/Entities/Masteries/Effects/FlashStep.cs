@@ -1,6 +1,4 @@
 using Galsavel.Framework;
-using Galsavel.Framework.Audio;
-using MidBoss.Entities.Spells;
 using MidBoss.Entities.StatusEffects;
 using MidBoss.Graphics;
 

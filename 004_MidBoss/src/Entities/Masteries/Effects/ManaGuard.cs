@@ -1,6 +1,5 @@
 using Galsavel.Framework;
 using MidBoss.Combat;
-using MidBoss.Entities.Spells;
 using MidBoss.GUI;
 
 namespace MidBoss.Entities.Masteries.Effects

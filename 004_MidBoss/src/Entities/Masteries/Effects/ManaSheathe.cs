@@ -1,5 +1,4 @@
 using MidBoss.Entities.Abilities;
-using MidBoss.Entities.Spells;
 
 namespace MidBoss.Entities.Masteries.Effects
 {

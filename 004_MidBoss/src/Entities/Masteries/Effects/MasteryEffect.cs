@@ -1,6 +1,5 @@
 using MidBoss.Combat;
 using MidBoss.Entities.Abilities;
-using MidBoss.Entities.Spells;
 
 namespace MidBoss.Entities.Masteries.Effects
 {

@@ -10,15 +10,12 @@ using Galsavel.Framework.Random;
 
 using MidBoss;
 using MidBoss.Combat;
-using MidBoss.Combat.Damage;
 using MidBoss.Combat.StatusEffects.Afflictions;
 using MidBoss.Entities.Abilities;
 using MidBoss.Entities.AI;
 using MidBoss.Entities.Attributes;
 using MidBoss.Entities.StatusEffects;
 using MidBoss.Graphics;
-using MidBoss.Levels;
-using MidBoss.Menus;
 
 namespace MidBoss.Entities
 {

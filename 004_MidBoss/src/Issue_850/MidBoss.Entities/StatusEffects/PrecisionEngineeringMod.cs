@@ -1,5 +1,4 @@
 using MidBoss.Entities.Attributes;
-using Galsavel.Framework.Xna.Inheritable;
 
 namespace MidBoss.Entities.StatusEffects
 {

@@ -3,7 +3,6 @@ using MidBoss.GUI;
 using Microsoft.Xna.Framework;
 using Galsavel.Framework;
 using Galsavel.Framework.Xna.GUI;
-using Galsavel.Framework.Xna.Drawing;
 using Galsavel.Framework.Xna;
 using Galsavel.Framework.Xna.Audio;
 

@@ -3,7 +3,6 @@ using Galsavel.Framework.AI;
 using MidBoss.Combat;
 using MidBoss.Entities.Abilities;
 using MidBoss.Entities.Attributes;
-using MidBoss.Entities.Classless;
 using MidBoss.Entities.Masteries.Effects;
 using MidBoss.Entities.StatusEffects;
 using MidBoss.Items;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using System.Xml.Linq;
 using Galsavel.Framework;
-using Galsavel.Framework.Structures;
 using Galsavel.Framework.IO;
 using Galsavel.Framework.Time;
 using Galsavel.Framework.Xml;
@@ -13,8 +12,6 @@ using MidBoss.Combat;
 using MidBoss.Entities.Abilities;
 using MidBoss.Environments;
 using MidBoss.GUI;
-using Galsavel.Framework.Sound;
-using Galsavel.Framework.Text;
 
 namespace MidBoss.Entities.StatusEffects
 {

@@ -1,17 +1,12 @@
 using MidBoss.Entities;
 using MidBoss.Entities.Abilities;
-using MidBoss.Entities.Artificial;
 using MidBoss.Entities.Attributes;
-using MidBoss.Entities.Vehicles;
 using MidBoss.Events;
 using MidBoss.GUI;
 using MidBoss.Items;
-using MidBoss.Items.Weapons;
 using MidBoss.Items.Weapons.Ranged;
-using MidBoss.Items.Wearables;
 using MidBoss.Items.Wearables.Inventory;
 using MidBoss.Management;
-using Galsavel.Framework.Extensions;
 using System.Linq;
 using System;
 

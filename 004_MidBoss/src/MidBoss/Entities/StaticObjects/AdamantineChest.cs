@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using Galsavel.Framework;
-using Galsavel.Framework.Collection;
 using Galsavel.Framework.Integration;
 using Galsavel.Framework.Xml;
 using Galsavel.Framework.Xna;
@@ -11,13 +10,10 @@ using Galsavel.Framework.Xna.GUI;
 using Galsavel.Framework.Xna.GUI.Widgets;
 using Microsoft.Xna.Framework;
 using MidBoss.Combat;
-using MidBoss.Entities.Actions;
-using MidBoss.Entities.Classes;
 using MidBoss.Environments;
 using MidBoss.Graphics.Sprites;
 using MidBoss.GUI;
 using MidBoss.Items.LootTables;
-using MidBoss.UI;
 using MidBoss.Items;
 
 namespace MidBoss.Entities

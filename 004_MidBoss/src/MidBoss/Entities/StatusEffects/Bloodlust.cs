@@ -1,5 +1,4 @@
 using MidBoss.Combat;
-using Galsavel.Engine;
 
 namespace MidBoss.Entities.StatusEffects
 {

@@ -4,7 +4,6 @@ using Galsavel.Engine.Maps;
 using Galsavel.Framework;
 using Galsavel.Framework.Xml;
 using Galsavel.Framework.Xna.Audio;
-using MidBoss.AreaComponents;
 using MidBoss.Combat;
 using MidBoss.GUI;
 using Galsavel.Framework.Xna;

@@ -11,7 +11,6 @@ using Galsavel.Framework;
 using MidBoss.Combat;
 using MidBoss.Entities.StatusEffects;
 using MidBoss.Entities;
-using MidBoss.Combat.Proc;
 
 namespace MidBoss.Entities.StatusEffects
 {

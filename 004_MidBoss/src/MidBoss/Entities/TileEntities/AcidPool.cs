@@ -1,7 +1,6 @@
 using System.Xml.Linq;
 
 using MidBoss.Combat;
-using MidBoss.Entities.Equipment;
 using MidBoss.Entities.StatusEffects;
 using MidBoss.Graphics;
 using MidBoss.Graphics.Sprites;

@@ -27,20 +27,20 @@ namespace MidBoss.Environments
             GridPath path = generator.Path;
 
             // Choose a kind of bottom corner they'll face.
-            if (path.Grid[X, Y].Connections.Contains(CellConnection.Right) &&
-                path.Grid[X, Y].Connections.Contains(CellConnection.Down) ||
-                path.Grid[X, Y].Connections.Contains(CellConnection.Up) &&
-                path.Grid[X, Y].Connections.Contains(CellConnection.Left))
+            if (path.Grid[X, Y].Connections.Contains(CellConnection.East) &&
+                path.Grid[X, Y].Connections.Contains(CellConnection.South) ||
+                path.Grid[X, Y].Connections.Contains(CellConnection.North) &&
+                path.Grid[X, Y].Connections.Contains(CellConnection.West))
             {
                 kingDir = Random.NextDouble() < 0.5 ? Direction.Left : Direction.Right;
             }
-            else if (path.Grid[X, Y].Connections.Contains(CellConnection.Right) || 
-                path.Grid[X, Y].Connections.Contains(CellConnection.Up))
+            else if (path.Grid[X, Y].Connections.Contains(CellConnection.East) || 
+                path.Grid[X, Y].Connections.Contains(CellConnection.North))
             {
                 kingDir = Direction.DownLeft;
             }
-            else if (path.Grid[X, Y].Connections.Contains(CellConnection.Down) ||
-                path.Grid[X, Y].Connections.Contains(CellConnection.Left))
+            else if (path.Grid[X, Y].Connections.Contains(CellConnection.South) ||
+                path.Grid[X, Y].Connections.Contains(CellConnection.West))
             {
                 kingDir = Direction.DownRight;
             }

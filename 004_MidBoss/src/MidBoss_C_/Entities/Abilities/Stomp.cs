@@ -5,7 +5,6 @@ using Galsavel.Framework.Xna;
 using Microsoft.Xna.Framework;
 using MidBoss.Attributes;
 using MidBoss.Combat;
-using MidBoss.Entities.Skills;
 using MidBoss.GUI;
 using TextureFontLib;
 

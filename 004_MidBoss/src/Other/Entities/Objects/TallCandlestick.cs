@@ -1,11 +1,8 @@
 using System;
 using Galsavel.Framework;
 using Galsavel.Framework.Xml;
-using Galsavel.Framework.Graphics;
 using Galsavel.Framework.Xna;
 using Galsavel.Framework.Random;
-using Galsavel.Framework.Range;
-using MidBoss.Dungeon;
 using MidBoss.Graphics;
 using MidBoss.Convo;
 using System.Xml.Linq;

@@ -3,8 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Galsavel.Framework;
 using Galsavel.Framework.Xna;
-using Galsavel.Framework.Settings;
-using MidBoss.Modding;
 using System;
 using System.Collections.Generic;
 

@@ -4,21 +4,15 @@ using Microsoft.Xna.Framework.Input;
 
 using Galsavel.Framework;
 using Galsavel.Framework.Xna;
-using Galsavel.Framework.Settings;
 using MidBoss.Entities.Abilities;
-using MidBoss.Modding;
 using System;
 using MidBoss.Items;
-using MidBoss.Graphics.UI;
 using MidBoss.GUI;
 using MidBoss.Steam;
 using Microsoft.Xna.Framework.Content;
-using Galsavel.Framework.Math;
 using MidBoss.Graphics;
 using MidBoss.Graphics.Sprites;
-using MidBoss.Entities.Positioning;
 using System.Linq;
-using Galsavel.Framework.Xna.Utility;
 
 
 namespace MidBoss.Entities.StatusEffects

@@ -1,11 +1,9 @@
  using Galsavel.Framework;
  using Galsavel.Framework.Xna;
  using Galsavel.Framework.Xna.Audio;
- using Galsavel.Framework.Xna.Tiled;
  using Microsoft.Xna.Framework;
  using Microsoft.Xna.Framework.Graphics;
  using System.Collections.Generic;
- using Galsavel.Framework.Xna.Scenes;
  using Galsavel.Framework.Xna.Tiled.Graphical;
  using MidBoss.Combat;
  using MidBoss.Attributes;

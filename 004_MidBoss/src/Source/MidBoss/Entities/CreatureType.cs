@@ -1,5 +1,4 @@
 using System;
-using Galsavel.Framework.Utility;
 
 namespace MidBoss.Entities
 {

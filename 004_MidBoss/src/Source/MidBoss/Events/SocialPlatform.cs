@@ -1,4 +1,3 @@
-using MidBoss.PC.Leaderboards;
 
 namespace MidBoss.Events
 {

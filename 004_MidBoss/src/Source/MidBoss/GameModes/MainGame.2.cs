@@ -13,7 +13,6 @@ using Galsavel.Framework.Xna.Input;
 using MidBoss.Graphics;
 using MidBoss.GUI;
 using MidBoss.Items;
-using MidBoss.Items.Components;
 using MidBoss.PC;
 using MidBoss.Sprites.Frames;
 using MidBoss.Steam;

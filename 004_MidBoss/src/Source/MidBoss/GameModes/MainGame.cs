@@ -10,7 +10,6 @@ using MidBoss.Entities;
 using MidBoss.Entities.Abilities;
 using MidBoss.Environments;
 using MidBoss.Graphics;
-using MidBoss.Graphics.Layers;
 using MidBoss.Input;
 using MidBoss.PC;
 using MidBoss.Items;
@@ -19,7 +18,6 @@ using Galsavel.Framework.Xna.Input;
 using Galsavel.Framework.Xna.GUI;
 using Galsavel.Framework.Xna.Fonts;
 using Galsavel.Framework.Xna;
-using Galsavel.Framework.Xna.Utility;
 using Galsavel.Framework.Xna.GUI.Widgets;
 
 namespace MidBoss.GameModes {

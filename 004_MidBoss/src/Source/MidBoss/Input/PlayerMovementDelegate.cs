@@ -1,4 +1,3 @@
-using Galsavel.Framework.Utility;
 
 namespace MidBoss.Input
 {

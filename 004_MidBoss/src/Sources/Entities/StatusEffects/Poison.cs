@@ -12,8 +12,6 @@ using MidBoss.Entities.Attributes;
 using MidBoss.GUI;
 using Microsoft.Xna.Framework;
 using MidBoss.Graphics;
-using MidBoss.World;
-using MidBoss.Combat.Abilities;
 using Microsoft.Xna.Framework.Input;
 using Galsavel.Framework.Xna;
 

@@ -1,13 +1,8 @@
 namespace MidBoss.GameModes
 {
-    using Galsavel.Framework.API;
-    using Galsavel.Framework.FOV;
     using Galsavel.Framework.FOV.ShadowCasting;
     using Galsavel.Framework.Maps.Rogue;
     using Galsavel.Framework.Random;
-    using Galsavel.Framework.Statics;
-    using Galsavel.Framework.Steam;
-    using Galsavel.Framework.Utility;
     using Galsavel.Framework.Xna;
     using Galsavel.Framework.Xna.GUI;
     using Galsavel.Framework.Xna.Input;
@@ -15,18 +10,11 @@ namespace MidBoss.GameModes
     using MidBoss.Convo;
     using MidBoss.Entities;
     using MidBoss.Entities.Abilities;
-    using MidBoss.Entities.Actions;
-    using MidBoss.Entities.Brains;
-    using MidBoss.Entities.Modifiers;
     using MidBoss.Entities.StatusEffects;
     using MidBoss.Environments;
-    using MidBoss.Environments.Tiles;
     using MidBoss.GUI;
     using MidBoss.Input;
-    using MidBoss.IO;
     using MidBoss.Items;
-    using MidBoss.Items.Containers;
-    using MidBoss.Forms;
     using MidBoss.PC;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Audio;
@@ -36,10 +24,7 @@ namespace MidBoss.GameModes
     using System.Collections.Generic;
     using System.Diagnostics;
     using System.Linq;
-    using Galsavel.Framework.File;
-    using MidBoss.Entities.SummonMechanics;
     using MidBoss.Graphics;
-    using MidBoss.Entities.Resistances;
     using MidBoss.Forms.Immortal;
 
     public partial class MainGame : SteppedGameMode, IMidBossGameMode

@@ -11,7 +11,6 @@ using Galsavel.Framework.Xna.Audio;
 using Galsavel.Framework.Xna.GUI;
 using Galsavel.Framework.Xna.Input;
 using Galsavel.Framework.IO;
-using Galsavel.Framework.Diagnostics;
 using Galsavel.Framework.Xml;
 using Galsavel.Framework.Random;
 using Galsavel.Framework;
@@ -24,21 +23,16 @@ using MidBoss.Environments;
 using MidBoss.Graphics;
 using MidBoss.Items;
 using MidBoss.PC;
-using MidBoss.Environments.Tiles;
 using MidBoss.Convo;
-using MidBoss.Scripting;
 using MidBoss.Steam;
 using MidBoss.Input;
 using MidBoss.Entities.Abilities;
-using MidBoss.Items.Upgrades;
 using MidBoss.Items.Equipment.Armor.Shields;
 
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework;
 
-using MidBoss.GameModes.Menus;
 
-using Galsavel.Framework.Xna.Configuration;
 #endregion
 
 namespace MidBoss.GameModes

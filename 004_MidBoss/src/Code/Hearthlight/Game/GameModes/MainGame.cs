@@ -13,7 +13,6 @@ using MidBoss.Combat;
 using MidBoss.Convo;
 using MidBoss.Environments;
 using MidBoss.Entities.StatusEffects;
-using MidBoss.NewGame;
 
 namespace MidBoss.GameModes
 {

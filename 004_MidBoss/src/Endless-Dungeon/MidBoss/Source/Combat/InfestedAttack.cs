@@ -1,11 +1,9 @@
 using Galsavel.Framework;
-using Galsavel.Framework.Fsm;
 using Galsavel.Framework.Xna;
 using MidBoss.Combat;
 using MidBoss.Entities;
 using MidBoss.Entities.StatusEffects;
 using MidBoss.Graphics;
-using MidBoss.Map;
 using MidBoss.Map.Objects;
 
 namespace MidBoss.Combat

@@ -4,7 +4,6 @@ using System.Linq;
 using Galsavel.Framework.Xml;
 using Microsoft.Xna.Framework;
 using MidBoss.Entities;
-using MidBoss.Statuses;
 
 namespace MidBoss.Environments
 {

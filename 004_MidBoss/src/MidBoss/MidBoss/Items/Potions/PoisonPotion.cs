@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using MidBoss.Entities;
 using MidBoss.Entities.Attributes;
-using MidBoss.Entities.Races;
 using MidBoss.Entities.StatusEffects;
 using MidBoss.GUI;
 using System;

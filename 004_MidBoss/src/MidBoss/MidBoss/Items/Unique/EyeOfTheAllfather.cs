@@ -1,8 +1,5 @@
-using MidBoss.Core;
 using MidBoss.Entities;
 using MidBoss.Entities.Attributes;
-using MidBoss.Graphics.UserInterface;
-using MidBoss.Items.Educts;
 using MidBoss.Items.Equipment;
 
 namespace MidBoss.Items.Unique

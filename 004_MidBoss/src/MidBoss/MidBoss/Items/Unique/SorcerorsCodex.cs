@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using MidBoss.Core;
 using MidBoss.Entities.Attributes;
-using MidBoss.Graphics.UserInterface;
-using MidBoss.Items.Educts;
 using MidBoss.Items.Equipment;
 
 namespace MidBoss.Items.Unique

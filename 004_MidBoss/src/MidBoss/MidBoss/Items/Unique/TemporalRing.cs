@@ -1,7 +1,4 @@
-using MidBoss.Core;
 using MidBoss.Entities;
-using MidBoss.Graphics.UserInterface;
-using MidBoss.Items.Educts;
 using MidBoss.Items.Equipment;
 
 namespace MidBoss.Items.Unique

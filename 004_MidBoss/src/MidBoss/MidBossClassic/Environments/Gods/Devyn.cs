@@ -6,8 +6,6 @@ using MidBoss.Items.Equipment;
 using MidBoss.Items.Icons;
 using MidBoss.Items.Potions;
 using MidBoss.Items.Unique;
-using MidBoss.Items.Weapons;
-using MidBoss.Fungus;
 using Galsavel.Framework.Xna;
 using Microsoft.Xna.Framework;
 using System;

@@ -1,8 +1,5 @@
-using Galsavel.Framework.Assets;
 using Galsavel.Framework.Xna;
-using Galsavel.Input;
 using MidBoss.Entities;
-using MidBoss.Files;
 using MidBoss.Items;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

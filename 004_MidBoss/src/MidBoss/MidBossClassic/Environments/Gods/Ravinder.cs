@@ -8,7 +8,6 @@ using MidBoss.Items.Scrolls;
 using MidBoss.Items.Tomes;
 using MidBoss.Items.Unique;
 using MidBoss.Items.Potions;
-using MidBoss.Fungus;
 using Galsavel.Framework.Xna;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -3,7 +3,6 @@ using MidBoss.Entities.StatusEffects;
 using MidBoss.GUI;
 using MidBoss.Items;
 using MidBoss.Items.Equipment;
-using MidBoss.Fungus;
 using Galsavel.Framework.Xna;
 using Microsoft.Xna.Framework;
 using System;

@@ -3,13 +3,10 @@ using MidBoss.Entities.StatusEffects;
 using MidBoss.GUI;
 using MidBoss.Items;
 using MidBoss.Items.Equipment;
-using MidBoss.Items.Naturalism;
 using MidBoss.Items.Potions;
 using MidBoss.Items.Unique;
-using MidBoss.Fungus;
 using Galsavel.Framework.Xna;
 using Microsoft.Xna.Framework;
-using MidBoss.Items.Weapons;
 using System;
 using System.Linq;
 

@@ -5,8 +5,6 @@ using Microsoft.Xna.Framework;
 using MidBoss.Attributes;
 using MidBoss.Combat;
 using MidBoss.Entities.StatusEffects;
-using MidBoss.Graphics.Orthographics;
-using MidBoss.Items.Crafting;
 using MidBoss.Items.Equipment;
 
 namespace MidBoss.Entities.Masteries.Effects

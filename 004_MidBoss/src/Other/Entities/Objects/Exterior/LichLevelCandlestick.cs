@@ -1,9 +1,6 @@
 using Galsavel.Framework;
 using Galsavel.Framework.Xml;
-using Galsavel.Framework.Graphics;
 using Galsavel.Framework.Random;
-using Galsavel.Framework.Range;
-using MidBoss.Dungeon;
 using MidBoss.Graphics;
 using MidBoss.Convo;
 using Microsoft.Xna.Framework;

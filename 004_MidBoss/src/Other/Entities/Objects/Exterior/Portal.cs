@@ -2,7 +2,6 @@ using System;
 using Galsavel.Framework.Xna.GUI;
 using Galsavel.Framework;
 using Galsavel.Framework.Xna;
-using Galsavel.Framework.Settings;
 using MidBoss.Graphics;
 using MidBoss.Steam;
 using MidBoss.GUI;

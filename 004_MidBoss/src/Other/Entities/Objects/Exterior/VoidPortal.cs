@@ -10,7 +10,6 @@ using Microsoft.Xna.Framework.Input;
 using Galsavel.Framework.Xna;
 using Galsavel.Framework.Xna.GUI;
 using Galsavel.Framework.Random;
-using Galsavel.Framework.Settings;
 using MidBoss.Graphics;
 using MidBoss.Convo;
 using MidBoss.GUI;

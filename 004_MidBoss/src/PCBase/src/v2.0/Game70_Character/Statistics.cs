@@ -1,7 +1,6 @@
 namespace MidBoss.PC
 {
 	using MidBoss.Events;
-	using MidBoss.World;
 	using Galsavel.Framework.IO;
 	using Galsavel.Framework.Xml;
 	using System;

@@ -9,7 +9,6 @@ using Galsavel.Framework.Xml;
 using TextureFontLib;
 
 using MidBoss.Entities;
-using MidBoss.EntityProperties;
 
 namespace MidBoss.Items {
 	[Spawnable("Torn page")]

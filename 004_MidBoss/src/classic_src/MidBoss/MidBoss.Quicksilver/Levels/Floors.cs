@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using Galsavel.Engine;
 using Galsavel.Engine.Rendering;
 using Galsavel.Engine.Rendering.PostProcessing;
 using Microsoft.Xna.Framework;

@@ -1,16 +1,11 @@
 using MidBoss.Graphics;
 using Galsavel.Framework;
-using Galsavel.Framework.Maps;
-using Galsavel.Framework.Graphics;
 using MidBoss.Entities.AI;
-using MidBoss.Entities.Conditions;
-using MidBoss.Entities.Skills;
 using MidBoss.Combat;
-using MidBoss.Entities.Actions;
 
 namespace MidBoss.Entities.Special
 {
-    [Hazard(HazardRating.VeryLow, Special = true)]
+    [Hazard(HazardLevel.VeryLow, Special = true)]
     [Spawnable("IntroSkeleton", DisplayName = "Skeleton")]
     public class IntroSkeleton : Skeleton
     {
