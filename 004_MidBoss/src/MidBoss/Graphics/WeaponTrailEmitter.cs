@@ -249,7 +249,7 @@ namespace MidBoss.Graphics
 			}
 		}
 
-		public float GetHitSparkRotation(float extraRotation, bool scale, Vector2? customScalar = null)
+		public float GetHitSparkRotation(float extraRotation = 0, bool scale = false, Vector2? customScalar = null)
 		{
 			Vector2 dir2d = new Vector2(direction.X, direction.Z);
 			dir2d = dir2d.Rotate(extraRotation);

@@ -35,7 +35,7 @@ namespace MidBoss.GUI
 			}
 		}
 		
-		public ConvoWindow (Font font, float fontSize, Font nameFont, SourceTexture nameplate) : base (Engine.Colors.ConvoBackground, 0, 0, 150, 56, DefaultOpacity)
+		public ConvoWindow (Font font, float fontSize, Font nameFont, SourceTexture nameplate = null) : base (Engine.Colors.ConvoBackground, 0, 0, 150, 56, DefaultOpacity)
 		{
 			Font = font;
 			FontSize = fontSize;

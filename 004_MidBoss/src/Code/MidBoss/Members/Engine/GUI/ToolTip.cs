@@ -19,7 +19,7 @@ namespace MidBoss.GUI
 	{
 		public List<ComparisonToolTip> ChildTips;
 
-		public ParentToolTip(ToolTip toolTip, int x, int y) : base(toolTip, x, y)
+		public ParentToolTip(ToolTip toolTip, int x = 0, int y = 0) : base(toolTip, x, y)
 		{ ChildTips = new List<ComparisonToolTip>(); }
 
 		public override void SetToolTipProperties()
@@ -98,7 +98,7 @@ namespace MidBoss.GUI
 		private ParentToolTip ParentTip;
 		public ToolTip ComparisonTip;
 
-		public ComparisonToolTip(ParentToolTip parent, ToolTip toolTip, int x, int y) : base(toolTip, x, y)
+		public ComparisonToolTip(ParentToolTip parent, ToolTip toolTip, int x = 0, int y = 0) : base(toolTip, x, y)
 		{
 			ParentTip = parent;
 			ComparisonTip = toolTip;
