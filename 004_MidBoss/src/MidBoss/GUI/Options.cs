@@ -104,9 +104,6 @@ namespace MidBoss.GUI
 			AddKeybinds();
 			Menu.Reorder();
 
-			gui.Add(Menu);
-			Menu.Hide(false);
-
 			Load();
 		}
 
