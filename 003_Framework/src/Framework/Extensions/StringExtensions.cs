@@ -32,6 +32,14 @@ namespace Galsavel.Framework
         /// <summary>
         /// Writes a value the same way whatever the culture of the machine.
         /// </summary>
+        /// <summary>
+        /// True for the printable ASCII characters, space to tilde.
+        /// </summary>
+        public static bool IsPrintableAscii(this char value)
+        {
+            return value >= ' ' && value <= '~';
+        }
+
         public static string ToStringInvariant(this object value)
         {
             return Convert.ToString(value, CultureInfo.InvariantCulture);

@@ -53,6 +53,19 @@ namespace Galsavel.Framework.Collections {
 		}
 
 		/// <summary>
+		/// Index of the item in the buffer's order (newest first), or -1.
+		/// </summary>
+		public int IndexOf(T item) {
+			int index = 0;
+			foreach (T entry in this) {
+				if (EqualityComparer<T>.Default.Equals(entry, item))
+					return index;
+				index++;
+			}
+			return -1;
+		}
+
+		/// <summary>
 		/// Copies to.
 		/// </summary>
 		/// <param name="array">Array.</param>
