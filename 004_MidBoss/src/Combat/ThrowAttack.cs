@@ -4,7 +4,6 @@ using System.Linq;
 using Galsavel.Framework;
 using Galsavel.Framework.Random;
 using MidBoss.Entities;
-using MidBoss.Entities.Buffs.Debuffs;
 using MidBoss.Entities.Masteries;
 using MidBoss.Entities.StatusEffects;
 using MidBoss.GUI;

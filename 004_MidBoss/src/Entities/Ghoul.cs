@@ -7,7 +7,6 @@ namespace MidBoss.Entities
 	using Environments;
 	using GUI;
 	using Galsavel.Framework;
-	using Xna;
 	
 	[FormColor(136, 161, 112, 255, true)]
 	[Hazard(Combat.HazardLevel.Ghoul)]

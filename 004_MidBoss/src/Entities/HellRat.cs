@@ -6,7 +6,6 @@ namespace MidBoss.Entities
 	using Entities.AI;
 	using Environments;
 	using Graphics;
-	using Xna;
 	
 	[FormColor(130, 70, 0, 255, true)]
 	[Hazard(Combat.HazardLevel.HellRat)]

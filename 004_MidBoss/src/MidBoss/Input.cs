@@ -1,10 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Galsavel.Framework;
-using Galsavel.Framework.Input.Keyboard;
-using Galsavel.Framework.Input.Mouse;
-using Galsavel.Framework.Input.Joystick;
-using Galsavel.Framework.Input.Touch;
 using MidBoss.Audio;
 using Galsavel.Framework.Xna;
 using Galsavel.Framework.Collections;

@@ -6,7 +6,6 @@ using Galsavel.Framework.Xna;
 using Microsoft.Xna.Framework;
 using MidBoss.Attributes;
 using MidBoss.Combat;
-using MidBoss.Entities.Ai.Care;
 using MidBoss.GUI;
 using MidBoss.Graphics;
 using MidBoss.Items;

@@ -6,7 +6,6 @@ namespace MidBoss.Entities.StatusEffects
 	using Graphics;
 	using Galsavel.Framework;
 	using Galsavel.Framework.IO;
-	using Xna;
 	
 	public class BroodMother : StatusEffect
 	{

@@ -3,7 +3,6 @@ namespace MidBoss.Entities.StatusEffects
 	using System;
 	using Combat;
 	using Galsavel.Framework;
-	using Xna;
 	
 	public class Carrion : StatusEffect
 	{

@@ -8,7 +8,6 @@ namespace MidBoss.Entities.StatusEffects
 	using Graphics;
 	using Galsavel.Framework;
 	using Galsavel.Framework.Xna.Particles;
-	using Xna;
 	using Audio = Galsavel.Framework.Xna.Audio;
 	
 	public class Infested : StatusEffect

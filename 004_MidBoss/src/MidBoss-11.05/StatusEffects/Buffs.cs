@@ -6,7 +6,6 @@ using System.Xml.Linq;
 using MidBoss.Graphics;
 using Galsavel.Framework;
 using Galsavel.Framework.Xml;
-using Galsavel.Framework.Xna.Graphics.ImageFonts;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

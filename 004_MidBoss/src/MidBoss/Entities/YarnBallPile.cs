@@ -5,7 +5,6 @@ using Galsavel.Framework.Random;
 using MidBoss.GUI;
 using MidBoss.Graphics;
 using Microsoft.Xna.Framework.Graphics;
-using Engine;
 using MidBoss.Items;
 
 namespace MidBoss.Entities

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework;
 using MidBoss.Items;
 using MidBoss.Combat;
 using MidBoss.Graphics;
-using Engine;
 using Galsavel.Framework.Random;
 using MidBoss.Entities;
 

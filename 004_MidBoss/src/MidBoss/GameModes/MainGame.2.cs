@@ -2,18 +2,11 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Galsavel.Framework.Rendering.States;
 using Galsavel.Framework.Xna;
 using MidBoss.Graphics;
 using MidBoss.Entities;
 using MidBoss.Environments;
 using MidBoss.Entities.Special;
-using MidBoss.Behaviours.Actions;
-using MidBoss.Entities.Behaviours.Movement;
-using MidBoss.Entities.Behaviours.Weapons;
-using MidBoss.Entities.Behaviours.Actions;
-using MidBoss.Entities.Actions.MuhammadAly;
-using Galsavel.Framework.Rendering.VFX;
 
 namespace MidBoss.GameModes
 {

@@ -6,7 +6,6 @@ using MidBoss.Entities.Attributes;
 using MidBoss.Graphics;
 using Galsavel.Framework.AI;
 using MidBoss.Entities.AI;
-using MidBoss.Items.Consumables.Potions;
 using System;
 using Galsavel.Framework;
 using MidBoss.Entities.Abilities;

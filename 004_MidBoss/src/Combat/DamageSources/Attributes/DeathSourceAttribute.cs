@@ -1,5 +1,4 @@
 using System;
-using MidBoss.Entity.Combat;
 
 namespace MidBoss
 {

@@ -10,7 +10,6 @@ using Galsavel.Framework.Random;
 
 using MidBoss;
 using MidBoss.Combat;
-using MidBoss.Combat.StatusEffects.Afflictions;
 using MidBoss.Entities.Abilities;
 using MidBoss.Entities.AI;
 using MidBoss.Entities.Attributes;

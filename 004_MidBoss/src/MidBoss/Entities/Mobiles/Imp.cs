@@ -4,9 +4,6 @@ using MidBoss.Entities.Attributes;
 using MidBoss.Events;
 using MidBoss.GUI;
 using MidBoss.Items;
-using MidBoss.Items.Weapons.Ranged;
-using MidBoss.Items.Wearables.Inventory;
-using MidBoss.Management;
 using System.Linq;
 using System;
 

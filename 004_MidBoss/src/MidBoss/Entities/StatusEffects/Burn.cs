@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Galsavel.Engine.Maps;
 using Galsavel.Framework;
 using Galsavel.Framework.Xml;
 using Galsavel.Framework.Xna.Audio;

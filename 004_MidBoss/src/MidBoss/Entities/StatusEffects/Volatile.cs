@@ -3,7 +3,6 @@ using MidBoss.Combat;
 using MidBoss.Entities.Abilities;
 using MidBoss.GUI;
 using MidBoss.Graphics;
-using Engine;
 using Galsavel.Framework;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -6,7 +6,6 @@
  using System;
  using System.Collections.Generic;
  using System.Linq;
- using Galsavel.Framework.Xna.Tiled.Graphical;
  using MidBoss.Combat;
  using MidBoss.Attributes;
  using MidBoss.Graphics;

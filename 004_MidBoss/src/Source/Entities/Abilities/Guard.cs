@@ -5,7 +5,6 @@
  using Microsoft.Xna.Framework.Graphics;
  using System;
  using System.Collections.Generic;
- using Galsavel.Framework.Xna.Tiled.Graphical;
  using MidBoss.Combat;
  using MidBoss.Attributes;
  using MidBoss.Graphics;

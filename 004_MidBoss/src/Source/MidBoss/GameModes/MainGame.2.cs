@@ -14,7 +14,6 @@ using MidBoss.Graphics;
 using MidBoss.GUI;
 using MidBoss.Items;
 using MidBoss.PC;
-using MidBoss.Sprites.Frames;
 using MidBoss.Steam;
 using Galsavel.Framework.IO;
 using System.IO;

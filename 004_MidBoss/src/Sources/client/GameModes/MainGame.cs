@@ -1,7 +1,5 @@
 namespace MidBoss.GameModes
 {
-    using Galsavel.Framework.FOV.ShadowCasting;
-    using Galsavel.Framework.Maps.Rogue;
     using Galsavel.Framework.Random;
     using Galsavel.Framework.Xna;
     using Galsavel.Framework.Xna.GUI;
@@ -25,7 +23,6 @@ namespace MidBoss.GameModes
     using System.Diagnostics;
     using System.Linq;
     using MidBoss.Graphics;
-    using MidBoss.Forms.Immortal;
 
     public partial class MainGame : SteppedGameMode, IMidBossGameMode
     {

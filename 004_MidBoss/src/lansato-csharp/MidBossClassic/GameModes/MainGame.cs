@@ -27,7 +27,6 @@ using MidBoss.Convo;
 using MidBoss.Steam;
 using MidBoss.Input;
 using MidBoss.Entities.Abilities;
-using MidBoss.Items.Equipment.Armor.Shields;
 
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework;

@@ -9,8 +9,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Galsavel.Framework;
 using Galsavel.Framework.Easing;
-using Galsavel.Framework.Input.Devices.Keyboard;
-using Galsavel.Framework.Input.Devices.Mouse;
 using Galsavel.Framework.Time;
 using Galsavel.Framework.Xna;
 using Galsavel.Framework.Xna.Fonts;

@@ -4,7 +4,6 @@ using MidBoss.Combat;
 using MidBoss.Entities;
 using MidBoss.Entities.StatusEffects;
 using MidBoss.Graphics;
-using MidBoss.Map.Objects;
 
 namespace MidBoss.Combat
 {

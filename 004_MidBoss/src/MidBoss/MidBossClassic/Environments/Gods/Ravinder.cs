@@ -13,7 +13,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System;
 using System.Linq;
-using static Galsavel.Framework.Assets.Stylesheet;
 
 namespace MidBoss.Environments.Gods
 {

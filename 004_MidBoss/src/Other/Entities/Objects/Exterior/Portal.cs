@@ -7,7 +7,6 @@ using MidBoss.Steam;
 using MidBoss.GUI;
 using MidBoss.Graphics.Sprites;
 using MidBoss.Convo;
-using LiteDB;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
