@@ -12,6 +12,7 @@ using Galsavel.Framework.Easing;
 using Galsavel.Framework.Time;
 using Galsavel.Framework.Xna;
 using Galsavel.Framework.Xna.Fonts;
+using Galsavel.Framework.Xna.Input;
 using MidBoss.Convo;
 using MidBoss.Graphics;
 using ParticleSystem = Galsavel.Framework.Xna.ParticleSystem;
