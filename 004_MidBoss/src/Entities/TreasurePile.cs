@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework;
 using MidBoss.Combat;
 using MidBoss.Entities.Attributes;
 using MidBoss.Items.Equipment;
-using Random=Galsavel.Framework.RNG;
 using MidBoss.Attributes;
 
 namespace MidBoss.Entities

@@ -71,11 +71,11 @@ namespace MidBoss.Environments
 			altar.Benificent = Benificent;
 			if (altar.Direction == Direction.DownLeft)
 			{
-				Fill(new Rectangle(origin.X - 1, origin.Y + 1, 3, floorPlan.Height >= 7 ? 2 : 1), TileType.Floor, TileGraphic.Striped + Random.Next(3));
+				Fill(new Rectangle(origin.X - 1, origin.Y + 1, 3, floorPlan.Height >= 7 ? 2 : 1), TileType.Floor, (TileGraphic)((int)TileGraphic.Striped + Random.Next(3)));
 			}
 			else
 			{
-				Fill(new Rectangle(origin.X + 1, origin.Y - 1, floorPlan.Width >= 7 ? 2 : 1, 3), TileType.Floor, TileGraphic.Striped + Random.Next(3));
+				Fill(new Rectangle(origin.X + 1, origin.Y - 1, floorPlan.Width >= 7 ? 2 : 1, 3), TileType.Floor, (TileGraphic)((int)TileGraphic.Striped + Random.Next(3)));
 			}
 
 			base.CreateContent();

@@ -42,20 +42,20 @@ namespace MidBoss.Entities
 			: base(id)
 		{
 			this.relentlessness = new Relentlessness(10);
-			this.constitution = new Constitution(this.relentlessness);
+			this.constitution = new Constitution(this.relentlessness, 1d);
 
 			this.health = new Health(null, this.constitution);
 			this.adamancy = new Adamancy(20);
 
-			this.toughness = new Toughness(this.adamancy);
-			this.resistance = new Resistance(this.adamancy);
+			this.toughness = new Toughness(this.adamancy, 1d);
+			this.resistance = new Resistance(this.adamancy, 1d);
 		}
 
 		public override void TakeDamage(int dam, bool critical, bool isProc, DamageType dmgType, Vector2 dmgDirection, IMobile source, IEnumerable<IEntity> allSources = null, bool canCancelDeath = true)
 		{
 			base.TakeDamage(dam, critical, isProc, dmgType, dmgDirection, source, allSources, canCancelDeath);
 
-			if (Engine.Player != null && Engine.Player.Stats != null && IsPlayerSource(source, allSources))
+			if (Engine.Player != null && Engine.Player.Stats != null && IsPlayerSource(source, allSources, false))
 			{
 				Engine.Player.Stats.IncrementPretendSmithCount(1);
 			}

@@ -103,7 +103,7 @@ namespace MidBoss.Entities
 		{
 			if (this.trapped)
 			{
-				var animatedArsenal = (AnimatedArsenal)this.Spawner.SpawnEntity("Animated arsenal", this.World, this.X, this.Y);
+				var animatedArsenal = (AnimatedArsenal)Spawner.SpawnEntity("Animated arsenal", this.World, this.X, this.Y);
 				animatedArsenal.Seed = this.Seed;
 				animatedArsenal.Enchant();
 				animatedArsenal.Target = this.trapSource;

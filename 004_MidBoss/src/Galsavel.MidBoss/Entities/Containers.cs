@@ -70,7 +70,7 @@ namespace MidBoss.Entities
 
             if (Engine.Player != null && Engine.Player.CanRespawn && Engine.Player.Lives >= 0)
             {
-                dynamic has1up = Meta.ContainsKey("has1UP") && Meta["has1UP"] == true;
+                dynamic has1up = Meta.ContainsKey("has1UP") && Equals(Meta["has1UP"], true);
                 if (has1up)
                 {
                     Engine.Player.Add1UP(this);
@@ -251,7 +251,7 @@ namespace MidBoss.Entities
 
         protected override void LoadFromXml(XElement xml)
         {
-            hasTome = xml.AttributeToBool("hasTome");
+            hasTome = xml.AttributeToBool("hasTome") ?? false;
             opened = xml.ElementByName("opened").ToBool(false);
             base.LoadFromXml(xml);
         }

@@ -281,7 +281,7 @@ namespace MidBoss.Convo
 
 			Conversation.Skippable = false;
 
-			var respawn = (FirePortal)world.SpawnEntity(typeof(Spawner), "Fire Portal", world, world.Meta["respawnPortalPos"].X,
+			var respawn = (FirePortal)Spawner.SpawnEntity("Fire Portal", world, world.Meta["respawnPortalPos"].X,
 				world.Meta["respawnPortalPos"].Y);
 			respawn.Seed = world.EntitySeedGenerator.Next();
 			respawn.Destination = destination;
@@ -838,10 +838,10 @@ namespace MidBoss.Convo
 			((CutsceneZombie)zombie).CanMeander = true;
 
 			if (skeleDest != null)
-				newLevel.AddEntityToLevel(typeof(Spawner), skeleton, newLevel, skeleDest.X, skeleDest.Y);
+				Spawner.AddEntityToLevel(skeleton, newLevel, skeleDest.X, skeleDest.Y);
 
 			if (zombieDest != null)
-				newLevel.AddEntityToLevel(typeof(Spawner), zombie, newLevel, zombieDest.X, zombieDest.Y);
+				Spawner.AddEntityToLevel(zombie, newLevel, zombieDest.X, zombieDest.Y);
 
 			Engine.SaveFile.OverwriteCache(floor);
 		}

@@ -1,7 +1,7 @@
 using MidBoss.Entities.Abilities;
 using MidBoss.Entities.AI;
 using MidBoss.Entities.Masteries;
-using MidBoss.Environments.LichLevel;
+using static MidBoss.Environments.LichLevel;
 using MidBoss.Items;
 using MidBoss.Items.Potions;
 

@@ -59,7 +59,7 @@ namespace MidBoss.Environments {
 
 			stairs = (Stairs)Spawner.SpawnEntity("Stairs", room.Parent, room.TranslateX(stairPos.X), room.TranslateY(stairPos.Y));
 			stairs.Down = down;
-			stairs.Direction = facingSouth ? Direction.South : Direction.East;
+			stairs.Direction = facingSouth ? Direction.DownLeft : Direction.DownRight;
 		}
 
 		public override void Decorate() {

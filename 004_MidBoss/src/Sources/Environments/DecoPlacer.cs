@@ -147,6 +147,8 @@ namespace MidBoss.Environments
             Tile tile = room[pos.X, pos.Y];
             if (!tile.IsWalkable || tile.Type == TileType.Stairs || room.IsReserved(pos) || !DecoPlacer.IsValidCase(pos, room.IsOpenTile))
                 return false;
+            if (anchor == ClusterAnchor.Both)
+                return CanAnchor(room, ClusterAnchor.Corner, pos) || CanAnchor(room, ClusterAnchor.Wall, pos);
             if (anchor == ClusterAnchor.Corner || anchor == ClusterAnchor.Wall)
             {
                 int n = 0, test = 1;

@@ -159,7 +159,7 @@ namespace MidBoss.Environments
         protected virtual void Decorate(Type clusterType, int baseCount)
         {
             // Guarantee a candlestick cluster
-            SpawnClusters(typeof(CopperTallCandlestickCluster), Random);
+            SpawnClusters(typeof(CopperTallCandlestickCluster), 1);
 
             // Setup spawn rates
             int baseRate = baseCount;

@@ -99,14 +99,14 @@ namespace MidBoss.Environments
 			return SpawnClusters(type, random.Next(maxClusters), rect: rect);
 		}
 
-		public List<Cluster> SpawnClusters(Type type, int clusterCount, int maxTries = 100, Rectangle? rect = null)
+		public List<Cluster> SpawnClusters(Type type, int clusterCount, int maxAttempts = 100, Rectangle? rect = null)
 		{
 			int clusters = 0;
 			int failures = 0;
 
 			List<Cluster> result = new List<Cluster>();
 
-			while (clusters < clusterCount && failures < maxTries)
+			while (clusters < clusterCount && failures < maxAttempts)
 			{
 				failures++;
 
@@ -338,7 +338,7 @@ namespace MidBoss.Environments
 					{
 						floorPlan.Location = new Point(Random.Next(Width - floorPlan.Width + 1), Random.Next(Height - floorPlan.Height + 1));
 
-						Log.WriteLine(LogType.Warn, "Invalid non merging room with custom floor plan detected!");
+						Log.WriteLine(LogType.Warning, "Invalid non merging room with custom floor plan detected!");
 					}
 				}
 			}
@@ -771,7 +771,7 @@ namespace MidBoss.Environments
 				SpawnLts(3, area);
 		}
 
-		public void SpawnLts(int count, Rectangle? area)
+		public void SpawnLts(int count, Rectangle? area = null)
 		{
 			int minHazard, maxHazard;
 

@@ -112,7 +112,7 @@ namespace MidBoss.Entities
             else
                 this.lightColor = null;
 
-            isTurnedOff = xml.AttributeToBool("turnedOff");
+            isTurnedOff = xml.AttributeToBool("turnedOff") ?? false;
         }
 
         public Color? LightColor

@@ -6,5 +6,6 @@ namespace MidBoss.Environments
         Wall,
         Any,
         Open,
+        Both,
     }
 }

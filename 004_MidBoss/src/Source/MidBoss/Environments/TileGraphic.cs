@@ -19,5 +19,26 @@ namespace MidBoss.Environments
         CratefishKing = CarpetRed,
         CratefishStatue = CratefishKing + 1,
         #endregion
+        Smoke = StonePaver + 1,
+        Acid,
+        Bricks,
+        CarpetBrick,
+        Chasm,
+        Dirt,
+        ForgeEdge,
+        GreyCarpet,
+        Stone,
+        StoneFloor,
+        Striped,
+        StripedAlt,
+        StripedAlt2,
+        Wool,
+
+        // Names the rooms and the tileset registration use for the graphics above.
+        Floor = Default,
+        Walkable = Default,
+        Carpet = CarpetRed,
+        GreenCarpet = CarpetGreen,
+        Cobblestone = Cobble,
     }
 }

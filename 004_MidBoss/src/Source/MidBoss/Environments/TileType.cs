@@ -13,6 +13,16 @@ namespace MidBoss.Environments
         Impassable,
         ClosedPortcullis,
         OpenPortcullis,
+        LargeBush,
+        Concrete,
+        Metal,
+        KingStomp,
+
+        // Names the generators and views use for the types above.
+        None = Void,
+        Empty = Void,
+        Portcullis = ClosedPortcullis,
+        Wooden = Floor,
     }
 
 }

@@ -94,7 +94,7 @@ namespace MidBoss.Environments
 
         public void OpenExit()
         {
-            var portcullises = FindEntities(typeof(Portcullis)).Where(p => p.Meta["final"] == true && p is Portcullis).Select(p => (Portcullis)p).ToList();
+            var portcullises = FindEntities(typeof(Portcullis)).Where(p => Equals(p.Meta["final"], true) && p is Portcullis).Select(p => (Portcullis)p).ToList();
             foreach (var port in portcullises)
                 port.Open();
             Portcullis.PlayOpenSound();
@@ -102,7 +102,7 @@ namespace MidBoss.Environments
 
         public void OpenPortcullises(int roomNumber)
         {
-            var portcullises = FindEntities(typeof(Portcullis)).Where(p => p.Meta["room"] == roomNumber && p is Portcullis).Select(p => (Portcullis)p).ToList();
+            var portcullises = FindEntities(typeof(Portcullis)).Where(p => Equals(p.Meta["room"], roomNumber) && p is Portcullis).Select(p => (Portcullis)p).ToList();
             foreach (var port in portcullises)
                 port.Open();
             Portcullis.PlayOpenSound();

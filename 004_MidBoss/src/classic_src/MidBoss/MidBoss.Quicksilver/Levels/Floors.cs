@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using Galsavel.Engine.Rendering;
-using Galsavel.Engine.Rendering.PostProcessing;
 using Microsoft.Xna.Framework;
 using MidBoss.Entities;
 using Microsoft.Xna.Framework.Graphics;
