@@ -153,7 +153,7 @@ namespace MidBoss.Entities
                 return;
             }
 
-            if (current != null && current.TakeTurn(gameTime) == TurnResult.Completed)
+            if (current != null && current.TakeTurn(gameTime) == TurnState.Done)
             {
                 current.ResetTurn();
                 current = null;

@@ -6,6 +6,7 @@ using Galsavel.Framework.Xna;
 using Microsoft.Xna.Framework;
 using MidBoss.Attributes;
 using MidBoss.Combat;
+using MidBoss.Environments;
 using MidBoss.GUI;
 using MidBoss.Graphics;
 using MidBoss.Items;

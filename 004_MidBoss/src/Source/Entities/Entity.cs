@@ -195,7 +195,7 @@ namespace MidBoss.Entities
         /// <summary>
         /// Has line of sight to x, y, with optional strictness. If world is null, returns false.
         /// </summary>
-        public bool HasLineOfSight(int x, int y, bool strict, bool ability)
+        public bool HasLineOfSight(int x, int y, bool strict = false, bool ability = false)
         {
             if (world == null)
                 return false;
@@ -316,7 +316,7 @@ namespace MidBoss.Entities
         /// <param name="to">The position to check for solidness.</param>
         /// <param name="checkReachable">True to run the path algorithm on the location to check for reachability.</param>
         /// <param name="ignoreCutsceneTriggers">True to ignore any cutscene triggers that may be present.</param>
-        public virtual bool CanMoveTo(Point to, bool checkReachable, bool ignoreCutsceneTriggers)
+        public virtual bool CanMoveTo(Point to, bool checkReachable = true, bool ignoreCutsceneTriggers = false)
         {
             if (World == null)
                 return false;
@@ -330,7 +330,7 @@ namespace MidBoss.Entities
         /// <param name="y">y</param>
         /// <param name="checkReachable">True to run the path algorithm on the location to check for reachability.</param>
         /// <param name="ignoreCutsceneTriggers">True to ignore any cutscene triggers that may be present.</param>
-        public virtual bool CanMoveTo(int x, int y, bool checkReachable, bool ignoreCutsceneTriggers)
+        public virtual bool CanMoveTo(int x, int y, bool checkReachable = true, bool ignoreCutsceneTriggers = false)
         {
             return CanMoveTo(new Point(x, y), checkReachable, ignoreCutsceneTriggers);
         }

@@ -39,14 +39,14 @@ namespace MidBoss.Entities
 
         Level World { get; set; }
 
-        bool HasLineOfSight(Int32 x, Int32 y, Boolean strict, bool ability);
+        bool HasLineOfSight(Int32 x, Int32 y, Boolean strict = false, bool ability = false);
 
         void Update(TimeSpan totalGameTime);
         void Render(SpriteBatch batch, Vector2 position, Color color, Boolean occludes, float z, SpriteRot rot);
         void Shake(float amount, TimeSpan duration, bool reversed = false, bool scaleWithAnimationSpeed = true);
 
-        bool CanMoveTo(Point to, Boolean checkReachable, bool ignoreCutsceneTriggers);
-        bool CanMoveTo(Int32 x, Int32 y, Boolean checkReachable, bool ignoreCutsceneTriggers);
+        bool CanMoveTo(Point to, Boolean checkReachable = true, bool ignoreCutsceneTriggers = false);
+        bool CanMoveTo(Int32 x, Int32 y, Boolean checkReachable = true, bool ignoreCutsceneTriggers = false);
         void SetPosition(Point pos, Boolean validateMove, Boolean checkReachable);
        
         void CancelAnimation();
