@@ -155,7 +155,7 @@ namespace MidBoss.Environments.Gods
                 spawnableChampions = spawnableChampions.OrderByDescending(s => s.Hazard).ToList();
 
                 var rand = new MersenneTwister(seed);
-                IMobile mobile = (IMobile)Spawner.SpawnEntity(spawnableChampions[(int)(rand.Weighted(n: 2, addOne: true) * spawnableChampions.Count)], x, y);
+                IMobile mobile = (IMobile)Spawner.SpawnEntity(spawnableChampions[(int)(rand.Weighted(2, true) * spawnableChampions.Count)], x, y);
                 mobile.Seed = rand.Next();
                 mobile.Meta["godChampion"] = god.Name;
                 mobile.Color = Engine.Palette.GetPaletteColor(god.ChampionColor, god.ChampionColor, god.ChampionColor);
