@@ -474,15 +474,23 @@ namespace MidBoss.Environments
         }
 
         /// <summary>
-        /// Whether an entity can step onto a tile: it is on the floor and can be walked on, no one
-        /// and nothing that blocks stands there, and (when asked) it can be stepped onto from where the entity is.
+        /// Whether an entity can move onto a tile: it is on the floor and can be walked on, and no one
+        /// and nothing that blocks stands there.
         /// </summary>
+        /// <param name="checkReachable">True to also require a way there: a step that cuts no corner
+        /// when the tile is next to the entity, a path found by the path finder when it is farther.</param>
         public bool CanMoveTo(IEntity entity, Point to, bool checkReachable, bool ignoreCutsceneTriggers = false)
         {
-            Point to2 = to;
-            if (checkReachable && !Reachable(to.X, to.Y, entity.Position))
+            if (!CanStand(entity, to, false, ignoreCutsceneTriggers))
                 return false;
-            return CanMoveTo(entity, entity.Position, ref to2, false, ignoreCutsceneTriggers);
+            if (!checkReachable || to == entity.Position)
+                return true;
+            Point from = entity.Position;
+            if (Math.Abs(to.X - from.X) <= 1 && Math.Abs(to.Y - from.Y) <= 1)
+                return Reachable(to.X, to.Y, from);
+            IMobile mob = entity as IMobile;
+            var path = GetPath(from, to, ignoreCutsceneTriggers, mob != null && mob.IsPlayer);
+            return path != null && path.Count > 0;
         }
 
         /// <summary>
@@ -491,12 +499,15 @@ namespace MidBoss.Environments
         /// <param name="allowPosessionMove">True to let the step end on a body that has not been taken away yet.</param>
         public bool CanMoveTo(IEntity entity, Point from, ref Point to, bool allowPosessionMove = false, bool ignoreCutsceneTriggers = true)
         {
+            return CanStand(entity, to, allowPosessionMove, ignoreCutsceneTriggers) && (from == to || Reachable(to.X, to.Y, from));
+        }
+
+        private bool CanStand(IEntity entity, Point to, bool allowPosessionMove, bool ignoreCutsceneTriggers)
+        {
             if (OutOfBounds(to.X, to.Y))
                 return false;
             Tile tile = this[to.X, to.Y];
             if (!tile.IsWalkable)
-                return false;
-            if (from != to && !Reachable(to.X, to.Y, from))
                 return false;
             IMobile mover = entity as IMobile;
             if (!ignoreCutsceneTriggers && tile.HasCutsceneTriggers && (mover == null || !mover.IsPlayer))
