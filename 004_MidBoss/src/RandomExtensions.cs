@@ -35,6 +35,20 @@ namespace MidBoss
 			return result;
 		}
 
+		/// <summary>
+		/// Shuffles a list in place (Fisher-Yates) with the given random source.
+		/// </summary>
+		public static void Shuffle<T>(this System.Collections.Generic.IList<T> list, Random random)
+		{
+			for (int i = list.Count - 1; i > 0; i--)
+			{
+				int j = random.Next(i + 1);
+				T swap = list[i];
+				list[i] = list[j];
+				list[j] = swap;
+			}
+		}
+
 		public static T Enum<T>(this Random random, params T[] disallowedValues)
 		{
 			T[] values = (T[])System.Enum.GetValues(typeof(T));

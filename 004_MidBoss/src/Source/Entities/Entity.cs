@@ -557,7 +557,7 @@ namespace MidBoss.Entities
         /// Get a trivial random for this entity.
         /// </summary>
         /// <returns>A trivial random.</returns>
-        public static Random GetRandom(IEntity entity, bool saveable)
+        public static Random GetRandom(IEntity entity, bool saveable = false)
         {
             if (entity.Seed == default(int))
             {
@@ -569,6 +569,14 @@ namespace MidBoss.Entities
             if (saveable)
                 return new Xorshift(entity.Seed);
             return new MersenneTwister(entity.Seed);
+        }
+
+        /// <summary>
+        /// Get a trivial random for this entity.
+        /// </summary>
+        public Random GetRandom(bool saveable = false)
+        {
+            return GetRandom(this, saveable);
         }
 
         /// <summary>
