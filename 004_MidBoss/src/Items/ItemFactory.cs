@@ -326,10 +326,10 @@ public static class ItemFactory {
         var color1 = Galsavel.Framework.Xna.ColorHelper.HSLToColor(new(huePart1, (float)random.NextDouble() * (saturationMid - saturationMin) + saturationMin, (float)random.NextDouble() * (lightnessMax - lightnessMin) + lightnessMin));
         var color2 = (int)item.RarityCategory > 0 ? Galsavel.Framework.Xna.ColorHelper.HSLToColor(new(huePart2, (float)random.NextDouble() * (saturationMid - saturationMin) + saturationMin, (float)random.NextDouble() * (lightnessMax - lightnessMin) + lightnessMin)) : color1;
         var color3 = Galsavel.Framework.Xna.ColorHelper.HSLToColor(new(hueCursed, (float)random.NextDouble() * (cursedPart - cursedMinS) + cursedMinS, (float)random.NextDouble() * (lightnessMax - lightnessMin) + lightnessMin));
-        if (item is Items.Equipment.IEquippable equipment) {
-            var procs = new List<MidBoss.Items.Equipment.EquipmentAttackProcBonus.ProcInfo>();
+        if (item is IEquippable equipment) {
+            var procs = new List<EquipmentAttackProcBonus.ProcInfo>();
             foreach (var bonus in equipment.Bonuses) {
-                if (bonus is Items.Equipment.EquipmentAttackProcBonus proc && Items.Equipment.EquipmentAttackProcBonus.Procs.TryGetValue(proc.ProcName, out var info)) {
+                if (bonus is EquipmentAttackProcBonus proc && EquipmentAttackProcBonus.Procs.TryGetValue(proc.ProcName, out var info)) {
                     procs.Add(info);
                 }
             }
@@ -338,11 +338,11 @@ public static class ItemFactory {
                     default:
                         color1 = color1.Mix(info.Color, 0.33f);
                         break;
-                    case Items.Equipment.EquipmentAttackProcBonus.ProcStrength.Normal:
+                    case EquipmentAttackProcBonus.ProcStrength.Normal:
                         color1 = color1.Mix(info.Color, 0.67f);
                         color2 = color2.Mix(info.Color, 0.33f);
                         break;
-                    case Items.Equipment.EquipmentAttackProcBonus.ProcStrength.Greater:
+                    case EquipmentAttackProcBonus.ProcStrength.Greater:
                         color1 = info.Color;
                         color2 = color2.Mix(info.Color, 0.67f);
                         color3 = color3.Mix(info.Color, 0.25f);
@@ -353,7 +353,7 @@ public static class ItemFactory {
         item.Color = Engine.Palette.GetPaletteColor(color1, color2, color3);
     }
 
-    public static void SetBonuses (IEnumerable<MidBoss.Items.Equipment.IEquipmentBonus> bonuses, MidBoss.Items.Equipment.IEquippable item) {
+    public static void SetBonuses (IEnumerable<IEquipmentBonus> bonuses, IEquippable item) {
         foreach (var bonus in bonuses) {
             bonus.SourceID = item.ID;
             item.AddBonus(bonus);
@@ -422,40 +422,40 @@ public static class ItemFactory {
         return bonuses;
     }
 
-    static IEquippable CreateWeaponInstance (Equipment.EquipmentType type) {
+    static IEquippable CreateWeaponInstance (EquipmentType type) {
         switch (type) {
             default:
-            case Equipment.EquipmentType.Sword:
+            case EquipmentType.Sword:
                 return MidBoss.Entities.Spawner.SpawnEntity("BaseSword") as IEquippable;
-            case Equipment.EquipmentType.Axe:
+            case EquipmentType.Axe:
                 return MidBoss.Entities.Spawner.SpawnEntity("BaseAxe") as IEquippable;
-            case Equipment.EquipmentType.Dagger:
+            case EquipmentType.Dagger:
                 return MidBoss.Entities.Spawner.SpawnEntity("BaseDagger") as IEquippable;
-            case Equipment.EquipmentType.Wand:
+            case EquipmentType.Wand:
                 return MidBoss.Entities.Spawner.SpawnEntity("BaseWand") as IEquippable;
-            case Equipment.EquipmentType.TwoHandedSword:
+            case EquipmentType.TwoHandedSword:
                 return MidBoss.Entities.Spawner.SpawnEntity("BaseTwoHandedSword") as IEquippable;
-            case Equipment.EquipmentType.TwoHandedAxe:
+            case EquipmentType.TwoHandedAxe:
                 return MidBoss.Entities.Spawner.SpawnEntity("BaseTwoHandedAxe") as IEquippable;
-            case Equipment.EquipmentType.Staff:
+            case EquipmentType.Staff:
                 return MidBoss.Entities.Spawner.SpawnEntity("BaseStaff") as IEquippable;
         }
     }
 
-    public static List<MidBoss.Items.Equipment.IEquipmentBonus> CreateWeaponBonus (Random random, Equipment.EquipmentType type, ItemRarity rarity, int hazard, bool magical, bool twoHanded, ItemBonusCollection currentBonuses) {
+    public static List<IEquipmentBonus> CreateWeaponBonus (Random random, EquipmentType type, ItemRarity rarity, int hazard, bool magical, bool twoHanded, ItemBonusCollection currentBonuses) {
         var rSeed = random is Galsavel.Framework.Random.MersenneTwister mt ? (int)mt.Seed : (random as Galsavel.Framework.Random.Xorshift).Seed;
         var classRandom = new Galsavel.Framework.Random.MersenneTwister(rSeed);
-        var hasProc = currentBonuses?.Where(b => b is MidBoss.Items.Equipment.EquipmentAttackProcBonus).Take(1).Count() > 0;
+        var hasProc = currentBonuses?.Where(b => b is EquipmentAttackProcBonus).Take(1).Count() > 0;
         switch (rarity) {
             case ItemRarity.Legendary:
                 if (!hasProc && classRandom.NextDouble() < 0.2)
-                    return new() { MidBoss.Items.Equipment.EquipmentAttackProcBonus.RandomBonus(classRandom, MidBoss.Items.Equipment.EquipmentAttackProcBonus.ProcStrength.Greater) };
+                    return new() { EquipmentAttackProcBonus.RandomBonus(classRandom, EquipmentAttackProcBonus.ProcStrength.Greater) };
                 var which = random.Next(2);
                 if (which == 0) {
                     var metaBoost = MetaBoost(random, hazard);
                     if (twoHanded)
                         metaBoost *= 2;
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(RandomMeta(random), new(Entities.Attributes.ModifierType.Final, metaBoost)) };
+                    return new() { new EquipmentAttributeBonus(RandomMeta(random), new(Entities.Attributes.ModifierType.Final, metaBoost)) };
                 } else {
                     var abilities = new List<Type>(weaponAbilities);
                     if (magical)
@@ -466,10 +466,10 @@ public static class ItemFactory {
                             abilities.Add(typeof(Entities.Abilities.Swordplay));
                     }
                     int count = 1;
-                    var list = new List<MidBoss.Items.Equipment.IEquipmentBonus>(count);
+                    var list = new List<IEquipmentBonus>(count);
                     for (int i = 0; i < count; i++) {
                         var next = random.Next(abilities.Count);
-                        list.Add(new MidBoss.Items.Equipment.EquipmentAbilityBonus(abilities[next]));
+                        list.Add(new EquipmentAbilityBonus(abilities[next]));
                     }
                     return list;
                 }
@@ -481,73 +481,73 @@ public static class ItemFactory {
                         epicChoices = 3;
                         canReturn = false;
                         break;
-                    case Equipment.EquipmentType.Sword:
-                    case Equipment.EquipmentType.TwoHandedSword:
-                    case Equipment.EquipmentType.Dagger:
-                    case Equipment.EquipmentType.Axe:
-                    case Equipment.EquipmentType.TwoHandedAxe:
+                    case EquipmentType.Sword:
+                    case EquipmentType.TwoHandedSword:
+                    case EquipmentType.Dagger:
+                    case EquipmentType.Axe:
+                    case EquipmentType.TwoHandedAxe:
                         epicChoices = 4;
                         canReturn = true;
                         break;
-                    case Equipment.EquipmentType.Wand:
-                    case Equipment.EquipmentType.Staff:
-                    case Equipment.EquipmentType.Shield:
+                    case EquipmentType.Wand:
+                    case EquipmentType.Staff:
+                    case EquipmentType.Shield:
                         epicChoices = 4;
                         canReturn = false;
                         break;
                 }
                 if (!hasProc && classRandom.NextDouble() < (1.0 / epicChoices) + 2)
-                    return new() { MidBoss.Items.Equipment.EquipmentAttackProcBonus.RandomBonus(classRandom, MidBoss.Items.Equipment.EquipmentAttackProcBonus.ProcStrength.Normal) };
+                    return new() { EquipmentAttackProcBonus.RandomBonus(classRandom, EquipmentAttackProcBonus.ProcStrength.Normal) };
                 if (canReturn && classRandom.NextDouble() < 1.0 / epicChoices)
-                    return new() { new MidBoss.Items.Equipment.EquipmentReturningBonus() };
+                    return new() { new EquipmentReturningBonus() };
                 var which2 = random.Next(epicChoices - 1);
                 if (which2 == 0) {
                     var evasion = EvasionBoost(random, hazard);
                     if (twoHanded)
                         evasion *= 2;
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Evasion, new(Entities.Attributes.ModifierType.Base, evasion)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Evasion, new(Entities.Attributes.ModifierType.Base, evasion)) };
                 } else if (which2 == 1) {
                     var stealth = StealthBoost(random, hazard);
                     if (twoHanded)
                         stealth *= 2;
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Stealth, new(Entities.Attributes.ModifierType.Final, stealth)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Stealth, new(Entities.Attributes.ModifierType.Final, stealth)) };
                 } else {
                     switch (type) {
                         default:
                             throw new NotImplementedException("Unknown weapon equipment type " + type);
-                        case Equipment.EquipmentType.Sword:
-                            return new() { new MidBoss.Items.Equipment.EquipmentMasteryBonus(typeof(Entities.Masteries.SwordMastery)) };
-                        case Equipment.EquipmentType.Axe:
-                            return new() { new MidBoss.Items.Equipment.EquipmentMasteryBonus(typeof(Entities.Masteries.AxeMastery)) };
-                        case Equipment.EquipmentType.TwoHandedSword:
-                            return new() { new MidBoss.Items.Equipment.EquipmentMasteryBonus(typeof(Entities.Masteries.TwoHandedSwordMastery)) };
-                        case Equipment.EquipmentType.TwoHandedAxe:
-                            return new() { new MidBoss.Items.Equipment.EquipmentMasteryBonus(typeof(Entities.Masteries.TwoHandedAxeMastery)) };
-                        case Equipment.EquipmentType.Dagger:
-                            return new() { new MidBoss.Items.Equipment.EquipmentMasteryBonus(typeof(Entities.Masteries.DaggerMastery)) };
-                        case Equipment.EquipmentType.Shield:
-                            return new() { new MidBoss.Items.Equipment.EquipmentMasteryBonus(typeof(Entities.Masteries.ShieldMastery)) };
-                        case Equipment.EquipmentType.Staff:
-                            return new() { new MidBoss.Items.Equipment.EquipmentMasteryBonus(typeof(Entities.Masteries.StaffMastery)) };
-                        case Equipment.EquipmentType.Wand:
-                            return new() { new MidBoss.Items.Equipment.EquipmentMasteryBonus(typeof(Entities.Masteries.WandMastery)) };
+                        case EquipmentType.Sword:
+                            return new() { new EquipmentMasteryBonus(typeof(Entities.Masteries.SwordMastery)) };
+                        case EquipmentType.Axe:
+                            return new() { new EquipmentMasteryBonus(typeof(Entities.Masteries.AxeMastery)) };
+                        case EquipmentType.TwoHandedSword:
+                            return new() { new EquipmentMasteryBonus(typeof(Entities.Masteries.TwoHandedSwordMastery)) };
+                        case EquipmentType.TwoHandedAxe:
+                            return new() { new EquipmentMasteryBonus(typeof(Entities.Masteries.TwoHandedAxeMastery)) };
+                        case EquipmentType.Dagger:
+                            return new() { new EquipmentMasteryBonus(typeof(Entities.Masteries.DaggerMastery)) };
+                        case EquipmentType.Shield:
+                            return new() { new EquipmentMasteryBonus(typeof(Entities.Masteries.ShieldMastery)) };
+                        case EquipmentType.Staff:
+                            return new() { new EquipmentMasteryBonus(typeof(Entities.Masteries.StaffMastery)) };
+                        case EquipmentType.Wand:
+                            return new() { new EquipmentMasteryBonus(typeof(Entities.Masteries.WandMastery)) };
                     }
                 }
             case ItemRarity.Rare:
                 if (!hasProc && classRandom.NextDouble() < 1.0 / 7)
-                    return new() { MidBoss.Items.Equipment.EquipmentAttackProcBonus.RandomBonus(classRandom, MidBoss.Items.Equipment.EquipmentAttackProcBonus.ProcStrength.Lesser) };
+                    return new() { EquipmentAttackProcBonus.RandomBonus(classRandom, EquipmentAttackProcBonus.ProcStrength.Lesser) };
                 if (!magical) {
                     var which3 = random.Next(6);
                     if (which3 == 0) {
                         var accBoost = AccBoost(random, hazard);
                         if (twoHanded)
                             accBoost *= 2;
-                        return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Accuracy, new(Entities.Attributes.ModifierType.Base, accBoost)) };
+                        return new() { new EquipmentAttributeBonus(AttributeType.Accuracy, new(Entities.Attributes.ModifierType.Base, accBoost)) };
                     } else if (which3 == 1) {
                         var critBoost = CritBoost(random, hazard);
                         if (twoHanded)
                             critBoost *= 2;
-                        return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Critical, new(Entities.Attributes.ModifierType.Base, critBoost)) };
+                        return new() { new EquipmentAttributeBonus(AttributeType.Critical, new(Entities.Attributes.ModifierType.Base, critBoost)) };
                     } else if (which3 == 2) {
                         var min = DmgBoost(random, hazard);
                         var max = DmgBoost(random, hazard);
@@ -555,22 +555,22 @@ public static class ItemFactory {
                             min = min * 3 / 2;
                             max = max * 3 / 2;
                         }
-                        return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.MinMagicDamage, new(Entities.Attributes.ModifierType.Final, min)), new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.MaxMagicDamage, new(Entities.Attributes.ModifierType.Final, max)) };
+                        return new() { new EquipmentAttributeBonus(AttributeType.MinMagicDamage, new(Entities.Attributes.ModifierType.Final, min)), new EquipmentAttributeBonus(AttributeType.MaxMagicDamage, new(Entities.Attributes.ModifierType.Final, max)) };
                     } else if (which3 == 3) {
                         var boost = StatBoost(random, hazard);
                         if (twoHanded)
                             boost *= 2;
-                        return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Resistance, new(Entities.Attributes.ModifierType.Final, boost)) };
+                        return new() { new EquipmentAttributeBonus(AttributeType.Resistance, new(Entities.Attributes.ModifierType.Final, boost)) };
                     } else if (which3 == 4) {
                         var boost = StatBoost(random, hazard);
                         if (twoHanded)
                             boost *= 2;
-                        return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Constitution, new(Entities.Attributes.ModifierType.Final, boost)) };
+                        return new() { new EquipmentAttributeBonus(AttributeType.Constitution, new(Entities.Attributes.ModifierType.Final, boost)) };
                     } else {
                         var boost = StatBoost(random, hazard);
                         if (twoHanded)
                             boost *= 2;
-                        return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Spirit, new(Entities.Attributes.ModifierType.Final, boost)) };
+                        return new() { new EquipmentAttributeBonus(AttributeType.Spirit, new(Entities.Attributes.ModifierType.Final, boost)) };
                     }
                 } else {
                     var which3 = random.Next(6);
@@ -578,12 +578,12 @@ public static class ItemFactory {
                         var accBoost = AccBoost(random, hazard);
                         if (twoHanded)
                             accBoost *= 2;
-                        return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Accuracy, new(Entities.Attributes.ModifierType.Base, accBoost)) };
+                        return new() { new EquipmentAttributeBonus(AttributeType.Accuracy, new(Entities.Attributes.ModifierType.Base, accBoost)) };
                     } else if (which3 == 1) {
                         var critBoost = CritBoost(random, hazard);
                         if (twoHanded)
                             critBoost *= 2;
-                        return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Critical, new(Entities.Attributes.ModifierType.Base, critBoost)) };
+                        return new() { new EquipmentAttributeBonus(AttributeType.Critical, new(Entities.Attributes.ModifierType.Base, critBoost)) };
                     } else if (which3 == 2) {
                         var min = DmgBoost(random, hazard);
                         var max = DmgBoost(random, hazard);
@@ -591,22 +591,22 @@ public static class ItemFactory {
                             min = min * 3 / 2;
                             max = max * 3 / 2;
                         }
-                        return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.MinMeleeDamage, new(Entities.Attributes.ModifierType.Final, min)), new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.MaxMeleeDamage, new(Entities.Attributes.ModifierType.Final, max)) };
+                        return new() { new EquipmentAttributeBonus(AttributeType.MinMeleeDamage, new(Entities.Attributes.ModifierType.Final, min)), new EquipmentAttributeBonus(AttributeType.MaxMeleeDamage, new(Entities.Attributes.ModifierType.Final, max)) };
                     } else if (which3 == 3) {
                         var boost = StatBoost(random, hazard);
                         if (twoHanded)
                             boost *= 2;
-                        return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Toughness, new(Entities.Attributes.ModifierType.Final, boost)) };
+                        return new() { new EquipmentAttributeBonus(AttributeType.Toughness, new(Entities.Attributes.ModifierType.Final, boost)) };
                     } else if (which3 == 4) {
                         var boost = StatBoost(random, hazard);
                         if (twoHanded)
                             boost *= 2;
-                        return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Constitution, new(Entities.Attributes.ModifierType.Final, boost)) };
+                        return new() { new EquipmentAttributeBonus(AttributeType.Constitution, new(Entities.Attributes.ModifierType.Final, boost)) };
                     } else {
                         var boost = StatBoost(random, hazard);
                         if (twoHanded)
                             boost *= 2;
-                        return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Endurance, new(Entities.Attributes.ModifierType.Final, boost)) };
+                        return new() { new EquipmentAttributeBonus(AttributeType.Endurance, new(Entities.Attributes.ModifierType.Final, boost)) };
                     }
                 }
             default:
@@ -619,37 +619,37 @@ public static class ItemFactory {
                             min = min * 3 / 2;
                             max = max * 3 / 2;
                         }
-                        return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.MinMeleeDamage, new(Entities.Attributes.ModifierType.Final, min)), new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.MaxMeleeDamage, new(Entities.Attributes.ModifierType.Final, max)) };
+                        return new() { new EquipmentAttributeBonus(AttributeType.MinMeleeDamage, new(Entities.Attributes.ModifierType.Final, min)), new EquipmentAttributeBonus(AttributeType.MaxMeleeDamage, new(Entities.Attributes.ModifierType.Final, max)) };
                     } else if (which4 == 1) {
                         var boost = StatBoost(random, hazard);
                         if (twoHanded)
                             boost *= 2;
-                        return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Power, new(Entities.Attributes.ModifierType.Final, boost)) };
+                        return new() { new EquipmentAttributeBonus(AttributeType.Power, new(Entities.Attributes.ModifierType.Final, boost)) };
                     } else if (which4 == 2) {
                         var boost = StatBoost(random, hazard);
                         if (twoHanded)
                             boost *= 2;
-                        return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Force, new(Entities.Attributes.ModifierType.Final, boost)) };
+                        return new() { new EquipmentAttributeBonus(AttributeType.Force, new(Entities.Attributes.ModifierType.Final, boost)) };
                     } else if (which4 == 3) {
                         var boost = StatBoost(random, hazard);
                         if (twoHanded)
                             boost *= 2;
-                        return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Toughness, new(Entities.Attributes.ModifierType.Final, boost)) };
+                        return new() { new EquipmentAttributeBonus(AttributeType.Toughness, new(Entities.Attributes.ModifierType.Final, boost)) };
                     } else if (which4 == 4) {
                         var boost = StatBoost(random, hazard);
                         if (twoHanded)
                             boost *= 2;
-                        return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Endurance, new(Entities.Attributes.ModifierType.Final, boost)) };
+                        return new() { new EquipmentAttributeBonus(AttributeType.Endurance, new(Entities.Attributes.ModifierType.Final, boost)) };
                     } else if (which4 >= 5 && which4 <= 6) {
                         var boost = StatBoost(random, hazard);
                         if (twoHanded)
                             boost *= 2;
-                        return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Strength, new(Entities.Attributes.ModifierType.Final, boost)) };
+                        return new() { new EquipmentAttributeBonus(AttributeType.Strength, new(Entities.Attributes.ModifierType.Final, boost)) };
                     } else {
                         var boost = StatBoost(random, hazard);
                         if (twoHanded)
                             boost *= 2;
-                        return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Focus, new(Entities.Attributes.ModifierType.Final, boost)) };
+                        return new() { new EquipmentAttributeBonus(AttributeType.Focus, new(Entities.Attributes.ModifierType.Final, boost)) };
                     }
                 } else {
                     var which4 = random.Next(9);
@@ -660,37 +660,37 @@ public static class ItemFactory {
                             min = min * 3 / 2;
                             max = max * 3 / 2;
                         }
-                        return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.MinMagicDamage, new(Entities.Attributes.ModifierType.Final, min)), new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.MaxMagicDamage, new(Entities.Attributes.ModifierType.Final, max)) };
+                        return new() { new EquipmentAttributeBonus(AttributeType.MinMagicDamage, new(Entities.Attributes.ModifierType.Final, min)), new EquipmentAttributeBonus(AttributeType.MaxMagicDamage, new(Entities.Attributes.ModifierType.Final, max)) };
                     } else if (which4 == 1) {
                         var boost = StatBoost(random, hazard);
                         if (twoHanded)
                             boost *= 2;
-                        return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Strength, new(Entities.Attributes.ModifierType.Final, boost)) };
+                        return new() { new EquipmentAttributeBonus(AttributeType.Strength, new(Entities.Attributes.ModifierType.Final, boost)) };
                     } else if (which4 == 2) {
                         var boost = StatBoost(random, hazard);
                         if (twoHanded)
                             boost *= 2;
-                        return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Focus, new(Entities.Attributes.ModifierType.Final, boost)) };
+                        return new() { new EquipmentAttributeBonus(AttributeType.Focus, new(Entities.Attributes.ModifierType.Final, boost)) };
                     } else if (which4 == 3) {
                         var boost = StatBoost(random, hazard);
                         if (twoHanded)
                             boost *= 2;
-                        return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Resistance, new(Entities.Attributes.ModifierType.Final, boost)) };
+                        return new() { new EquipmentAttributeBonus(AttributeType.Resistance, new(Entities.Attributes.ModifierType.Final, boost)) };
                     } else if (which4 == 4) {
                         var boost = StatBoost(random, hazard);
                         if (twoHanded)
                             boost *= 2;
-                        return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Spirit, new(Entities.Attributes.ModifierType.Final, boost)) };
+                        return new() { new EquipmentAttributeBonus(AttributeType.Spirit, new(Entities.Attributes.ModifierType.Final, boost)) };
                     } else if (which4 >= 5 && which4 <= 6) {
                         var boost = StatBoost(random, hazard);
                         if (twoHanded)
                             boost *= 2;
-                        return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Power, new(Entities.Attributes.ModifierType.Final, boost)) };
+                        return new() { new EquipmentAttributeBonus(AttributeType.Power, new(Entities.Attributes.ModifierType.Final, boost)) };
                     } else {
                         var boost = StatBoost(random, hazard);
                         if (twoHanded)
                             boost *= 2;
-                        return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Force, new(Entities.Attributes.ModifierType.Final, boost)) };
+                        return new() { new EquipmentAttributeBonus(AttributeType.Force, new(Entities.Attributes.ModifierType.Final, boost)) };
                     }
                 }
         }
@@ -745,69 +745,69 @@ public static class ItemFactory {
         return bonuses;
     }
 
-    public static List<MidBoss.Items.Equipment.IEquipmentBonus> CreateShieldBonus (Random random, ItemRarity rarity, int hazard) {
+    public static List<IEquipmentBonus> CreateShieldBonus (Random random, ItemRarity rarity, int hazard) {
         switch (rarity) {
             case ItemRarity.Legendary:
                 var which = random.Next(2);
                 if (which == 0) {
                     var metaBoost = MetaBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(RandomMeta(random), new(Entities.Attributes.ModifierType.Final, metaBoost)) };
+                    return new() { new EquipmentAttributeBonus(RandomMeta(random), new(Entities.Attributes.ModifierType.Final, metaBoost)) };
                 } else {
                     var ability = random.Next(shieldAbilities.Count);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAbilityBonus(shieldAbilities[ability]) };
+                    return new() { new EquipmentAbilityBonus(shieldAbilities[ability]) };
                 }
             case ItemRarity.Epic:
                 which = random.Next(4);
                 if (which == 0) {
                     var stealth = StealthBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Stealth, new(Entities.Attributes.ModifierType.Final, stealth)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Stealth, new(Entities.Attributes.ModifierType.Final, stealth)) };
                 } else if (which == 1) {
                     var crit = CritBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Critical, new(Entities.Attributes.ModifierType.Base, crit)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Critical, new(Entities.Attributes.ModifierType.Base, crit)) };
                 } else if (which == 2) {
-                    return new() { new MidBoss.Items.Equipment.EquipmentMasteryBonus(typeof(Entities.Masteries.ShieldMastery)) };
+                    return new() { new EquipmentMasteryBonus(typeof(Entities.Masteries.ShieldMastery)) };
                 } else {
                     var acc = AccBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Accuracy, new(Entities.Attributes.ModifierType.Base, acc)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Accuracy, new(Entities.Attributes.ModifierType.Base, acc)) };
                 }
             case ItemRarity.Rare:
                 which = random.Next(4);
                 if (which == 0) {
                     var boost = StatBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Power, new(Entities.Attributes.ModifierType.Final, boost)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Power, new(Entities.Attributes.ModifierType.Final, boost)) };
                 } else if (which == 1) {
                     var boost = StatBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Force, new(Entities.Attributes.ModifierType.Final, boost)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Force, new(Entities.Attributes.ModifierType.Final, boost)) };
                 } else if (which == 2) {
                     var boost = StatBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Endurance, new(Entities.Attributes.ModifierType.Final, boost)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Endurance, new(Entities.Attributes.ModifierType.Final, boost)) };
                 } else {
                     var boost = StatBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Spirit, new(Entities.Attributes.ModifierType.Final, boost)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Spirit, new(Entities.Attributes.ModifierType.Final, boost)) };
                 }
             case ItemRarity.Uncommon:
                 which = random.Next(3);
                 if (which == 0) {
                     var boost = StatBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Strength, new(Entities.Attributes.ModifierType.Final, boost)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Strength, new(Entities.Attributes.ModifierType.Final, boost)) };
                 } else if (which == 1) {
                     var boost = StatBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Focus, new(Entities.Attributes.ModifierType.Final, boost)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Focus, new(Entities.Attributes.ModifierType.Final, boost)) };
                 } else {
                     var boost = StatBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Constitution, new(Entities.Attributes.ModifierType.Final, boost)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Constitution, new(Entities.Attributes.ModifierType.Final, boost)) };
                 }
             default:
                 which = random.Next(3);
                 if (which == 0) {
                     var boost = StatBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Toughness, new(Entities.Attributes.ModifierType.Final, boost)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Toughness, new(Entities.Attributes.ModifierType.Final, boost)) };
                 } else if (which == 1) {
                     var boost = StatBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Resistance, new(Entities.Attributes.ModifierType.Final, boost)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Resistance, new(Entities.Attributes.ModifierType.Final, boost)) };
                 } else {
                     var boost = EvasionBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Evasion, new(Entities.Attributes.ModifierType.Base, boost)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Evasion, new(Entities.Attributes.ModifierType.Base, boost)) };
                 }
         }
     }
@@ -858,7 +858,7 @@ public static class ItemFactory {
         return bonuses;
     }
 
-    public static List<MidBoss.Items.Equipment.IEquipmentBonus> CreateBootsBonus (Random random, ItemRarity rarity, int hazard, Equipment.BootsType type) {
+    public static List<IEquipmentBonus> CreateBootsBonus (Random random, ItemRarity rarity, int hazard, Equipment.BootsType type) {
         Dictionary<ItemRarity, List<AttributeType>> classBonuses;
         switch (type) {
             default:
@@ -874,10 +874,10 @@ public static class ItemFactory {
                 var which = random.Next(2);
                 if (which == 0) {
                     var metaBoost = MetaBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(RandomMeta(random), new(Entities.Attributes.ModifierType.Final, metaBoost)) };
+                    return new() { new EquipmentAttributeBonus(RandomMeta(random), new(Entities.Attributes.ModifierType.Final, metaBoost)) };
                 } else {
                     var ability = random.Next(bootsAbilities.Count);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAbilityBonus(bootsAbilities[ability]) };
+                    return new() { new EquipmentAbilityBonus(bootsAbilities[ability]) };
                 }
             case ItemRarity.Epic:
                 which = random.Next(3);
@@ -885,44 +885,44 @@ public static class ItemFactory {
                     switch (type) {
                         default:
                         case Equipment.BootsType.Heavy:
-                            return new() { new MidBoss.Items.Equipment.EquipmentMasteryBonus(typeof(Entities.Masteries.HeavyBootsMastery)) };
+                            return new() { new EquipmentMasteryBonus(typeof(Entities.Masteries.HeavyBootsMastery)) };
                         case Equipment.BootsType.Light:
-                            return new() { new MidBoss.Items.Equipment.EquipmentMasteryBonus(typeof(Entities.Masteries.LightBootsMastery)) };
+                            return new() { new EquipmentMasteryBonus(typeof(Entities.Masteries.LightBootsMastery)) };
                     }
                 } else {
                     var speed = SpeedBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Speed, new(Entities.Attributes.ModifierType.Final, speed)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Speed, new(Entities.Attributes.ModifierType.Final, speed)) };
                 }
             case ItemRarity.Rare:
                 var choice = random.Next(2 + classBonuses[rarity].Count);
                 if (choice == 0) {
                     var crit = CritBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Critical, new(Entities.Attributes.ModifierType.Base, crit)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Critical, new(Entities.Attributes.ModifierType.Base, crit)) };
                 } else if (choice == 1) {
                     var acc = AccBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Accuracy, new(Entities.Attributes.ModifierType.Base, acc)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Accuracy, new(Entities.Attributes.ModifierType.Base, acc)) };
                 } else {
                     var boost = StatBoost(random, hazard);
                     choice -= 2;
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(classBonuses[rarity][choice], new(Entities.Attributes.ModifierType.Final, boost)) };
+                    return new() { new EquipmentAttributeBonus(classBonuses[rarity][choice], new(Entities.Attributes.ModifierType.Final, boost)) };
                 }
             case ItemRarity.Uncommon:
                 choice = random.Next(2 + classBonuses[rarity].Count);
                 if (choice == 0) {
                     var evasion = EvasionBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Evasion, new(Entities.Attributes.ModifierType.Base, evasion)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Evasion, new(Entities.Attributes.ModifierType.Base, evasion)) };
                 } else if (choice == 1) {
                     var stealth = StealthBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Stealth, new(Entities.Attributes.ModifierType.Final, stealth)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Stealth, new(Entities.Attributes.ModifierType.Final, stealth)) };
                 } else {
                     choice -= 2;
                     var boost = StatBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(classBonuses[rarity][choice], new(Entities.Attributes.ModifierType.Final, boost)) };
+                    return new() { new EquipmentAttributeBonus(classBonuses[rarity][choice], new(Entities.Attributes.ModifierType.Final, boost)) };
                 }
             default:
                 choice = random.Next(classBonuses[rarity].Count);
                 var boost2 = StatBoost(random, hazard);
-                return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(classBonuses[rarity][choice], new(Entities.Attributes.ModifierType.Final, boost2)) };
+                return new() { new EquipmentAttributeBonus(classBonuses[rarity][choice], new(Entities.Attributes.ModifierType.Final, boost2)) };
         }
     }
 
@@ -976,7 +976,7 @@ public static class ItemFactory {
         var armorRandom = new Galsavel.Framework.Random.MersenneTwister(rSeed);
         var otherBonus = Galsavel.Framework.Calc.Clamp((int)rarity - 1, 0, 3);
         var overallBonus = Math.Abs(Galsavel.Framework.Calc.Clamp((int)rarity - 2, -2, 0));
-        MidBoss.Items.Equipment.EquipmentDRBonus drBonus;
+        EquipmentDRBonus drBonus;
         switch (armorType) {
             default:
                 otherBonus = Math.Max(otherBonus - 1, 0);
@@ -994,7 +994,7 @@ public static class ItemFactory {
         return bonuses;
     }
 
-    public static List<MidBoss.Items.Equipment.IEquipmentBonus> CreateArmorBonus (Random random, ItemRarity rarity, int hazard, Equipment.ArmorType type) {
+    public static List<IEquipmentBonus> CreateArmorBonus (Random random, ItemRarity rarity, int hazard, Equipment.ArmorType type) {
         Dictionary<ItemRarity, List<AttributeType>> classBonuses;
         switch (type) {
             default:
@@ -1013,55 +1013,55 @@ public static class ItemFactory {
                 var which = random.Next(2);
                 if (which == 0) {
                     var metaBoost = MetaBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(RandomMeta(random), new(Entities.Attributes.ModifierType.Final, metaBoost)) };
+                    return new() { new EquipmentAttributeBonus(RandomMeta(random), new(Entities.Attributes.ModifierType.Final, metaBoost)) };
                 } else {
                     var ability = random.Next(armorAbilities.Count);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAbilityBonus(armorAbilities[ability]) };
+                    return new() { new EquipmentAbilityBonus(armorAbilities[ability]) };
                 }
             case ItemRarity.Epic:
                 var choice = random.Next(3 + classBonuses[rarity].Count);
                 if (choice == 0) {
                     var crit = CritBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Critical, new(Entities.Attributes.ModifierType.Base, crit)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Critical, new(Entities.Attributes.ModifierType.Base, crit)) };
                 } else if (choice == 1) {
                     var acc = AccBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Accuracy, new(Entities.Attributes.ModifierType.Base, acc)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Accuracy, new(Entities.Attributes.ModifierType.Base, acc)) };
                 } else if (choice == 2 && type != Equipment.ArmorType.Other) {
                     switch (type) {
                         default:
                         case Equipment.ArmorType.Plate:
-                            return new() { new MidBoss.Items.Equipment.EquipmentMasteryBonus(typeof(Entities.Masteries.PlateArmorMastery)) };
+                            return new() { new EquipmentMasteryBonus(typeof(Entities.Masteries.PlateArmorMastery)) };
                         case Equipment.ArmorType.Leather:
-                            return new() { new MidBoss.Items.Equipment.EquipmentMasteryBonus(typeof(Entities.Masteries.LeatherArmorMastery)) };
+                            return new() { new EquipmentMasteryBonus(typeof(Entities.Masteries.LeatherArmorMastery)) };
                         case Equipment.ArmorType.Cloth:
-                            return new() { new MidBoss.Items.Equipment.EquipmentMasteryBonus(typeof(Entities.Masteries.ClothArmorMastery)) };
+                            return new() { new EquipmentMasteryBonus(typeof(Entities.Masteries.ClothArmorMastery)) };
                     }
                 } else {
                     choice -= 3;
                     var boost = StatBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(classBonuses[rarity][choice], new(Entities.Attributes.ModifierType.Final, boost)) };
+                    return new() { new EquipmentAttributeBonus(classBonuses[rarity][choice], new(Entities.Attributes.ModifierType.Final, boost)) };
                 }
             case ItemRarity.Rare:
                 choice = random.Next(2 + classBonuses[rarity].Count);
                 if (choice == 0) {
                     var evasion = EvasionBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Evasion, new(Entities.Attributes.ModifierType.Base, evasion)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Evasion, new(Entities.Attributes.ModifierType.Base, evasion)) };
                 } else if (choice == 1) {
                     var stealth = StealthBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Stealth, new(Entities.Attributes.ModifierType.Final, stealth)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Stealth, new(Entities.Attributes.ModifierType.Final, stealth)) };
                 } else {
                     choice -= 2;
                     var boost = StatBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(classBonuses[rarity][choice], new(Entities.Attributes.ModifierType.Final, boost)) };
+                    return new() { new EquipmentAttributeBonus(classBonuses[rarity][choice], new(Entities.Attributes.ModifierType.Final, boost)) };
                 }
             case ItemRarity.Uncommon:
                 choice = random.Next(classBonuses[rarity].Count);
                 var boost1 = StatBoost(random, hazard);
-                return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(classBonuses[rarity][choice], new(Entities.Attributes.ModifierType.Final, boost1)) };
+                return new() { new EquipmentAttributeBonus(classBonuses[rarity][choice], new(Entities.Attributes.ModifierType.Final, boost1)) };
             default:
                 choice = random.Next(classBonuses[rarity].Count);
                 var boost2 = StatBoost(random, hazard);
-                return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(classBonuses[rarity][choice], new(Entities.Attributes.ModifierType.Final, boost2)) };
+                return new() { new EquipmentAttributeBonus(classBonuses[rarity][choice], new(Entities.Attributes.ModifierType.Final, boost2)) };
         }
     }
 
@@ -1102,85 +1102,85 @@ public static class ItemFactory {
         return bonuses;
     }
 
-    public static List<MidBoss.Items.Equipment.IEquipmentBonus> CreateAccessoryBonus (Random random, Equipment.AccessoryType type, ItemRarity rarity, int hazard) {
+    public static List<IEquipmentBonus> CreateAccessoryBonus (Random random, Equipment.AccessoryType type, ItemRarity rarity, int hazard) {
         switch (rarity) {
             case ItemRarity.Legendary:
                 var which = random.Next(2);
                 if (which == 0) {
                     var metaBoost = MetaBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(RandomMeta(random), new(Entities.Attributes.ModifierType.Final, metaBoost)) };
+                    return new() { new EquipmentAttributeBonus(RandomMeta(random), new(Entities.Attributes.ModifierType.Final, metaBoost)) };
                 } else {
                     var speed = SpeedBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Speed, new(Entities.Attributes.ModifierType.Final, speed)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Speed, new(Entities.Attributes.ModifierType.Final, speed)) };
                 }
             case ItemRarity.Epic:
                 var which2 = random.Next(2 + (type == Equipment.AccessoryType.Other ? 0 : 1));
                 if (which2 == 0) {
                     var acc = AccBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Accuracy, new(Entities.Attributes.ModifierType.Base, acc)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Accuracy, new(Entities.Attributes.ModifierType.Base, acc)) };
                 } else if (which2 == 1 || type == Equipment.AccessoryType.Other) {
                     var evasion = EvasionBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Evasion, new(Entities.Attributes.ModifierType.Base, evasion)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Evasion, new(Entities.Attributes.ModifierType.Base, evasion)) };
                 } else {
                     switch (type) {
                         default:
                         case Equipment.AccessoryType.Ring:
-                            return new() { new MidBoss.Items.Equipment.EquipmentMasteryBonus(typeof(Entities.Masteries.RingMastery)) };
+                            return new() { new EquipmentMasteryBonus(typeof(Entities.Masteries.RingMastery)) };
                         case Equipment.AccessoryType.Earring:
-                            return new() { new MidBoss.Items.Equipment.EquipmentMasteryBonus(typeof(Entities.Masteries.EarringMastery)) };
+                            return new() { new EquipmentMasteryBonus(typeof(Entities.Masteries.EarringMastery)) };
                         case Equipment.AccessoryType.Amulet:
-                            return new() { new MidBoss.Items.Equipment.EquipmentMasteryBonus(typeof(Entities.Masteries.AmuletMastery)) };
+                            return new() { new EquipmentMasteryBonus(typeof(Entities.Masteries.AmuletMastery)) };
                     }
                 }
             case ItemRarity.Rare:
                 var which3 = random.Next(2);
                 if (which3 == 0) {
                     var crit = CritBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Critical, new(Entities.Attributes.ModifierType.Base, crit)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Critical, new(Entities.Attributes.ModifierType.Base, crit)) };
                 } else {
                     var stealth = StealthBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Stealth, new(Entities.Attributes.ModifierType.Final, stealth)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Stealth, new(Entities.Attributes.ModifierType.Final, stealth)) };
                 }
             default:
                 which3 = random.Next(9);
                 if (which3 == 0) {
                     var s = StatBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Strength, new(Entities.Attributes.ModifierType.Final, s)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Strength, new(Entities.Attributes.ModifierType.Final, s)) };
                 } else if (which3 == 1) {
                     var s = StatBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Power, new(Entities.Attributes.ModifierType.Final, s)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Power, new(Entities.Attributes.ModifierType.Final, s)) };
                 } else if (which3 == 2) {
                     var s = StatBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Focus, new(Entities.Attributes.ModifierType.Final, s)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Focus, new(Entities.Attributes.ModifierType.Final, s)) };
                 } else if (which3 == 3) {
                     var s = StatBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Force, new(Entities.Attributes.ModifierType.Final, s)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Force, new(Entities.Attributes.ModifierType.Final, s)) };
                 } else if (which3 == 4) {
                     var s = StatBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Toughness, new(Entities.Attributes.ModifierType.Final, s)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Toughness, new(Entities.Attributes.ModifierType.Final, s)) };
                 } else if (which3 == 5) {
                     var s = StatBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Resistance, new(Entities.Attributes.ModifierType.Final, s)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Resistance, new(Entities.Attributes.ModifierType.Final, s)) };
                 } else if (which3 == 6) {
                     var s = StatBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Constitution, new(Entities.Attributes.ModifierType.Final, s)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Constitution, new(Entities.Attributes.ModifierType.Final, s)) };
                 } else if (which3 == 7) {
                     var s = StatBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Endurance, new(Entities.Attributes.ModifierType.Final, s)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Endurance, new(Entities.Attributes.ModifierType.Final, s)) };
                 } else {
                     var s = StatBoost(random, hazard);
-                    return new() { new MidBoss.Items.Equipment.EquipmentAttributeBonus(AttributeType.Spirit, new(Entities.Attributes.ModifierType.Final, s)) };
+                    return new() { new EquipmentAttributeBonus(AttributeType.Spirit, new(Entities.Attributes.ModifierType.Final, s)) };
                 }
         }
     }
 
-    public static List<MidBoss.Items.Equipment.IEquipmentBonus> RollUnidentCursed (Random random, List<MidBoss.Items.Equipment.IEquipmentBonus> bonuses, double? uChance = null, double? cChance = null) {
+    public static List<IEquipmentBonus> RollUnidentCursed (Random random, List<IEquipmentBonus> bonuses, double? uChance = null, double? cChance = null) {
         foreach (var bonus in bonuses)
             RollUnidentCursed(random, bonus, uChance, cChance);
         return bonuses;
     }
 
-    public static MidBoss.Items.Equipment.IEquipmentBonus RollUnidentCursed (Random random, MidBoss.Items.Equipment.IEquipmentBonus bonus, double? uChance = null, double? cChance = null) {
+    public static IEquipmentBonus RollUnidentCursed (Random random, IEquipmentBonus bonus, double? uChance = null, double? cChance = null) {
         RollCursed(random, bonus, cChance);
         if (bonus.Curse.IsCursed() && uChance == null)
             uChance = cursedUnidentifiedChance;
@@ -1188,25 +1188,25 @@ public static class ItemFactory {
         return bonus;
     }
 
-    public static List<MidBoss.Items.Equipment.IEquipmentBonus> RollUnidentified (Random random, List<MidBoss.Items.Equipment.IEquipmentBonus> bonuses, double? chance = null) {
+    public static List<IEquipmentBonus> RollUnidentified (Random random, List<IEquipmentBonus> bonuses, double? chance = null) {
         foreach (var bonus in bonuses)
             RollUnidentified(random, bonus, chance);
         return bonuses;
     }
 
-    public static MidBoss.Items.Equipment.IEquipmentBonus RollUnidentified (Random random, MidBoss.Items.Equipment.IEquipmentBonus bonus, double? chance = null) {
+    public static IEquipmentBonus RollUnidentified (Random random, IEquipmentBonus bonus, double? chance = null) {
         if (random.NextDouble() < (chance ?? unidentifiedChance))
             bonus.Unidentified = true;
         return bonus;
     }
 
-    public static List<MidBoss.Items.Equipment.IEquipmentBonus> RollCursed (Random random, List<MidBoss.Items.Equipment.IEquipmentBonus> bonuses, double? chance = null) {
+    public static List<IEquipmentBonus> RollCursed (Random random, List<IEquipmentBonus> bonuses, double? chance = null) {
         foreach (var bonus in bonuses)
             RollCursed(random, bonus, chance);
         return bonuses;
     }
 
-    public static MidBoss.Items.Equipment.IEquipmentBonus RollCursed (Random random, MidBoss.Items.Equipment.IEquipmentBonus bonus, double? chance = null) {
+    public static IEquipmentBonus RollCursed (Random random, IEquipmentBonus bonus, double? chance = null) {
         if (random.NextDouble() < (chance ?? cursedChance))
             bonus.SetCurse(bonus.Curse.Random(random));
         return bonus;
@@ -1289,7 +1289,7 @@ public static class ItemFactory {
             return boost;
     }
 
-    public static MidBoss.Entities.Attributes.AttributeType RandomMeta (Random random) {
+    public static AttributeType RandomMeta (Random random) {
         var roll = random.Next(4);
         switch (roll) {
             default:

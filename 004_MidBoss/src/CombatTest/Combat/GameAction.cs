@@ -1,6 +1,5 @@
 using System;
 using MidBoss.Entities;
-using SharpBoss;
 
 namespace MidBoss.Combat
 {

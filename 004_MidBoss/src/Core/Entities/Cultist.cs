@@ -6,7 +6,7 @@ using MidBoss.Graphics;
 
 namespace MidBoss.Entities
 {
-    [Hazard(Hazard.LOW, Special = true, Variety = true)]
+    [Hazard(Combat.HazardLevel.Low, Special = true, Variety = true)]
     [FormColor(98, 96, 110, 255, true)]
     [DeathSource(Verb = "sacrificed", Adjective = "brainwashed")]
     [Spawnable("Cultist")]

@@ -7,7 +7,7 @@ namespace MidBoss.Entities
 {
     [Spawnable("Lightning bat")]
     [FormColor(35, 95, 123, 255, true)]
-    [Hazard(Hazard.LOW, Special = true, Variety = true)]
+    [Hazard(Combat.HazardLevel.Low, Special = true, Variety = true)]
     [DeathSource(Verb = "singed", Adjective = "tiny")]
     public class LightningBat : Mobile
     {

@@ -7,7 +7,7 @@ namespace MidBoss.Entities
 {	
 	[FormColor(0, 112, 132)]
 	[DeathSource(Verb = "stabbed through the heart", Adjective = "hungry")]
-	[Hazard(RoomSafety.Krink)]
+	[Hazard(Combat.HazardLevel.Ghost)]
 	[Spawnable("Ghost")]
 	public class Ghost : Mobile
 	{

@@ -7,7 +7,7 @@ namespace MidBoss.Entities
 {
 	[Spawnable("Minitaur")]
 	[FormColor(104, 84, 24)]
-	[Hazard(RoomSafety.Next)]
+	[Hazard(Combat.HazardLevel.Minitaur)]
 	[DeathSource(Verb = "beaten to a pulp", Adjective = "angry")]
 	public class Minitaur : Mobile
 	{

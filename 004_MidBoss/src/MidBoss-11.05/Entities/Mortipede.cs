@@ -6,7 +6,7 @@ using MidBoss.Entities.Abilities;
 namespace MidBoss.Entities
 {
 	[Spawnable("Mortipede")]
-	[Hazard(RoomSafety.Morb)]
+	[Hazard(Combat.HazardLevel.Mortipede)]
 	[DeathSource(Verb = "scared to death", Adjective = "creepy crawly")]
 	[FormColor(107, 111, 72)]
 	public class Mortipede : Mobile

@@ -7,7 +7,7 @@ using MidBoss.Entities.Masteries;
 namespace MidBoss.Entities
 {
 	[FormColor(127, 30, 30)]
-	[Hazard(RoomSafety.Noguchi)]
+	[Hazard(Combat.HazardLevel.Warlock)]
 	[DeathSource(Verb = "obliterated", Adjective = "evil")]
 	[Spawnable("Warlock")]
 	public class Warlock : Mobile

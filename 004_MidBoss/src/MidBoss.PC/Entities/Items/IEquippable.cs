@@ -34,7 +34,7 @@ namespace MidBoss.Items
 		/// Returns if the item has the cursed property
 		/// </summary>
 		/// <param name="obfuscated">Returns true if the masteries chekced are obfuscated</param>
-		bool IsCursed(bool obfuscated);
+		bool IsCursed(bool obfuscated = false);
 
 		/// <summary>
 		/// Returns if the item is unidentified or not

@@ -127,6 +127,18 @@ namespace MidBoss.Items
 
 		ItemWeight Weight { get; }
 
+		ItemType ItemType { get; }
+
+		/// <summary>
+		/// The slot the item is worn in
+		/// </summary>
+		EquipmentSlot EquipmentSlot { get; }
+
+		/// <summary>
+		/// The item's category in the statistics
+		/// </summary>
+		string StatsCategory { get; }
+
 		/// <summary>
 		/// Determines if the item has a unique throw effect
 		/// </summary>

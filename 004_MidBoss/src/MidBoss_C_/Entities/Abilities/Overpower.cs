@@ -1,6 +1,6 @@
 namespace MidBoss.Entities.Abilities
 {
-    [Attributes.Ability(ItemPrefix = "Overpowering")]
+    [MidBoss.Attributes.Ability(ItemPrefix = "Overpowering")]
     public class Overpower : Ability
     {
         public Overpower(IMobile owner)
