@@ -388,6 +388,14 @@ namespace MidBoss.Environments
                 UnloadEntity(ent, true);
         }
 
+        /// <summary>
+        /// Whether a creature or object here is still playing its death (turns wait for it).
+        /// </summary>
+        public bool HasDyingEntities()
+        {
+            return entities.Values.OfType<IAttackable>().Any(a => a.IsDying);
+        }
+
         public IEntity FindEntity(Type type)
         {
             return entities.Values.FirstOrDefault(e => type.IsInstanceOfType(e));
