@@ -89,7 +89,7 @@ namespace MidBoss.Environments
 				try
 				{
 					Entities.IMobile mobile = Activator.CreateInstance(spawnableEntity.Type) as Entities.IMobile;
-					if (mobile != null && mobile.BaseAggression != Entities.Aggression.None)
+					if (mobile != null && mobile.BaseAggression != Entities.AggressionType.Neutral)
 					{
 						list.Add(spawnableEntity);
 					}

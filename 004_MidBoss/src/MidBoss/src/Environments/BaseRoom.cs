@@ -821,7 +821,7 @@ namespace MidBoss.Environments
 
 					var spawn = spawns[sindex];
 
-					if (((IMobile) spawn.Spawn()).AggroType == AggroType.Docility)
+					if (((IMobile) spawn.Spawn()).AggroType == AggressionType.Neutral)
 					{
 						SpawnEntity(spawn, area);
 
@@ -856,7 +856,7 @@ namespace MidBoss.Environments
 						{
 							for (int i = varieties.Count - 1; i >= 0; i--)
 							{
-								if ((int) ((IMobile) varieties[i].Spawn()).AggroType == (int) AggroType.Docility)
+								if (((IMobile) varieties[i].Spawn()).AggroType == AggressionType.Neutral)
 								{
 									varieties.RemoveAt(i);
 								}
