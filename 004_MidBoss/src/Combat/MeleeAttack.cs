@@ -172,7 +172,7 @@ namespace MidBoss.Combat
                 GetGearDamageReduction(Target, Combat.DamageType.Physical), baseDefense);
         }
 
-        public static int GetMinDamage(IMobile mobile, bool obfuscated, bool crit)
+        public static int GetMinDamage(IMobile mobile, bool obfuscated, bool crit = false)
         {
             return GetMinDamage(mobile, obfuscated, GetMaxDamage(mobile, obfuscated, crit), crit);
         }
@@ -256,7 +256,7 @@ namespace MidBoss.Combat
             return Math.Min(minMeleeDamage + Math.Max(0, maxDmg - minMeleeDamage)/2, maxDmg);
         }
 
-        public static int GetMaxDamage(IMobile mobile, bool obfuscated, bool crit)
+        public static int GetMaxDamage(IMobile mobile, bool obfuscated, bool crit = false)
         {
             int adjMaxDmg = mobile.MaxMeleeDamage.CalculateValue(obfuscated) + GetStaffBonusDamage(mobile, obfuscated, false);
 

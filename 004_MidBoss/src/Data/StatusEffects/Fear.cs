@@ -140,10 +140,10 @@ namespace MidBoss.Entities.StatusEffects {
     }
 
     public class FearMod : AttributeMod {
-        public FearMod() : base(ModifierType.Final, Fear.EffectName, -1, false, EffectCategory.Buff) {
+        public FearMod() : base(ModifierType.Final, Fear.EffectName, -1, false) {
         }
 
-        public FearMod(int strength) : base(ModifierType.Final, Fear.EffectName, -strength, false, EffectCategory.Buff) {
+        public FearMod(int strength) : base(ModifierType.Final, Fear.EffectName, -strength, false) {
         }
     }
 }

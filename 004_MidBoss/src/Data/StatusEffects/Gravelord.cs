@@ -73,7 +73,7 @@ namespace MidBoss.Entities.StatusEffects {
     }
 
     public class GravelordMod : AttributeMod {
-        public GravelordMod() : base(ModifierType.Final, Gravelord.BuffName, 15, false, EffectCategory.Buff) {
+        public GravelordMod() : base(ModifierType.Final, Gravelord.BuffName, 15, false) {
         }
     }
 }

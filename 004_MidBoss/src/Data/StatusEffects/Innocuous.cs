@@ -38,7 +38,7 @@ namespace MidBoss.Entities.StatusEffects {
     }
 
     public class InnocuousMod : AttributeMod {
-        public InnocuousMod() : base(ModifierType.Base, Innocuous.BuffName, 0.2, false, EffectCategory.Buff) {
+        public InnocuousMod() : base(ModifierType.Base, Innocuous.BuffName, 0.2, false) {
         }
     }
 }

@@ -57,12 +57,12 @@ namespace MidBoss.Entities.StatusEffects {
     }
 
     public class NarrativeMetaMod : AttributeMod {
-        public NarrativeMetaMod() : base(ModifierType.Final, NarrativeBuff.BuffName, 5, false, EffectCategory.Buff) {
+        public NarrativeMetaMod() : base(ModifierType.Final, NarrativeBuff.BuffName, 5, false) {
         }
     }
 
     public class NarrativeResourceMod : AttributeMod {
-        public NarrativeResourceMod() : base(ModifierType.Final, NarrativeBuff.BuffName, 0.2, false, EffectCategory.Buff) {
+        public NarrativeResourceMod() : base(ModifierType.Final, NarrativeBuff.BuffName, 0.2, false) {
         }
     }
 }

@@ -40,7 +40,7 @@ namespace MidBoss.Entities.StatusEffects {
     }
 
     public class NightmareFuelMod : AttributeMod {
-        public NightmareFuelMod() : base(ModifierType.Base, NightmareFuel.BuffName, 0.05, false, EffectCategory.Buff) {
+        public NightmareFuelMod() : base(ModifierType.Base, NightmareFuel.BuffName, 0.05, false) {
         }
     }
 }

@@ -58,12 +58,12 @@ namespace MidBoss.Entities.StatusEffects {
     }
 
     public class ParryMod : AttributeMod {
-        public ParryMod() : base(ModifierType.Final, Parry.BuffName, 3, true, EffectCategory.Skill) {
+        public ParryMod() : base(ModifierType.Final, Parry.BuffName, 3, true, int.MaxValue) {
         }
     }
 
     public class EnhancedBlockMod : AttributeMod {
-        public EnhancedBlockMod() : base(ModifierType.Final, EnhancedBlock.BuffName, 5, true, EffectCategory.Skill) {
+        public EnhancedBlockMod() : base(ModifierType.Final, EnhancedBlock.BuffName, 5, true, int.MaxValue) {
         }
     }
 }

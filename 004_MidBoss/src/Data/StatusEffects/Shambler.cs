@@ -60,17 +60,17 @@ namespace MidBoss.Entities.StatusEffects {
     }
 
     public class ShamblerSpeedMod : AttributeMod {
-        public ShamblerSpeedMod() : base(ModifierType.Base, Shambler.BuffName, -1, false, EffectCategory.Buff) {
+        public ShamblerSpeedMod() : base(ModifierType.Base, Shambler.BuffName, -1, false) {
         }
     }
 
     public class ShamblerStrengthMod : AttributeMod {
-        public ShamblerStrengthMod() : base(ModifierType.Base, Shambler.BuffName, 0.2, false, EffectCategory.Buff) {
+        public ShamblerStrengthMod() : base(ModifierType.Base, Shambler.BuffName, 0.2, false) {
         }
     }
 
     public class ShamblerConstitutionMod : AttributeMod {
-        public ShamblerConstitutionMod() : base(ModifierType.Base, Shambler.BuffName, 0.2, false, EffectCategory.Buff) {
+        public ShamblerConstitutionMod() : base(ModifierType.Base, Shambler.BuffName, 0.2, false) {
         }
     }
 }

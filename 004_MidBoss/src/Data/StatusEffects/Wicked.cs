@@ -40,7 +40,7 @@ namespace MidBoss.Entities.StatusEffects {
     }
 
     public class WickedMod : AttributeMod {
-        public WickedMod() : base(ModifierType.Final, Wicked.BuffName, 10, false, EffectCategory.Buff) {
+        public WickedMod() : base(ModifierType.Final, Wicked.BuffName, 10, false) {
         }
     }
 }

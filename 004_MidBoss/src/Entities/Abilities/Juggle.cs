@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using System.Linq;
 using Galsavel.Framework;
 using Galsavel.Framework.Random;
@@ -28,7 +29,7 @@ namespace MidBoss.Entities.Abilities
 
         #region Constructors
         public Juggle(IMobile owner)
-            : base(owner: owner, name: "Juggle", iconAssetName: "abilityicon_juggle", untargeted: false, passive: false, targeted: true, baseRange: 0, staCost: 0, manaCost: 0, requiresLoS: false, endTurn: false, npc: true, isAttack: false, pierce: true, consumeAP: true)
+            : base(owner: owner, name: "Juggle", image: "abilityicon_juggle", innate: false, passive: false, targeted: true, range: 0, staCost: 0, manaCost: 0, endTurn: false, npcCanUse: true, isAttack: false, piercingDamage: true)
         {
 
         }

@@ -15,7 +15,7 @@ namespace MidBoss.Entities.Abilities
     public class MagicArrow : Ability
     {
         public MagicArrow(IMobile owner)
-            : base(owner, name: "Magic Arrow", iconAssetName: "abilityicon_magic_arrow", untargeted: false, passive: false, targeted: true, baseRange: 3, staCost: 0, manaCost: 4, requiresLoS: false, endTurn: false, npc: true, isAttack: true, pierce: true, consumeAP: true)
+            : base(owner, name: "Magic Arrow", image: "abilityicon_magic_arrow", innate: false, passive: false, targeted: true, range: 3, staCost: 0, manaCost: 4, endTurn: false, npcCanUse: true, isAttack: true, piercingDamage: true)
         {
 
         }
@@ -110,12 +110,12 @@ namespace MidBoss.Entities.Abilities
 
         public override int GetMinDamage()
         {
-            return MagicAttack.GetMinDamage(Owner, magical: true);
+            return MagicAttack.GetMinDamage(Owner, true);
         }
 
         public override int GetMaxDamage()
         {
-            return MagicAttack.GetMaxDamage(Owner, magical: true);
+            return MagicAttack.GetMaxDamage(Owner, true);
         }
 
         public override string GetDamageType()

@@ -11,6 +11,7 @@ using Galsavel.Framework.Xna;
 using Galsavel.Framework.Xna.GUI;
 using Galsavel.Framework.Xna.Timing;
 using System;
+using System.Reflection;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;

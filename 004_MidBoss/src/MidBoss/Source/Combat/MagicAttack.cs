@@ -93,7 +93,7 @@ namespace MidBoss.Combat
 				GetGearDamageReduction(Target, DamageType.Magical), baseDefense);
 		}
 
-		public static int GetMinDamage(IMobile mobile, bool obfuscated, bool crit) {
+		public static int GetMinDamage(IMobile mobile, bool obfuscated, bool crit = false) {
 			return GetMinDamage(mobile, obfuscated, GetMaxDamage(mobile, obfuscated, crit), crit);
 		}
 
@@ -104,7 +104,7 @@ namespace MidBoss.Combat
 				maxDmg);
 		}
 
-		public static int GetMaxDamage(IMobile mobile, bool obfuscated, bool crit) {
+		public static int GetMaxDamage(IMobile mobile, bool obfuscated, bool crit = false) {
 			return mobile.MaxMagicDamage.CalculateValue(obfuscated);
 		}
 	}

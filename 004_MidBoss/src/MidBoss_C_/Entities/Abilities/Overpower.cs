@@ -4,7 +4,7 @@ namespace MidBoss.Entities.Abilities
     public class Overpower : Ability
     {
         public Overpower(IMobile owner)
-            : base(owner, name: "Overpower", iconAssetName: null, untargeted: true, passive: true, targeted: false, baseRange: 0, staCost: 0, manaCost: 0, requiresLoS: false, endTurn: false, npc: true, isAttack: false, pierce: true, consumeAP: true)
+            : base(owner, name: "Overpower", image: null, innate: false, passive: true, targeted: false, range: 0, staCost: 0, manaCost: 0, endTurn: false, npcCanUse: true, isAttack: false, piercingDamage: true)
         {
 
         }

@@ -19,7 +19,7 @@ namespace MidBoss.Entities.Abilities
         public const double DamageMultiplier = 2.5;
 
         public PhantomStrike(IMobile owner)
-            : base(owner, name: "Phantom Strike", iconAssetName: "abilityicon_phantom_strike", untargeted: false, passive: false, targeted: true, baseRange: 2, staCost: 25, manaCost: 0, requiresLoS: false, endTurn: false, npc: true, isAttack: true, pierce: true, consumeAP: true, area: 3, aoe: true)
+            : base(owner, name: "Phantom Strike", image: "abilityicon_phantom_strike", innate: false, passive: false, targeted: true, range: 2, staCost: 25, manaCost: 0, endTurn: false, npcCanUse: true, isAttack: true, piercingDamage: true, area: 3, groundTarget: true)
         {
 
         }
@@ -34,7 +34,7 @@ namespace MidBoss.Entities.Abilities
             for (int x = copies.Count - 1; x >= 0; x--)
             {
                 var attack = copies[x];
-                if (attack.Target is IMobile && !Mobile.IsFriendly(attack.Source, (IMobile)attack.Target, aggroOverride: !source.IsPlayer && !source.IsMinion))
+                if (attack.Target is IMobile && !Mobile.IsFriendly(attack.Source, (IMobile)attack.Target, neutralIsFriendly: !source.IsPlayer && !source.IsMinion))
                     continue;
                 copies.RemoveAt(x);
             }
@@ -49,7 +49,7 @@ namespace MidBoss.Entities.Abilities
             var targets = new List<IAttackable>(copies.Select(a => a.Target).Distinct());
             if (targets.Count > 0)
             {
-                List<PhantomStrikeAttack> attacks2 = new List<PhantomStrikeAttack>();
+                List<BaseAttack> attacks2 = new List<BaseAttack>();
                 int maxAttacks = targets.Count + System.Math.Max(4, targets.Count);
                 if (maxAttacks > 15)
                     maxAttacks = System.Math.Max(15, targets.Count);
@@ -115,12 +115,12 @@ namespace MidBoss.Entities.Abilities
 
         public override int GetMinDamage()
         {
-            return Calc.Ceiling(MeleeAttack.GetMinDamage(Owner, magical: true) * DamageMultiplier);
+            return Calc.Ceiling(MeleeAttack.GetMinDamage(Owner, true) * DamageMultiplier);
         }
 
         public override int GetMaxDamage()
         {
-            return Calc.Ceiling(MeleeAttack.GetMaxDamage(Owner, magical: true) * DamageMultiplier);
+            return Calc.Ceiling(MeleeAttack.GetMaxDamage(Owner, true) * DamageMultiplier);
         }
 
         public override string GetDamageType()

@@ -14,7 +14,7 @@ namespace MidBoss.Entities.Abilities
     public class Stomp : Ability
     {
         public Stomp(IMobile owner)
-            : base(owner, name: "Stomp", iconAssetName: "abilityicon_stomp", untargeted: false, passive: false, targeted: true, baseRange: 0, staCost: 20, manaCost: 0, requiresLoS: false, endTurn: false, npc: true, isAttack: true, pierce: true, consumeAP: true, area: 2, aoe: true)
+            : base(owner, name: "Stomp", image: "abilityicon_stomp", innate: false, passive: false, targeted: true, range: 0, staCost: 20, manaCost: 0, endTurn: false, npcCanUse: true, isAttack: true, piercingDamage: true, area: 2, groundTarget: true)
         {
 
         }
@@ -49,12 +49,12 @@ namespace MidBoss.Entities.Abilities
 
         public override int GetMinDamage()
         {
-            return Calc.Round(MeleeAttack.GetMinDamage(Owner, magical: true) * MinDamageFactor);
+            return Calc.Round(MeleeAttack.GetMinDamage(Owner, true) * MinDamageFactor);
         }
 
         public override int GetMaxDamage()
         {
-            return Calc.Round(MeleeAttack.GetMaxDamage(Owner, magical: true) * MaxDamageFactor);
+            return Calc.Round(MeleeAttack.GetMaxDamage(Owner, true) * MaxDamageFactor);
         }
 
         public override string GetDamageType()

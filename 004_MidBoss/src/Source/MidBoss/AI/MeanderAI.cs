@@ -12,7 +12,7 @@ namespace MidBoss.Entities.AI
 
         public MeanderAI()
         {
-            Add(meanderNode = new ConditionChance());
+            Add(meanderNode = new ConditionChance(0));
 
             var pickDir = new ActionRandomFromList<Direction>(new List<Direction>(new Direction[8] { Direction.Left, Direction.UpLeft, Direction.Up, Direction.UpRight, Direction.Right, Direction.DownRight, Direction.Down, Direction.DownLeft }));
             pickDir.OnSuccess += pickDir_OnSuccess;

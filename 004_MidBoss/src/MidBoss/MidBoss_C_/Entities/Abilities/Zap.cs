@@ -12,7 +12,7 @@ namespace MidBoss.Entities.Abilities
     public class Zap : Ability
     {
         public Zap(IMobile owner)
-            : base(owner, name: "Zap", iconAssetName: "abilityicon_zap", untargeted: false, passive: false, targeted: true, baseRange: 1, staCost: 7, manaCost: 0, requiresLoS: false, endTurn: false, npc: true, isAttack: true, pierce: true, consumeAP: true)
+            : base(owner, name: "Zap", image: "abilityicon_zap", innate: false, passive: false, targeted: true, range: 1, staCost: 7, manaCost: 0, endTurn: false, npcCanUse: true, isAttack: true, piercingDamage: true)
         {
 
         }
@@ -55,12 +55,12 @@ namespace MidBoss.Entities.Abilities
 
         public override int GetMinDamage()
         {
-            return Calc.Round(MeleeAttack.GetMinDamage(Owner, magical: true) * MinDamageFactor);
+            return Calc.Round(MeleeAttack.GetMinDamage(Owner, true) * MinDamageFactor);
         }
 
         public override int GetMaxDamage()
         {
-            return Calc.Round(MeleeAttack.GetMaxDamage(Owner, magical: true) * MaxDamageFactor);
+            return Calc.Round(MeleeAttack.GetMaxDamage(Owner, true) * MaxDamageFactor);
         }
 
         public override string GetDamageType()

@@ -6,7 +6,7 @@ namespace MidBoss.Entities.AI
 	{
 		public Meditate()
 		{
-			Add(new ConditionLineOfSight(invert: false, curious: true));
+			Add(new ConditionLineOfSight(false, true));
 			Add(new ActionSimple(PassTurn));
 		}
 		

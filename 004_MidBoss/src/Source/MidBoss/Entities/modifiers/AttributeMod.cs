@@ -17,11 +17,15 @@ namespace MidBoss.Entities.Attributes
 			source = "";
 		}
 		
-		public AttributeMod(ModifierType type, string source, int value, bool stacks, int maxStacks) : this(type, source, value, 0, stacks, maxStacks)
+		public AttributeMod(ModifierType type, string source) : this(type, source, 0, 0, false, 1)
 		{
 		}
 		
-		public AttributeMod(ModifierType type, string source, double multiplier, bool stacks, int maxStacks) : this(type, source, 0, multiplier, stacks, maxStacks)
+		public AttributeMod(ModifierType type, string source, int value, bool stacks = false, int maxStacks = 1) : this(type, source, value, 0, stacks, maxStacks)
+		{
+		}
+		
+		public AttributeMod(ModifierType type, string source, double multiplier, bool stacks = false, int maxStacks = 1) : this(type, source, 0, multiplier, stacks, maxStacks)
 		{
 		}
 		
