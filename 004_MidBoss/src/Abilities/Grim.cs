@@ -165,6 +165,15 @@ namespace MidBoss.Entities.Abilities
     [Ability(ItemPrefix = "Retching")]
     public class Vomit : Ability
     {
+        #region Constructors
+
+        public Vomit(IMobile owner)
+            : base(owner, "Vomit", "abilityicon_vomit", false, false, true, 1, 6, 0, false, false, true, true, true, false)
+        {
+        }
+
+        #endregion
+
         #region Methods
 
         public override bool IsValidTarget(IAttackable target, IMobile source)

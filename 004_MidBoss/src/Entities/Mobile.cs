@@ -1157,7 +1157,7 @@ namespace MidBoss.Entities
 					{
 						var str = "AI with base node '" + ai.BaseNode + "' in '" + this + "' timed out. State dump follows:\n";
 						str += ai.BaseNode.ReportState();
-						Log.WriteLine(LogType.Debug, str);
+						MidBoss.Log.WriteLine(LogType.Debug, str);
 						this.Log(str);
 						break;
 					}
@@ -1495,7 +1495,7 @@ namespace MidBoss.Entities
 					}
 				} else
 				{
-					Log.WriteLine(LogType.Debug, "Error in FollowPath in Mobile "+this.ToString()+": node resulted in no direction from " + Position + " to " + new Point(node.X, node.Y) + "");
+					MidBoss.Log.WriteLine(LogType.Debug, "Error in FollowPath in Mobile "+this.ToString()+": node resulted in no direction from " + Position + " to " + new Point(node.X, node.Y) + "");
 					path.Pop();
 
 				}
@@ -1595,7 +1595,7 @@ namespace MidBoss.Entities
 				msgException += "\tName: " + this.Name + Environment.NewLine;
 				msgException += "\tID: " + this.ID + Environment.NewLine;
 				msgException += "\tFloor: " + (World != null ? World.Floor.ToStringInvariant() : "N/A");
-				Log.WriteLine(LogType.Error, msgException);
+				MidBoss.Log.WriteLine(LogType.Error, msgException);
 
 				throw new NullReferenceException("Cannot depossess " + this.ToStringInvariant() + ", OnDepossess event was null.");
 			}
@@ -1892,7 +1892,7 @@ namespace MidBoss.Entities
 				msgException += "\tName: " + this.Name + Environment.NewLine;
 				msgException += "\tID: " + this.ID + Environment.NewLine;
 				msgException += "\tFloor: " + (World != null ? World.Floor.ToStringInvariant() : "N/A");
-				Log.WriteLine(LogType.Error, msgException);
+				MidBoss.Log.WriteLine(LogType.Error, msgException);
 
 				throw new NullReferenceException("Cannot call OnDeath on " + this.ToStringInvariant() + ", OnDeath event was null.");
 			}

@@ -35,7 +35,7 @@ namespace MidBoss.Entities
 
 		public virtual void Trigger(bool remove)
 		{
-			Log.WriteLine("Triggering cutscene " + (string)(FlexEnum<CutsceneType>)CutsceneType);
+			MidBoss.Log.WriteLine("Triggering cutscene " + (string)(FlexEnum<CutsceneType>)CutsceneType);
 			
 			if (remove)
 			{
@@ -53,7 +53,7 @@ namespace MidBoss.Entities
 					}
 				}
 
-				Log.WriteLine("Unloaded " + triggersRemoved + " trigger tiles");
+				MidBoss.Log.WriteLine("Unloaded " + triggersRemoved + " trigger tiles");
 			}
 		}
 

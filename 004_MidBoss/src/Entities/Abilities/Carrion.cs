@@ -14,6 +14,11 @@ namespace MidBoss.Entities.Abilities
 	[Ability]
     public class Carrion : Ability
     {
+		public Carrion(IMobile owner)
+			: base(owner, "Carrion", null, false, true, false, 0, 0, 0, false, false, true, false, true, true)
+		{
+		}
+
 		public override void Equip(IMobile mobile)
 		{
 			base.Equip(mobile);

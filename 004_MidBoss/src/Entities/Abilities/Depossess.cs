@@ -11,7 +11,6 @@ using MidBoss.PC;
 using MidBoss.GUI;
 using MidBoss.Attributes;
 
-using Engine = Galsavel.Engine;
 
 namespace MidBoss.Entities.Abilities
 {
@@ -54,7 +53,7 @@ namespace MidBoss.Entities.Abilities
                 {
                     if (!isRespawn)
                     {
-                        GameLog.Write(Colors.DetrimentalLog, "You are violently expelled from your form.");
+                        GameLog.Write(Engine.Colors.DetrimentalLog, "You are violently expelled from your form.");
                     }
                 }
             }
@@ -69,7 +68,7 @@ namespace MidBoss.Entities.Abilities
 
         public override bool Target(IAttackable target, IMobile source)
         {
-            Player.StartDepossess();
+            Engine.Player.StartDepossess();
 
             return false;
         }

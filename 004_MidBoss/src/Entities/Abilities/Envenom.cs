@@ -106,14 +106,14 @@ namespace MidBoss.Entities.Abilities
             {
                 if (targetMobile.Buffs.Add(new Poison(TimeSpan.FromSeconds(8.0), source)))
                 {
-                    GameLog.Write(Colors.GetLogColor(false, source, targetMobile), source.FormatName() + " poisoned " + targetMobile.FormatName(true, source) + ".");
+                    GameLog.Write(Engine.Colors.GetLogColor(false, source, targetMobile), source.FormatName() + " poisoned " + targetMobile.FormatName(true, source) + ".");
 
                     DamageParticles.AddStatus("Poisoned", targetMobile);
                 }
             }
             else
             {
-                GameLog.Write(Colors.GetLogColor(true, source, targetMobile), source.FormatName() + " failed to envenom " + targetMobile.FormatName(true, source) + ".");
+                GameLog.Write(Engine.Colors.GetLogColor(true, source, targetMobile), source.FormatName() + " failed to envenom " + targetMobile.FormatName(true, source) + ".");
             }
         }
 

@@ -73,7 +73,7 @@ namespace MidBoss.Entities.Abilities
             {
                 new MagicBuffAnimation(source, this.UseSound).Start();
 
-                GameLog.Write(Colors.BeneficialLog, "Inflicted vessel condition on " + mob.FormatName(true) + ".");
+                GameLog.Write(Engine.Colors.BeneficialLog, "Inflicted vessel condition on " + mob.FormatName(true) + ".");
 
                 Tutorial.CastPossession = true;
             }

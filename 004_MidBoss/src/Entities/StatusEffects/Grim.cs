@@ -25,7 +25,7 @@ namespace MidBoss.Entities.StatusEffects
 		
 		
 		public Grim()
-			: base(null, name, "status_grim", stacking, TimeSpan.Zero)
+			: base(null, name, "status_grim", stacking, TimeSpan.Zero, true)
 		{
 		}
 		

@@ -30,7 +30,7 @@ namespace MidBoss.Entities.StatusEffects
 		
 		
 		public Horde()
-			: base(null, name, "status_horde", stacking, TimeSpan.Zero)
+			: base(null, name, "status_horde", stacking, TimeSpan.Zero, true)
 		{
 		}
 		

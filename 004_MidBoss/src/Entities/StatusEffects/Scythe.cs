@@ -24,7 +24,7 @@ namespace MidBoss.Entities.StatusEffects
 		
 		
 		public Scythe()
-			: base(null, name, "status_scythe", stacking, TimeSpan.Zero)
+			: base(null, name, "status_scythe", stacking, TimeSpan.Zero, true)
 		{
 		}
 		

@@ -8,7 +8,7 @@ namespace MidBoss.Entities.StatusEffects
         private const string name = "Equip Accessory (temp)";
         private const StatusStackType stacking = StatusStackType.None;
 
-        public EquipAccessory() : base(null, name, null, stacking, new TimeSpan(), true, 0) {
+        public EquipAccessory() : base(null, name, null, stacking, new TimeSpan(), true, false) {
         }
 
         protected override void ApplyEffects()

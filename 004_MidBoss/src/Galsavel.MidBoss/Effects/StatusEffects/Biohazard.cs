@@ -12,7 +12,7 @@ namespace MidBoss.Entities.StatusEffects
         public static string BuffName { get { return name; } }
         public static string BuffDesc { get { return "10% chance to poison for 3 turns when physically damaged."; } }
 
-        public Biohazard() : base(null, name, "status_biohazard", stacking)
+        public Biohazard() : base(null, name, "status_biohazard", stacking, TimeSpan.Zero, true)
         {
         }
 

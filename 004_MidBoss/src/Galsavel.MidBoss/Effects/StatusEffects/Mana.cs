@@ -8,7 +8,7 @@ namespace MidBoss.Entities.StatusEffects
         public static string BuffName { get { return name; } }
         public static string BuffDesc { get { return "Regenerate 1 mana at the start of your turn."; } }
 
-        public Arcane() : base(null, name, "status_arcane", stacking)
+        public Arcane() : base(null, name, "status_arcane", stacking, System.TimeSpan.Zero, true)
         {
         }
 

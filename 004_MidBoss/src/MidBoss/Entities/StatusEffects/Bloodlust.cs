@@ -14,7 +14,7 @@ namespace MidBoss.Entities.StatusEffects
 		#region Constructors
 
 		public Bloodlust() :
-			base(null, name, icon: "status_bloodlust", stackType: stacking) 
+			base(null, name, "status_bloodlust", stacking, System.TimeSpan.Zero, true) 
 		{}
 
 		#endregion

@@ -52,7 +52,7 @@ namespace MidBoss.Entities.StatusEffects
 		#region Constructors
 
 		public Burn(TimeSpan duration, IEntity source = null) :
-			base(source, name, icon: "status_burn", stackType: stacking, duration: duration, show: false, hudStrength: 12)
+			base(source, name, "status_burn", stacking, duration, false)
         {}
 
 		#endregion

@@ -21,7 +21,7 @@ namespace MidBoss.Entities.StatusEffects
 
 		#region Constructors
 
-		public Chill() : base(null, name, "status_chill", stacking, TimeSpan.FromSeconds(0), true, true, aura: BuffAuraRange)
+		public Chill() : base(null, name, "status_chill", stacking, TimeSpan.FromSeconds(0), true, true, auraRange: BuffAuraRange)
 		{
 		}
 
@@ -92,8 +92,8 @@ namespace MidBoss.Entities.StatusEffects
 				TimeSpan.FromSeconds(0),
 				false,
 				true,
-				aura: 0,
-				removalCreator: typeof(Chill))
+				auraRange: 0,
+				auraSourceType: typeof(Chill))
 		{
 		}
 

@@ -17,7 +17,7 @@ namespace MidBoss.Entities.StatusEffects
 		private const StatusStackType stacking = StatusStackType.None;
 		private static NewAoEAttack sv;
 		
-		public Inferno() : base(null, name, "status_inferno", stacking, TimeSpan.FromSeconds(0), invisible: true, instant: true, nullificationPower: 0)
+		public Inferno() : base(null, name, "status_inferno", stacking, TimeSpan.FromSeconds(0), true, hidden: true)
 		{
 		}
 

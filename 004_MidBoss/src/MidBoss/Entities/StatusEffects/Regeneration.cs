@@ -15,7 +15,7 @@ namespace MidBoss.Entities.StatusEffects
 		private RegenEmitter emitter;
 
         public Regeneration() :
-            base(null, name, icon: "status_regeneration", stackType: stacking, duration: TimeSpan.FromSeconds(8), hudStrength: 1) 
+            base(null, name, "status_regeneration", stacking, TimeSpan.FromSeconds(8), true) 
         {}
 
 		public override void ReloadGraphics()

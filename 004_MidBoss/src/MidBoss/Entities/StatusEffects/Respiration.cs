@@ -16,7 +16,7 @@ namespace MidBoss.Entities.StatusEffects
 		private const string name = "Respiration";
 		private const StatusStackType stacking = StatusStackType.None;
 		
-		public Respiration() : base(null, name, "status_respiration", stacking, TimeSpan.FromSeconds(0), invisible: true, instant: true, nullificationPower: 0)
+		public Respiration() : base(null, name, "status_respiration", stacking, TimeSpan.FromSeconds(0), true, hidden: true)
 		{
 			
 		}
@@ -50,7 +50,7 @@ namespace MidBoss.Entities.StatusEffects
 						// Give back mana
 						Target.GainMana(ability.ManaCost);
 						if(Target.IsPlayer)
-							GameLog.Write(Colors.BeneficialLog, "You regain " + ability.ManaCost + " mana through respiration.");
+							GameLog.Write(Engine.Colors.BeneficialLog, "You regain " + ability.ManaCost + " mana through respiration.");
 					}
 				}
 			}

@@ -15,7 +15,7 @@ namespace MidBoss.Entities.StatusEffects
 		#region Constructors
 
 		public Retaliation() :
-			base(null, name, icon: "status_retaliation", stackType: stacking)
+			base(null, name, "status_retaliation", stacking, System.TimeSpan.Zero, true)
 		{ }
 
 		#endregion

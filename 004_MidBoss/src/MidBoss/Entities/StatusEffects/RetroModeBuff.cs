@@ -19,7 +19,7 @@ namespace MidBoss.Entities.StatusEffects
 		private string mode;
 
         public RetroModeBuff() :
-			base(null, name, "status_retro", stackType: stacking, duration: System.TimeSpan.FromSeconds(Duration), show: true, hudStrength: 0)
+			base(null, name, "status_retro", stacking, System.TimeSpan.FromSeconds(Duration), true)
         {}
 
 		public RetroModeBuff(string mode) : this()

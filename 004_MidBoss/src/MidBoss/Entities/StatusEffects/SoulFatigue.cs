@@ -16,7 +16,7 @@ namespace MidBoss.Entities.StatusEffects
 		#region Constructors
 
 		public SoulFatigue() : 
-			base(null, name, icon: "status_soulfatigue", stackType: stacking, show: false, hudStrength: 20)
+			base(null, name, "status_soulfatigue", stacking, System.TimeSpan.Zero, false)
 		{}
 
 		#endregion

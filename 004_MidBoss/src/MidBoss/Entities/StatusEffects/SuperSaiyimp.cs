@@ -15,7 +15,7 @@ namespace MidBoss.Entities.StatusEffects
 		#region Constructors
 
 		public SuperSaiyimp() :
-            base(null, name, stackType: stacking) 
+            base(null, name, null, stacking, System.TimeSpan.Zero, true) 
 		{}
 
 		#endregion

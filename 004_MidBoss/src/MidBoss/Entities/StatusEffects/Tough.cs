@@ -15,7 +15,7 @@ namespace MidBoss.Entities.StatusEffects
 		#region Constructors
 
 		public Tough() : 
-			base(null, name, icon: "status_tough", stackType: stacking) 
+			base(null, name, "status_tough", stacking, System.TimeSpan.Zero, true) 
 		{}
 
 		#endregion

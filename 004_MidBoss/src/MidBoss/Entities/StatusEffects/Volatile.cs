@@ -15,7 +15,7 @@ namespace MidBoss.Entities.StatusEffects
 		private const string name = "Volatile";
 		private const StatusStackType stacking = StatusStackType.None;
 		
-		public Volatile() : base(null, name, "status_volatile", stacking, TimeSpan.FromSeconds(0), invisible: true, instant: true, nullificationPower: 0)
+		public Volatile() : base(null, name, "status_volatile", stacking, TimeSpan.FromSeconds(0), true, hidden: true)
 		{
 			
 		}

@@ -28,7 +28,10 @@ namespace MidBoss.Entities.Abilities {
 		#endregion
 
 		#region Constructors
-
+        public Guard(IMobile owner)
+            : base(owner, "Guard", "abilityicon_guard", false, true, false, 0, StaminaPerTurn, 0, true, false, true, false, true, true, toggle: true)
+        {
+        }
 		#endregion
 
 		#region Methods

@@ -42,7 +42,7 @@ namespace MidBoss.Entities.StatusEffects
         /// </summary>
         /// <param name="duration"></param>
         public Poison(TimeSpan duration, IEntity source = null)
-            : base(source, name, "status_poison", stacking, duration, pass: false, helpful: false)
+            : base(source, name, "status_poison", stacking, duration, false)
         {
             IMobile mob = source as IMobile;
 

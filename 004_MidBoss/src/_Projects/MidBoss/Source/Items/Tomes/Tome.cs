@@ -236,7 +236,7 @@ namespace MidBoss.Items.Tomes {
 					ability.Owner = EntityReferences.Entities[abilityOwnerID.Value] as IMobile;
 				}
 				catch (Exception e) {
-					Log.WriteLine(LogType.Warning, "Error setting tome ability owner for tome " + DisplayName + " with ID " + abilityOwnerID.Value + ": " + (EntityReferences.Entities.ContainsKey(abilityOwnerID.Value) ? "EntityReferences did contain ID" : "EntityReferences did not contain ID") + " (message was " + e.Message + ")");
+					MidBoss.Log.WriteLine(LogType.Warning, "Error setting tome ability owner for tome " + DisplayName + " with ID " + abilityOwnerID.Value + ": " + (EntityReferences.Entities.ContainsKey(abilityOwnerID.Value) ? "EntityReferences did contain ID" : "EntityReferences did not contain ID") + " (message was " + e.Message + ")");
 				}
 				abilityOwnerID = null;
 			}
