@@ -8,7 +8,6 @@ using Galsavel.Framework;
 using Galsavel.Framework.Integration;
 using Galsavel.Framework.Xml;
 using Microsoft.Xna.Framework;
-using EventHandler = Galsavel.Framework.EventHandler;
 
 namespace MidBoss.Entities {
   public class MetaInformation : IDictionary<string, object>, IXSerializable<MetaInformation>

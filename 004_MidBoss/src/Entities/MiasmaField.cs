@@ -1,6 +1,5 @@
 using System;
 using Galsavel.Framework;
-using EventHandler = Galsavel.Framework.EventHandler;
 using Galsavel.Framework.Xml;
 
 namespace MidBoss.Entities

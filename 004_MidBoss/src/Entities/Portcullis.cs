@@ -1,6 +1,5 @@
 using System;
 using Galsavel.Framework;
-using EventHandler = Galsavel.Framework.EventHandler;
 using MidBoss.Graphics.Sprites;
 using Galsavel.Framework.Xml;
 using System.Xml.Linq;

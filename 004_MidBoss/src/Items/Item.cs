@@ -163,7 +163,7 @@ namespace MidBoss.Items
 				inventorySprite = Resources.GetSprite(InventoryGraphicsResource);
 
 			if (ItemType == ItemType.Equippable && EquipmentSlot == null)
-				throw new NullReferenceException("EquipmentSlot property cannot be null on item " + ToStringInvariant() + " with ItemType " + ItemType);
+				throw new NullReferenceException("EquipmentSlot property cannot be null on item " + this.ToStringInvariant() + " with ItemType " + ItemType);
 
 			if (!Engine.IsMobTool)
 				label = new ItemLabel(this);

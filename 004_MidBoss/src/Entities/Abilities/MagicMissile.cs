@@ -9,7 +9,7 @@ using MidBoss.Combat;
 using MidBoss.GUI;
 using MidBoss.Graphics;
 using MidBoss.Items;
-using MidBoss.Items.Unique.SorcerorsCodex;
+using static MidBoss.Items.Unique.SorcerorsCodex;
 using MidBoss.PC;
 
 namespace MidBoss.Entities.Abilities

@@ -176,8 +176,8 @@ namespace MidBoss.Items
 
         public override string ToString()
         {
-            string phys = physDR > 0 ? Galsavel.Framework.FloatExtensions.ToPercentage(physDR / 100d, 0, false) + " " + Combat.BaseAttack.DamageTypeToString(Combat.DamageType.Physical, false) : "";
-            string mag = magDR > 0 ? Galsavel.Framework.FloatExtensions.ToPercentage(magDR / 100d, 0, false) + " " + Combat.BaseAttack.DamageTypeToString(Combat.DamageType.Magical, false) : "";
+            string phys = physDR > 0 ? MidBoss.FloatExtensions.ToPercentage(physDR / 100d, 0, false) + " " + Combat.BaseAttack.DamageTypeToString(Combat.DamageType.Physical, false) : "";
+            string mag = magDR > 0 ? MidBoss.FloatExtensions.ToPercentage(magDR / 100d, 0, false) + " " + Combat.BaseAttack.DamageTypeToString(Combat.DamageType.Magical, false) : "";
             return "Dmg Reduction: " + phys + ((phys != "" && mag != "") ? " / " : "") + mag;
         }
 

@@ -2,6 +2,7 @@ using System;
 using MidBoss.Graphics;
 using MidBoss.Entities.AI;
 using MidBoss.Entities.Abilities;
+using MidBoss.Entities.Masteries;
 
 namespace MidBoss.Entities
 {	

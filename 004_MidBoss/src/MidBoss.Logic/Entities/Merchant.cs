@@ -428,7 +428,7 @@ namespace MidBoss.Entities
 
 		protected override void CreateAI()
 		{
-			AI.BaseNode = new Entities.AI.DefaultAI((int)DefaultAIModes.BasicFighter);
+			AI.BaseNode = new Entities.AI.DefaultAI();
 		}
 
 		public override void TakeDamage(int dam, bool critical, bool isProc, Combat.DamageType dmgType, Vector2 dmgDirection, IMobile source, IEnumerable<IEntity> allSources = null, bool canCancelDeath = true)

@@ -188,7 +188,7 @@ namespace MidBoss.Entities
 
 		protected override void CreateAI()
 		{
-			AI.BaseNode = new Entities.AI.DefaultAI((int)DefaultAIModes.BasicFighter);
+			AI.BaseNode = new Entities.AI.DefaultAI();
 		}
 		
 		public override IWeaponEmitter CreateWeaponTrailEmitter(IEntity source, IEntity target)

@@ -100,7 +100,7 @@ namespace MidBoss.PC
 
 			if (Engine.Player != null && this == Engine.Player.Inventory)
 			{
-				Tutorial.GetMessage<TutorialMessages.DropItemsMessage>().SetReminder(true);
+				Tutorial.GetMessage<GUI.TutorialMessages.DropItemsMessage>().SetReminder(true);
 			}
 
 			return -1;

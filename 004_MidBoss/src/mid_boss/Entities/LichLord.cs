@@ -7,7 +7,6 @@ using MidBoss.Entities.Abilities;
 using MidBoss.Graphics;
 using MidBoss.Items;
 using MidBoss.PC;
-using MidBoss.PC.Processing.Magic;
 using Microsoft.Xna.Framework;
 using MidBoss.Environments;
 using System.Xml.Linq;

@@ -51,7 +51,7 @@ namespace MidBoss.Entities.Special
 
 		protected override void CreateAI()
 		{
-			AI.BaseNode = HasAi ? new Entities.AI.DefaultAI((int)DefaultAIModes.BasicFighter) : null;
+			AI.BaseNode = HasAi ? new Entities.AI.DefaultAI() : null;
 		}
 
 		protected override void SaveToXml(XElement xml)

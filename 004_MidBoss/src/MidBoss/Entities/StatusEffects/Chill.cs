@@ -4,7 +4,6 @@ using Galsavel.Framework.Xna;
 using IEmitter = MidBoss.Graphics.IEmitter;
 using MidBoss.Graphics;
 using MidBoss.Entities.Attributes;
-using SubTextureSheet = MidBoss.Graphics.SubTextureSheet;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Galsavel.Framework;

@@ -34,7 +34,7 @@ namespace MidBoss.Entities.StatusEffects
 
 	        if (this.Intensity > 1)
 	        {
-		        Tutorial.GetMessage<TutorialMessages.SoulFatigueMessage>().SetReminder(true);
+		        Tutorial.GetMessage<GUI.TutorialMessages.SoulFatigueMessage>().SetReminder(true);
 	        }
 
 	        foreach (CoreAttribute attribute in this.Target.CoreAttributes)

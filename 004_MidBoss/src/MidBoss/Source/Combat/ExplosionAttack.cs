@@ -1,5 +1,6 @@
 using Galsavel.Framework;
 using MidBoss.Entities;
+using MidBoss.Entities.Attributes;
 using MidBoss.Entities.StatusEffects;
 using MidBoss.Graphics;
 

@@ -6,6 +6,7 @@ using Microsoft.Xna.Framework;
 using MidBoss.Attributes;
 using MidBoss.Combat;
 using MidBoss.GUI;
+using MidBoss.Graphics;
 using TextureFontLib;
 
 namespace MidBoss.Entities.Abilities

@@ -1,6 +1,7 @@
 using Galsavel.Framework;
 using Microsoft.Xna.Framework;
 using MidBoss.Entities;
+using MidBoss.Entities.Attributes;
 using MidBoss.Entities.StatusEffects;
 using MidBoss.Graphics;
 using System;

@@ -21,13 +21,13 @@ namespace MidBoss.Items.Unique
             public override void OnAddToItem (IEquippable equip)
             {
                 base.OnAddToItem (equip);
-                equip.AddAbility (typeof (Abilities.Active.UniqueAbilities.Mimisbrunnr).Name);
+                equip.AddAbility (typeof (Entities.Abilities.Mimisbrunnr).Name);
             }
             
             public override void OnRemoveFromItem (IEquippable equip)
             {
                 base.OnRemoveFromItem (equip);
-                equip.RemoveAbility (typeof (Abilities.Active.UniqueAbilities.Mimisbrunnr).Name);
+                equip.RemoveAbility (typeof (Entities.Abilities.Mimisbrunnr).Name);
             }
         }
         
