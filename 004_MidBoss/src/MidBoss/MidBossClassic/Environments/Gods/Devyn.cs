@@ -70,10 +70,10 @@ namespace MidBoss.Environments.Gods
                                     case PotionType.Harm:
                                         generatedItem = Spawner.SpawnEntity(typeof(HealthPotion)) as BasePotion;
                                         break;
-                                    case PotionType.Hunger:
+                                    case PotionType.Fatigue:
                                         generatedItem = Spawner.SpawnEntity(typeof(StaminaPotion)) as BasePotion;
                                         break;
-                                    case PotionType.Knowledge:
+                                    case PotionType.Draining:
                                         generatedItem = Spawner.SpawnEntity(typeof(ManaPotion)) as BasePotion;
                                         break;
                                     case PotionType.Poison:

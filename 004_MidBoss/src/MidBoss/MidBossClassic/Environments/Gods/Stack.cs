@@ -3,6 +3,7 @@ using MidBoss.Entities.StatusEffects;
 using MidBoss.GUI;
 using MidBoss.Items;
 using MidBoss.Items.Equipment;
+using MidBoss.Items.Unique;
 using Galsavel.Framework.Xna;
 using Microsoft.Xna.Framework;
 using System;
