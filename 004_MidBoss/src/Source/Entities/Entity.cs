@@ -234,6 +234,17 @@ namespace MidBoss.Entities
         }
 
         /// <summary>
+        /// Puts this entity on a tile without checking the move (spawning, scenes, zoning).
+        /// </summary>
+        /// <param name="recentre">True to also show it at the middle of the tile at once, ending any move in sight.</param>
+        public void SetPosition(Point pos, bool recentre = true)
+        {
+            SetPosition(pos, false, false);
+            if (recentre)
+                displayPos = new Vector2(position.X + 0.5f, position.Y + 0.5f);
+        }
+
+        /// <summary>
         /// Despawn this entity.
         /// Asks the level to unload this entity.
         /// </summary>

@@ -48,6 +48,7 @@ namespace MidBoss.Entities
         bool CanMoveTo(Point to, Boolean checkReachable = true, bool ignoreCutsceneTriggers = false);
         bool CanMoveTo(Int32 x, Int32 y, Boolean checkReachable = true, bool ignoreCutsceneTriggers = false);
         void SetPosition(Point pos, Boolean validateMove, Boolean checkReachable);
+        void SetPosition(Point pos, Boolean recentre = true);
        
         void CancelAnimation();
 
