@@ -4,6 +4,11 @@ namespace MidBoss
 {
 	public static class PointExtensions
 	{
+		public static Point Add(this Point point, Point offset)
+		{
+			return new Point(point.X + offset.X, point.Y + offset.Y);
+		}
+
 		public static Point Translate(this Point point, Direction direction, int distance = 1)
 		{
 			switch(direction)

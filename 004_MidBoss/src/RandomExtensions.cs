@@ -49,6 +49,16 @@ namespace MidBoss
 			}
 		}
 
+		/// <summary>
+		/// The elements in a random order (a new Random when none is given).
+		/// </summary>
+		public static System.Collections.Generic.List<T> Randomized<T>(this System.Collections.Generic.IEnumerable<T> source, Random random)
+		{
+			var list = source.ToList();
+			list.Shuffle(random ?? new Random());
+			return list;
+		}
+
 		public static T Enum<T>(this Random random, params T[] disallowedValues)
 		{
 			T[] values = (T[])System.Enum.GetValues(typeof(T));

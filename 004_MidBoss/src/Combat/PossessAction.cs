@@ -9,7 +9,7 @@ namespace MidBoss.Combat
         private TimeSpan lerpStart;
         private bool lerping;
 
-        public PossessAction(IMobile source) : base(source)
+        public PossessAction(IMobile source) : base(source, (Func<bool>)null)
         {
             endedFunc = () => WindowClosed && (!lerping || Timing.GameTime >= lerpStart + LerpTime);
         }

@@ -18,7 +18,7 @@ namespace MidBoss.Combat
         private int splashDamage;
 
         public SplashAttack(IMobile source, IAttackable target, int splashDamage, double accuracyBonus = 0, bool canCrit = true, string hitSoundAsset = null, string missSoundAsset = null, string critSoundAsset = null, int critBonus = 0, string preSoundAsset = null)
-            : base(source, target, accuracyBonus, isProc: true, canCrit: canCrit, hitSoundAsset: hitSoundAsset, missSoundAsset: missSoundAsset, critSoundAsset: critSoundAsset, critBonus: critBonus, preSoundAsset: preSoundAsset)
+            : base(source, target, accuracyBonus, canCrit: canCrit, hitSoundAsset: hitSoundAsset, missSoundAsset: missSoundAsset, critSoundAsset: critSoundAsset, critBonus: critBonus, preSoundAsset: preSoundAsset)
         {
             this.splashDamage = splashDamage;
             IsProc = true;     

@@ -30,7 +30,7 @@ namespace MidBoss.Entities
 {
 	[Saved]
 	public abstract class Mobile :
-		Entity, IMobile
+		Entity, IMobile, IAIOwner
 	{
 		public const int MetaStatsPerHazard = 16;
 

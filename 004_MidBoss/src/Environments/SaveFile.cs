@@ -6,6 +6,7 @@ using System.Threading;
 using System.Xml.Linq;
 using Galsavel.Framework;
 using Galsavel.Framework.IO;
+using Galsavel.Framework.Xml;
 using MidBoss.Entities;
 using SDL2;
 using MidBoss.PC;

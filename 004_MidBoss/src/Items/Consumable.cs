@@ -1,4 +1,5 @@
 using Galsavel.Framework.Xml;
+using Galsavel.Framework;
 using Galsavel.Framework.Xna.Audio;
 using Galsavel.Framework.Xna.GUI;
 using Galsavel.Framework.Xna;

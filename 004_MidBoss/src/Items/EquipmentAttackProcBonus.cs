@@ -244,7 +244,7 @@ namespace MidBoss.Items
 				proc = Procs.First().Key;
 			}
 			this.named = xml.AttributeToBool("named", true);
-			this.unidentified = xml.AttributeToBool("unidentified");
+			this.unidentified = xml.AttributeToBool("unidentified", false);
 			SetDisplayName();
 			return this;
 		}

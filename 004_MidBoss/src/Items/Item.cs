@@ -23,7 +23,7 @@ namespace MidBoss.Items
 	/// Represents an item.
 	/// </summary>
 	[Saved]
-	public abstract class Item : Entity, IItem, ILoot
+	public abstract class Item : Entity, IItem, ILoot, ICloneable
 	{
 		/// <summary>
 		/// Gets the path to the resource containing the item's inventory graphics, or null if there is none.
@@ -233,7 +233,7 @@ namespace MidBoss.Items
 			if (Engine.ParticleSystem != null)
 				Engine.ParticleSystem.RemoveByTag(this);
 
-			if (RarityCategory >= ItemRarity.StudlyArtifact && Glows && World != null)
+			if (RarityCategory >= ItemRarity.Legendary && Glows && World != null)
 			{
 				float scale = Sprite == null ? 1 : Math.Max(Sprite.Portrait.Width, Sprite.Portrait.Height) / 12.5f;
 				RareItemEmitter glow = new RareItemEmitter(this, Rarity.GetColor(RarityCategory), Math.Max(1.25f, scale));
@@ -420,6 +420,13 @@ namespace MidBoss.Items
 			return item;
 		}
 		/// <summary>
+		/// Creates a new item of this kind, its bonuses rolled for the hazard.
+		/// </summary>
+		public virtual IItem CreateItem(Random random, int hazard, bool unidentified, bool cursed)
+		{
+			return Loot.GenerateItem(random, GetType(), hazard, unidentified, cursed);
+		}
+		/// <summary>
 		/// Gets a deep copy of this object.
 		/// </summary>
 		object ICloneable.Clone()
@@ -469,10 +476,10 @@ namespace MidBoss.Items
 			else
 				rarity = BaseRarity;
 
-			hazard = xml.AttributeToInt("hazard");
-			boughtItem = xml.AttributeToBool("boughtItem");
-			favorite = xml.AttributeToBool("favorite");
-			returning = xml.AttributeToBool("returning");
+			hazard = xml.AttributeToInt("hazard", 0);
+			boughtItem = xml.AttributeToBool("boughtItem", false);
+			favorite = xml.AttributeToBool("favorite", false);
+			returning = xml.AttributeToBool("returning", false);
 
 			base.LoadFromXml(xml);
 		}

@@ -202,7 +202,7 @@ public static class ItemFactory {
     public static Tomes.Tome CreateTome (Random random, int hazard) {
         random ??= ItemFactory.random;
         var all = tomeAbilities.Where(kvp => kvp.Value <= hazard).Select(kvp => kvp.Key).ToList();
-        Type use = all.Count > 0 ? all[random.Weighted(all.Count, hazard <= 5 ? 1 : 2)] : tomeAbilities.First().Key;
+        Type use = all.Count > 0 ? all[random.Weighted(all.Count, hazard <= 5 ? 1 : 2, true)] : tomeAbilities.First().Key;
         return CreateTome(random, use);
     }
 
@@ -1209,7 +1209,7 @@ public static class ItemFactory {
 
     public static IEquipmentBonus RollCursed (Random random, IEquipmentBonus bonus, double? chance = null) {
         if (random.NextDouble() < (chance ?? cursedChance))
-            bonus.SetCurse(bonus.Curse.Random(random));
+            bonus.SetCurse(bonus.Curse.Random(random), null, false);
         return bonus;
     }
 

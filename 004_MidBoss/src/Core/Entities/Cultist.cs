@@ -113,7 +113,7 @@ namespace MidBoss.Entities
 
         protected override void CreateAI()
         {
-            AI.BaseNode = new Entities.AI.DefaultAI(AggressionType.Melee);
+            AI.BaseNode = new Entities.AI.DefaultAI();
         }
 
         public override IWeaponEmitter CreateWeaponTrailEmitter(IEntity source, IEntity target)

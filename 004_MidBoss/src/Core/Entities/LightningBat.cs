@@ -125,7 +125,7 @@ namespace MidBoss.Entities
 
         protected override void CreateAI()
         {
-            AI.BaseNode = new Entities.AI.DefaultAI(AggressionType.Neutral);
+            AI.BaseNode = new Entities.AI.DefaultAI(2);
         }
 
         #endregion Methods

@@ -41,7 +41,7 @@ namespace MidBoss.Entities.StatusEffects {
         }
 
         public override void OnTakeDamage(IMobile source, DamageType damageType, bool critical, bool isProc, ref int damage) {
-            if (damageType == DamageType.Normal || damageType == DamageType.Magical) {
+            if (damageType == DamageType.Physical || damageType == DamageType.Magical) {
                 var manaLost = Math.Min(Calc.Round(damage * 0.5), (int)Target.Mana);
                 damage -= manaLost;
                 Target.Mana.Current -= manaLost;

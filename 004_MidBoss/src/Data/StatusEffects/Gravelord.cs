@@ -50,7 +50,7 @@ namespace MidBoss.Entities.StatusEffects {
         }
 
         public override double GetDamageMultiplier(IAttackable victim, DamageType damageType, bool critical, bool isProc, bool isRanged) {
-            if (damageType == DamageType.Normal) {
+            if (damageType == DamageType.Physical) {
                 return 0.2;
             }
             return 0;

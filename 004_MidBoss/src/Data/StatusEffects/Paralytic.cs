@@ -18,7 +18,7 @@ namespace MidBoss.Entities.StatusEffects {
         /// </summary>
         public override void OnHitEffects(IAttackable victim, DamageType damageType, bool critical, bool isProc) {
             var imVictim = victim as IMobile;
-            if (damageType == DamageType.Normal && imVictim != null) {
+            if (damageType == DamageType.Physical && imVictim != null) {
                 imVictim.NextTurn += imVictim.TurnTime * 0.1f;
             }
         }

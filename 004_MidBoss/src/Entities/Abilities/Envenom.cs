@@ -108,7 +108,7 @@ namespace MidBoss.Entities.Abilities
                 {
                     GameLog.Write(Engine.Colors.GetLogColor(false, source, targetMobile), source.FormatName() + " poisoned " + targetMobile.FormatName(true, source) + ".");
 
-                    DamageParticles.AddStatus("Poisoned", targetMobile);
+                    Engine.DamageParticles.AddStatus("Poisoned", targetMobile);
                 }
             }
             else

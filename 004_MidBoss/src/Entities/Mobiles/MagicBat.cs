@@ -53,7 +53,7 @@ namespace MidBoss.Entities
 
         protected override void CreateAI()
         {
-            AI.BaseNode = new DefaultAI(preferredRange: 2);
+            AI.BaseNode = new DefaultAI(chaseRange: 2);
         }
     }
 }

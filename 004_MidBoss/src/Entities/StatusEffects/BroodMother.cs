@@ -6,6 +6,7 @@ namespace MidBoss.Entities.StatusEffects
 	using Graphics;
 	using Galsavel.Framework;
 	using Galsavel.Framework.IO;
+	using Galsavel.Framework.Xna;
 	using Microsoft.Xna.Framework;
 	
 	public class BroodMother : StatusEffect

@@ -213,7 +213,7 @@ namespace MidBoss.Entities
 		public Merchant(long? id = null)
 			: base(id)
 		{
-			AddAbility(new Mimisbrunnr(this));
+			AddAbility(new Abilities.Mimisbrunnr(this));
 
 			inventory = new PC.Inventory(124);
 			buyback = new PC.Inventory(4);
@@ -225,7 +225,7 @@ namespace MidBoss.Entities
 			
 			// Then, ensure all abilities are back (incase you transformed)
 			Abilities.Clear();
-			AddAbility(new Mimisbrunnr(this));
+			AddAbility(new Abilities.Mimisbrunnr(this));
 		}
 
 		private int EquipmentOrderer(IItem item)

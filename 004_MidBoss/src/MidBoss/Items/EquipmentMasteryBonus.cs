@@ -190,7 +190,7 @@ namespace MidBoss.Items
 		{
 			this.mastery = xml.AttributeToString("mastery");
 			this.named = xml.AttributeToBool("named", true);
-			this.unidentified = xml.AttributeToBool("unidentified");
+			this.unidentified = xml.AttributeToBool("unidentified", false);
 			SetDisplayName();
 			return this;
 		}

@@ -38,6 +38,14 @@ namespace MidBoss.PC
 		}
 
 		/// <summary>
+		/// The first slot holding the item, -1 when none does.
+		/// </summary>
+		public int IndexOf(IItem item)
+		{
+			return Array.IndexOf(items, item);
+		}
+
+		/// <summary>
 		/// Whether an item of the type is held; with inherited, items of derived types count too.
 		/// </summary>
 		public bool ContainsType(Type type, bool inherited = false)

@@ -55,8 +55,8 @@ namespace MidBoss.Entities.Attributes
         public override BaseAttribute FromXml(System.Xml.Linq.XElement xml)
         {
             base.FromXml(xml);
-            current = xml.AttributeToInt("current");
-            lastMax = xml.AttributeToInt("max");
+            current = xml.AttributeToInt("current", (int)current);
+            lastMax = xml.AttributeToInt("max", lastMax);
             return this;
         }
 

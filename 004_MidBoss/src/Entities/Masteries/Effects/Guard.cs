@@ -9,7 +9,7 @@ namespace MidBoss.Entities.Masteries.Effects {
 
         public override bool IsAttack => false;
 
-        public override double GetDamageReduction(IMobile source, IMobile attacker, DamageType damageType, bool critical, bool isProc, bool isReroll, bool isAoE) {
+        public override double GetDamageReduction(IMobile source, IMobile attacker, DamageType damageType, bool critical, bool isProc, bool isReroll, bool isAoE, bool isRanged) {
             if (damageType == DamageType.Physical || damageType == DamageType.Magical) {
                 ItemMastery.ShowActivationMessage(source, null, this, isReroll);
                 return 1;

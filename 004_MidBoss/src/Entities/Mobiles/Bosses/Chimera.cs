@@ -7,13 +7,13 @@ using Microsoft.Xna.Framework;
 using Galsavel.Framework;
 using Galsavel.Framework.AI;
 using Galsavel.Framework.Random;
+using Galsavel.Framework.Xml;
 
 using MidBoss;
 using MidBoss.Combat;
 using MidBoss.Entities.Abilities;
 using MidBoss.Entities.AI;
 using MidBoss.Entities.Attributes;
-using MidBoss.Entities.StatusEffects;
 using MidBoss.Graphics;
 
 namespace MidBoss.Entities
@@ -281,7 +281,7 @@ namespace MidBoss.Entities
             if (from != to)
             {
                 Buffs.Clear(false);
-                Buffs.Add(new ChimeraHax());
+                Buffs.Add(new StatusEffects.ChimeraHax());
             }
 
             stage = to;

@@ -287,7 +287,7 @@ namespace MidBoss.Entities.StatusEffects
         }
 
         public virtual double GetDamageMultiplier(IAttackable victim, DamageType damageType, bool critical,
-                                                  bool isProc, bool isRanged)
+                                                  bool isProc = false, bool isRanged = false)
         {
             return 0;
         }

@@ -20,7 +20,7 @@ namespace MidBoss.Combat
 			this.Verb = "kicked";
 		}
 
-		public static Tuple<int, int> GetKickDamage(IMobile source, IItem boots, bool obfuscated) {
+		public static Tuple<int, int> GetKickDamage(IMobile source, IItem boots, bool obfuscated = true) {
 			if (source == null) { return new Tuple<int, int>(0, 0); }
 			double damageMultiplier = 1;
 			if (source.Buffs != null) {

@@ -64,7 +64,7 @@ namespace MidBoss.Entities.Abilities {
         }
 
         protected override string GetDesc() { return "Throw a small acid projectile, leaving an acid puddle that inflict Affliction * " + (StatusEffects.Poison.ForceMultiplier * PoisonMultiplier).RoundF(2) + " poison damage at the start of every turn."; }
-        public override int GetMinDamage() { return StatusEffects.Poison.GetDamage(Owner, null, (float)PoisonMultiplier).Round(); }
+        public override int GetMinDamage() { return StatusEffects.Poison.GetDamage(Owner, null, (float)PoisonMultiplier); }
         public override int GetMaxDamage() { return GetMinDamage(); }
         public override string GetDamageType() { return BaseAttack.DamageTypeToString(DamageType.Poison, true); }
         #endregion

@@ -71,7 +71,7 @@ namespace MidBoss.Entities.Abilities {
         }
 
         protected override string GetDesc() { return "Spit a glob of acid at the target, leaving pools of acid that inflict Affliction * " + (StatusEffects.Poison.ForceMultiplier * PoisonMultiplier).RoundF(2) + " poison damage at the start of every turn."; }
-        public override int GetMinDamage() { return StatusEffects.Poison.GetDamage(Owner, null, (float)PoisonMultiplier).Round(); }
+        public override int GetMinDamage() { return StatusEffects.Poison.GetDamage(Owner, null, (float)PoisonMultiplier); }
         public override int GetMaxDamage() { return GetMinDamage(); }
         public override string GetDamageType() { return BaseAttack.DamageTypeToString(DamageType.Poison, true); }
         #endregion

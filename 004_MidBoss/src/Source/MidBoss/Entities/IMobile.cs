@@ -48,7 +48,7 @@ namespace MidBoss.Entities
 
         Boolean Attack(BaseAttack attack);
         Random Random { get; }
-        Int32 Heal(Int32 amount, IMobile source, Boolean isProc, IEnumerable<IEntity> allSources = null);
+        Int32 Heal(Int32 amount, IMobile source, Boolean isProc = false, IEnumerable<IEntity> allSources = null);
 
         Int32 GainMana(Int32 amount);
 

@@ -183,7 +183,7 @@ namespace MidBoss.Entities.StatusEffects
             return GetDamage(mobile, target);
         }
 
-        public static int GetDamage(IMobile mobile, IAttackable target, float multiplier=1f)
+        public static int GetDamage(IMobile mobile, IAttackable target = null, float multiplier=1f)
         {
             double addition = 1;
 

@@ -54,12 +54,12 @@ namespace MidBoss.Items.Unique
 	        }
 	        bonuses.AddRange (rarity, bonus);
 	
-	        var nextRarity = rarity.ShiftLeft ();
+	        var nextRarity = Rarity.ShiftLeft (rarity);
 	        var maxRolls = ItemFactory.GetMaxRolls (rarity);
 	        for (var index = 0; index < maxRolls; index++)
 	        {
 		        var r = nextRarity;
-		        nextRarity = nextRarity.ShiftLeft ();
+		        nextRarity = Rarity.ShiftLeft (nextRarity);
 		        var hazardBoost = Math.Max (0, (int)rarity - (int)r);
 		        var b = CreateBonus (random, r, hazard + hazardBoost);
 		        if (r == ItemRarity.Common)

@@ -13,7 +13,7 @@ namespace MidBoss.Items.LootTables
         
         protected override void AddEntries()
         {
-            if (rarity >= ItemRarity.Divine)
+            if (rarity >= ItemRarity.Legendary)
             {
                 AddTable(new UncommonEquipmentTable());
                 AddTable(new RareEquipmentTable());
