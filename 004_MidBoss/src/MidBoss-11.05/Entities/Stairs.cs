@@ -93,7 +93,7 @@ namespace MidBoss.Entities
 				{
 					case "down":
 						if(element.Name.ToString().ToLowerInvariant() != "null")
-							down = XElementToIntegral.FromXml<bool>(false, element);
+							down = XElementToIntegral.FromXml(false, element);
 						else down = false; break;
 				}
 			}

@@ -4,6 +4,7 @@ using System.Linq;
 using Galsavel.Framework;
 using Galsavel.Framework.AI;
 using Galsavel.Framework.Random;
+using Galsavel.Framework.Xml;
 using MidBoss.Entities.Abilities;
 using MidBoss.Entities.Attributes;
 using MidBoss.Entities.StatusEffects;
@@ -289,12 +290,12 @@ namespace MidBoss.Entities
 
 							if (bonuses.ContainsKey(attrMod.Target))
 							{
-								bonuses[attrMod.Target] += Calc.Round(attrMod.Modifier.UnbuffedBaseValue * infac);
+								bonuses[attrMod.Target] += Calc.Round(attrMod.Modifier.BaseValue * infac);
 								bonusCount[attrMod.Target]++; // intentional
 							}
 							else
 							{
-								bonuses[attrMod.Target]    = Calc.Round(attrMod.Modifier.UnbuffedBaseValue * infac);
+								bonuses[attrMod.Target]    = Calc.Round(attrMod.Modifier.BaseValue * infac);
 								bonusCount[attrMod.Target] = 1;
 							}
 						}

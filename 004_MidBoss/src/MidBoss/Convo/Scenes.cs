@@ -11,6 +11,7 @@ using MidBoss.Entities.Special;
 using MidBoss.GUI;
 using MidBoss.GUI.TutorialMessages;
 using MidBoss.Items;
+using MidBoss.Items.Upgrades;
 using MidBoss.PC;
 using MidBoss.Graphics;
 using MidBoss.Graphics.Sprites;

@@ -200,7 +200,7 @@ namespace MidBoss.Entities
 			var stattot = (int)Calc.Ceiling(Player.LevelAtFloor(World.Floor) * (3 / 4d));
 			var bonustot = World.Floor >= 3 ? (int)Calc.Ceiling(Player.LevelAtFloor(World.Floor + Engine.NGPlusBoost / 2 - 3) * (3 / 4d)) : 0;
 			
-			Buffs.Add(new Animated(stattot + bonustot, useCritical: true, entity: this));
+			Buffs.Add(new Animated(stattot + bonustot, true, this));
 		}
 		
 		protected override void CreateAI()
@@ -228,9 +228,9 @@ namespace MidBoss.Entities
 					return new StabWeaponEmitter(source, target) { HitSparkType = HitSparkType.Bladed };
 				case 1:
 				default:
-					return new SlashWeaponEmitter(source, target, flip: false) { HitSparkType = HitSparkType.Bladed };
+					return new SlashWeaponEmitter(source, target, false) { HitSparkType = HitSparkType.Bladed };
 				case 2:
-					return new SlashWeaponEmitter(source, target, flip: true) { HitSparkType = HitSparkType.Bladed };
+					return new SlashWeaponEmitter(source, target, true) { HitSparkType = HitSparkType.Bladed };
 			}
 		}
 		

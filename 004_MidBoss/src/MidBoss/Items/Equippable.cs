@@ -9,7 +9,6 @@ using Galsavel.Framework;
 using Galsavel.Framework.Xml;
 using Galsavel.Framework.Xna;
 using Galsavel.Framework.Xna.GUI;
-using Galsavel.Framework.Xna.Timing;
 using System;
 using System.Reflection;
 using System.Collections.Generic;
@@ -119,7 +118,7 @@ namespace MidBoss.Items
 
             if (IsCursed(true))
             {
-                float brightness = (float)Math.Pow(Calc.Wave(GameTime.TotalSeconds * 4 + colorShiftOffset), 3) * Alpha * (color.A / 255f);
+                float brightness = (float)Math.Pow(Calc.Wave(Timing.GameTime.TotalSeconds * 4 + colorShiftOffset), 3) * Alpha * (color.A / 255f);
                 if (Palettized)
                 {
                     color = CursedPaletteColor;
@@ -144,7 +143,7 @@ namespace MidBoss.Items
             if (IsCursed(true))
             {
                 Color myColor = color ?? Color;
-                float brightness = (float)Math.Pow(Calc.Wave(GameTime.TotalSeconds * 4 + colorShiftOffset), 3) * Alpha * (myColor.A / 255f);
+                float brightness = (float)Math.Pow(Calc.Wave(Timing.GameTime.TotalSeconds * 4 + colorShiftOffset), 3) * Alpha * (myColor.A / 255f);
                 if (Palettized)
                 {
                     myColor = CursedPaletteColor;

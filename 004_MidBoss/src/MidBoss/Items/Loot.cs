@@ -119,7 +119,7 @@ namespace MidBoss.Items
 				Engine.Player.Stats.IncrementItemsDropped(1);
 				Engine.Player.Stats.IncrementDroppedItemRarity(item.RarityCategory, 1);
 				Engine.Player.Stats.IncrementDroppedItemCategory(item.StatsCategory, 1);
-				if (item is IEquippable && ((IEquippable)item).IsUnidentified())
+				if (item is IEquippable && ((IEquippable)item).IsUnidentified(false))
 				{
 					Engine.Player.Stats.IncrementUnidentifiedItemsDropped(1);
 				}
@@ -292,7 +292,7 @@ namespace MidBoss.Items
 							int price;
 							try
 							{
-								price = Item.ScaleCost(item);
+								price = Item.ScaleCost(item, false, 1);
 							}
 							catch
 							{

@@ -83,7 +83,7 @@ namespace MidBoss.Entities
 		public override Graphics.IWeaponEmitter CreateWeaponTrailEmitter(IEntity source, IEntity target)
 		{
 			return
-				new SlashWeaponEmitter(source, target, flipY: false)
+				new SlashWeaponEmitter(source, target, false)
 				{
 					HitSparkType = HitSparkType.Bladed
 				};

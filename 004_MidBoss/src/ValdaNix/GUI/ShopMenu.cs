@@ -10,6 +10,7 @@ using MidBoss.Entities;
 using MidBoss.Items.Equipment;
 using MidBoss.PC;
 using MidBoss.Steam;
+using MidBoss.Items.Upgrades;
 using Galsavel.Framework;
 using Galsavel.Framework.Xna;
 

@@ -139,7 +139,7 @@ namespace MidBoss.Entities
 
         public override IEnumerable<IItem> GenerateLoot(bool firstKill)
         {
-            return Loot.Generate(Entity.GetRandom(this), this.Inventory, 1d);
+            return Loot.Generate(Entity.GetRandom(this), this.Inventory, 1d, -1);
 		}
 
 		public abstract void GenerateInventory();
@@ -171,7 +171,7 @@ namespace MidBoss.Entities
 				this.inventory = (Inventory)new Inventory(this.inventory.Length).FromXml(xInventory);
 			}
 
-			this.activated = XElementToIntegral.ToBool(xml.ElementByName("activated"), @default: false);
+			this.activated = XElementToIntegral.ToBool(xml.ElementByName("activated"), false);
 
 			base.LoadFromXml(xml);
 		}
@@ -283,7 +283,7 @@ namespace MidBoss.Entities
 
         protected override void CreateAI()
         {
-            this.AI.BaseNode = new AI.DefaultAI(AI.Cast.HazardousStrength);
+            this.AI.BaseNode = new AI.DefaultAI();
 		}
     }
 }

@@ -20,6 +20,7 @@ using MidBoss.GUI.TutorialMessages;
 using MidBoss.Items;
 using MidBoss.Items.Potions;
 using MidBoss.Items.Tomes;
+using MidBoss.Items.Upgrades;
 using MidBoss.PC;
 
 namespace MidBoss.GUI

@@ -189,7 +189,7 @@ namespace MidBoss.Entities
             {
                 Items.Loot.Drop(item, World, pos.X, pos.Y);
             }
-            var max = (int)Math.Ceiling((World != null ? World.BaseHazard + 2 : 2) * 3);
+            var max = (World != null ? World.BaseHazard + 2 : 2) * 3;
             var min = Calc.Clamp((World != null ? World.BaseHazard - 6 : 0), 0, Math.Max(0, max / 3));
             Items.Loot.RollCurrency(this, min, max, 1, 0.3);
             OpenRoom(playSound);

@@ -116,7 +116,7 @@ namespace MidBoss.Entities.StatusEffects
                 }
             }
 
-            this.Target.TakeDamage(damage, false, false, DamageType.Fire, RandomVector.Vector2(), this.Sources.FirstOrDefault() as IMobile, sources: this.Sources);
+            this.Target.TakeDamage(damage, false, false, DamageType.Fire, RandomVector.Vector2(), this.Sources.FirstOrDefault() as IMobile, allSources: this.Sources);
         }
 
         protected override string GetDesc() => EffectDesc;

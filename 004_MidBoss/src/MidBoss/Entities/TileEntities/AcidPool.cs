@@ -32,7 +32,7 @@ namespace MidBoss.Entities
         public override void SetSource(IMobile source)
         {
             base.SetSource(source);
-            poisonDamage = Poison.GetDamage(source, null, AcidReflux.PoisonMultiplier);
+            poisonDamage = Poison.GetDamage(source, null, (float)AcidReflux.PoisonMultiplier);
         }
 
         public override void Tick(IMobile current)

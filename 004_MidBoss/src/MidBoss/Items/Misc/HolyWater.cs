@@ -50,7 +50,7 @@ namespace MidBoss.Items {
                 itemSelect.OnHide += (Widget w, ref bool c) => {
                     if (itemSelect.SelectedItem != null) {
                         Engine.Player.Uncurse(itemSelect.SelectedItem, immediate: false);
-                        FinishUse(onUsed, order: false);
+                        FinishUse(onUsed);
                     }
                 };
                 itemSelect.Modal = true;
@@ -63,7 +63,7 @@ namespace MidBoss.Items {
             Action<ItemSlot> action = slot => {
                 if (slot != null && slot.Item != null && IsCursedItem(slot.Item)) {
                     Engine.Player.Uncurse(slot.Item, immediate: false);
-                    FinishUse(onUsed, order: false);
+                    FinishUse(onUsed);
                 }
             };
             equipWindow.SelectItem(MousePointer.Bless, action, null, true, true, slot => IsCursedItem(slot.Item));

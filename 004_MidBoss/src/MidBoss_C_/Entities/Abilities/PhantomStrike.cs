@@ -57,8 +57,8 @@ namespace MidBoss.Entities.Abilities
                      copies.Count + attacks2.Count < maxAttacks;
                      targetIndex=Calc.Wrap(targetIndex+1, targets.Count))
                 {
-                    var target = targets[targetIndex];
-                    var oldAttack = (PhantomStrikeAttack)copies.FirstOrDefault(a => a.Target == target);
+                    var strikeTarget = targets[targetIndex];
+                    var oldAttack = (PhantomStrikeAttack)copies.FirstOrDefault(a => a.Target == strikeTarget);
 
                     var newAtk = new PhantomStrikeAttack(oldAttack.Source, oldAttack.Target, true, oldAttack) { _IsNext = true };
                     attacks2.Add(newAtk);

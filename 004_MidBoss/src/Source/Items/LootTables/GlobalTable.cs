@@ -3,7 +3,7 @@ namespace MidBoss.Items.LootTables
     public class GlobalTable : LootTable
     {
         public GlobalTable()
-            : base(byDefault: true)
+            : base(true)
         {
 
         }

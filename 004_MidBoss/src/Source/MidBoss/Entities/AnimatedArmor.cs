@@ -187,7 +187,7 @@ namespace MidBoss.Entities
 			var stattot = (int)Calc.Ceiling(Player.LevelAtFloor(World.Floor) * (3 / 4d));
 			var bonustot = World.Floor >= 3 ? (int)Calc.Ceiling(Player.LevelAtFloor(World.Floor + Engine.NGPlusBoost / 2 - 3) * (3 / 4d)) : 0;
 			
-			Buffs.Add(new Animated(stattot + bonustot, useCritical: false, entity: this));
+			Buffs.Add(new Animated(stattot + bonustot, false, this));
 		}
 		
 		protected override void CreateAI()
@@ -209,7 +209,7 @@ namespace MidBoss.Entities
 		
 		public override IWeaponEmitter CreateWeaponTrailEmitter(IEntity source, IEntity target)
 		{
-			return new SlashWeaponEmitter(source, target, flip: false){HitSparkType=HitSparkType.Bladed};
+			return new SlashWeaponEmitter(source, target, false){HitSparkType=HitSparkType.Bladed};
 		}
 	}
 }

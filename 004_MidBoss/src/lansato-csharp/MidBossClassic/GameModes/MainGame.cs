@@ -27,6 +27,7 @@ using MidBoss.Convo;
 using MidBoss.Steam;
 using MidBoss.Input;
 using MidBoss.Entities.Abilities;
+using MidBoss.Items.Upgrades;
 
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework;

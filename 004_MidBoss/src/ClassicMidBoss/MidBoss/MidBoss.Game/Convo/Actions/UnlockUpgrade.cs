@@ -1,4 +1,5 @@
 using System;
+using MidBoss.Items.Upgrades;
 
 namespace MidBoss.Convo.Actions
 {
