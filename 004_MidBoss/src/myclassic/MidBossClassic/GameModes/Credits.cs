@@ -15,7 +15,6 @@ using Galsavel.Framework.Xna.Fonts;
 using Galsavel.Framework.Xna.Input;
 using MidBoss.Convo;
 using MidBoss.Graphics;
-using ParticleSystem = Galsavel.Framework.Xna.ParticleSystem;
 
 namespace MidBoss.GameModes
 {
