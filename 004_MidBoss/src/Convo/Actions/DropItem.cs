@@ -30,7 +30,7 @@ namespace MidBoss.Convo.Actions
             int hazard = Hazard >= 0 ? Hazard : Spawner.SpawnableEntities[entity.GetType()].Hazard;
             for (int i = 0; i < Count; i++)
             {
-                IItem item = Loot.GenerateItem(random, t, hazard, identified: Unidentified, cursed: Cursed);
+                IItem item = Loot.GenerateItem(random, t, hazard, unidentified: Unidentified, cursed: Cursed);
                 Loot.Drop(item, entity.World, entity.X, entity.Y, Animated);
             }
             ended = true;

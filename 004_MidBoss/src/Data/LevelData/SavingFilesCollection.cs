@@ -95,7 +95,7 @@ namespace MidBoss.Environments
 
                 //We need to try multiple times here too in the case of file sharing violation
                 //We may be unable to move the file, but all the save data should still be inside the new file.
-                string tempPath = Engine.GetSavePath();
+                string tempPath = Engine.GetSavePath(true);
                 string tempSaveName = Path.Combine(tempPath,
                     Path.GetFileNameWithoutExtension(saveFile) + Guid.NewGuid().ToStringInvariant().Replace("-", "") + "old" + Path.GetExtension(saveFile)
                 ); //prevent the aggregate guid string length from causing issues. this was a problem on OSX 10.9
@@ -172,7 +172,7 @@ namespace MidBoss.Environments
 
         private string GetFullFilename(string file, bool includeTmp = true)
         {
-            return includeTmp ? Path.Combine(Engine.GetSavePath(), file + ".xml") : file + ".xml";
+            return includeTmp ? Path.Combine(Engine.GetSavePath(true), file + ".xml") : file + ".xml";
         }
 
         /// <summary>

@@ -348,7 +348,7 @@ namespace MidBoss.GUI
             Action doScrap = () =>
             {
                 var scrapReturn = 0.7142857142857143;
-                var value = Math.Max(0, item.CalculateCost());
+                var value = Math.Max(0, item.CalculateCost(true));
                 var scrapCount = (value*scrapReturn)/5.0;
                 var count = Calc.Round(scrapCount);
                 Scrap scrap = null;

@@ -24,7 +24,7 @@ namespace MidBoss.Entities
 
         bool TryMoveTo(Point target);
         bool TryMoveTo(Point target, Boolean validateMove, Boolean checkReachable);
-        bool PathToDestination(bool ignoreCutsceneTriggers);
+        bool PathToDestination(bool ignoreCutsceneTriggers = false);
         void Pause(TimeSpan? duration = null, Boolean possessing = false);
         void Unpause(Boolean possessing = false);
 
