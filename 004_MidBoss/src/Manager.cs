@@ -17,8 +17,10 @@ using MidBoss.Entities;
 using MidBoss.GameModes;
 using MidBoss.GUI;
 using MidBoss.Graphics;
+using DeathCard = MidBoss.Graphics.DeathCard;
 using MidBoss.Steam;
 
+using Galsavel.Framework;
 using Galsavel.Framework.IO;
 using Galsavel.Framework.Networking;
 using Galsavel.Framework.Xml;

@@ -32,12 +32,12 @@ namespace MidBoss.GameModes
             Func<InputCallback, InputCallback> preInputHandler = callback => ((t, input, info, eventType) => PreInputHandler(t, input, info, eventType, callback));
 
             // Mouse actions
-            inputHandler.Bind(MouseButton.Left, Cursor.Target, MouseEvent.Up, preInputHandler(ConfirmTarget), mouseLocationReset: false);
-            inputHandler.Bind(MouseButton.Right, Cursor.Target, MouseEvent.Up, preInputHandler(CancelTarget), mouseLocationReset: false);
-            inputHandler.Bind(MouseButton.Left, Cursor.Default, MouseEvent.Down, preInputHandler(DropOrPickupItem), mouseLocationReset: false);
-            inputHandler.Bind(MouseButton.Left, Cursor.Default, MouseEvent.DoubleClick, preInputHandler(MouseMove), mouseLocationReset: false);
-            inputHandler.Bind(MouseButton.Left, Cursor.Default, MouseEvent.Up, preInputHandler(CommitMove), mouseLocationReset: false);
-            inputHandler.Bind(MouseButton.Right, Cursor.Default, MouseEvent.Up, preInputHandler(FastTravel), mouseLocationReset: false, argument: FastTravelSource.Mouse);
+            inputHandler.Bind(MouseButton.Left, Cursor.Target, MouseEvent.Up, preInputHandler(ConfirmTarget));
+            inputHandler.Bind(MouseButton.Right, Cursor.Target, MouseEvent.Up, preInputHandler(CancelTarget));
+            inputHandler.Bind(MouseButton.Left, Cursor.Default, MouseEvent.Down, preInputHandler(DropOrPickupItem));
+            inputHandler.Bind(MouseButton.Left, Cursor.Default, MouseEvent.DoubleClick, preInputHandler(MouseMove));
+            inputHandler.Bind(MouseButton.Left, Cursor.Default, MouseEvent.Up, preInputHandler(CommitMove));
+            inputHandler.Bind(MouseButton.Right, Cursor.Default, MouseEvent.Up, preInputHandler(FastTravel), argument: FastTravelSource.Mouse);
 
             // Test input
             if (Engine.TimeControlsEnabled)
@@ -47,58 +47,58 @@ namespace MidBoss.GameModes
             }
 
             // Keyboard movement
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.Up), Cursor.Any, InputEvents.Down, preInputHandler(Move), argument: InputTypes.Up);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.Left), Cursor.Any, InputEvents.Down, preInputHandler(Move), argument: InputTypes.Left);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.Down), Cursor.Any, InputEvents.Down, preInputHandler(Move), argument: InputTypes.Down);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.Right), Cursor.Any, InputEvents.Down, preInputHandler(Move), argument: InputTypes.Right);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.UpLeft), Cursor.Any, InputEvents.Down, preInputHandler(Move), argument: InputTypes.UpLeft);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.UpRight), Cursor.Any, InputEvents.Down, preInputHandler(Move), argument: InputTypes.UpRight);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.DownLeft), Cursor.Any, InputEvents.Down, preInputHandler(Move), argument: InputTypes.DownLeft);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.DownRight), Cursor.Any, InputEvents.Down, preInputHandler(Move), argument: InputTypes.DownRight);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.Up), Cursor.Any, InputEvents.Delayed, preInputHandler(CommitMove), argument: InputTypes.Up);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.Left), Cursor.Any, InputEvents.Delayed, preInputHandler(CommitMove), argument: InputTypes.Left);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.Down), Cursor.Any, InputEvents.Delayed, preInputHandler(CommitMove), argument: InputTypes.Down);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.Right), Cursor.Any, InputEvents.Delayed, preInputHandler(CommitMove), argument: InputTypes.Right);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.UpLeft), Cursor.Any, InputEvents.Delayed, preInputHandler(CommitMove), argument: InputTypes.UpLeft);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.UpRight), Cursor.Any, InputEvents.Delayed, preInputHandler(CommitMove), argument: InputTypes.UpRight);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.DownLeft), Cursor.Any, InputEvents.Delayed, preInputHandler(CommitMove), argument: InputTypes.DownLeft);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.DownRight), Cursor.Any, InputEvents.Delayed, preInputHandler(CommitMove), argument: InputTypes.DownRight);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.Up), Cursor.Any, InputEvents.Down, preInputHandler(Move), argument: InputTypes.Up);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.Left), Cursor.Any, InputEvents.Down, preInputHandler(Move), argument: InputTypes.Left);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.Down), Cursor.Any, InputEvents.Down, preInputHandler(Move), argument: InputTypes.Down);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.Right), Cursor.Any, InputEvents.Down, preInputHandler(Move), argument: InputTypes.Right);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.UpLeft), Cursor.Any, InputEvents.Down, preInputHandler(Move), argument: InputTypes.UpLeft);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.UpRight), Cursor.Any, InputEvents.Down, preInputHandler(Move), argument: InputTypes.UpRight);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.DownLeft), Cursor.Any, InputEvents.Down, preInputHandler(Move), argument: InputTypes.DownLeft);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.DownRight), Cursor.Any, InputEvents.Down, preInputHandler(Move), argument: InputTypes.DownRight);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.Up), Cursor.Any, InputEvents.Delayed, preInputHandler(CommitMove), argument: InputTypes.Up);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.Left), Cursor.Any, InputEvents.Delayed, preInputHandler(CommitMove), argument: InputTypes.Left);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.Down), Cursor.Any, InputEvents.Delayed, preInputHandler(CommitMove), argument: InputTypes.Down);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.Right), Cursor.Any, InputEvents.Delayed, preInputHandler(CommitMove), argument: InputTypes.Right);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.UpLeft), Cursor.Any, InputEvents.Delayed, preInputHandler(CommitMove), argument: InputTypes.UpLeft);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.UpRight), Cursor.Any, InputEvents.Delayed, preInputHandler(CommitMove), argument: InputTypes.UpRight);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.DownLeft), Cursor.Any, InputEvents.Delayed, preInputHandler(CommitMove), argument: InputTypes.DownLeft);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.DownRight), Cursor.Any, InputEvents.Delayed, preInputHandler(CommitMove), argument: InputTypes.DownRight);
 
             // Keyboard actions
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.ToggleMap), Cursor.Any, InputEvents.Down, preInputHandler(ToggleMap), argument: InputTypes.ToggleMap);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.StatusWindow), Cursor.Any, InputEvents.Down, preInputHandler(ShowStatusWindow), argument: InputTypes.StatusWindow);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.FormsWindow), Cursor.Any, InputEvents.Down, preInputHandler(ShowFormsWindow), argument: InputTypes.FormsWindow);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.EquipWindow), Cursor.Any, InputEvents.Down, preInputHandler(ShowEquipWindow), argument: InputTypes.EquipWindow);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.Rest), Cursor.Any, InputEvents.Down, preInputHandler(Rest), argument: InputTypes.Rest);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.Possess), Cursor.Any, InputEvents.Down, preInputHandler(UseAbility), argument: InputTypes.Possess);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.Depossess), Cursor.Any, InputEvents.Down, preInputHandler(UseAbility), argument: InputTypes.Depossess);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.QuickItemHold), Cursor.Default, InputEvents.Pressed, preInputHandler(ActivateQuickbarHold));
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.QuickItemSequence), Cursor.Default, InputEvents.Pressed, preInputHandler(ActivateQuickbarSequence));
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.ToggleMap), Cursor.Any, InputEvents.Down, preInputHandler(ToggleMap), argument: InputTypes.ToggleMap);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.StatusWindow), Cursor.Any, InputEvents.Down, preInputHandler(ShowStatusWindow), argument: InputTypes.StatusWindow);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.FormsWindow), Cursor.Any, InputEvents.Down, preInputHandler(ShowFormsWindow), argument: InputTypes.FormsWindow);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.EquipWindow), Cursor.Any, InputEvents.Down, preInputHandler(ShowEquipWindow), argument: InputTypes.EquipWindow);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.Rest), Cursor.Any, InputEvents.Down, preInputHandler(Rest), argument: InputTypes.Rest);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.Possess), Cursor.Any, InputEvents.Down, preInputHandler(UseAbility), argument: InputTypes.Possess);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.Depossess), Cursor.Any, InputEvents.Down, preInputHandler(UseAbility), argument: InputTypes.Depossess);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.QuickItemHold), Cursor.Default, InputEvents.Pressed, preInputHandler(ActivateQuickbarHold));
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.QuickItemSequence), Cursor.Default, InputEvents.Pressed, preInputHandler(ActivateQuickbarSequence));
             // Ability key bindings
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.Ability1), Cursor.Any, InputEvents.Down, preInputHandler(UseAbility), argument: InputTypes.Ability1);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.Ability2), Cursor.Any, InputEvents.Down, preInputHandler(UseAbility), argument: InputTypes.Ability2);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.Ability3), Cursor.Any, InputEvents.Down, preInputHandler(UseAbility), argument: InputTypes.Ability3);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.Ability4), Cursor.Any, InputEvents.Down, preInputHandler(UseAbility), argument: InputTypes.Ability4);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.Ability5), Cursor.Any, InputEvents.Down, preInputHandler(UseAbility), argument: InputTypes.Ability5);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.Ability6), Cursor.Any, InputEvents.Down, preInputHandler(UseAbility), argument: InputTypes.Ability6);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.Ability7), Cursor.Any, InputEvents.Down, preInputHandler(UseAbility), argument: InputTypes.Ability7);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.Ability8), Cursor.Any, InputEvents.Down, preInputHandler(UseAbility), argument: InputTypes.Ability8);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.Ability9), Cursor.Any, InputEvents.Down, preInputHandler(UseAbility), argument: InputTypes.Ability9);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.Ability10), Cursor.Any, InputEvents.Down, preInputHandler(UseAbility), argument: InputTypes.Ability10);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.Ability11), Cursor.Any, InputEvents.Down, preInputHandler(UseAbility), argument: InputTypes.Ability11);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.Ability12), Cursor.Any, InputEvents.Down, preInputHandler(UseAbility), argument: InputTypes.Ability12);
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.Pass), Cursor.Default, InputEvents.Down, preInputHandler(EndTurn));
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.Confirm), Cursor.Any, InputEvents.Down, preInputHandler(Confirm));
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.ConfirmTarget), Cursor.Target, InputEvents.Down, preInputHandler(ConfirmTarget));
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.ItemLabelsHold), Cursor.Default, InputEvents.Pressed, preInputHandler(HoldItemLabels));
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.ItemLabelsToggle), Cursor.Default, InputEvents.Down, preInputHandler(ToggleItemLabels));
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.PickupDrop), Cursor.Any, InputEvents.Down, preInputHandler(PickupDrop));
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.UseEquip), Cursor.Any, InputEvents.Down, preInputHandler(UseEquip));
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.Favorite), Cursor.Any, InputEvents.Down, preInputHandler(Favorite));
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.Salvage), Cursor.Any, InputEvents.Down, preInputHandler(Salvage));
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.PreviewMoveToggle), Cursor.Default, InputEvents.Down, preInputHandler(ToggleMovePreview));
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.CancelTarget), Cursor.Target, InputEvents.Down, preInputHandler(CancelTarget));
-            inputHandler.Bind(GUI.Options.GetBindings(InputTypes.DrainSoul), Cursor.Any, InputEvents.Down, preInputHandler(DrainSoul));
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.Ability1), Cursor.Any, InputEvents.Down, preInputHandler(UseAbility), argument: InputTypes.Ability1);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.Ability2), Cursor.Any, InputEvents.Down, preInputHandler(UseAbility), argument: InputTypes.Ability2);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.Ability3), Cursor.Any, InputEvents.Down, preInputHandler(UseAbility), argument: InputTypes.Ability3);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.Ability4), Cursor.Any, InputEvents.Down, preInputHandler(UseAbility), argument: InputTypes.Ability4);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.Ability5), Cursor.Any, InputEvents.Down, preInputHandler(UseAbility), argument: InputTypes.Ability5);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.Ability6), Cursor.Any, InputEvents.Down, preInputHandler(UseAbility), argument: InputTypes.Ability6);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.Ability7), Cursor.Any, InputEvents.Down, preInputHandler(UseAbility), argument: InputTypes.Ability7);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.Ability8), Cursor.Any, InputEvents.Down, preInputHandler(UseAbility), argument: InputTypes.Ability8);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.Ability9), Cursor.Any, InputEvents.Down, preInputHandler(UseAbility), argument: InputTypes.Ability9);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.Ability10), Cursor.Any, InputEvents.Down, preInputHandler(UseAbility), argument: InputTypes.Ability10);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.Ability11), Cursor.Any, InputEvents.Down, preInputHandler(UseAbility), argument: InputTypes.Ability11);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.Ability12), Cursor.Any, InputEvents.Down, preInputHandler(UseAbility), argument: InputTypes.Ability12);
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.Pass), Cursor.Default, InputEvents.Down, preInputHandler(EndTurn));
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.Confirm), Cursor.Any, InputEvents.Down, preInputHandler(Confirm));
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.ConfirmTarget), Cursor.Target, InputEvents.Down, preInputHandler(ConfirmTarget));
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.ItemLabelsHold), Cursor.Default, InputEvents.Pressed, preInputHandler(HoldItemLabels));
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.ItemLabelsToggle), Cursor.Default, InputEvents.Down, preInputHandler(ToggleItemLabels));
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.PickupDrop), Cursor.Any, InputEvents.Down, preInputHandler(PickupDrop));
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.UseEquip), Cursor.Any, InputEvents.Down, preInputHandler(UseEquip));
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.Favorite), Cursor.Any, InputEvents.Down, preInputHandler(Favorite));
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.Salvage), Cursor.Any, InputEvents.Down, preInputHandler(Salvage));
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.PreviewMoveToggle), Cursor.Default, InputEvents.Down, preInputHandler(ToggleMovePreview));
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.CancelTarget), Cursor.Target, InputEvents.Down, preInputHandler(CancelTarget));
+            inputHandler.Bind(MidBoss.GUI.Options.GetBindings(InputTypes.DrainSoul), Cursor.Any, InputEvents.Down, preInputHandler(DrainSoul));
             inputHandler.Bind(Microsoft.Xna.Framework.Input.Keys.Escape, Cursor.Any, KeyboardEvent.Press, preInputHandler(Cancel), argument: Microsoft.Xna.Framework.Input.Keys.Escape);
             inputHandler.Bind(Microsoft.Xna.Framework.Input.Keys.F10, Cursor.Any, KeyboardEvent.Press, preInputHandler(ShowCheats));
 
@@ -222,9 +222,9 @@ namespace MidBoss.GameModes
         private void ToggleItemLabels()
         {
             itemLabelsToggled = !itemLabelsToggled;
-            if(GUI.Options.Menu.HiddenOptions.ContainsKey("Item labels toggled"))
+            if(MidBoss.GUI.Options.Menu.HiddenOptions.ContainsKey("Item labels toggled"))
             {
-                var ilto = GUI.Options.Menu.HiddenOptions["Item labels toggled"] as GameOption<bool>;
+                var ilto = MidBoss.GUI.Options.Menu.HiddenOptions["Item labels toggled"] as GameOption<bool>;
                 if(ilto != null)
                     ilto.Value = itemLabelsToggled;
             }

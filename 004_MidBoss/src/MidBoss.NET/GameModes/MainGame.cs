@@ -371,7 +371,7 @@ namespace MidBoss.GameModes
 
 			foreach (var m in mobs)
 			{
-				if (m.AggroType == AggroType.Always || (m.Aggro && m.Target == player.Mobile))
+				if (m.AggroType == AggressionType.Hostile || (m.Aggro && m.Target == player.Mobile))
 				{
 					GameLog.Write(Engine.Colors.DetrimentalLog, "Fast travel interrupted!");
 					StopTraveling();
@@ -502,7 +502,7 @@ namespace MidBoss.GameModes
 
 						foreach (var m in mobs)
 						{
-							if (m.AggroType == AggroType.Always || (m.Aggro && m.Target == player.Mobile))
+							if (m.AggroType == AggressionType.Hostile || (m.Aggro && m.Target == player.Mobile))
 							{
 								GameLog.Write(Engine.Colors.DetrimentalLog, "Rest interrupted!");
 								StopResting();
@@ -684,7 +684,7 @@ namespace MidBoss.GameModes
 		private void player_OnLevelUp(Player player)
 		{
 			Tutorial.LeveledUp = true;
-			Tutorial.GetMessage<TutorialMessages.LevelUpMessage>().SetReminder(true);
+			Tutorial.GetMessage<GUI.TutorialMessages.LevelUpMessage>().SetReminder(true);
 
 			PlayLevelUpSound();
 

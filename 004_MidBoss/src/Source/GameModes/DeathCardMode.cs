@@ -932,7 +932,7 @@ namespace MidBoss.GameModes
 
 		private void ShowTutorial()
 		{
-			var tut = Tutorial.GetMessage<TutorialMessages.DeathCardMessage>();
+			var tut = Tutorial.GetMessage<GUI.TutorialMessages.DeathCardMessage>();
 			if (tut != null && tut.Check())
 			{
 				tut.IsTutorial = true;

@@ -1,5 +1,6 @@
 namespace MidBoss.GameModes
 {
+    using Galsavel.Framework;
     using Galsavel.Framework.Random;
     using Galsavel.Framework.Xna;
     using Galsavel.Framework.Xna.GUI;
@@ -99,58 +100,58 @@ namespace MidBoss.GameModes
 
         public bool Scaled
         {
-            get { return manager.Scaled; }
-            set { manager.Scaled = value; }
+            get { return ((Manager)manager).Scaled; }
+            set { ((Manager)manager).Scaled = value; }
         }
 
         public RenderTarget2D BaseTarget
         {
-            get { return manager.BaseTarget; }
-            set { manager.BaseTarget = value; }
+            get { return ((Manager)manager).BaseTarget; }
+            set { ((Manager)manager).BaseTarget = value; }
         }
 
         public TBScale2x Scale2x
         {
-            get { return manager.Scale2x; }
-            set { manager.Scale2x = value; }
+            get { return ((Manager)manager).Scale2x; }
+            set { ((Manager)manager).Scale2x = value; }
         }
 
         public bool FilterEnabled
         {
-            get { return manager.FilterEnabled; }
+            get { return ((Manager)manager).FilterEnabled; }
         }
 
         public GraphicsFilter Filter
         {
-            get { return manager.Filter; }
-            set { manager.Filter = value; }
+            get { return ((Manager)manager).Filter; }
+            set { ((Manager)manager).Filter = value; }
         }
 
         public RetroMode RetroMode
         {
-            get { return manager.RetroMode; }
-            set { manager.RetroMode = value; }
+            get { return ((Manager)manager).RetroMode; }
+            set { ((Manager)manager).RetroMode = value; }
         }
 
         public RenderTarget2D FilterTarget
         {
-            get { return manager.FilterTarget; }
-            set { manager.FilterTarget = value; }
+            get { return ((Manager)manager).FilterTarget; }
+            set { ((Manager)manager).FilterTarget = value; }
         }
 
         public RenderTarget2D GammaTarget
         {
-            get { return manager.GammaTarget; }
+            get { return ((Manager)manager).GammaTarget; }
         }
 
         public Retro Retro
         {
-            get { return manager.Retro; }
+            get { return ((Manager)manager).Retro; }
         }
 
         public Sketch Sketch
         {
-            get { return manager.Sketch; }
+            get { return ((Manager)manager).Sketch; }
         }
 
         public bool InMenu
@@ -283,7 +284,7 @@ namespace MidBoss.GameModes
             #region Mouse pointer handling
 
             bool toggleFrame = Timing.RealTime.Milliseconds % 1000 > 500;
-            var cpointer = manager.CurrentPointer;
+            var cpointer = ((Manager)manager).CurrentPointer;
 
             bool hoveringMM = CanFastTravel() && !miniMap.Maximized &&
                 miniMap.GetScreenArea().Contains(Engine.GUI.Mouse.X, Engine.GUI.Mouse.Y) &&
@@ -298,12 +299,12 @@ namespace MidBoss.GameModes
                 if (toggleFrame && (cpointer == MousePointer.Default || cpointer == MousePointer.FastTravelA 
                     || cpointer == MousePointer.FastTravelB || cpointer == MousePointer.MoveA))
                 {
-                    manager.SetPointer(MousePointer.MoveB);
+                    ((Manager)manager).SetPointer(MousePointer.MoveB);
                 }
                 else if (!toggleFrame && (cpointer == MousePointer.Default || cpointer == MousePointer.FastTravelA 
                     || cpointer == MousePointer.FastTravelB || cpointer == MousePointer.MoveB))
                 {
-                    manager.SetPointer(MousePointer.MoveA);
+                    ((Manager)manager).SetPointer(MousePointer.MoveA);
                 }
             }
             else if (cpointer == MousePointer.MoveA
@@ -314,7 +315,7 @@ namespace MidBoss.GameModes
             {
                 if (cpointer != intended)
                 {
-                    manager.SetPointer(intended);
+                    ((Manager)manager).SetPointer(intended);
                 }
             }
             #endregion
@@ -494,7 +495,7 @@ namespace MidBoss.GameModes
         protected override void OnScreenshotSaved(string screenshot)
         {
             base.OnScreenshotSaved(screenshot);
-            manager.ScreenshotNotifier.ScreenshotSaved(screenshot);
+            ((Manager)manager).ScreenshotNotifier.ScreenshotSaved(screenshot);
         }
 
         public override void Draw(TimeSpan totalGameTime)
@@ -510,7 +511,7 @@ namespace MidBoss.GameModes
             {
                 if (GammaTarget == null || GammaTarget.IsDisposed)
                 {
-                    manager.CreateGammaTarget();
+                    ((Manager)manager).CreateGammaTarget();
                 }
 
                 GraphicsDevice.SaveState();
@@ -526,7 +527,7 @@ namespace MidBoss.GameModes
             GraphicsDevice.SaveState();
             GraphicsDevice.SetRenderTarget(BaseTarget);
 
-            render.SmoothShadows = manager.SmoothShadows;
+            render.SmoothShadows = ((Manager)manager).SmoothShadows;
             render.UseLevelColor = !FilterEnabled || Filter == GraphicsFilter.Sketch;
             GraphicsDevice.Textures[1] = Content.LoadTexture("textures\\palette").Texture;
             render.Draw(totalGameTime, mousePos, BaseTarget);
@@ -637,7 +638,7 @@ namespace MidBoss.GameModes
 
             if (screenshot)
             {
-                manager.DrawPointer(spriteBatch);
+                ((Manager)manager).DrawPointer(spriteBatch);
             }
 
             base.Draw(totalGameTime);
