@@ -152,7 +152,7 @@ namespace MidBoss.GUI {
 			if(item != null) {
 				SourceTexture tex = Resources.GetTexture("white_pixel");
 				if(tex != null) {
-					Color fgColor = item.RarityCategory != Items.RarityCategory.Common ?
+					Color fgColor = item.RarityCategory != Items.ItemRarity.Common ?
 						(Items.Rarity.GetColor(item.RarityCategory) * 0.2F * alpha)
 									.Mix(Color.White, 0.33F) :
 						Color.White * 0.33F * alpha;
@@ -167,7 +167,7 @@ namespace MidBoss.GUI {
 						}
 					}
 
-					if(item.RarityCategory != Items.RarityCategory.Common) {
+					if(item.RarityCategory != Items.ItemRarity.Common) {
 						Color bgColor = Items.Rarity.GetColor(item.RarityCategory) * 0.2F * alpha;
 						if(IsMouseOver && IsEnabled) {
 							bgColor = fgColor;

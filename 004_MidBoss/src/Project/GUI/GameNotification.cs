@@ -581,7 +581,7 @@ namespace MidBoss.GUI
         protected override void Render(Microsoft.Xna.Framework.Graphics.SpriteBatch batch, int x, int y)
         {
             Color color = Color.Black;
-            if (item != null && item.RarityCategory != MidBoss.Items.RarityCategory.Inferior)
+            if (item != null && item.RarityCategory != MidBoss.Items.ItemRarity.Common)
             {
                 color = color.Mix(MidBoss.Items.Rarity.GetColor(item.RarityCategory), 0.4f);
             }

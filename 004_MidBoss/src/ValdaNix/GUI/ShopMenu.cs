@@ -606,7 +606,7 @@ namespace MidBoss.GUI
         int UncurseCost(IItem item, double scalar)
         {
             var equipment = item as IEquippable;
-            return equipment != null ? equipment.Bonuses.Where(b => b.Curse > Curses.None).Count() * 35 : 35;
+            return equipment != null ? equipment.Bonuses.Where(b => b.Curse > CurseSeverity.None).Count() * 35 : 35;
         }
 
         int ScaleCost(IItem item, double scalar)

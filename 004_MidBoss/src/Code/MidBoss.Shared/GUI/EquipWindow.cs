@@ -327,7 +327,7 @@ namespace MidBoss.GUI
                 warn = true;
             }
 
-            if (item.RarityCategory >= ItemRarityCategory.Epic)
+            if (item.RarityCategory >= ItemRarity.Epic)
             {
                 warn = true;
             }
@@ -1546,7 +1546,7 @@ namespace MidBoss.GUI
 
             if (slot != null)
             {
-                var collection = (slot.SlotType == ItemSlotType.Inventory) ? target.Inventory : target.Equipment;
+                var collection = (slot.SlotType == ItemSlotType.Inventory) ? (ItemCollection)target.Inventory : target.Equipment;
 
                 slot.Deselect();
 
@@ -1605,14 +1605,14 @@ namespace MidBoss.GUI
                 return;
             }
 
-            var arr = ((slot.SlotType == ItemSlotType.Inventory) ? target.Inventory : target.Equipment);
+            var arr = ((slot.SlotType == ItemSlotType.Inventory) ? (ItemCollection)target.Inventory : target.Equipment);
             var fromIndex = slot.SlotIndex;
             foreach (var w in Children)
             {
                 var s = w as ItemSlot;
                 if ((s != null) && (s != slot) && (s.Selected))
                 {
-                    var intArr = ((s.SlotType == ItemSlotType.Inventory) ? target.Inventory : target.Equipment);
+                    var intArr = ((s.SlotType == ItemSlotType.Inventory) ? (ItemCollection)target.Inventory : target.Equipment);
                     var toIndex = s.SlotIndex;
 
                     var allowed = true;

@@ -367,7 +367,7 @@ namespace MidBoss.GUI
 
             if (!HideItem)
             {
-                if (item != null && item.RarityCategory != Rarity.Categories.None)
+                if (item != null && item.RarityCategory != ItemRarity.Common)
                     backgroundColor = backgroundColor.Mix(Rarity.GetColor(item.RarityCategory), .4f);
                 
                 if (selected)

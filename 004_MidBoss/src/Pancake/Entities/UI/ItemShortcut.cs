@@ -264,7 +264,7 @@ namespace MidBoss.GUI
                 }
             }
 
-            if (item != null && item.RarityCategory != RarityCategory.Common)
+            if (item != null && item.RarityCategory != ItemRarity.Common)
             {
                 secondaryColor = Rarity.GetColor(item.RarityCategory) * 0.5f;
             }

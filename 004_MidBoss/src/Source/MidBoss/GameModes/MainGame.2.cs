@@ -544,7 +544,7 @@ namespace MidBoss.GameModes
 
             foreach (IMobile mob in level.GetMobilesAround(player.Mobile, false, true, true))
             {
-                if (mob.AggroType == MobileAggroType.Aggressive || (mob.Aggro && mob.Target == player.Mobile))
+                if (mob.AggroType == AggressionType.Hostile || (mob.Aggro && mob.Target == player.Mobile))
                 {
                     return false;
                 }
@@ -888,7 +888,7 @@ namespace MidBoss.GameModes
             
             foreach (IMobile mob in level.GetMobilesAround(player.Mobile, false, true, true))
             {
-                if (mob.AggroType == MobileAggroType.Aggressive)
+                if (mob.AggroType == AggressionType.Hostile)
                 {
                     return false;
                 }
