@@ -237,7 +237,7 @@ namespace MidBoss.Combat
             return Math.Max(1, Calc.Round(((random.Next(baseMinDmg, baseMaxDmg + 1) * damageMultiplier) - baseDefense) * Math.Max(0d, (1f - damageReduction))));
         }
 
-        public static double GetDamageMultiplier(IMobile source, IAttackable target, DamageType damageType, IEnumerable<DamageType> countsAsDamage, bool critical, bool proc, bool isAoE, bool isRanged)
+        public static double GetDamageMultiplier(IMobile source, IAttackable target, DamageType damageType, IEnumerable<DamageType> countsAsDamage = null, bool critical = false, bool proc = false, bool isAoE = false, bool isRanged = false)
         {
             double damagePower = 1.0;
 
@@ -321,7 +321,7 @@ namespace MidBoss.Combat
             return damagePower;
         }
 
-        public static int ApplyDamageReduction(IMobile source, IAttackable target, int dam, DamageType damageType, bool critical, bool proc, bool isAoE, bool isRanged)
+        public static int ApplyDamageReduction(IMobile source, IAttackable target, int dam, DamageType damageType, bool critical = false, bool proc = false, bool isAoE = false, bool isRanged = false)
         {
             if (!(target is IMobile))
                 return dam;
