@@ -451,7 +451,7 @@ namespace MidBoss.GameModes
 
             Mobile.Grim = Engine.Player != null && Engine.Player.Mobile != null
                 && Engine.Player.Mobile.Buffs != null
-                && Engine.Player.Mobile.Buffs.Contains(Grim.BuffName);
+                && Engine.Player.Mobile.Buffs.Contains(Entities.StatusEffects.Grim.BuffName);
 
             miniMap.MaximizedAlpha = Engine.MinimapOpacity;
 
