@@ -198,12 +198,12 @@ namespace Galsavel.Framework.Xml
 			}
 		}
 
-		public static void AddAssemblyQualifiedName(XElement ele, Type type)
+		public static void AddAssemblyQualifiedName(this XElement ele, Type type)
 		{
 			ele.Add(new XAttribute("assemblyQualifiedName", type.GetAssemblyQualifiedName()));
 		}
 
-		public static string GetAssemblyQualifiedName(XElement ele)
+		public static string GetAssemblyQualifiedName(this XElement ele)
 		{
 			return ele.AttributeToString("assemblyQualifiedName");
 		}

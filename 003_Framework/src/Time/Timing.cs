@@ -43,9 +43,9 @@ namespace Galsavel.Framework.Xna
 		/// Adds a duration.
 		/// </summary>
 		/// <param name="duration">The duration to add.</param>
-		/// <param name="timingType">The type of timing the durations should use.</param>
+		/// <param name="timingType">The type of timing the durations should use; game time if left out.</param>
 		/// <param name="autoRemove">Whether or not the duration should automatically be removed on ending.</param>
-		public static void Add(Duration duration, TimingType timingType, bool autoRemove = false)
+		public static void Add(Duration duration, TimingType timingType = TimingType.Game, bool autoRemove = false)
 		{
 			if (timingType == TimingType.Game)
 				gameTimeDurations.Add(duration, gameTime, autoRemove);
@@ -57,9 +57,9 @@ namespace Galsavel.Framework.Xna
 		/// Removes an existing Duration.
 		/// </summary>
 		/// <param name="duration">The duration to remove.</param>
-		/// <param name="timingType">The type of timing to use.</param>
+		/// <param name="timingType">The type of timing to use; game time if left out.</param>
 		/// <returns>Whether or not the duration was removed.</returns>
-		public static bool Remove(Duration duration, TimingType timingType)
+		public static bool Remove(Duration duration, TimingType timingType = TimingType.Game)
 		{
 			if (timingType == TimingType.Game)
 				return gameTimeDurations.Remove(duration);

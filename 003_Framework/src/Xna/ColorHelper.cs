@@ -33,7 +33,7 @@ namespace Galsavel.Framework.Xna
         /// <summary>
         /// Gives hue, saturation and lightness in X, Y and Z, and the alpha in W.
         /// </summary>
-        public static Vector4 ColorToHSL(Color color)
+        public static Vector4 ColorToHSL(this Color color)
         {
             float r = color.R / 255f, g = color.G / 255f, b = color.B / 255f;
             float max = Math.Max(r, Math.Max(g, b));

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using Galsavel.Framework;
 using Galsavel.Framework.Networking;
+using Galsavel.Framework.Xml;
 using Galsavel.Framework.Xna;
 using Galsavel.Framework.Xna.Particles;
 using Galsavel.Framework.Xna.Audio;
@@ -136,7 +137,7 @@ namespace MidBoss
 
 		static List<string> killedMobs = null;
 
-		static VersionInfo version = null;
+		static VersionInfo version;
 
 		static bool paid = false;
 
@@ -882,7 +883,7 @@ namespace MidBoss
 			{	generatorVersion = value;
 			}
 		}
-		static VersionInfo generatorVersion = null;
+		static VersionInfo generatorVersion;
 
 		public static VersionInfo LatestGeneratorVersion
 		{	get{

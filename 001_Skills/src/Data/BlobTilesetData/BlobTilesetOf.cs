@@ -107,9 +107,12 @@ namespace Blobator.Tileset
             return index;
         }
 
+        /// <summary>
+        /// The region for a mask, through GetTile (the default where none is set).
+        /// </summary>
         public TMask this[int index]
         {
-            get { return tiles[index]; }
+            get { TMask region; return GetTile(index, out region) ? region : default(TMask); }
             set { tiles[index] = value; }
         }
 

@@ -15,13 +15,18 @@ namespace Galsavel.Framework.AI
         Visiting,
         Running,
         Failed,
-        Success        
+        Success,
+        Failure = Failed,
+        Succeeded = Success,
+        Pending = Running
     }
 
     public enum PrioritySelectorMode
     {
         AlwaysReset,
-        ContinuePrevious
+        ContinuePrevious,
+        // every run starts again from the first child
+        First = AlwaysReset
     }
 
     public interface IAIOwner

@@ -9,10 +9,10 @@ namespace Galsavel.Framework.Easing
     {
         private double amplitude;
 
-        public BackEase(double amplitude, EaseMode mode = EaseMode.Out)
+        public BackEase(double overshoot, EaseMode mode = EaseMode.Out)
             : base(mode)
         {
-            this.amplitude = Math.Max(0.0, amplitude);
+            this.amplitude = Math.Max(0.0, overshoot);
         }
 
         protected override double EaseIn(double progress)

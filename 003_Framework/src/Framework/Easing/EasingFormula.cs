@@ -32,5 +32,11 @@ namespace Galsavel.Framework.Easing
         {
             return (float)Ease(progress);
         }
+
+        public EaseMode Mode
+        {
+            get { return mode; }
+            set { mode = value; }
+        }
     }
 }

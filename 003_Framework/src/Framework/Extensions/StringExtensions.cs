@@ -45,6 +45,31 @@ namespace Galsavel.Framework
             return Convert.ToString(value, CultureInfo.InvariantCulture);
         }
 
+        /// <summary>
+        /// Writes a whole number with its thousands separated (12,345) when groupDigits is set.
+        /// </summary>
+        public static string ToStringInvariant(this object value, bool groupDigits)
+        {
+            return groupDigits ? string.Format(CultureInfo.InvariantCulture, "{0:N0}", value) : value.ToStringInvariant();
+        }
+
+        /// <summary>
+        /// A form safe in file names and addresses: letters and digits in lower case, every run of other
+        /// characters made one '-', none at the ends.
+        /// </summary>
+        public static string Slugify(this string value)
+        {
+            var slug = new StringBuilder(value.Length);
+            foreach (char c in value.ToLowerInvariant())
+            {
+                if (char.IsLetterOrDigit(c))
+                    slug.Append(c);
+                else if (slug.Length > 0 && slug[slug.Length - 1] != '-')
+                    slug.Append('-');
+            }
+            return slug.ToString().TrimEnd('-');
+        }
+
         public static string ToBase64(this string value)
         {
             return Convert.ToBase64String(Encoding.UTF8.GetBytes(value));

@@ -6,6 +6,15 @@ namespace Galsavel.Framework.IO
     {
         None,
         Warning,
-        Error
+        Error,
+        Normal = None,
+        Info = None,
+        Hint = None,
+        Debug = None,
+        Developer = None,
+        System = None,
+        Warn = Warning,
+        Fatal = Error,
+        UnhandledException = Error
     }
 }

@@ -24,12 +24,12 @@ namespace Galsavel.Framework
             return (int)Math.Round(value);
         }
 
-        public static double RoundF(double value, int decimals = 0)
+        public static double RoundF(this double value, int decimals = 0)
         {
             return Math.Round(value, decimals);
         }
 
-        public static float RoundF(float value, int decimals = 0)
+        public static float RoundF(this float value, int decimals = 0)
         {
             return (float)Math.Round(value, decimals);
         }
@@ -69,12 +69,20 @@ namespace Galsavel.Framework
             return value < min ? min : value > max ? max : value;
         }
 
-        public static float Lerp(float from, float to, float amount)
+        /// <summary>
+        /// Clamps a value into [0, 1].
+        /// </summary>
+        public static double Clamp(this double value)
+        {
+            return Clamp(value, 0.0, 1.0);
+        }
+
+        public static float Lerp(this float from, float to, float amount)
         {
             return from + (to - from) * amount;
         }
 
-        public static double Lerp(double from, double to, double amount)
+        public static double Lerp(this double from, double to, double amount)
         {
             return from + (to - from) * amount;
         }
@@ -82,7 +90,7 @@ namespace Galsavel.Framework
         /// <summary>
         /// Wraps a value into [0, max).
         /// </summary>
-        public static int Wrap(int value, int max)
+        public static int Wrap(this int value, int max)
         {
             int wrapped = value % max;
             return wrapped < 0 ? wrapped + max : wrapped;
@@ -91,13 +99,34 @@ namespace Galsavel.Framework
         /// <summary>
         /// Wraps a value into [min, max).
         /// </summary>
-        public static double Wrap(double value, double min, double max)
+        public static int Wrap(this int value, int min, int max)
+        {
+            return min + Wrap(value - min, max - min);
+        }
+
+        public static float Wrap(this float value, float max)
+        {
+            return Wrap(value, 0f, max);
+        }
+
+        public static double Wrap(this double value, double max)
+        {
+            return Wrap(value, 0.0, max);
+        }
+
+        public static long Wrap(this long value, long max)
+        {
+            long wrapped = value % max;
+            return wrapped < 0 ? wrapped + max : wrapped;
+        }
+
+        public static double Wrap(this double value, double min, double max)
         {
             double range = max - min;
             return value - range * Math.Floor((value - min) / range);
         }
 
-        public static float Wrap(float value, float min, float max)
+        public static float Wrap(this float value, float min, float max)
         {
             return (float)Wrap((double)value, min, max);
         }
@@ -122,9 +151,19 @@ namespace Galsavel.Framework
             return values.Max();
         }
 
+        public static double Max(double[] values)
+        {
+            return values.Max();
+        }
+
         public static int Min(int[] values)
         {
             return values.Min();
+        }
+
+        public static int Min(this int value, params int[] values)
+        {
+            return Math.Min(value, values.Length == 0 ? value : values.Min());
         }
 
         public static float Pow(float value, float power)

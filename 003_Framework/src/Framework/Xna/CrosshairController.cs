@@ -21,6 +21,10 @@ namespace Galsavel.Framework.Xna
         /// <summary>
         /// Scales the image to the window, and leaves a black border on the left and right
         /// </summary>
-        PillarBox
+        PillarBox,
+        /// <summary>
+        /// Fills the screen with the closest display mode at least as large, whatever its shape
+        /// </summary>
+        Borderless
     }
 }

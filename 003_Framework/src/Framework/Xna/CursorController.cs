@@ -23,6 +23,11 @@ namespace Galsavel.Framework.Xna
         /// <summary>
         /// Center the sprite along the X and Y axis.
         /// </summary>
-        Center
+        Center,
+        X = CenterX,
+        Horizontal = CenterX,
+        Y = CenterY,
+        Both = Center,
+        Middle = Center
     }
 }

@@ -22,6 +22,7 @@ namespace Galsavel.Framework.Xna
         /// <summary>
         /// The <seealso cref="Screen"/> will operate in fullscreen window mode (borderless fullscreen).
         /// </summary>
-        FullscreenWindowed
+        FullscreenWindowed,
+        Borderless = FullscreenWindowed
     }
 }

@@ -16,6 +16,11 @@ namespace Galsavel.Framework.Xna
         /// <summary>
         /// Indicates the actual less-customized elapsed time since game start.
         /// </summary>
-        Real
+        Real,
+        Time = Game,
+        GameTimeUI = Game,
+        RealTime = Real,
+        Unscaled = Real,
+        Absolute = Real
     }
 }

@@ -20,7 +20,7 @@ namespace Galsavel.Framework.BitOps {
 		/// <returns>True if set</returns>
 		/// <param name="value">Value.</param>
 		/// <param name="flag">Flag.</param>
-		public static bool IsSet(uint value, uint flag) {
+		public static bool IsSet(this uint value, uint flag) {
 			return (value & flag) == flag;
 		}
 

@@ -52,7 +52,7 @@ namespace Galsavel.Framework.Networking
         /// <summary>
         /// Delegate listening on the compare complete event
         /// </summary>
-        public event VersionCompareHandler OnCompare;
+        public event Networking.VersionCompareHandler OnCompare;
 
         /// <summary>
         /// Construct a VersionChecker providing information for checking version.

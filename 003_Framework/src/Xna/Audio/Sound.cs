@@ -38,7 +38,7 @@ namespace Galsavel.Framework.Xna.Audio
             return this.Play(1);
         }
 
-        public virtual SFXInstance Play(float volume, float pan = 0f, float? pitch = null)
+        public virtual SFXInstance Play(float volume = 1f, float pan = 0f, float? pitch = null)
         {
             // get pitch value
 
@@ -194,7 +194,7 @@ namespace Galsavel.Framework.Xna.Audio
             return new SoundEffect[] { sound.SoundEffect };
         }
 
-        public override SFXInstance Play(float volume, float pan = 0, float? pitch = null)
+        public override SFXInstance Play(float volume = 1f, float pan = 0, float? pitch = null)
         {
             // pick a random sound to play
 

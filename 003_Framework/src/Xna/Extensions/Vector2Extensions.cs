@@ -20,5 +20,13 @@ namespace Galsavel.Framework.Xna {
             return VectorMath.RotateVector(vector, angle);
         }
 
+        public static float Distance(this Vector2 vector, Vector2 other) {
+            return Vector2.Distance(vector, other);
+        }
+
+        public static Vector2D ToVector2D(this Point point) {
+            return new Vector2D(point.X, point.Y);
+        }
+
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using Galsavel.Framework;
 using Galsavel.Framework.Easing;
+using Galsavel.Framework.Xna;
 using Microsoft.Xna.Framework;
 using MidBoss.Combat;
 using MidBoss.Entities;
@@ -53,7 +54,7 @@ namespace MidBoss.Graphics
 
                 if (Attack.Target != null && Attack.Target.Sprite != null && Attack.Source != null)
                 {
-                    var v = (Attack.Target.Position.ToVector2() - Attack.Source.Position.ToVector2()).Rotate(MathHelper.PiOver4);
+                    var v = Vector2Extensions.Rotate(Attack.Target.Position.ToVector2() - Attack.Source.Position.ToVector2(), MathHelper.PiOver4);
 
                     float s = 0.5f;
                     if (v.X > 0)

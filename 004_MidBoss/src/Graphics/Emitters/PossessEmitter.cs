@@ -52,7 +52,7 @@ namespace MidBoss.Graphics
         {
             toPos = Renderer.PositionToWorld(toEnt.DisplayPosition + new Vector2(0.1f), toEnt.Height + Math.Max(0, toEnt.Sprite.Portrait.Height - Engine.TileHeight) / 2);
             float zx = (float)Math.Sqrt(2);
-            Vector2 off = new Vector2(0, (float)toEnt.Sprite.Portrait.Height / Engine.TileWidth * 0.5f).Rotate(toEnt.Sprite.Mirrored ? toEnt.Rotation : -toEnt.Rotation);
+            Vector2 off = Vector2Extensions.Rotate(new Vector2(0, (float)toEnt.Sprite.Portrait.Height / Engine.TileWidth * 0.5f), toEnt.Sprite.Mirrored ? toEnt.Rotation : -toEnt.Rotation);
             toPos.Y += off.Y;
             toPos.X += off.X / zx;
             toPos.Z -= off.X / zx;
@@ -70,8 +70,8 @@ namespace MidBoss.Graphics
             particle.Rotation = (float)ParticleSystem.Random.NextDouble() * MathHelper.TwoPi;
 
             float zx = (float)Math.Sqrt(2);
-            Vector2 offset = new Vector2((float)(Random.NextDouble() - 0.5) * 1.5f * (fromEnt != null ? (float)(fromEnt.Sprite.Portrait.Width / 2) / Engine.TileWidth : 0.25f),
-                                         (float)Random.NextDouble() * (fromEnt != null ? (float)fromEnt.Sprite.Portrait.Height / Engine.TileWidth : 0.5f)).Rotate(fromEnt.Sprite.Mirrored ? fromEnt.Rotation : -fromEnt.Rotation);
+            Vector2 offset = Vector2Extensions.Rotate(new Vector2((float)(Random.NextDouble() - 0.5) * 1.5f * (fromEnt != null ? (float)(fromEnt.Sprite.Portrait.Width / 2) / Engine.TileWidth : 0.25f),
+                                         (float)Random.NextDouble() * (fromEnt != null ? (float)fromEnt.Sprite.Portrait.Height / Engine.TileWidth : 0.5f)), fromEnt.Sprite.Mirrored ? fromEnt.Rotation : -fromEnt.Rotation);
             particle.Position.Y += offset.Y;
             particle.Position.X += offset.X / zx;
             particle.Position.Z -= offset.X / zx;

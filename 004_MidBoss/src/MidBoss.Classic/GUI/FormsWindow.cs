@@ -534,11 +534,8 @@ namespace MidBoss.GUI
 					Font,
 					FontSize,
 					lblLearned.X,
-					y,
-					padding: new Padding(3),
-					showBackground: !ability.Passive || ability.Toggle,
-					showBars: ability.Innate
-					);
+					y
+					) { TextPadding = new Padding(3) };
 				abilities[lbl] = ability;
 				y = lbl.Bottom;
 				AddChild(lbl);

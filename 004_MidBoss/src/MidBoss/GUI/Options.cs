@@ -7,6 +7,7 @@ using Galsavel.Framework;
 using Galsavel.Framework.IO;
 using Galsavel.Framework.Xna;
 using Galsavel.Framework.Xna.Audio;
+using Galsavel.Framework.Xna.Fonts;
 using Galsavel.Framework.Xna.GUI;
 using Galsavel.Framework.Xna.GUI.Widgets;
 using Galsavel.Framework.Xna.Input;

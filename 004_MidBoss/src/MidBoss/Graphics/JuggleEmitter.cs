@@ -88,7 +88,7 @@ namespace MidBoss.Graphics
             ParticleInfo info = ((ParticleInfo)particle.Tag);
             float a = alpha.Clamp(0f, 1f);
             float c = (info.Rotation + this.rotEase.EaseF(a) * MathHelper.TwoPi * 2).Wrap(MathHelper.TwoPi);
-            Vector2 v = new Vector2(a, 0).Rotate(c);
+            Vector2 v = Vector2Extensions.Rotate(new Vector2(a, 0), c);
             return v * 32;
         }
 

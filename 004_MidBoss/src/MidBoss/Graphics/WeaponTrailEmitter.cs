@@ -252,7 +252,7 @@ namespace MidBoss.Graphics
 		public float GetHitSparkRotation(float extraRotation = 0, bool scale = false, Vector2? customScalar = null)
 		{
 			Vector2 dir2d = new Vector2(direction.X, direction.Z);
-			dir2d = dir2d.Rotate(extraRotation);
+			dir2d = Vector2Extensions.Rotate(dir2d, extraRotation);
 			Vector3 dir3d = new Vector3(dir2d.X, direction.Y, dir2d.Y);
 
 			float rotation = Engine.Renderer.OrientParticle(dir3d) - (float)Math.PI * 0.75f;

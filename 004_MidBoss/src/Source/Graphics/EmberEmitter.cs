@@ -1,4 +1,5 @@
 using System;
+using Galsavel.Framework.Xna;
 using Galsavel.Framework.Xna.Particles;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

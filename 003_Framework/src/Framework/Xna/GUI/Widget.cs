@@ -14,7 +14,8 @@ namespace Galsavel.Framework.Xna.GUI
     {
         Top,
         Center,
-        Bottom
+        Bottom,
+        Middle = Center
     }
 
     /// <summary>

@@ -32,7 +32,7 @@ namespace Galsavel.Framework.Xna.GUI.Widgets
         private int tabSize = 4;
         SpriteString spriteStr;
  
-        public Label(string text, Font font, int x, int y, bool bold = false, bool italic = false, bool stripControlCodes = false)
+        public Label(string text, Font font, int x = 0, int y = 0, bool bold = false, bool italic = false, bool stripControlCodes = false)
             : this("", text, font, x, y, bold, italic, stripControlCodes)
         { }
  
@@ -40,7 +40,7 @@ namespace Galsavel.Framework.Xna.GUI.Widgets
             : this(name, text, font, x, y, 0, 0, bold, italic, true, stripControlCodes)
         { }
  
-        public Label(string text, Font font, float ptSize, int x, int y, bool bold = false, bool italic = false, bool stripControlCodes = false)
+        public Label(string text, Font font, float ptSize, int x = 0, int y = 0, bool bold = false, bool italic = false, bool stripControlCodes = false)
             : this("", text, font, ptSize, x, y, bold, italic, stripControlCodes)
         { }
  
@@ -57,7 +57,12 @@ namespace Galsavel.Framework.Xna.GUI.Widgets
             : this(name, text, font, font.DefaultSize, x, y, width, height, DefaultPadding, false, bold, italic, autoSize, stripControlCodes)
         { }
  
-        public Label(string text, Font font, float ptSize, int x, int y, int width, int height, Padding padding, bool border,
+        public Label(string text, Font font, float ptSize, int x, int y, int width, int height, bool bold = false, bool italic = false,
+            bool autoSize = true, bool stripControlCodes = false)
+            : this("", text, font, ptSize, x, y, width, height, DefaultPadding, false, bold, italic, autoSize, stripControlCodes)
+        { }
+ 
+        public Label(string text, Font font, float ptSize, int x, int y, int width, int height, Padding padding, bool border = false,
             bool bold = false, bool italic = false, bool autoSize = true, bool stripControlCodes = false)
             : this("", text, font, ptSize, x, y, width, height, padding, border, bold, italic, autoSize, stripControlCodes)
         { }

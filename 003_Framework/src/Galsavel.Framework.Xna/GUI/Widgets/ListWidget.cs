@@ -8,7 +8,8 @@ namespace Galsavel.Framework.Xna.GUI.Widgets
 {
     /// <summary>
     /// Shows one of a list of options between two arrows; clicking the left or right half of the widget steps
-    /// to the previous or next option, going round at the ends.
+    /// to the previous or next option, going round at the ends. With ScrollRightOnClick, only the left arrow
+    /// steps back and a click anywhere else steps on.
     /// </summary>
     public class ListWidget<T> : Widget, IValueWidget
     {
@@ -50,7 +51,7 @@ namespace Galsavel.Framework.Xna.GUI.Widgets
         {
             base.MouseDown(x, y, button);
             if (button == MouseButton.LMB && IsEnabled)
-                Step(x < Width / 2 ? -1 : 1);
+                Step(x < (ScrollRightOnClick ? previous.Width : Width / 2) ? -1 : 1);
         }
 
         private void Step(int direction)
@@ -103,7 +104,18 @@ namespace Galsavel.Framework.Xna.GUI.Widgets
 
         public Label Label { get { return label; } }
 
-        public bool Bold { get { return label.Bold; } }
+        public bool Bold { get { return label.Bold; } set { label.Bold = value; } }
         public bool Italic { get { return label.Italic; } }
+
+        /// <summary>
+        /// Whether the arrows are bold.
+        /// </summary>
+        public bool ButtonsBold
+        {
+            get { return previous.Bold; }
+            set { previous.Bold = next.Bold = value; }
+        }
+
+        public bool ScrollRightOnClick { get; set; }
     }
 }

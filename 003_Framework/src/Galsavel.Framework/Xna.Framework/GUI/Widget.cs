@@ -262,6 +262,14 @@ namespace Galsavel.Framework.Xna.GUI
 		/// </summary>
 		/// <param name="name">The name of the widget.</param>
 		/// <param name="windowArea">The initial widget window area.</param>
+		public Widget(string name, Rectangle windowArea)
+			: this(name, windowArea, new Padding(0)) {}
+
+		/// <summary>
+		/// Initializes a new instance of the <see cref="Widget"/> class.
+		/// </summary>
+		/// <param name="name">The name of the widget.</param>
+		/// <param name="windowArea">The initial widget window area.</param>
 		/// <param name="padding">The initial widget padding.</param>
 		public Widget(string name, Rectangle windowArea, Padding padding) {
 			this.windowArea = windowArea;
@@ -1757,13 +1765,13 @@ namespace Galsavel.Framework.Xna.GUI
 		/// The width of the window area.
 		/// </summary>
 		/// <value>The window width.</value>
-		public int Width { get { return windowArea.Width; } }
+		public int Width { get { return windowArea.Width; } set { SetWidth(value); } }
 		
 		/// <summary>
 		/// The height of the window area.
 		/// </summary>
 		/// <value>The window height.</value>
-		public int Height { get { return windowArea.Height; } }
+		public int Height { get { return windowArea.Height; } set { SetHeight(value); } }
 
 		/// <summary>
 		/// The right extent of the window area.

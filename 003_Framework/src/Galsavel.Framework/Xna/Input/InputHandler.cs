@@ -102,30 +102,30 @@ namespace Galsavel.Framework.Xna.Input
 
         #region Bind/Unbind
         #region Common
-        public void Bind(IEnumerable<ButtonOrKey> bindings, Enum cursorType, InputEvents inputEvent, InputCallback callback, bool shift = false, bool control = false, Enum eventType = null)
+        public void Bind(IEnumerable<ButtonOrKey> bindings, Enum cursorType, InputEvents inputEvent, InputCallback callback, bool shift = false, bool control = false, Enum argument = null)
         {
-            Bind(bindings, Convert.ToInt32(cursorType), inputEvent, callback, shift, control, eventType);
+            Bind(bindings, Convert.ToInt32(cursorType), inputEvent, callback, shift, control, argument);
         }
-        public void Bind(IEnumerable<ButtonOrKey> bindings, int cursorType, InputEvents inputEvent, InputCallback callback, bool shift = false, bool control = false, Enum eventType = null)
+        public void Bind(IEnumerable<ButtonOrKey> bindings, int cursorType, InputEvents inputEvent, InputCallback callback, bool shift = false, bool control = false, Enum argument = null)
         {
             foreach (var cb in bindings)
             {
                 if (cb.Key != Keys.None)
-                    Bind(cb.Key, cursorType, ((InputEvent)inputEvent).Key.Value, callback, shift, control, eventType);
+                    Bind(cb.Key, cursorType, ((InputEvent)inputEvent).Key.Value, callback, shift, control, argument);
 
                 else if (cb.Button != MouseButton.None)
-                    Bind(cb.Button, cursorType, ((InputEvent)inputEvent).Mouse.Value, callback, shift, control, eventType); 
+                    Bind(cb.Button, cursorType, ((InputEvent)inputEvent).Mouse.Value, callback, shift, control, argument); 
             }
         }
         #endregion
 
         #region Mouse
-        public void Bind(MouseButton button, Enum cursorType, MouseEvent mouseEvent, InputCallback callback, bool shift = false, bool control = false, Enum eventType = null)
+        public void Bind(MouseButton button, Enum cursorType, MouseEvent mouseEvent, InputCallback callback, bool shift = false, bool control = false, Enum argument = null)
         {
-            Bind(button, Convert.ToInt32(cursorType), mouseEvent, callback, shift, control, eventType);
+            Bind(button, Convert.ToInt32(cursorType), mouseEvent, callback, shift, control, argument);
         }
 
-        public void Bind(MouseButton button, int cursorType, MouseEvent mouseEvent, InputCallback callback, bool shift = false, bool control = false, Enum eventType = null)
+        public void Bind(MouseButton button, int cursorType, MouseEvent mouseEvent, InputCallback callback, bool shift = false, bool control = false, Enum argument = null)
         {
             var mc = mouseHandler.Bind(button, cursorType, mouseEvent, shift, control, MouseInput);
 
@@ -140,7 +140,7 @@ namespace Galsavel.Framework.Xna.Input
                 {
                     Dev.WriteLine(IO.LogType.Warning, "Input combination '{0}' rebound without being unbound first!", combi);
                 }
-                registeredEvents[combi] = new InputRegistration(new InputEvent(combi_b.Event), callback, eventType);
+                registeredEvents[combi] = new InputRegistration(new InputEvent(combi_b.Event), callback, argument);
             }
         }
 
@@ -171,12 +171,12 @@ namespace Galsavel.Framework.Xna.Input
         #endregion
 
         #region Keyboard
-        public void Bind(Keys key, Enum cursorType, KeyboardEvent kbEvent, InputCallback callback, bool shift = false, bool control = false, Enum eventType = null)
+        public void Bind(Keys key, Enum cursorType, KeyboardEvent kbEvent, InputCallback callback, bool shift = false, bool control = false, Enum argument = null)
         {
-            Bind(key, Convert.ToInt32(cursorType), kbEvent, callback, shift, control, eventType);
+            Bind(key, Convert.ToInt32(cursorType), kbEvent, callback, shift, control, argument);
         }
 
-        public void Bind(Keys key, int cursorType, KeyboardEvent kbEvent, InputCallback callback, bool shift = false, bool control = false, Enum eventType = null)
+        public void Bind(Keys key, int cursorType, KeyboardEvent kbEvent, InputCallback callback, bool shift = false, bool control = false, Enum argument = null)
         {
             var mc = kbHandler.Bind(key, cursorType, kbEvent, shift, control, KeyboardInput);
 
@@ -190,7 +190,7 @@ namespace Galsavel.Framework.Xna.Input
                 {
                     Dev.WriteLine(IO.LogType.Warning, "Input combination '{0}' rebound without being unbound first!", combi);
                 }
-                registeredEvents[combi] = new InputRegistration(new InputEvent(combi_b.Event), callback, eventType);
+                registeredEvents[combi] = new InputRegistration(new InputEvent(combi_b.Event), callback, argument);
             }
         }
 

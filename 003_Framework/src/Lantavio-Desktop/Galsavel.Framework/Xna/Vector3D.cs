@@ -29,6 +29,17 @@ namespace Galsavel.Framework.Xna
             return Math.Sqrt(X * X + Y * Y + Z * Z);
         }
 
+        /// <summary>
+        /// Scales this vector to a length of one.
+        /// </summary>
+        public void Normalize()
+        {
+            double length = Length();
+            X /= length;
+            Y /= length;
+            Z /= length;
+        }
+
         public static double Dot(Vector3D a, Vector3D b)
         {
             return a.X * b.X + a.Y * b.Y + a.Z * b.Z;
@@ -62,6 +73,11 @@ namespace Galsavel.Framework.Xna
         public static Vector3D operator *(Vector3D v, double scale)
         {
             return new Vector3D(v.X * scale, v.Y * scale, v.Z * scale);
+        }
+
+        public static Vector3D operator *(Vector3D a, Vector3D b)
+        {
+            return new Vector3D(a.X * b.X, a.Y * b.Y, a.Z * b.Z);
         }
 
         public static Vector3D operator /(Vector3D v, double divider)

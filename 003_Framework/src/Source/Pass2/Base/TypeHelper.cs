@@ -26,6 +26,11 @@ namespace Galsavel.Framework
 			return Activator.CreateInstance(type, args);
 		}
 
+		public static T CreateInstance<T>(string assemblyQualifiedName, params object[] args)
+		{
+			return (T)CreateInstance(assemblyQualifiedName, args);
+		}
+
 		public static Type GetType(string assemblyQualifiedName)
 		{
 			if (cachedTypes.ContainsKey(assemblyQualifiedName))

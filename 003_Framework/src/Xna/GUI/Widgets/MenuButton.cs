@@ -8,8 +8,8 @@ namespace Galsavel.Framework.Xna.GUI.Widgets
 {
 	public class MenuButton : ButtonWidget
 	{
-		public MenuButton(string text, Font font, float ptSize, int x, int y, Sound clickSound = null, Sound mouseOverSound = null, bool fading = true, bool shrinking = false)
-			: this("", text, font, ptSize, x, y, clickSound, mouseOverSound, fading, shrinking)
+		public MenuButton(string Text, Font Font, float Size, int X = 0, int Y = 0, Sound clickSound = null, Sound mouseOverSound = null, bool fading = true, bool shrinking = false)
+			: this("", Text, Font, Size, X, Y, clickSound, mouseOverSound, fading, shrinking)
 		{
 		}
 

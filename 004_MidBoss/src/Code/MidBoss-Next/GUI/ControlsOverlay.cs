@@ -198,7 +198,7 @@ namespace MidBoss.GUI
             var pos = new Vector2(GuiManager.ScreenWidth / 2, GuiManager.ScreenHeight / 2); // Center of screen
             Vector2
                 posU = new Vector2(0, -1) * dist * new Vector2(1, 0.5f) + pos,
-                posD = new Vector2(0, -1).Rotate(MathHelper.Pi) * new Vector2(1, 0.5f) * dist + pos;
+                posD = Vector2Extensions.Rotate(new Vector2(0, -1), MathHelper.Pi) * new Vector2(1, 0.5f) * dist + pos;
 
             var size = new Point(lblRotate.Width, lblRotate.Height);
             var rpos = new Vector2(GuiManager.ScreenWidth / 2, posU.Y - 56 * scale - size.Y / 2);
@@ -278,7 +278,7 @@ namespace MidBoss.GUI
 
             // Up-Right
             texture = Resources.GetTexture("controls_upright");
-            offset = new Vector2(0, -1).Rotate(MathHelper.PiOver4) * new Vector2(1, 0.5f) * dist + pos;
+            offset = Vector2Extensions.Rotate(new Vector2(0, -1), MathHelper.PiOver4) * new Vector2(1, 0.5f) * dist + pos;
 
             spriteBatch.DrawCentered(CenterOptions.X, texture, offset, color);
             keys.Clear();
@@ -294,7 +294,7 @@ namespace MidBoss.GUI
 
             // Right
             texture = Resources.GetTexture("controls_right");
-            offset = new Vector2(0, -1).Rotate(MathHelper.PiOver2) * new Vector2(1, 0.5f) * dist + pos;
+            offset = Vector2Extensions.Rotate(new Vector2(0, -1), MathHelper.PiOver2) * new Vector2(1, 0.5f) * dist + pos;
 
             spriteBatch.DrawCentered(CenterOptions.X, texture, offset, color);
             keys.Clear();
@@ -310,7 +310,7 @@ namespace MidBoss.GUI
 
             // Down-Right
             texture = Resources.GetTexture("controls_downright");
-            offset = new Vector2(0, -1).Rotate(3 * MathHelper.PiOver4) * new Vector2(1, 0.5f) * dist + pos;
+            offset = Vector2Extensions.Rotate(new Vector2(0, -1), 3 * MathHelper.PiOver4) * new Vector2(1, 0.5f) * dist + pos;
 
             spriteBatch.DrawCentered(CenterOptions.X, texture, offset, color);
             keys.Clear();
@@ -326,7 +326,7 @@ namespace MidBoss.GUI
 
             // Down
             texture = Resources.GetTexture("controls_down");
-            offset = new Vector2(0, -1).Rotate(MathHelper.Pi) * new Vector2(1, 0.5f) * dist + pos;
+            offset = Vector2Extensions.Rotate(new Vector2(0, -1), MathHelper.Pi) * new Vector2(1, 0.5f) * dist + pos;
 
             spriteBatch.DrawCentered(CenterOptions.X, texture, offset, color);
             keys.Clear();
@@ -342,7 +342,7 @@ namespace MidBoss.GUI
 
             // Down-Left
             texture = Resources.GetTexture("controls_downleft");
-            offset = new Vector2(0, -1).Rotate(5 * MathHelper.PiOver4) * new Vector2(1, 0.5f) * dist + pos;
+            offset = Vector2Extensions.Rotate(new Vector2(0, -1), 5 * MathHelper.PiOver4) * new Vector2(1, 0.5f) * dist + pos;
 
             spriteBatch.DrawCentered(CenterOptions.X, texture, offset, color);
             keys.Clear();
@@ -358,7 +358,7 @@ namespace MidBoss.GUI
 
             // Left
             texture = Resources.GetTexture("controls_left");
-            offset = new Vector2(0, -1).Rotate(3 * MathHelper.PiOver2) * new Vector2(1, 0.5f) * dist + pos;
+            offset = Vector2Extensions.Rotate(new Vector2(0, -1), 3 * MathHelper.PiOver2) * new Vector2(1, 0.5f) * dist + pos;
 
             spriteBatch.DrawCentered(CenterOptions.X, texture, offset, color);
             keys.Clear();
@@ -374,7 +374,7 @@ namespace MidBoss.GUI
 
             // Up-Left
             texture = Resources.GetTexture("controls_upleft");
-            offset = new Vector2(0, -1).Rotate(7 * MathHelper.PiOver4) * new Vector2(1, 0.5f) * dist + pos;
+            offset = Vector2Extensions.Rotate(new Vector2(0, -1), 7 * MathHelper.PiOver4) * new Vector2(1, 0.5f) * dist + pos;
 
             spriteBatch.DrawCentered(CenterOptions.X, texture, offset, color);
             keys.Clear();

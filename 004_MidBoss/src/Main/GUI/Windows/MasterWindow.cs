@@ -149,7 +149,7 @@ namespace MidBoss.GUI
                     }
                     #endregion
 
-                    KeyValueWidget<string> widget = new KeyValueWidget<string>(Font, attribName, 200, "???", 0, y, wordWrap: false);
+                    KeyValueWidget<string> widget = new KeyValueWidget<string>(Font, attribName, 200, "???", 0, y);
                     y += (Font.GetLineSize(false) * 1.2f).Ceiling();
                     maxWidth = Math.Max(maxWidth, widget.Width);
                     widget.ToolTip.Text = attribs[i].Description;

@@ -505,16 +505,16 @@ namespace MidBoss.Combat
             if (damage > 0)
             {
                 if (criticalHit)
-                    return "{0} {1} {2} and crit for {3} damage!".FormatWith(Entity.FormatName(messageSource, false, null, false), Verb, Entity.FormatName(Target, true, messageSource, false), damage);
+                    return "{0} {1} {2} and crit for {3} damage!".FormatString(Entity.FormatName(messageSource, false, null, false), Verb, Entity.FormatName(Target, true, messageSource, false), damage);
                 else
-                    return "{0} {1} {2} for {3} damage!".FormatWith(Entity.FormatName(messageSource, false, null, false), Verb, Entity.FormatName(Target, true, messageSource, false), damage);
+                    return "{0} {1} {2} for {3} damage!".FormatString(Entity.FormatName(messageSource, false, null, false), Verb, Entity.FormatName(Target, true, messageSource, false), damage);
             }
             else
             {
                 if (InflictDamage)
-                    return "{0} {1} {2}, but dealt no damage.".FormatWith(Entity.FormatName(messageSource, false, null, false), Verb, Entity.FormatName(Target, true, messageSource, false));
+                    return "{0} {1} {2}, but dealt no damage.".FormatString(Entity.FormatName(messageSource, false, null, false), Verb, Entity.FormatName(Target, true, messageSource, false));
                 else
-                    return "{0} {1} {2}, and hit!".FormatWith(Entity.FormatName(messageSource, false, null, false), Verb, Entity.FormatName(Target, true, messageSource, false));
+                    return "{0} {1} {2}, and hit!".FormatString(Entity.FormatName(messageSource, false, null, false), Verb, Entity.FormatName(Target, true, messageSource, false));
             }
         }
 
@@ -523,7 +523,7 @@ namespace MidBoss.Combat
             if (messageSource == null)
                 messageSource = Source;
 
-            return "{0} {1} {2}, but missed.".FormatWith(Entity.FormatName(messageSource, false, null, false), Verb, Entity.FormatName(Target, true, messageSource, false));
+            return "{0} {1} {2}, but missed.".FormatString(Entity.FormatName(messageSource, false, null, false), Verb, Entity.FormatName(Target, true, messageSource, false));
         }
 
         protected virtual bool CheckCrit()

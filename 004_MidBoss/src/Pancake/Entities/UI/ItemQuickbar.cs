@@ -218,7 +218,7 @@ namespace MidBoss.GUI
             {
                 Options.SetOnscreenButtonBinding(
                     shortcuts[i], 
-                    InputTypes.QuickItem1 + i
+                    InputTypes.Ability1 + i
                 );
 
                 if (shortcuts[i].Item != null)
@@ -374,7 +374,7 @@ namespace MidBoss.GUI
                 active = false;
             }
 
-            int index = input - InputTypes.QuickItem1;
+            int index = input - InputTypes.Ability1;
             if (index < 0 || index >= shortcuts.Length)
             {
                 return;

@@ -67,7 +67,7 @@ namespace MidBoss.GUI
             l.ToolTip.Color = seedText.ToolTip.Color = Engine.Colors.ToolTipBackground;
             this.seedText.ToolTip.Delay = TimeSpan.Zero;
 
-            ButtonWidget randomButton = new ButtonWidget("Random", Font, 0, l.Y, 80, seedText.Height, centerText: true);
+            ButtonWidget randomButton = new ButtonWidget("Random", Font, 0, l.Y, 80, seedText.Height);
             randomButton.SetX(seedText.X - Pad - randomButton.Width);
             randomButton.OnClick += (Widget w) => seedText.Text = random.Next(Int32.MaxValue).ToStringInvariant();
             AddChild(randomButton);
@@ -241,22 +241,22 @@ namespace MidBoss.GUI
             this.globalStatsLabel = new Label("Global stat tracking", Font, Margin, this.Children[this.Children.Count - 1].Bottom + Margin);
             AddChild(globalStatsLabel);
 
-            ButtonWidget quickButton = new ButtonWidget("Quick", Font, Margin, this.Children[this.Children.Count - 1].Bottom + Margin, (Int32)Font.CalcWidth("Quick", FontSize) + 20, randomButton.Height, centerText: true);
+            ButtonWidget quickButton = new ButtonWidget("Quick", Font, Margin, this.Children[this.Children.Count - 1].Bottom + Margin, (Int32)Font.CalcWidth("Quick", FontSize) + 20, randomButton.Height);
             AddChild(quickButton);
             quickButton.OnClick += quickButton_OnClick;
-            ButtonWidget standardButton = new ButtonWidget("Standard", Font, quickButton.Right + Pad, quickButton.Y, (Int32)Font.CalcWidth("Standard", FontSize) + 20, randomButton.Height, centerText: true);
+            ButtonWidget standardButton = new ButtonWidget("Standard", Font, quickButton.Right + Pad, quickButton.Y, (Int32)Font.CalcWidth("Standard", FontSize) + 20, randomButton.Height);
             AddChild(standardButton);
             standardButton.OnClick += standardButton_OnClick;
-            ButtonWidget extendedButton = new ButtonWidget("Extended", Font, standardButton.Right + Pad, standardButton.Y, (Int32)Font.CalcWidth("Extended", FontSize) + 20, randomButton.Height, centerText: true);
+            ButtonWidget extendedButton = new ButtonWidget("Extended", Font, standardButton.Right + Pad, standardButton.Y, (Int32)Font.CalcWidth("Extended", FontSize) + 20, randomButton.Height);
             AddChild(extendedButton);
             extendedButton.OnClick += extendedButton_OnClick;
 
-            ButtonWidget closeButton = new ButtonWidget("Close", Font, 0, quickButton.Y, (Int32)Font.CalcWidth("Close", FontSize) + 20, randomButton.Height, centerText: true);
+            ButtonWidget closeButton = new ButtonWidget("Close", Font, 0, quickButton.Y, (Int32)Font.CalcWidth("Close", FontSize) + 20, randomButton.Height);
             closeButton.SetX(Width - Margin - closeButton.Width);
             closeButton.OnClick += (Widget w) => Hide();
             AddChild(closeButton);
 
-            startButton = new ButtonWidget("Start", Font, 0, quickButton.Y, (Int32)Font.CalcWidth("Start", FontSize) + 20, randomButton.Height, centerText: true);
+            startButton = new ButtonWidget("Start", Font, 0, quickButton.Y, (Int32)Font.CalcWidth("Start", FontSize) + 20, randomButton.Height);
             startButton.SetX(closeButton.X - Pad - startButton.Width);
             AddChild(startButton);
 

@@ -1,4 +1,5 @@
 using System;
+using Galsavel.Framework;
 using System.Collections.Generic;
 
 namespace MidBoss.GUI.TutorialMessages

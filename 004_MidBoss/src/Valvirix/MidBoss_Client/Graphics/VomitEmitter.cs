@@ -268,7 +268,7 @@ namespace MidBoss.Graphics
                 Point mouth = GetMouthOffset(source, false);
 
                 Vector2 v = new Vector2(mouth.X, mouth.Y);
-                v = v.Rotate(-source.Rotation);
+                v = Vector2Extensions.Rotate(v, -source.Rotation);
 
                 return new Point(v.X.Round(), v.Y.Round() + 2);
             }

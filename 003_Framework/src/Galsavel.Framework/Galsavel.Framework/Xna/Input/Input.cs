@@ -8,7 +8,9 @@ namespace Galsavel.Framework.Xna.Input
         TAP_DOWN,
         HOLD_UP,
         HOLD_DOWN,
-        NONE
+        NONE,
+        Press = TAP_DOWN,
+        Pressed = TAP_DOWN
     }
 
     public enum MouseEvent : int
@@ -18,7 +20,10 @@ namespace Galsavel.Framework.Xna.Input
         DOUBLE_CLICK,
         HOLD_UP,
         HOLD_DOWN,
-        NONE
+        NONE,
+        Up = CLICK_UP,
+        Down = CLICK_DOWN,
+        DoubleClick = DOUBLE_CLICK
     }
 
     public enum MouseButton : int
@@ -47,7 +52,12 @@ namespace Galsavel.Framework.Xna.Input
         Down,
         HoldDown,
         HoldUp,
-        Up
+        Up,
+        Press = Down,
+        // fires every frame while held
+        Pressed = HoldDown,
+        // fires when the key is let go
+        Delayed = Up
     }
 
     public interface ITextInput : System.IDisposable

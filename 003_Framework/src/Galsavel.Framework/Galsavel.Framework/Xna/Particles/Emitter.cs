@@ -7,7 +7,8 @@ namespace Galsavel.Framework.Xna.Particles
     {
         None,
         Emitter,
-        Particle
+        Particle,
+        IndividualTexture = Particle
     }
 
     public delegate Vector3 TransformDelegate(Emitter emitter, Vector3D vec);

@@ -109,7 +109,7 @@ namespace Galsavel.Framework.Xna.GUI.Widgets
 		{
 		}
 
-		public ButtonWidget(string text, Font font, float ptSize, int x, int y, bool skinned = true)
+		public ButtonWidget(string text, Font font, float ptSize, int x = 0, int y = 0, bool skinned = true)
 			: this("", text, font, ptSize, x, y, skinned)
 		{
 		}

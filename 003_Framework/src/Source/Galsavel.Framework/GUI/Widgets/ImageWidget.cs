@@ -57,7 +57,7 @@ namespace Galsavel.Framework.Xna.GUI.Widgets
 			}
 		}
 
-		public ImageWidget(SourceTexture texture, int x, int y)
+		public ImageWidget(SourceTexture texture, int x = 0, int y = 0)
 			: this(texture, x, y, (texture != null ? texture.Width : 0), (texture != null ? texture.Height : 0))
 		{
 		}

@@ -87,11 +87,11 @@ namespace MidBoss.GUI
 			options.SetPosition(fmWidth + forMore.Width, forMore.Y + (forMore.Height - options.Height) / 2);
 
 			var keysStartHeight = options.Bottom + padding;
-			var textTop = new Label("Keys can be rebound at any time in the options menu", Font, FontSize, overrideFlare: false);
+			var textTop = new Label("Keys can be rebound at any time in the options menu", Font, FontSize);
 			textTop.SetPosition((Width - textTop.Width) / 2, keysStartHeight);
 			AddChild(textTop);
 
-			var textBottom = new Label("You can also use the mouse or numpad to move", Font, FontSize, overrideFlare: false);
+			var textBottom = new Label("You can also use the mouse or numpad to move", Font, FontSize);
 			textBottom.SetPosition((Width - textBottom.Width) / 2, textTop.Bottom - 5);
 			AddChild(textBottom);
 

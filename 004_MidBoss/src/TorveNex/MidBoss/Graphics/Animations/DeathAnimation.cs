@@ -37,7 +37,7 @@ namespace MidBoss.Graphics
             pauses = true;
             startPos = Parent.DisplayPosition;
             Parent.Pivot = PivotPoint.Feet;
-            var rot = impactDir.Rotate(MathHelper.PiOver4);
+            var rot = Vector2Extensions.Rotate(impactDir, MathHelper.PiOver4);
             rotDir = rot.X > 0 ? 1 : -1;
 
             if (rotDir > 0)
