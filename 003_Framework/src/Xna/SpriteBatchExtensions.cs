@@ -18,6 +18,11 @@ namespace Galsavel.Framework.Xna
             texture.Draw(batch, position, color);
         }
 
+        public static void Draw(this SpriteBatch batch, SourceTexture texture, Vector2 position, Color color, SpriteEffects effects)
+        {
+            texture.Draw(batch, position, null, color, 0f, Vector2.Zero, 1f, effects, 0f);
+        }
+
         /// <summary>
         /// Draws at the given layer depth, for batches sorted by depth.
         /// </summary>

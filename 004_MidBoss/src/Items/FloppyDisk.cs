@@ -4,6 +4,7 @@ using MidBoss.GUI.TutorialMessages;
 using MidBoss.GUI;
 using System;
 using System.Collections.Generic;
+using Galsavel.Framework;
 using Galsavel.Framework.Xna.GUI;
 using Galsavel.Framework.Xml;
 using Galsavel.Framework.Xna.Audio;

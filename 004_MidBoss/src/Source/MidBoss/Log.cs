@@ -80,6 +80,16 @@ namespace MidBoss
 			Logger.WriteLine(logType, text);
 		}
 
+		public static void WriteLine(LogType logType, string format, params object[] args)
+		{
+			Logger.WriteLine(logType, format, args);
+		}
+
+		public static void Write(string text)
+		{
+			Logger.Write(text);
+		}
+
 		public static void Write(LogType logType, string text)
 		{
 			Logger.Write(logType, text);

@@ -65,7 +65,7 @@ namespace MidBoss.Graphics
 			if (particle == tip.Particle)
 			{
 				var tex = Resources.GetTexture("particle_bone_spear");
-				batch.Draw(tex, new Microsoft.Xna.Framework.Vector2(transformed.X, transformed.Y), color: particle.Color, rotation: particle.Rotation, origin: new Microsoft.Xna.Framework.Vector2(tex.Width / 2f, tex.Height / 2f), scale: particle.Size, layerDepth: transformed.Z);
+				batch.Draw(tex, new Microsoft.Xna.Framework.Vector2(transformed.X, transformed.Y), sourceRectangle: null, color: particle.Color, rotation: particle.Rotation, origin: new Microsoft.Xna.Framework.Vector2(tex.Width / 2f, tex.Height / 2f), scale: particle.Size, effects: SpriteEffects.None, layerDepth: transformed.Z);
 				return;
 			}
 			base.RenderParticle2D(batch, particle, transformed);
