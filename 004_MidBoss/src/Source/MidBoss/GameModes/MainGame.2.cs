@@ -853,7 +853,7 @@ namespace MidBoss.GameModes
             using (MemoryStream ms = new MemoryStream(png))
             {
                 Log.WriteLine("Texture2D.FromStream...");
-                deathCardSnapshot = Texture2D.FromStream(GraphicsDevice, ms, BaseTarget.Width, BaseTarget.Height, false);
+                deathCardSnapshot = Texture2D.FromStream(GraphicsDevice, ms); // the PNG is already BaseTarget's size
             }
 
             Log.WriteLine("Death card snapshot done");
