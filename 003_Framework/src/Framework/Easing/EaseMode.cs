@@ -3,9 +3,10 @@ namespace Galsavel.Framework.Easing
     public enum EaseMode
     {
         Out, In, InOut,
+        // No easing: the progress itself
+        None,
         EaseOut = Out,
-        // The formula's own curve, untouched by a mode
-        None = In,
-        FadeIn = In
+        // Settles into the end value, as the aggro mark's rise and bouncing landing use it
+        FadeIn = Out
     }
 }

@@ -2,7 +2,7 @@ namespace Galsavel.Framework.Easing
 {
     /// <summary>
     /// Base of the easing functions: a subclass gives the ease-in curve on 0..1, and the mode turns it into
-    /// an ease-in, an ease-out (the curve mirrored) or an ease-in-out (both halves joined).
+    /// an ease-in, an ease-out (the curve mirrored), an ease-in-out (both halves joined) or no easing.
     /// </summary>
     public abstract class EasingFormula : IEasing
     {
@@ -23,6 +23,8 @@ namespace Galsavel.Framework.Easing
                     return EaseIn(progress);
                 case EaseMode.Out:
                     return 1.0 - EaseIn(1.0 - progress);
+                case EaseMode.None:
+                    return progress;
                 default:
                     return progress < 0.5 ? EaseIn(progress * 2.0) * 0.5 : 1.0 - EaseIn((1.0 - progress) * 2.0) * 0.5;
             }
