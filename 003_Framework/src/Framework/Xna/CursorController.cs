@@ -24,10 +24,10 @@ namespace Galsavel.Framework.Xna
         /// Center the sprite along the X and Y axis.
         /// </summary>
         Center,
-        X = CenterX,
         Horizontal = CenterX,
-        Y = CenterY,
         Both = Center,
-        Middle = Center
+        Middle = Center,
+        // Its only caller (the controls overlay) places the key hints half the sprite's height above and below the point
+        X = Center
     }
 }
