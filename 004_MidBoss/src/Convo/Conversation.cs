@@ -161,7 +161,7 @@ namespace MidBoss.Convo
 		/// <summary>
 		/// Starts a conversation between characters in the world (a cutscene).
 		/// </summary>
-		public static void StartConvo(IEnumerable<string> script, ConversationEndHandler onEnd)
+		public static void StartConvo(IEnumerable<string> script, ConversationEndHandler onEnd = null)
 		{
 			Start(script, onEnd);
 		}

@@ -83,7 +83,7 @@ namespace MidBoss.Convo
 			{
 				int opened = 0;
 				foreach (var p in Engine.Player.Mobile.World.Entities.Values
-					.Where(e => e is Portcullis && e.Meta != null && e.Meta["bossPortcullis"] == true)
+					.Where(e => e is Portcullis && e.Meta != null && e.Meta["bossPortcullis"] is true)
 					.Select(e => ((Portcullis)e)))
 				{
 					p.Open();

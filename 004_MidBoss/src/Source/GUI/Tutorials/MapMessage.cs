@@ -16,7 +16,7 @@ namespace MidBoss.GUI.TutorialMessages
         {
             get
             {
-                if (Engine.Experience == ExperienceLevel.New)
+                if (Engine.Experience == ExperienceLevel.Beginner)
                 {
                     yield return "Mid; mood: kiss|Hey Boss, you made it to the second floor, congratulations!";
 
@@ -31,7 +31,7 @@ namespace MidBoss.GUI.TutorialMessages
 
                     yield return "You can also fast travel by right clicking the map.";
 
-                    yield return $"You can toggle the map's size by pressing the button in the top right or by pressing {GetBindString(InputTypes.ToggleMap, singular: true, appendBracket: true, joiner: " or ")}.";
+                    yield return $"You can toggle the map's size by pressing the button in the top right or by pressing {GetBindString(InputTypes.ToggleMap, true, true, " or ")}.";
 
                     yield return "Oh by the way, some of the monsters here will be aggressive, so watch out Boss!";
                 }
@@ -46,7 +46,7 @@ namespace MidBoss.GUI.TutorialMessages
                         "; mood: normal" +
                         "|The map is in this corner. You can fast travel by right clicking. The map also shows monsters as red dots.";
 
-                    yield return $"You can toggle the map's size by pressing the button in the top right or by pressing {GetBindString(InputTypes.ToggleMap, singular: true, appendBracket: true, joiner: " or ")}.";
+                    yield return $"You can toggle the map's size by pressing the button in the top right or by pressing {GetBindString(InputTypes.ToggleMap, true, true, " or ")}.";
 
                     yield return "Oh by the way, some of the monsters here will be aggressive, so watch out Boss!";
                 }

@@ -25,7 +25,7 @@ namespace MidBoss.GUI.TutorialMessages
             get
             {
                 yield return "Mid; mood: oh|Hey Boss, now that there's no monsters around it's the perfect time to rest and regain our mana!";
-                yield return $"mood: normal|Just press {GetBindString(InputTypes.Rest, singular: true, appendBracket: true, joiner: " or ")} and you'll pass turns until your mana and stamina is back up to full.";
+                yield return $"mood: normal|Just press {GetBindString(InputTypes.Rest, true, true, " or ")} and you'll pass turns until your mana and stamina is back up to full.";
                 yield return "pos: 0.0+" + (100 + Engine.GuiMargin).ToStringInvariant() + ", 1.0-" + (145 + Engine.GuiMargin).ToStringInvariant() + "|Or you can click the rest button down here.";
                 yield return $"mood: wink|Go ahead Boss, catch some Z's! I'll protect you.";
             }

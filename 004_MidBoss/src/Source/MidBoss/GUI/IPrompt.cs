@@ -4,5 +4,6 @@ namespace MidBoss.GUI
     {
         void Accept();
         void Cancel();
+        bool Hide(bool fade);
     }
 }

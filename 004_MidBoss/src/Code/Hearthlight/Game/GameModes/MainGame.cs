@@ -477,13 +477,13 @@ namespace MidBoss.GameModes
 
 			if(Engine.HighContrastFont)
 			{
-				Resources.LoadFont("Damage Font Medium", Engine.PixelFont ? "pixelvera medium high contrast" : "damagemedium high contrast", pixelFont: Engine.PixelFont);
-				Resources.LoadFont("Damage Font Large", Engine.PixelFont ? "pixelvera large high contrast" : "damagelarge high contrast", pixelFont: Engine.PixelFont);
+				Resources.LoadFont("Damage Font Medium", Engine.PixelFont ? "pixelvera medium high contrast" : "damagemedium high contrast", isPixelFont: Engine.PixelFont);
+				Resources.LoadFont("Damage Font Large", Engine.PixelFont ? "pixelvera large high contrast" : "damagelarge high contrast", isPixelFont: Engine.PixelFont);
 			}
 			else
 			{
-				Resources.LoadFont("Damage Font Medium", Engine.PixelFont ? "pixelvera medium" : "damagemedium", pixelFont: Engine.PixelFont);
-				Resources.LoadFont("Damage Font Large", Engine.PixelFont ? "pixelvera large" : "damagelarge", pixelFont: Engine.PixelFont);
+				Resources.LoadFont("Damage Font Medium", Engine.PixelFont ? "pixelvera medium" : "damagemedium", isPixelFont: Engine.PixelFont);
+				Resources.LoadFont("Damage Font Large", Engine.PixelFont ? "pixelvera large" : "damagelarge", isPixelFont: Engine.PixelFont);
 			}
 
 			DamageParticles p = new DamageParticles(null, 
