@@ -269,7 +269,7 @@ namespace MidBoss.GUI {
                 return;
             }
 
-            Mobile player = Engine.Player.Mobile;
+            Mobile player = (Mobile)Engine.Player.Mobile;
 
             // build menu options
             this.contextMenu.ClearItems();

@@ -1196,7 +1196,7 @@ namespace MidBoss.GUI
 
         private string GetFormName(string name)
         {
-            if (name.StartsWith(((char) FontChars.Star).ToStringInvariant()))
+            if (name.StartsWith(((char) SpecialGlyphs.Master).ToStringInvariant()))
             {
                 return name.Substring(1);
             }
@@ -1218,7 +1218,7 @@ namespace MidBoss.GUI
                 // Set the combo box text
                 var form = target.GetFormByDisplayName(newValue);
                 var mastered = (form != null) && (form.Mastered);
-                SetFormComboText(widget, (mastered ? ((char) FontChars.Star).ToStringInvariant() : "") + newValue);
+                SetFormComboText(widget, (mastered ? ((char) SpecialGlyphs.Master).ToStringInvariant() : "") + newValue);
             }
 
             var key = forms.ToList().IndexOf(widget);
@@ -1289,7 +1289,7 @@ namespace MidBoss.GUI
 
             foreach (var form in target.Forms.Where(f => !target.EquippedForms.Contains(f)))
             {
-                widget.AddItems((form.Mastered ? ((char) FontChars.Star).ToStringInvariant() : "") + form.DisplayName);
+                widget.AddItems((form.Mastered ? ((char) SpecialGlyphs.Master).ToStringInvariant() : "") + form.DisplayName);
             }
             widget.AddItems(noneString);
         }
@@ -1321,7 +1321,7 @@ namespace MidBoss.GUI
                 string text;
                 if (target.EquippedForms[i] != null) 
                 {
-                    text = (target.EquippedForms[i].Mastered ? ((char) FontChars.Star).ToStringInvariant() : "") + target.EquippedForms[i].DisplayName;
+                    text = (target.EquippedForms[i].Mastered ? ((char) SpecialGlyphs.Master).ToStringInvariant() : "") + target.EquippedForms[i].DisplayName;
                 } 
                 else 
                 {
@@ -1353,9 +1353,9 @@ namespace MidBoss.GUI
                 orderby slot.Right descending
                 select slot.Right).FirstOrDefault();
 
-            currencyLabel.Text = ((char) FontChars.YarnBall) + Engine.Player.Currency.ToStringInvariant(true);
+            currencyLabel.Text = ((char) SpecialGlyphs.YarnBalls) + Engine.Player.Currency.ToStringInvariant(true);
             currencyLabel.SetX(favoriteStart - currencyLabel.Width);
-            cratefishLabel.Text = ((char)FontChars.Cratefish) + Engine.Player.Cratefish.ToStringInvariant(true);
+            cratefishLabel.Text = ((char)SpecialGlyphs.Cratefish) + Engine.Player.Cratefish.ToStringInvariant(true);
             cratefishLabel.SetX(currencyLabel.X - 8 - cratefishLabel.Width);
         }
 

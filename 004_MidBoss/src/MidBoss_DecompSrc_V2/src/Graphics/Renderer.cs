@@ -494,7 +494,7 @@ namespace MidBoss.Graphics {
 		/// </summary>
 		/// <param name="fromPosition">Position from which to get all tiles that can be seen.</param>
 		/// <param name="range">For how many tiles outward from the origin.</param>
-		public static HashSet<Point> GetVisibleTiles(Level level, Point fromPosition, int range, bool ability, HashSet<Point> litTiles = null) {
+		public static HashSet<Point> GetVisibleTiles(Level level, Point fromPosition, int range, bool ability = false, HashSet<Point> litTiles = null) {
 			HashSet<Point> visible;
 
 			if (litTiles != null)
