@@ -1,13 +1,14 @@
-using MidBossClassic;
-using MidBossClassic.Cfg;
-using MidBossClassic.Maps;
-using MidBossClassic.Mobs;
-using MidBossClassic.Pathing;
-using MidBossClassic.Skills;
-using Xunit;
-
 namespace MidBoss.Tests
 {
+    // Inside the namespace, so that the classic game's names come before the game's (MidBoss.Engine, MidBoss.Combat).
+    using MidBossClassic;
+    using MidBossClassic.Cfg;
+    using MidBossClassic.Maps;
+    using MidBossClassic.Mobs;
+    using MidBossClassic.Pathing;
+    using MidBossClassic.Skills;
+    using Xunit;
+
     // MidBoss Classic's rules, through its own classes; the host is a minimal in-memory provider.
     public class ClassicTests
     {
