@@ -41,6 +41,19 @@ namespace Galsavel.Framework.Xna {
             return ToCursorPtr(rd, new Rect(0, 0, rd.Width, rd.Height));
         }
 
+        private static IntPtr ToCursorPtr(this Texture2D rd, Rect rect) {
+            return ToBitmap(rd, rect);
+        }
+
+        private unsafe static IntPtr ToBitmap(this Texture2D rd, Rect rect) {
+            byte[] dat = ToBytes(rd, rect);
+            IntPtr surface = SDL.SDL_CreateRGBSurfaceWithFormat(0, rect.Width, rect.Height, 32, SDL.SDL_PIXELFORMAT_ABGR8888);
+            SDL.SDL_Surface* surfaceStruct = (SDL.SDL_Surface*) (void*) surface;
+            for (int y = 0; y < rect.Height; y++)
+                System.Runtime.InteropServices.Marshal.Copy(dat, y * rect.Width * 4, surfaceStruct->pixels + y * surfaceStruct->pitch, rect.Width * 4);
+            return surface;
+        }
+
         /// <summary>
         /// Converts a surface to the true 32bppPRgba if needed.
         /// </summary>

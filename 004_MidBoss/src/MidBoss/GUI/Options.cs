@@ -203,7 +203,10 @@ namespace MidBoss.GUI
 		{
 			const string c = "Graphics";
 			Fullscreen = new WindowModeOption("Window mode", "Windowed", o => manager.ChangeDisplayOptions(), new List<string> { "Windowed", "Fullscreen", "Borderless" }) { Category = c };
-			Resolution = new ResolutionOption("Resolution", manager.GraphicsDevice, Engine.DefaultResolution, desktopResolution, Fullscreen,
+			// 720p, or the desktop's own size where the desktop is smaller (windows offer no size beyond it)
+			Point defaultResolution = Engine.DefaultResolution.X <= desktopResolution.X && Engine.DefaultResolution.Y <= desktopResolution.Y
+				? Engine.DefaultResolution : desktopResolution;
+			Resolution = new ResolutionOption("Resolution", manager.GraphicsDevice, defaultResolution, desktopResolution, Fullscreen,
 				MinimumWidth, MinimumHeight, o => manager.ChangeDisplayOptions()) { Category = c };
 			Fullscreen.ResolutionOption = Resolution;
 			Menu.AddOption(Fullscreen);
