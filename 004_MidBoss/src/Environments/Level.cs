@@ -5,6 +5,7 @@ using System.Linq;
 using System.Xml.Linq;
 using Galsavel.Framework.AI.AStar;
 using Galsavel.Framework.Random;
+using Galsavel.Framework.Xml;
 using Galsavel.Framework.Xna;
 using Microsoft.Xna.Framework;
 using MidBoss.Combat;
@@ -458,8 +459,9 @@ namespace MidBoss.Environments
             if (player && stairs != null && OnZone != null && entity.World == this)
             {
                 OnZone(this, stairs.Down ? floor + 1 : floor - 1);
-                // The zoning placed the player on the other floor.
-                to = entity.Position;
+                // When the zoning took the player to the other floor, it stays where it was placed there.
+                if (entity.World != this)
+                    to = entity.Position;
             }
         }
 
@@ -766,10 +768,10 @@ namespace MidBoss.Environments
                     i += 3;
                 }
             }
-            entitySeedGenerator = new Xorshift(SeedGenerator.GetSeed(seed, 0)).FromXml(xml.Element("entitySeeds"));
+            entitySeedGenerator = new Xorshift(SeedGenerator.GetSeed(seed, 0)).FromXml(xml.ElementByName("entitySeeds"));
 
             meta.Clear();
-            var metaElement = xml.Element("meta");
+            var metaElement = xml.ElementByName("meta");
             if (metaElement != null)
             {
                 foreach (var pair in new MetaInformation().FromXml(metaElement))
