@@ -206,7 +206,7 @@ namespace Galsavel.Framework.Xml
 				}
 
 				// The type named in the xml must resolve and be assignable to T before it is constructed.
-				var instanceType = Type.GetType(typeAssemblyQualifiedName, false);
+				var instanceType = TypeHelper.GetType(typeAssemblyQualifiedName);
 				if (instanceType == null || !typeof(T).IsAssignableFrom(instanceType))
 				{
 					throw new XmlToCollectionException(
