@@ -4,8 +4,10 @@ namespace MidBoss.Tests
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
+    using System.Reflection;
     using System.Runtime.CompilerServices;
     using Galsavel.Framework.Xna;
+    using Galsavel.Framework.Xna.Particles;
     using Microsoft.Xna.Framework;
     using MidBoss.Combat;
     using MidBoss.Entities;
@@ -87,11 +89,15 @@ namespace MidBoss.Tests
             Assert.True(victim.IsDead || victim.IsDying);
         }
 
-        /// <summary>Poison without its particles: there is no particle system without a graphics device.</summary>
-        class QuietPoison : Poison
+        /// <summary>
+        /// A particle system that only keeps its emitters: the real one needs a graphics device for its sprite batch.
+        /// </summary>
+        static ParticleSystem EmitterOnlyParticleSystem()
         {
-            public QuietPoison(TimeSpan duration, IEntity source) : base(duration, source) { }
-            public override void ReloadGraphics() { }
+            var system = (ParticleSystem)RuntimeHelpers.GetUninitializedObject(typeof(ParticleSystem));
+            typeof(ParticleSystem).GetField("emitters", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(system, new LinkedList<Emitter>());
+            typeof(ParticleSystem).GetField("particles", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(system, new LinkedList<Particle>());
+            return system;
         }
 
         [Fact]
@@ -102,19 +108,28 @@ namespace MidBoss.Tests
             int perTick = BaseAttack.ApplyDamageReduction(null, victim, Poison.GetDamage(source, victim), DamageType.Poison);
             Assert.True(perTick >= 1);
 
-            Assert.True(victim.Buffs.Add(new QuietPoison(TimeSpan.FromSeconds(2), source)));
-            int before = Hp(victim);
+            var oldParticles = Engine.ParticleSystem;
+            Engine.ParticleSystem = EmitterOnlyParticleSystem();
+            try
+            {
+                Assert.True(victim.Buffs.Add(new Poison(TimeSpan.FromSeconds(2), source)));
+                int before = Hp(victim);
 
-            victim.Buffs.Tick(TimeSpan.FromSeconds(1));
-            Assert.True(victim.Buffs.Contains("Poison"));
-            Assert.Equal(before - perTick, Hp(victim));
+                victim.Buffs.Tick(TimeSpan.FromSeconds(1));
+                Assert.True(victim.Buffs.Contains(typeof(Poison)));
+                Assert.Equal(before - perTick, Hp(victim));
 
-            victim.Buffs.Tick(TimeSpan.FromSeconds(1));
-            Assert.False(victim.Buffs.Contains("Poison"));
-            int after = Hp(victim);
+                victim.Buffs.Tick(TimeSpan.FromSeconds(1));
+                Assert.False(victim.Buffs.Contains(typeof(Poison)));
+                int after = Hp(victim);
 
-            victim.Buffs.Tick(TimeSpan.FromSeconds(1));
-            Assert.Equal(after, Hp(victim));
+                victim.Buffs.Tick(TimeSpan.FromSeconds(1));
+                Assert.Equal(after, Hp(victim));
+            }
+            finally
+            {
+                Engine.ParticleSystem = oldParticles;
+            }
         }
 
         static int StatBoostMin(int hazard) => Math.Max(1, (1 + Galsavel.Framework.Calc.Round(hazard * 1.25)) / 2);

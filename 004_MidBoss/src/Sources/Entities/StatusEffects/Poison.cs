@@ -87,8 +87,7 @@ namespace MidBoss.Entities.StatusEffects
                 }
             }
 
-            if (emitter != null)
-                emitter.Done = true;
+            emitter.Done = true;
             return removed;
         }
 
