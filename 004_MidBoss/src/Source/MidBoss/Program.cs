@@ -194,57 +194,7 @@ namespace MidBoss
 			}
 			
 			// Read command line arguments
-			foreach (string arg in args)
-			{
-				if (arg.ToLowerInvariant() == "-debug")
-				{
-					Engine.Debug = true;
-				}
-				else if (arg.ToLowerInvariant() == "-noupdate")
-				{
-					Engine.CheckVersion = false;
-				}
-				else if (arg.ToLowerInvariant() == "-nomusic")
-				{
-					Engine.MusicEnabled = false;
-				}
-				else if (arg.ToLowerInvariant() == "-allowcheats")
-				{
-					Engine.AllowCheatsGlobal = true;
-				}
-				else if (arg.ToLowerInvariant() == "-debugloot")
-				{
-					Engine.DebugLoot = true;
-				}
-				else if (arg.ToLowerInvariant() == "-nothreadsave")
-				{
-					Engine.SaveParallel = false;
-				}
-				else if (arg.ToLowerInvariant() == "-debugstatics")
-				{
-					Engine.DebugStatics = true;
-				}
-				else if (arg.ToLowerInvariant() == "-timecontrols")
-				{
-					Engine.TimeControlsEnabled = true;
-				}
-				else if (arg.ToLowerInvariant() == "-nosave")
-				{
-					Engine.NoSave = true;
-				}
-				else if (arg.ToLowerInvariant() == "-nostats")
-				{
-					Engine.NoStats = true;
-				}
-				else if (arg.ToLowerInvariant() == "-novsync")
-				{
-					Engine.NoVsync = true;
-				}
-				else if (arg.ToLowerInvariant() == "-lowlatency")
-				{
-					Engine.LowLatencyGC = true;
-				}
-			}
+			ReadArguments(args);
 			
 			// Steam connection
 			var steam = new SteamDummy();
@@ -356,6 +306,64 @@ namespace MidBoss
 			Engine.SaveStats(true);
 			Statistics.Stop();
 			DatabaseInstance.Quitting = true;
+		}
+		
+		/// <summary>
+		/// Hands the command line switches (-debug, -nomusic, ...) to the Engine settings they turn on or off.
+		/// </summary>
+		public static void ReadArguments(string[] args)
+		{
+			foreach (string arg in args)
+			{
+				if (arg.ToLowerInvariant() == "-debug")
+				{
+					Engine.Debug = true;
+				}
+				else if (arg.ToLowerInvariant() == "-noupdate")
+				{
+					Engine.CheckVersion = false;
+				}
+				else if (arg.ToLowerInvariant() == "-nomusic")
+				{
+					Engine.MusicEnabled = false;
+				}
+				else if (arg.ToLowerInvariant() == "-allowcheats")
+				{
+					Engine.AllowCheatsGlobal = true;
+				}
+				else if (arg.ToLowerInvariant() == "-debugloot")
+				{
+					Engine.DebugLoot = true;
+				}
+				else if (arg.ToLowerInvariant() == "-nothreadsave")
+				{
+					Engine.SaveParallel = false;
+				}
+				else if (arg.ToLowerInvariant() == "-debugstatics")
+				{
+					Engine.DebugStatics = true;
+				}
+				else if (arg.ToLowerInvariant() == "-timecontrols")
+				{
+					Engine.TimeControlsEnabled = true;
+				}
+				else if (arg.ToLowerInvariant() == "-nosave")
+				{
+					Engine.NoSave = true;
+				}
+				else if (arg.ToLowerInvariant() == "-nostats")
+				{
+					Engine.NoStats = true;
+				}
+				else if (arg.ToLowerInvariant() == "-novsync")
+				{
+					Engine.NoVsync = true;
+				}
+				else if (arg.ToLowerInvariant() == "-lowlatency")
+				{
+					Engine.LowLatencyGC = true;
+				}
+			}
 		}
 		
 		private static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs args)
