@@ -205,6 +205,8 @@ namespace MidBoss {
 			);
             Components.Add(fps);
             fps.Enabled = showFps;
+            // Frame times for the garbage collection notes the main game writes each frame
+            GCMonitor.Init();
 
             Log.WriteLine("Setting up filters");
 

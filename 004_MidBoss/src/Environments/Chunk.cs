@@ -66,7 +66,8 @@ namespace MidBoss.Environments
             if (shadowVerts.Count > 0)
                 ShadowVertices.SetData(shadowVerts.ToArray());
 
-            Indices = new IndexBuffer(Graphics, typeof(ushort), (verts.Count / 4) * 6, BufferUsage.None);
+            // 16-bit indices by their size: MonoGame 3.8.3 can't size an index type (MonoGame issue 8699)
+            Indices = new IndexBuffer(Graphics, IndexElementSize.SixteenBits, (verts.Count / 4) * 6, BufferUsage.None);
             if (verts.Count > 0)
                 Indices.SetData(indices, 0, Indices.IndexCount);
 

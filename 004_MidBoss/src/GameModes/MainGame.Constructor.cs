@@ -40,6 +40,8 @@ namespace MidBoss.GameModes
 			lastGlobalTimeScalar = Engine.GlobalTimeScalar;
 			spriteBatch = new SpriteBatch(GraphicsDevice);
 			screenshotName = Path.Combine(Engine.GetScreenshotPath(), "MidBoss");
+			// The HUD layout (where the combat log was dragged), beside options.xml
+			guiFile = Path.Combine(Engine.GetOptionsPath(), "interface.xml");
 		}
 
 		/// <summary>

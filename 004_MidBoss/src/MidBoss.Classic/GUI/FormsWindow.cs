@@ -71,6 +71,8 @@ namespace MidBoss.GUI
 			const int learnedRows = 8;
 
 			this.player = player;
+			// The strip opens on the imp's own form, which every player knows from the start
+			curForm = Player.ImpFormName;
 			Font = font;
 			FontSize = ptSize != 0f ? ptSize : font.DefaultSize;
 			padding = new Padding(8);

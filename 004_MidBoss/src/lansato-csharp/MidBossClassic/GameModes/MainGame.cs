@@ -59,6 +59,7 @@ namespace MidBoss.GameModes
             Spawner.ResetIDs();
             EntityReferences.Initialize();
 
+            Engine.Player = player;
             Engine.KilledMobs = new List<string>();
             Log.WriteLine("Resetting tutorial state");
             Tutorial.Reset();
