@@ -226,9 +226,11 @@ namespace MidBoss.GUI
 		private void Replay()
 		{
 			XElement xml = GetXml(shownInfo.Texture);
-			var settings = Engine.Settings.FromXml(xml.Element("Settings"));
-			Engine.Seed = xml.AttributeToInt("seed", Engine.Seed);
-			Engine.TextSeed = xml.AttributeToString("textSeed", null);
+			// The card's game again: its settings, seed and generator, which the new game takes from the settings
+			var settings = Engine.Settings.FromXml(xml.Element("Settings")).Clone();
+			settings.Seed = xml.AttributeToInt("seed", 0);
+			settings.TextSeed = xml.AttributeToString("textSeed", null);
+			settings.GeneratorVersion = VersionInfo.TryParse(xml.AttributeToString("generatorVersion", ""), out var generator) ? generator : new VersionInfo(1, 0, 0);
 			bool victory = xml.ElementByName("causeOfDeath")?.AttributeToBool("victory", false) ?? false;
 			if (!victory)
 			{
@@ -241,8 +243,8 @@ namespace MidBoss.GUI
 			{
 				if (randomizeSeed)
 				{
-					Engine.Seed = new Random().Next();
-					Engine.TextSeed = null;
+					settings.Seed = null;
+					settings.TextSeed = null;
 				}
 				Equipment equipment = null;
 				Inventory inventory = null;

@@ -33,6 +33,14 @@ namespace MidBoss.GameModes
 			carryOverUpgrades = upgrades;
 			carryOverForms = forms;
 			Engine.NGPlusBoost = ngPlusBoost;
+			if (saveFile == null)
+			{
+				// A new game's dungeon: the seed and generator its settings name (a custom or replayed game), else a fresh seed
+				// and the latest generator; a continued game reads them from its save.
+				Engine.Seed = Engine.Settings.Seed ?? new Random().Next();
+				Engine.TextSeed = Engine.Settings.Seed.HasValue ? Engine.Settings.TextSeed : null;
+				Engine.GeneratorVersion = Engine.Settings.GeneratorVersion ?? Engine.LatestGeneratorVersion;
+			}
 			save = new SaveFile(saveFile, null, newGamePlus);
 			Engine.SaveFile = save;
 			timeScalars = new Dictionary<string, float>();

@@ -283,6 +283,8 @@ namespace MidBoss.GUI
             }
 
             SetSize(Width, y);
+            // Made hidden: Show (or ShowNextFrame) brings it up and adds it to the GUI
+            Hide(false);
         }
 
         void button_OnClick(Widget source)

@@ -1,0 +1,175 @@
+namespace MidBoss.Tests
+{
+    using System;
+    using System.Linq;
+    using System.Reflection;
+    using Microsoft.Xna.Framework;
+    using Microsoft.Xna.Framework.Input;
+    using MidBoss.Attributes;
+    using MidBoss.Convo;
+    using MidBoss.Entities;
+    using MidBoss.Entities.Abilities;
+    using MidBoss.Environments;
+    using MidBoss.Environments.Gods;
+    using MidBoss.GameModes;
+    using MidBoss.GUI;
+    using MidBoss.Items;
+    using MidBoss.Items.Potions;
+    using MidBoss.PC;
+    using Xunit;
+
+    /// <summary>
+    /// Items and floors in a running game (the MainGame the title screen starts, on the shared device): the
+    /// floors down to the boss, and the item drop-down the altar and the identification scroll pick from.
+    /// </summary>
+    [Collection("Graphics")]
+    public class ItemsFloorsTests : IDisposable
+    {
+        readonly GraphicsFixture fixture;
+
+        public ItemsFloorsTests(GraphicsFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        public void Dispose()
+        {
+            Engine.Immortality = false;
+            fixture.Game.SwitchMode(new Titlescreen(fixture.Game));
+            fixture.Game.RunOneFrame();
+        }
+
+        static object Get(object o, string name)
+        {
+            for (var t = o.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
+                if (f != null)
+                    return f.GetValue(o);
+                var p = t.GetProperty(name, BindingFlags.Instance | BindingFlags.NonPublic);
+                if (p != null)
+                    return p.GetValue(o);
+            }
+            throw new MissingMemberException(name);
+        }
+
+        static void Call(object o, string name)
+        {
+            o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic, Type.EmptyTypes).Invoke(o, null);
+        }
+
+        void Frames(int n)
+        {
+            for (int i = 0; i < n; i++)
+                fixture.Game.RunOneFrame();
+        }
+
+        /// <summary>A new game started as the title screen starts it, its intro skipped.</summary>
+        MainGame NewGame(GameSettings settings)
+        {
+            // The ability registry reflects over the entry assembly (the test host here): fill it from the game's.
+            foreach (var t in typeof(Ability).Assembly.GetTypes().Where(t => typeof(Ability).IsAssignableFrom(t) && !t.IsAbstract
+                && t.GetConstructor(new[] { typeof(IMobile) }) != null))
+            {
+                var att = t.GetCustomAttribute<AbilityAttribute>();
+                Ability.Abilities[string.IsNullOrEmpty(att?.Name) ? t.Name : att.Name] = t;
+            }
+            Engine.Settings = settings;
+            var game = new MainGame(fixture.Game, null, null, null, null, null, false, 0);
+            fixture.Game.SwitchMode(game);
+            Frames(2);
+            for (int i = 0; i < 100 && Conversation.IsActive; i++)
+            {
+                Conversation.Cancel();
+                Frames(1);
+            }
+            return game;
+        }
+
+        /// <summary>A left click on a point of the GUI, as the GUI reads the mouse: pressed, then released.</summary>
+        static void ClickAt(Point at)
+        {
+            var up = ButtonState.Released;
+            foreach (var left in new[] { up, up, ButtonState.Pressed, up, up })
+            {
+                clickTime += TimeSpan.FromMilliseconds(20);
+                Engine.GUI.Update(clickTime, new MouseState(at.X, at.Y, 0, left, up, up, up, up));
+            }
+        }
+
+        static TimeSpan clickTime = TimeSpan.FromHours(1);
+
+        [Fact]
+        public void EveryFloorDownToTheBossGenerates_FromTheSettingsSeedWithTheLatestGenerator()
+        {
+            var settings = GameSettings.CreateSettings(GameStyle.Hardcore | GameStyle.Quick);
+            settings.Seed = 4242;
+            var game = NewGame(settings);
+
+            Assert.Equal(4242, Engine.Seed);
+            Assert.Equal(Engine.LatestGeneratorVersion, Engine.GeneratorVersion);
+            Engine.Immortality = true;
+            var player = (Player)Get(game, "player");
+            for (int floor = 1; floor <= 14; floor++)
+            {
+                Call(game, "FloorDown");
+                Frames(1);
+                var level = (Level)Get(game, "level");
+                Assert.Equal(floor, player.Floor);
+                Assert.Equal(floor, level.Floor);
+                Assert.Equal(SeedGenerator.GetSeed(4242, floor + 1), level.Seed);
+                Assert.NotNull(level.StairsUp);
+                Assert.Equal(floor < 14, level.StairsDown != null);
+                Assert.Same(level, player.Mobile.World);
+                Assert.InRange(Vector2.Distance(player.Mobile.Position.ToVector2(), level.StairsUp.Position.ToVector2()), 0, 1.5f);
+                if (floor == 12)
+                    Assert.IsType<LichLevel>(level);
+                if (floor == 14)
+                    Assert.IsType<BossFloor>(level);
+            }
+        }
+
+        [Fact]
+        public void AltarAndIdentificationScroll_TakeTheItemClickedInTheirDropDown()
+        {
+            var game = NewGame(GameSettings.CreateSettings(GameStyle.Hardcore | GameStyle.Quick));
+            var player = (Player)Get(game, "player");
+            var level = (Level)Get(game, "level");
+            var p = player.Mobile.Position;
+            var spot = Enumerable.Range(-1, 3).SelectMany(dy => Enumerable.Range(-1, 3).Select(dx => new Point(p.X + dx, p.Y + dy)))
+                .First(q => q != p && level[q.X, q.Y].IsWalkable && !level.HasBlockers(q.X, q.Y, 1, 1, true, false, false));
+            var altar = (Altar)Spawner.SpawnEntity("Altar", level, spot.X, spot.Y);
+            altar.God = God.Random(new Random(1));
+            var offering = (IItem)Spawner.SpawnEntity("Health Potion", null, null);
+            player.Inventory.Add(offering);
+
+            // Walking into the altar: the offering window, its slot opening the drop-down of the player's items. The
+            // clicks reach the GUI alone, no frame between them (the display's own pointer would hover in between).
+            altar.Interact();
+            var menu = Engine.GUI.Widgets.OfType<AltarMenu>().Single();
+            ClickAt(menu.Children.OfType<SacrificeItemSlot>().Single().GetScreenArea().Center);
+            ClickAt(menu.ItemSelect.Children.OfType<ItemSlot>().Single(s => s.Item == offering).GetScreenArea().Center);
+            ClickAt(menu.Children.OfType<Galsavel.Framework.Xna.GUI.Widgets.ButtonWidget>().Single(b => b.Text == "Offer").GetScreenArea().Center);
+
+            Assert.True(altar.Used);
+            Assert.DoesNotContain(offering, player.Inventory);
+
+            // Read with the items window closed, the scroll asks for the item in a drop-down too.
+            for (int i = 0; i < 100 && Conversation.IsActive; i++)
+            {
+                Conversation.Next();
+                Frames(1);
+            }
+            var potion = (BasePotion)Spawner.SpawnEntity("Speed Potion", null, null);
+            player.Inventory.Add(potion);
+            Assert.False(Engine.KnownPotions[potion.PotionType]);
+            var spent = false;
+            ((IItem)Spawner.SpawnEntity("Identification Scroll", null, null)).OnUse(player.Mobile, (item, s, turn) => spent = s);
+            var dropDown = Engine.GUI.Widgets.OfType<ItemDropDown>().Single();
+            ClickAt(dropDown.Children.OfType<ItemSlot>().Single(s => s.Item == potion).GetScreenArea().Center);
+
+            Assert.True(Engine.KnownPotions[potion.PotionType]);
+            Assert.True(spent);
+        }
+    }
+}
