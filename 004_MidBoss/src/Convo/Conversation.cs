@@ -155,6 +155,12 @@ namespace MidBoss.Convo
 			Skippable = false;
 			ShowTurnOrder = false;
 			Current = new Conversation(script, onEnd, offset);
+			// The window goes over what was shown before the conversation (the floppy disk's Mid-OS is shown just before)
+			var widgets = window.GuiManager?.Widgets;
+			if (widgets != null && widgets.Remove(window))
+			{
+				widgets.Add(window);
+			}
 			Next();
 		}
 

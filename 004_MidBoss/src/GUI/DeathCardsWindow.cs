@@ -53,7 +53,7 @@ namespace MidBoss.GUI
 			replayButton = new ButtonWidget("Replay", Font, FontSize, 0, 0, 90, buttonHeight);
 			deleteButton = new ButtonWidget("Delete", Font, FontSize, 0, 0, 90, buttonHeight);
 			backButton = new ButtonWidget("Back", Font, FontSize, 0, 0, 90, buttonHeight);
-			infoLabel = new Label("", Font, FontSize, 0, 0, 220, 200, Padding.Zero) { WordWrap = true };
+			infoLabel = new Label("", Font, FontSize, 0, 0, 220, 200, Padding.Zero) { WordWrap = true, AutoSize = false };
 			emptyLabel = new Label("No death cards yet. Cards are saved after a game over.", Font, 0, 0, false, false, false);
 			gallery = new Widget(0, 0, 1, 1) { EnforceClipping = true };
 			AddChild(gallery);

@@ -10,8 +10,9 @@ namespace Galsavel.Framework.Xna.GUI.Widgets
 {
     /// <summary>
     /// A bar that is dragged to pick a value between a minimum and a maximum. The full texture is drawn over the
-    /// empty one as far as the value goes; an easing, if set, spreads the values unevenly along the bar. The value
-    /// is rounded to the given decimal places and, unless told otherwise, written in the label over the bar.
+    /// empty one as far as the value goes; an easing, if set, spreads the values unevenly along the bar. Unless told
+    /// otherwise, the value is written in the label over the bar, rounded to the given decimal places (the label
+    /// precision, if set); the callers round the value itself as they need.
     /// </summary>
     public class Slider : Widget, IValueWidget
     {
@@ -54,11 +55,11 @@ namespace Galsavel.Framework.Xna.GUI.Widgets
         }
 
         /// <summary>
-        /// Sets the value (rounded and kept within the range) and tells the listeners.
+        /// Sets the value (kept within the range) and tells the listeners.
         /// </summary>
         public void SetValue(double newValue)
         {
-            value = Math.Round(Math.Max(min, Math.Min(max, newValue)), decimalPlaces);
+            value = Math.Max(min, Math.Min(max, newValue));
             position = PositionOf(value);
             Changed();
         }
@@ -66,7 +67,7 @@ namespace Galsavel.Framework.Xna.GUI.Widgets
         private double ValueAt(double pos)
         {
             double eased = ease != null ? ease.Ease(pos) : pos;
-            return Math.Round(min + (max - min) * eased, decimalPlaces);
+            return min + (max - min) * eased;
         }
 
         private double PositionOf(double val)
@@ -157,7 +158,7 @@ namespace Galsavel.Framework.Xna.GUI.Widgets
         public Label Label { get { return label; } }
 
         /// <summary>
-        /// Decimal places shown in the label; the rounding of the value when not set.
+        /// Decimal places shown in the label; the given decimal places when not set.
         /// </summary>
         public int? LabelPrecision
         {

@@ -121,9 +121,6 @@ namespace Galsavel.Framework.Xna
 			}
 		}
 
-		[DllImport("tiny_jpeg", EntryPoint = "tje_encode_to_file", CallingConvention = CallingConvention.Cdecl)]
-		static extern int tje_encode_to_file([MarshalAs(UnmanagedType.LPStr)]string dest_path, int width, int height, int num_components, IntPtr src_data);
-
 		protected virtual void OnScreenshotSaved(string screenshot)
 		{
 		}
@@ -158,7 +155,7 @@ namespace Galsavel.Framework.Xna
 			else
 			{
 				SDL.SDL_Surface surface = *((SDL.SDL_Surface*)pixelData);
-				tje_encode_to_file(path, surface.w, surface.h, 4, surface.pixels);
+				TinyJpeg.tje_encode_to_file(path, surface.w, surface.h, 4, surface.pixels);
 			}
 			SDL.SDL_FreeSurface(pixelData);
 		}

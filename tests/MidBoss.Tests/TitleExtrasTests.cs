@@ -1,0 +1,165 @@
+namespace MidBoss.Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.IO.Compression;
+    using System.Linq;
+    using System.Threading;
+    using System.Xml.Linq;
+    using Galsavel.Framework.Xml;
+    using Galsavel.Framework.Xna;
+    using Galsavel.Framework.Xna.GUI;
+    using Galsavel.Framework.Xna.GUI.Widgets;
+    using Microsoft.Xna.Framework;
+    using Microsoft.Xna.Framework.Graphics;
+    using MidBoss.GameModes;
+    using MidBoss.Graphics.DeathCard;
+    using MidBoss.GUI;
+    using Xunit;
+
+    /// <summary>
+    /// The title screen's extras and the in-game menu's: screenshots, the options screen's sliders, the death cards window.
+    /// </summary>
+    [Collection("Graphics")]
+    public class TitleExtrasTests
+    {
+        readonly GraphicsFixture fixture;
+
+        public TitleExtrasTests(GraphicsFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        static ButtonWidget Button(Widget parent, string text)
+        {
+            return parent.Children.OfType<ButtonWidget>().Single(b => b.Text == text);
+        }
+
+        /// <summary>The file the screenshot thread writes, once it has stopped growing.</summary>
+        static byte[] NewFile(string directory, string[] before)
+        {
+            for (int i = 0; i < 100; i++)
+            {
+                Thread.Sleep(100);
+                string file = Directory.GetFiles(directory).Except(before).FirstOrDefault();
+                if (file != null)
+                {
+                    long length = new FileInfo(file).Length;
+                    Thread.Sleep(300);
+                    if (length > 0 && length == new FileInfo(file).Length)
+                    {
+                        return File.ReadAllBytes(file);
+                    }
+                }
+            }
+            throw new TimeoutException("No screenshot was written to " + directory);
+        }
+
+        [Fact]
+        public void ScreenshotIsWrittenAsJpegOrAsPngUnderScreenshots()
+        {
+            string directory = Engine.GetScreenshotPath();
+            try
+            {
+                foreach (bool png in new[] { false, true })
+                {
+                    Engine.SetPngScreenshots(png, fixture.Game);
+                    string[] before = Directory.GetFiles(directory);
+                    fixture.Game.Mode.TakeScreenshot();
+                    fixture.Game.RunOneFrame();
+                    byte[] header = NewFile(directory, before).Take(4).ToArray();
+                    Assert.Equal(png ? new byte[] { 0x89, 0x50, 0x4E, 0x47 } : new byte[] { 0xFF, 0xD8, 0xFF }, header.Take(png ? 4 : 3));
+                }
+            }
+            finally
+            {
+                Engine.SetPngScreenshots(false, fixture.Game);
+            }
+        }
+
+        [Fact]
+        public void ExperienceLevelsMovementDurationIsKeptByTheOptionsScreen()
+        {
+            var game = fixture.Game;
+            var prompt = new ExperiencePrompt();
+            game.GUI.Add(prompt);
+            prompt.ShowDialog(false);
+            try
+            {
+                Button(prompt, "Advanced").Click();
+                // The options screen made anew over options.xml, as at the next start
+                Options.CreateMenu(game.GUI, game.Content, game, source => { }, new Point(1280, 720), null);
+                Assert.Equal(0.13, (double)Options.Menu.Options.Single(o => o.Key == "Movement duration").Value, 6);
+                Assert.Equal(TimeSpan.FromSeconds(0.13), Engine.MoveDuration);
+            }
+            finally
+            {
+                foreach (string file in Directory.GetFiles(fixture.UserPath, "options*.xml"))
+                {
+                    File.Delete(file);
+                }
+                Options.CreateMenu(game.GUI, game.Content, game, source => { }, new Point(1280, 720), null);
+            }
+        }
+
+        [Fact]
+        public void DeathCardsWindowShowsAVictoryCardReplaysItAsNewGamePlusAndDeletesIt()
+        {
+            // A victory card as the death card screen saves it: the run's header with name, date and cause, hidden in its pixels
+            var root = new XElement("Save", new XAttribute("seed", 4321), Engine.Settings.ToXml());
+            root.Add("Boss".ToXml("playerName"));
+            root.Add(new DateTime(2024, 5, 6, 7, 8, 0, DateTimeKind.Utc).ToXml("gameDate"));
+            var cause = DeathCardMode.GetCauseOfDeath("victory").ToXml("causeOfDeath");
+            cause.Add(new XAttribute("victory", true));
+            root.Add(cause);
+            byte[] data;
+            using (var stream = new MemoryStream())
+            {
+                using (var deflate = new DeflateStream(stream, CompressionMode.Compress))
+                {
+                    byte[] bytes = root.GetXDocumentBytes();
+                    deflate.Write(bytes, 0, bytes.Length);
+                }
+                data = stream.ToArray();
+            }
+            var texture = new Texture2D(fixture.Game.GraphicsDevice, 80, 100);
+            texture.SetData(Enumerable.Repeat(Color.SlateBlue, 80 * 100).ToArray());
+            string path = Path.Combine(Engine.GetCardsPath(), "boss-victory.png");
+            Card.EncodeAndSave(new SourceTexture(texture), path, data);
+
+            var gui = fixture.Game.GUI;
+            var window = new DeathCardsWindow(fixture.Game.Content);
+            gui.Add(window);
+            window.Hide(false);
+            int seed = Engine.Seed;
+            try
+            {
+                // As the title's Death Cards item and a card dropped on the window show it
+                window.Show(false);
+                window.ShowCard(path);
+                var info = window.Children.OfType<Label>().Single(l => l.Visible && l.Text.StartsWith("Boss\n"));
+                Assert.Contains("void keeper", info.Text);
+                Assert.True(info.X + info.Width <= window.ClientWidth);
+
+                bool? newGamePlus = null;
+                window.OnReplay += (settings, equipment, inventory, upgrades, forms, plus, boost) => newGamePlus = plus;
+                Button(window, "New Game+").Click();
+                Button(gui.Widgets.OfType<NewGamePlusDialog>().Single(), "OK").Click();
+                Assert.True(newGamePlus);
+
+                Button(window, "Delete").Click();
+                Assert.False(File.Exists(path));
+            }
+            finally
+            {
+                Engine.Seed = seed;
+                File.Delete(path);
+                foreach (var widget in gui.Widgets.Where(w => w == window || w is NewGamePlusDialog).ToList())
+                {
+                    gui.Remove(widget);
+                }
+            }
+        }
+    }
+}
