@@ -45,6 +45,8 @@ namespace MidBoss.GameModes
 			Engine.SaveFile = save;
 			timeScalars = new Dictionary<string, float>();
 			possessQueue = new Queue<IMobile>();
+			// Clicks on tiles and the wait key are bound to the default cursor; targeting switches to Target and back.
+			cursor = Cursor.Default;
 			lastGlobalTimeScalar = Engine.GlobalTimeScalar;
 			spriteBatch = new SpriteBatch(GraphicsDevice);
 			screenshotName = Path.Combine(Engine.GetScreenshotPath(), "MidBoss");

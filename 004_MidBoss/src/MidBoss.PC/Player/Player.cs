@@ -414,6 +414,18 @@ namespace MidBoss.PC
 				return;
 			}
 
+			// The soul keeps its level and the attribute points it spent: the new body takes them on and is healed
+			// whole, as the possess window shows (the imp's attributes times the creature's multipliers, "Heal 100%").
+			if (old != null && old != value)
+			{
+				value.Level.BaseValue = old.Level.BaseValue;
+				value.Violence.BaseValue = old.Violence.BaseValue;
+				value.Cruelty.BaseValue = old.Cruelty.BaseValue;
+				value.Relentlessness.BaseValue = old.Relentlessness.BaseValue;
+				value.Adamancy.BaseValue = old.Adamancy.BaseValue;
+				value.Health.Current = value.Health.Max;
+			}
+
 			value.Control();
 			var form = LearnForm(value);
 

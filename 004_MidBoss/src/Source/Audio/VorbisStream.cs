@@ -94,6 +94,11 @@ namespace MidBoss.Audio
 
         void SubmitBuffer(object sender, EventArgs e)
         {
+            // MonoGame calls its BufferNeeded handlers up to three times in a row, also after the end of the
+            // track let the instance go (below).
+            if (sender != stream)
+                return;
+
             int secindex;
             int bytes = 0;
             int totalBytes = 0;
@@ -110,7 +115,12 @@ namespace MidBoss.Audio
             {
                 if (!this.IsLooped)
                 {
-                    Stop();
+                    // Stopped as Stop() does, but not disposed: MonoGame reads the instance again when its
+                    // handlers return (a disposed one throws there); its finalizer disposes it.
+                    stream.BufferNeeded -= SubmitBuffer;
+                    stream.Stop(true);
+                    stream = null;
+                    Vorbisfile.ov_time_seek(vorbisFile, 0);
                     return;
                 }
                 else

@@ -1,0 +1,170 @@
+namespace MidBoss.Tests
+{
+    using System;
+    using System.Diagnostics;
+    using System.IO;
+    using System.Linq;
+    using System.Reflection;
+    using System.Threading;
+    using Microsoft.Xna.Framework;
+    using Microsoft.Xna.Framework.Input;
+    using MidBoss.Attributes;
+    using MidBoss.Audio;
+    using MidBoss.Combat;
+    using MidBoss.Convo;
+    using MidBoss.Entities;
+    using MidBoss.Entities.Abilities;
+    using MidBoss.Entities.StatusEffects;
+    using MidBoss.Environments;
+    using MidBoss.GameModes;
+    using MidBoss.GUI;
+    using MidBoss.PC;
+    using Xunit;
+
+    /// <summary>
+    /// Playing floor 1 in a running game (the MainGame the title screen starts, on the shared device): the wait key,
+    /// possessing a killed vessel and leaving it, and the game over music on the death card screen.
+    /// </summary>
+    [Collection("Graphics")]
+    public class PlayTests : IDisposable
+    {
+        readonly GraphicsFixture fixture;
+
+        public PlayTests(GraphicsFixture fixture)
+        {
+            this.fixture = fixture;
+            Tutorial.Enabled = false;
+        }
+
+        public void Dispose()
+        {
+            Tutorial.Enabled = true;
+            fixture.Game.SwitchMode(new Titlescreen(fixture.Game));
+            fixture.Game.RunOneFrame();
+        }
+
+        static object Get(object o, string name)
+        {
+            for (var t = o.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
+                if (f != null)
+                    return f.GetValue(o);
+                var p = t.GetProperty(name, BindingFlags.Instance | BindingFlags.NonPublic);
+                if (p != null)
+                    return p.GetValue(o);
+            }
+            throw new MissingMemberException(name);
+        }
+
+        /// <summary>Runs frames until the condition holds (at most a few seconds of them).</summary>
+        void FramesUntil(Func<bool> condition)
+        {
+            for (int i = 0; i < 600 && !condition(); i++)
+                fixture.Game.RunOneFrame();
+            Assert.True(condition());
+        }
+
+        /// <summary>A new 1UP game started as the title screen starts it, its intro skipped, the player to move.</summary>
+        MainGame NewGame()
+        {
+            // The ability registry reflects over the entry assembly (the test host here): fill it from the game's.
+            foreach (var t in typeof(Ability).Assembly.GetTypes().Where(t => typeof(Ability).IsAssignableFrom(t) && !t.IsAbstract
+                && t.GetConstructor(new[] { typeof(IMobile) }) != null))
+            {
+                var att = t.GetCustomAttribute<AbilityAttribute>();
+                Ability.Abilities[string.IsNullOrEmpty(att?.Name) ? t.Name : att.Name] = t;
+            }
+            Engine.Settings = GameSettings.CreateSettings(GameStyle.OneUP | GameStyle.Quick);
+            var game = new MainGame(fixture.Game, null, null, null, null, null, false, 0);
+            fixture.Game.SwitchMode(game);
+            fixture.Game.RunOneFrame();
+            for (int i = 0; i < 100 && Conversation.IsActive; i++)
+            {
+                Conversation.Cancel();
+                fixture.Game.RunOneFrame();
+            }
+            FramesUntil(() => game.TurnHandler.PlayerInput);
+            return game;
+        }
+
+        [Fact]
+        public void WaitKey_FromTheFirstTurn_PassesTheTurn()
+        {
+            var game = NewGame();
+            var player = (Player)Get(game, "player");
+            int turns = player.Stats.TurnCount;
+
+            // The wait key through the game's own bindings, at the cursor the game is in (no ability targeted yet).
+            var keyboard = game.InputHandler.Keyboard;
+            keyboard.HandleEvents(TimeSpan.Zero, (int)game.Cursor, true, new KeyboardState(Keys.Space));
+            keyboard.HandleEvents(TimeSpan.Zero, (int)game.Cursor, true, new KeyboardState());
+
+            FramesUntil(() => player.Stats.TurnCount > turns && game.TurnHandler.PlayerInput);
+        }
+
+        [Fact]
+        public void KilledVessel_Possessed_HealsTheBodyAndKeepsTheLevelAndPoints_AndDepossessingKeepsThemToo()
+        {
+            var game = NewGame();
+            var player = (Player)Get(game, "player");
+            var level = (Level)Get(game, "level");
+            var imp = player.Mobile;
+            player.GainExperience(player.ExperienceToLevel, true);
+            imp.Violence.BaseValue += 2;
+            var p = imp.Position;
+            var spot = Enumerable.Range(-1, 3).SelectMany(dy => Enumerable.Range(-1, 3).Select(dx => new Point(p.X + dx, p.Y + dy)))
+                .First(q => q != p && level[q.X, q.Y].IsWalkable && !level.HasBlockers(q.X, q.Y, 1, 1, true, false, false));
+            var rat = (IMobile)Spawner.SpawnEntity("Rat", level, spot.X, spot.Y);
+            Assert.True(rat.Buffs.Add(new Vessel()));
+
+            // The imp kills the vessel: experience, then the possess window; its Possess button.
+            rat.TakeDamage((int)rat.Health.Max * 2, false, false, DamageType.Physical, default, imp);
+            FramesUntil(() => Engine.GUI.Widgets.OfType<PossessWindow>().Any(w => w.Visible));
+            Assert.True(player.Experience > 0);
+            Engine.GUI.Widgets.OfType<PossessWindow>().Single(w => w.Visible).Accept();
+            FramesUntil(() => player.Mobile == rat && game.TurnHandler.PlayerInput);
+
+            Assert.Equal(rat.Health.Max, rat.Health.Current);
+            Assert.True(rat.Health.Current > 0);
+            Assert.Equal(2, (int)rat.Level);
+            Assert.Equal(imp.Violence.BaseValue, rat.Violence.BaseValue);
+            Assert.Equal(imp.Relentlessness.BaseValue, rat.Relentlessness.BaseValue);
+
+            // The depossess key asks first; accepted, the imp comes back with them.
+            player.StartDepossess();
+            var master = Engine.GUI.Widgets.OfType<MasterWindow>().Single(w => w.Visible);
+            master.Accept();
+            FramesUntil(() => player.Mobile is Imp && game.TurnHandler.PlayerInput);
+            Assert.Equal(2, (int)player.Mobile.Level);
+            Assert.Equal(imp.Violence.BaseValue, player.Mobile.Violence.BaseValue);
+        }
+
+        [Fact]
+        public void MusicThatEnds_StopsWithoutBreakingTheAudioUpdate_AndPlaysAgainFromTheStart()
+        {
+            // A track that is not looped (the game over music) ending while it plays: MonoGame asks it for buffers
+            // and reads the instance again once it has answered.
+            var stream = new VorbisStream(Path.Combine("data", "silence4s.ogg"));
+            try
+            {
+                stream.Play();
+                var watch = Stopwatch.StartNew();
+                while (!stream.Stopped && watch.Elapsed < TimeSpan.FromSeconds(30))
+                {
+                    FrameworkDispatcher.Update();
+                    Thread.Sleep(5);
+                }
+                FrameworkDispatcher.Update();
+                Assert.True(stream.Stopped);
+
+                stream.Play();
+                Assert.False(stream.Stopped);
+            }
+            finally
+            {
+                stream.Dispose();
+            }
+        }
+    }
+}
