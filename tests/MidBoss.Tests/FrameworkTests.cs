@@ -6,6 +6,7 @@ using Galsavel.Framework.Integration;
 using Galsavel.Framework.Time;
 using Galsavel.Framework.Xml;
 using Galsavel.Framework.Xna;
+using Galsavel.Framework.Xna.GUI.Widgets;
 using Galsavel.Framework.Xna.Input;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -240,6 +241,55 @@ namespace MidBoss.Tests
             Frame(1);
             Frame(1, Keys.A);
             Assert.Empty(fired);
+        }
+    }
+
+    [Collection("Graphics")]
+    public class FrameworkGuiTests
+    {
+        readonly GraphicsFixture fixture;
+
+        public FrameworkGuiTests(GraphicsFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        [Fact]
+        public void SliderFollowsTheMouseOnlyWhileItsOwnPressLasts()
+        {
+            var gui = fixture.Game.GUI;
+            var empty = fixture.Game.Content.LoadTexture("widgets/sliderempty");
+            var full = fixture.Game.Content.LoadTexture("widgets/sliderfull");
+            var first = new Slider(gui.DefaultFont, empty, full, 100, 100, 150, 0, 10, 5);
+            var second = new Slider(gui.DefaultFont, empty, full, 100, 200, 150, 0, 10, 5);
+            gui.Add(first);
+            gui.Add(second);
+            try
+            {
+                var time = TimeSpan.FromHours(3);
+                void Frame(int x, Slider over, ButtonState left)
+                {
+                    time += TimeSpan.FromMilliseconds(20);
+                    var up = ButtonState.Released;
+                    gui.Update(time, new MouseState(over.X + x, over.Y + over.Height / 2, 0, left, up, up, up, up));
+                }
+
+                // Pressed and released at 3/5 of the first bar; then the mouse lands on the second bar with its press
+                Frame(90, first, ButtonState.Released);
+                Frame(90, first, ButtonState.Pressed);
+                Frame(90, first, ButtonState.Released);
+                Frame(30, second, ButtonState.Pressed);
+                Frame(30, second, ButtonState.Pressed);
+                Frame(30, second, ButtonState.Released);
+
+                Assert.Equal(6, first.Value, 6);
+                Assert.Equal(2, second.Value, 6);
+            }
+            finally
+            {
+                gui.Remove(first);
+                gui.Remove(second);
+            }
         }
     }
 }

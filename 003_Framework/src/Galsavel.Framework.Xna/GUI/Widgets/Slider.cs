@@ -44,6 +44,7 @@ namespace Galsavel.Framework.Xna.GUI.Widgets
             this.max = max;
             this.showValue = showValue;
             this.decimalPlaces = decimalPlaces;
+            draggable = true;
             label = new Label("", font, 0, 0, bold, italic) { ClickThrough = true, TextPadding = Padding.Zero };
             AddChild(label);
             SetValue(value);
@@ -122,7 +123,8 @@ namespace Galsavel.Framework.Xna.GUI.Widgets
         protected override void MouseMove(int x, int y, int alphaX, int alphaY, bool leftButton, bool middleButton, bool rightButton)
         {
             base.MouseMove(x, y, alphaX, alphaY, leftButton, middleButton, rightButton);
-            if (leftButton && IsEnabled)
+            // Only while the drag its own press started lasts.
+            if (leftButton && IsEnabled && GuiManager.DragWidget == this)
                 Drag(x);
         }
 
