@@ -158,7 +158,10 @@ namespace MidBoss.Tests
                 FrameworkDispatcher.Update();
                 Assert.True(stream.Stopped);
 
+                // Played again as MidBoss Classic's music plays a track (Prepare, then Play): from its start.
+                stream.Prepare();
                 stream.Play();
+                FrameworkDispatcher.Update();
                 Assert.False(stream.Stopped);
             }
             finally

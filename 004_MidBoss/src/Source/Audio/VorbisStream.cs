@@ -57,8 +57,7 @@ namespace MidBoss.Audio
 
         public void Prepare()
         {
-            if (!this.Stopped)
-                this.Stop();
+            this.Stop();
 
             stream = new DynamicSoundEffectInstance(sampleRate, (AudioChannels)channels);
             stream.Volume = volume;
@@ -94,11 +93,6 @@ namespace MidBoss.Audio
 
         void SubmitBuffer(object sender, EventArgs e)
         {
-            // MonoGame calls its BufferNeeded handlers up to three times in a row, also after the end of the
-            // track let the instance go (below).
-            if (sender != stream)
-                return;
-
             int secindex;
             int bytes = 0;
             int totalBytes = 0;
@@ -115,12 +109,8 @@ namespace MidBoss.Audio
             {
                 if (!this.IsLooped)
                 {
-                    // Stopped as Stop() does, but not disposed: MonoGame reads the instance again when its
-                    // handlers return (a disposed one throws there); its finalizer disposes it.
-                    stream.BufferNeeded -= SubmitBuffer;
-                    stream.Stop(true);
-                    stream = null;
-                    Vorbisfile.ov_time_seek(vorbisFile, 0);
+                    // Stopped, not disposed: MonoGame reads the instance again after its handlers (Prepare and Stop dispose it).
+                    stream.Stop();
                     return;
                 }
                 else
