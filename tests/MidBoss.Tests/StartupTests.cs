@@ -1,8 +1,10 @@
 namespace MidBoss.Tests
 {
     using System;
+    using System.Diagnostics;
     using System.IO;
     using System.Linq;
+    using System.Threading;
     using Galsavel.Framework;
     using Galsavel.Framework.Xna.Input;
     using Microsoft.Xna.Framework.Input;
@@ -10,7 +12,7 @@ namespace MidBoss.Tests
     using Xunit;
 
     /// <summary>
-    /// Issue 7: what the game's start rests on, its command line switches and options.xml.
+    /// Issue 7: what the game's start rests on, its command line switches and options.xml; issue 14: its crash window.
     /// </summary>
     [Collection("Graphics")]
     public class StartupTests : IDisposable
@@ -116,6 +118,36 @@ namespace MidBoss.Tests
             Rebuild();
             Assert.True(Engine.NoOptionsFileFound);
             Assert.Equal(Engine.Version.ToStringInvariant(), Options.Menu.HiddenOptions["Current version"].Value);
+        }
+
+        [Fact]
+        public void CrashOpensTheCrashWindow()
+        {
+            // The game started outside its folder finds no fonts and crashes in Initialize; Program.Main writes
+            // crash.log and opens the crash window, a second game in the process, which stays until Esc.
+            string dir = Path.Combine(fixture.UserPath, "crash");
+            Directory.CreateDirectory(dir);
+            var info = new ProcessStartInfo("dotnet") { WorkingDirectory = dir };
+            foreach (string arg in new[] { typeof(Program).Assembly.Location, "-userpath", dir, "-noupdate", "-nomusic" })
+            {
+                info.ArgumentList.Add(arg);
+            }
+            using (var process = Process.Start(info))
+            {
+                try
+                {
+                    for (int i = 0; i < 600 && !File.Exists(Path.Combine(dir, "crash.log")); i++)
+                    {
+                        Thread.Sleep(100);
+                    }
+                    Assert.True(File.Exists(Path.Combine(dir, "crash.log")));
+                    Assert.False(process.WaitForExit(10000));
+                }
+                finally
+                {
+                    process.Kill();
+                }
+            }
         }
     }
 }

@@ -290,6 +290,10 @@ namespace MidBoss
 						}
 					}
 					
+					// MonoGame deletes a disposed game's GL context in the next game's run loop, after SDL_Quit closed
+					// the display it was made on (a segfault): drop it, the display took it along.
+					((System.Collections.IList)typeof(Microsoft.Xna.Framework.Graphics.GraphicsDevice).GetField("_disposeContexts", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+
 					// Print message to console and try to display a game
 					using (var crash = new Program.CrashGame(exception.ToString()))
 					{
