@@ -52,8 +52,14 @@ SIZES = {
     'textures/card_base': (256, 384), 'textures/card_border_color': (256, 384),
     'textures/card_border_overlay': (256, 384), 'textures/card_border_top': (256, 384),
 }
+# The card themes the code names (DeathCardMode, events, Steam items, the floppy disk): folder -> name, colour.
+CARD_THEMES = {'gold': ('Gold (victory)', (150, 115, 30, 255)), 'platinum': ('Platinum (closed beta)', (120, 125, 135, 255)),
+               'pride': ('Pride', (130, 40, 110, 255)), 'shamrock': ('Shamrock', (30, 100, 45, 255)),
+               'classic': ('MidBoss Classic', (30, 50, 120, 255))}
+SIZES.update(('cardthemes/%s/card_base' % folder, (256, 384)) for folder in CARD_THEMES)
 # Flat colours: the death card is opaque, for the data Card.EncodeAndSave hides in its opaque pixels.
 FLAT = {'textures/card_base': (48, 40, 64, 255), 'textures/card_border_color': (255, 255, 255, 255)}
+FLAT.update(('cardthemes/%s/card_base' % folder, colour) for folder, (_, colour) in CARD_THEMES.items())
 
 # Effects: parameters as name:kind (1 float, 2 Vector2, m Matrix, t texture, NxK array of K kind) and
 # techniques, as the code sets them. An effect with MatrixTransform gets a vertex shader that applies it.
@@ -517,6 +523,9 @@ def data():
     tilesets()
     for path, text in TEXTS.items():
         write(path, text)
+    for folder, (name, _) in CARD_THEMES.items():  # CardTheme.TryLoad
+        write('Content/cardthemes/%s/theme.xml' % folder, '<ThemeFile>\n  <Theme>\n    <String name="name">%s</String>\n'
+              '    <Boolean name="victory">%s</Boolean>\n  </Theme>\n</ThemeFile>\n' % (name, 'true' if folder == 'gold' else 'false'))
 
 
 def classic():
