@@ -94,6 +94,8 @@ namespace MidBoss.Tests
             var pixel = new Color[1];
             card.GetData<Color>(new Rectangle(4, 4, 1, 1), pixel, 0, 1);
             Assert.Equal(new Color(30, 50, 120).PackedValue & 0xFFFCFCFC, pixel[0].PackedValue & 0xFFFCFCFC);
+            File.Delete(file);
+            Engine.TotalsStats.UnlockedThemes.Remove("MidBoss Classic");
         }
     }
 }
