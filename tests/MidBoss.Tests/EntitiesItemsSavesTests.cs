@@ -257,5 +257,55 @@ namespace MidBoss.Tests
                 try { Directory.Delete(dir, true); } catch (IOException) { }
             }
         }
+
+        [Fact]
+        public void SaveFile_WhosePlayerVisitedFloor12_LoadsBackWithTheLichRoomsTiles()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "midboss-save-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string oldOverride = Engine.UserFileOverridePath;
+            var oldPlayer = Engine.Player;
+            bool oldGlobal = Engine.Settings.CountsTowardsGlobalStats;
+            Engine.Settings.CountsTowardsGlobalStats = false;
+            Engine.PotionColors = new PotionRandomizer();
+            Engine.PotionLabels = new PotionRandomizer();
+            Engine.KnownPotions = new PotionKnowledge();
+            Engine.KilledMobs = new List<string>();
+            var oldVersion = Engine.Version;
+            Engine.Version = new Galsavel.Framework.Networking.VersionInfo(1, 3, 0);
+            Engine.UserFileOverridePath = dir;
+            try
+            {
+                // Floor 12 as LichLevelRoom leaves it: the first room's tiles, a list of points, in its meta.
+                var save = new SaveFile(null);
+                var level = new LichLevel(12);
+                level.CreateTiles(6, 5);
+                var room1Tiles = new List<Point> { new Point(1, 2), new Point(2, 2) };
+                level.Meta["room1Tiles"] = room1Tiles;
+                save.Levels[12] = level;
+                Engine.Player = save.Player;
+                save.Player.Mobile = (IMobile)Spawner.SpawnEntity("Imp", level, 2, 3);
+                save.Player.Floor = 12;
+                save.StartSave();
+                save.FinishSave();
+
+                EntityReferences.Initialize();
+                var loaded = new SaveFile("save.zip");
+                loaded.Load();
+                loaded.OnFinishLoad();
+
+                var lich = Assert.IsType<LichLevel>(loaded.Levels[12]);
+                Assert.Equal(room1Tiles, (IEnumerable<Point>)lich.Meta["room1Tiles"]);
+                Assert.Equal(12, loaded.Player.Floor);
+            }
+            finally
+            {
+                Engine.UserFileOverridePath = oldOverride;
+                Engine.Player = oldPlayer;
+                Engine.Settings.CountsTowardsGlobalStats = oldGlobal;
+                Engine.Version = oldVersion;
+                try { Directory.Delete(dir, true); } catch (IOException) { }
+            }
+        }
     }
 }

@@ -98,7 +98,7 @@ namespace Galsavel.Framework.Xml
         case "Guid": return new KeyValuePair<string, object>(name, ele.ToGuid());
         case "Color": return new KeyValuePair<string, object>(name, ele.ToColor());
         case "Point":
-          if (enumType != null) return new KeyValuePair<string, object>(name, Convert.ChangeType(ele.ToPoint(), enumType));
+          if (enumType != null) return new KeyValuePair<string, object>(name, Convert.ChangeType((Point)ele.ToPoint(), enumType));
           return new KeyValuePair<string, object>(name, ele.ToPoint());
         case "Enum":
           if (enumType != null) return new KeyValuePair<string, object>(name, ele.ToEnum(enumType, true));
