@@ -5,6 +5,7 @@ namespace MidBoss.Tests
     using System.IO;
     using System.IO.Compression;
     using System.Linq;
+    using System.Reflection;
     using System.Threading;
     using System.Xml.Linq;
     using Galsavel.Framework.Xml;
@@ -13,13 +14,20 @@ namespace MidBoss.Tests
     using Galsavel.Framework.Xna.GUI.Widgets;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
+    using MidBoss.Attributes;
+    using MidBoss.Convo;
+    using MidBoss.Entities;
+    using MidBoss.Entities.Abilities;
+    using MidBoss.Environments;
     using MidBoss.GameModes;
     using MidBoss.Graphics.DeathCard;
     using MidBoss.GUI;
+    using MidBoss.PC;
     using Xunit;
 
     /// <summary>
-    /// The title screen's extras and the in-game menu's: screenshots, the options screen's sliders, the death cards window.
+    /// The title screen's extras and the in-game menu's: screenshots, the options screen's sliders, the death cards window,
+    /// and the way to a victory card through the Void Portal.
     /// </summary>
     [Collection("Graphics")]
     public class TitleExtrasTests
@@ -159,6 +167,88 @@ namespace MidBoss.Tests
                 {
                     gui.Remove(widget);
                 }
+            }
+        }
+
+        static object Get(object o, string name)
+        {
+            for (var t = o.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
+                if (f != null)
+                    return f.GetValue(o);
+                var p = t.GetProperty(name, BindingFlags.Instance | BindingFlags.NonPublic);
+                if (p != null)
+                    return p.GetValue(o);
+            }
+            throw new MissingMemberException(name);
+        }
+
+        static void Call(object o, string name)
+        {
+            o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic, Type.EmptyTypes).Invoke(o, null);
+        }
+
+        /// <summary>Runs frames until the condition holds (at most a few seconds of them), moving conversations on.</summary>
+        void FramesUntil(Func<bool> condition)
+        {
+            for (int i = 0; i < 600 && !condition(); i++)
+            {
+                if (Conversation.IsActive)
+                    Conversation.Next();
+                fixture.Game.RunOneFrame();
+            }
+            Assert.True(condition());
+        }
+
+        [Fact]
+        public void VoidPortal_WalkedIntoAndEntered_RunsTheCreditsToAVictoryCard_AndDeletesTheSave()
+        {
+            // The ability registry reflects over the entry assembly (the test host here): fill it from the game's.
+            foreach (var t in typeof(Ability).Assembly.GetTypes().Where(t => typeof(Ability).IsAssignableFrom(t) && !t.IsAbstract
+                && t.GetConstructor(new[] { typeof(IMobile) }) != null))
+            {
+                var att = t.GetCustomAttribute<AbilityAttribute>();
+                Ability.Abilities[string.IsNullOrEmpty(att?.Name) ? t.Name : att.Name] = t;
+            }
+            Tutorial.Enabled = false;
+            Engine.Settings = GameSettings.CreateSettings(GameStyle.Hardcore | GameStyle.Quick);
+            var game = new MainGame(fixture.Game, null, null, null, null, null, false, 0);
+            fixture.Game.SwitchMode(game);
+            try
+            {
+                FramesUntil(() => game.TurnHandler != null && game.TurnHandler.PlayerInput);
+                Engine.Immortality = true;
+                while (!(Get(game, "level") is BossFloor))
+                {
+                    Call(game, "FloorDown");
+                    FramesUntil(() => game.TurnHandler.PlayerInput);
+                }
+                string saveFile = Path.Combine(Engine.GetSavePath(false), "save.zip");
+                FramesUntil(() => File.Exists(saveFile));
+
+                // The imp beside the portal, the portal in sight (drawn); walked into, the mover asks the portal.
+                var player = (Player)Get(game, "player");
+                var portal = ((Level)Get(game, "level")).FindEntity(typeof(VoidPortal));
+                player.Mobile.SetPosition(new Point(portal.X, portal.Y + 1));
+                fixture.Game.RunOneFrame();
+                ((IInteractible)portal).Interact();
+                Engine.GUI.Widgets.OfType<FinishGamePrompt>().Single(w => w.Visible).Accept();
+
+                // Mid's line, the walk into the portal, then the credits; the run is over, its save gone.
+                FramesUntil(() => fixture.Game.Mode is Credits);
+                Assert.False(File.Exists(saveFile));
+
+                // After them, the victory's death card.
+                var next = Assert.IsType<DeathCardMode>(Get(fixture.Game.Mode, "nextMode"));
+                Assert.Equal("victory", Get(next, "deathSource"));
+            }
+            finally
+            {
+                Engine.Immortality = false;
+                Tutorial.Enabled = true;
+                fixture.Game.SwitchMode(new Titlescreen(fixture.Game));
+                fixture.Game.RunOneFrame();
             }
         }
     }

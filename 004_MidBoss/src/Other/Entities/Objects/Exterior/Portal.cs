@@ -141,6 +141,9 @@ namespace MidBoss.Entities
             device.Clear(ClearOptions.Stencil, Color.Transparent, 0f, 0);
 
             //copy in our main stencil state
+            var bound = stencilState; // bound to the device, MonoGame's can't change: into a new one
+            stencilState = new DepthStencilState();
+            stencilState.CopyFrom(bound);
             stencilState.CopyStencilFrom(DepthStencilState.Default);
 
             //restart - no need to re-set other necessary data, we should still be
