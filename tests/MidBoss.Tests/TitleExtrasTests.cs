@@ -247,6 +247,8 @@ namespace MidBoss.Tests
             {
                 Engine.Immortality = false;
                 Tutorial.Enabled = true;
+                // The walk into the portal is still playing when the credits take over: not for the next test's game.
+                MidBoss.Combat.ActiveActions.Clear();
                 fixture.Game.SwitchMode(new Titlescreen(fixture.Game));
                 fixture.Game.RunOneFrame();
             }
