@@ -374,6 +374,17 @@ namespace MidBoss.PC
 		/// </summary>
 		public void Possess(IMobile target)
 		{
+			var old = Mobile;
+
+			// The soul keeps its level and the attribute points it spent: the new body takes them on and is healed
+			// whole, as the possess window shows (the imp's attributes times the creature's multipliers, "Heal 100%").
+			target.Level.BaseValue = old.Level.BaseValue;
+			target.Violence.BaseValue = old.Violence.BaseValue;
+			target.Cruelty.BaseValue = old.Cruelty.BaseValue;
+			target.Relentlessness.BaseValue = old.Relentlessness.BaseValue;
+			target.Adamancy.BaseValue = old.Adamancy.BaseValue;
+			target.Health.Current = target.Health.Max;
+
 			Mobile = target;
 		}
 
@@ -412,18 +423,6 @@ namespace MidBoss.PC
 			{
 				appliedAbilities = new List<Ability>();
 				return;
-			}
-
-			// The soul keeps its level and the attribute points it spent: the new body takes them on and is healed
-			// whole, as the possess window shows (the imp's attributes times the creature's multipliers, "Heal 100%").
-			if (old != null && old != value)
-			{
-				value.Level.BaseValue = old.Level.BaseValue;
-				value.Violence.BaseValue = old.Violence.BaseValue;
-				value.Cruelty.BaseValue = old.Cruelty.BaseValue;
-				value.Relentlessness.BaseValue = old.Relentlessness.BaseValue;
-				value.Adamancy.BaseValue = old.Adamancy.BaseValue;
-				value.Health.Current = value.Health.Max;
 			}
 
 			value.Control();
