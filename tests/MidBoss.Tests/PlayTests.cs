@@ -26,7 +26,7 @@ namespace MidBoss.Tests
     /// possessing a killed vessel and leaving it, and the game over music on the death card screen.
     /// </summary>
     [Collection("Graphics")]
-    public class PlayTests : IDisposable
+    public partial class PlayTests : IDisposable
     {
         readonly GraphicsFixture fixture;
 

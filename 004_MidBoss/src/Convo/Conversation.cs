@@ -20,7 +20,8 @@ namespace MidBoss.Convo
 	/// "key: value" parts separated by ';', the first part may name the speaking character, and a
 	/// line without '|' is more text from the same speaker. Keys: mood, pause (seconds before the
 	/// line goes on), action (a ConvoAction "Name, Property=Value, ..."), autoadvance, flip/mirror,
-	/// name, pos (x, y: whole numbers are pixels, decimals a share of the screen, "a - b" subtracts),
+	/// name, pos (x, y: whole numbers are pixels, decimals a share of the screen, "a - b" subtracts;
+	/// kept until the next pos, "reset" to follow the speaker again, "default" for the window's own place),
 	/// music (active/inactive), showplasma, background (packed color), opacity, open-menu, flag,
 	/// skippable and shake. Lines go on with the Confirm keys or a click, or by themselves when
 	/// auto-advancing; Escape cancels a skippable conversation.
@@ -42,6 +43,8 @@ namespace MidBoss.Convo
 		private bool autoAdvance;
 		private TimeSpan pauseLeft;
 		private string pendingText;
+		private Point? position;
+		private bool defaultPosition;
 
 		/// <summary>The game mode whose world the conversation happens in (null on the title and death card screens).</summary>
 		public static MainGame Game { get; private set; }
@@ -341,8 +344,13 @@ namespace MidBoss.Convo
 					window.DisplayName = value;
 					break;
 				case "pos":
-					string[] xy = value.Split(',');
-					window.SetPositionLerp(ParsePosition(xy[0], window.GuiManager.ScreenWidth), ParsePosition(xy[1], window.GuiManager.ScreenHeight));
+					position = null;
+					defaultPosition = value.Equals("default", StringComparison.OrdinalIgnoreCase);
+					if (!defaultPosition && !value.Equals("reset", StringComparison.OrdinalIgnoreCase))
+					{
+						string[] xy = value.Split(',');
+						position = new Point(ParsePosition(xy[0], window.GuiManager.ScreenWidth), ParsePosition(xy[1], window.GuiManager.ScreenHeight));
+					}
 					break;
 				case "music":
 					if (Engine.Music != null)
@@ -455,7 +463,11 @@ namespace MidBoss.Convo
 			}
 			window.Character = Character;
 			window.Text = pendingText;
-			window.Target = GetTarget();
+			window.Target = position.HasValue || defaultPosition ? null : GetTarget();
+			if (position.HasValue)
+			{
+				window.SetPositionLerp(position.Value);
+			}
 			if (!window.Visible)
 			{
 				window.Show(false);

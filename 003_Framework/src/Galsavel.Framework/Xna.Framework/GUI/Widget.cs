@@ -1370,6 +1370,7 @@ namespace Galsavel.Framework.Xna.GUI
 						c.FadeToOpacity(c.maxOpacity);
 					} else {
 						c.opacity = c.maxOpacity;
+						c.fading = false;
 					}
 					c.ShowChildren(fade);
 				}
