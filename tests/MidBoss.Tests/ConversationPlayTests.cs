@@ -1,14 +1,20 @@
 namespace MidBoss.Tests
 {
+    using System;
     using System.Reflection;
     using Galsavel.Framework.Xna.GUI.Widgets;
+    using Microsoft.Xna.Framework;
+    using Microsoft.Xna.Framework.Input;
     using MidBoss.Convo;
+    using MidBoss.Environments;
     using MidBoss.GUI;
+    using MidBoss.Input;
+    using MidBoss.PC;
     using Xunit;
 
     /// <summary>
     /// Conversations on floor 1 (tutorial lines and scenes in Mid's window): one started as the last one fades out,
-    /// and the places the scripts give the window.
+    /// and the places the scripts give the window; the player's turn after a move that is blocked.
     /// </summary>
     public partial class PlayTests
     {
@@ -67,6 +73,31 @@ namespace MidBoss.Tests
             Conversation.Next();
             fixture.Game.RunOneFrame();
             Assert.Equal(beside, window.Position);
+        }
+
+        [Fact]
+        public void NoclipMoveOffTheFloor_IsBlocked_AndTheTurnComesBack()
+        {
+            var game = NewGame();
+            var player = (Player)Get(game, "player");
+            var level = (Level)Get(game, "level");
+            var mover = (PlayerMover)Get(game, "mover");
+
+            // Clipping toggled off by the cheat, the imp on the floor's last column steps on (DownRight is x + 1).
+            player.Mobile.Clips = false;
+            var edge = new Point(level.TileWidth - 1, 1);
+            player.Mobile.SetPosition(edge);
+            mover.Keys[Direction.DownRight] = KeyState.Down;
+            fixture.Game.RunOneFrame();
+            mover.Keys[Direction.DownRight] = KeyState.Up;
+            FramesUntil(() => !player.Mobile.MoveStarted);
+            Assert.Equal(edge, player.Mobile.Position);
+
+            int turns = player.Stats.TurnCount;
+            var keyboard = game.InputHandler.Keyboard;
+            keyboard.HandleEvents(TimeSpan.Zero, (int)game.Cursor, true, new KeyboardState(Keys.Space));
+            keyboard.HandleEvents(TimeSpan.Zero, (int)game.Cursor, true, new KeyboardState());
+            FramesUntil(() => player.Stats.TurnCount > turns && game.TurnHandler.PlayerInput);
         }
     }
 }

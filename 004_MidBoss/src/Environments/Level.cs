@@ -430,7 +430,8 @@ namespace MidBoss.Environments
         {
             IMobile mob = entity as IMobile;
             bool player = mob != null && mob.IsPlayer;
-            if (validateMove && to != entity.Position && !CanMoveTo(entity, to, checkReachable, player))
+            // Without clipping too, the player stays on the floor: off it, it is on no tile and no turn comes to it
+            if (validateMove && to != entity.Position && !CanMoveTo(entity, to, checkReachable, player) || player && OutOfBounds(to.X, to.Y))
             {
                 to = entity.Position;
                 return;
