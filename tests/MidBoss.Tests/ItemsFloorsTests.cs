@@ -171,5 +171,31 @@ namespace MidBoss.Tests
             Assert.True(Engine.KnownPotions[potion.PotionType]);
             Assert.True(spent);
         }
+    
+        [Fact]
+        public void AnItemDraggedFromTheInventoryOntoTheQuickbar_BecomesItsShortcut()
+        {
+            var game = NewGame(GameSettings.CreateSettings(GameStyle.Hardcore | GameStyle.Quick));
+            var player = (Player)Get(game, "player");
+            var potion = (IItem)Spawner.SpawnEntity("Health Potion", null, null);
+            player.Inventory.Add(potion);
+            game.OpenEquip(true);
+            Frames(2);
+            var window = Engine.GUI.Widgets.OfType<EquipWindow>().Single();
+            var from = window.Children.OfType<ItemSlot>().Single(s => s.Item == potion).GetScreenArea().Center;
+            var shortcut = ((ItemQuickbar)Get(window, "itemQuickbar")).Children.OfType<ItemShortcut>().First();
+            var to = shortcut.GetScreenArea().Center;
+
+            // Pressed on the potion's slot, moved onto the first shortcut, released there.
+            var up = ButtonState.Released;
+            var down = ButtonState.Pressed;
+            foreach (var (at, left) in new[] { (from, up), (from, down), (new Point(from.X, from.Y - 20), down), (to, down), (to, down), (to, up), (to, up) })
+            {
+                clickTime += TimeSpan.FromMilliseconds(20);
+                Engine.GUI.Update(clickTime, new MouseState(at.X, at.Y, 0, left, up, up, up, up));
+            }
+
+            Assert.Same(potion, shortcut.Item);
+        }
     }
 }

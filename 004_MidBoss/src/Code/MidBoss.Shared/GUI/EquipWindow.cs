@@ -184,6 +184,7 @@ namespace MidBoss.GUI
             slot.OnMouseUp += slot_OnMouseUp;
             slot.OnDropItem += slot_OnDrop;
             slot.OnDragOutOfDeadZone += slot_OnDragOutOfDeadZone;
+            slot.Draggable = true;
             AddChild(slot);
         }
 
