@@ -11,6 +11,7 @@ namespace MidBoss.Tests
     using MidBoss.Input;
     using MidBoss.PC;
     using Xunit;
+    using static MidBoss.Tests.NonPublic;
 
     /// <summary>
     /// Conversations on floor 1 (tutorial lines and scenes in Mid's window): one started as the last one fades out,

@@ -3,20 +3,18 @@ namespace MidBoss.Tests
     using System;
     using System.IO;
     using System.Linq;
-    using System.Reflection;
     using Galsavel.Framework.Xna.GUI;
     using Galsavel.Framework.Xna.GUI.Widgets;
     using Galsavel.Framework.Xna.Input;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Input;
-    using MidBoss.Attributes;
     using MidBoss.Convo;
     using MidBoss.Entities;
-    using MidBoss.Entities.Abilities;
     using MidBoss.GameModes;
     using MidBoss.Graphics.DeathCard;
     using MidBoss.GUI;
     using Xunit;
+    using static MidBoss.Tests.NonPublic;
 
     /// <summary>
     /// Issue 16: the death card screen after a Hardcore death, in a running game.
@@ -39,25 +37,12 @@ namespace MidBoss.Tests
             fixture.Game.RunOneFrame();
         }
 
-        static object Get(object o, string name)
-        {
-            return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-        }
-
         [Fact]
         public void NameAndUnlockedThemeChosen_SaveWritesTheCardWithThem()
         {
             // A Hardcore game over hands its save to the death card screen (MainGame.PlayerDeath); the floppy disk
-            // has unlocked the MidBoss Classic theme. The ability registry is filled from the game's assembly (PlayTests).
-            foreach (var t in typeof(Ability).Assembly.GetTypes().Where(t => typeof(Ability).IsAssignableFrom(t) && !t.IsAbstract
-                && t.GetConstructor(new[] { typeof(IMobile) }) != null))
-            {
-                var att = t.GetCustomAttribute<AbilityAttribute>();
-                Ability.Abilities[string.IsNullOrEmpty(att?.Name) ? t.Name : att.Name] = t;
-            }
-            Engine.Settings = GameSettings.CreateSettings(GameStyle.Hardcore | GameStyle.Quick);
-            var game = new MainGame(fixture.Game, null, null, null, null, null, false, 0);
-            fixture.Game.SwitchMode(game);
+            // has unlocked the MidBoss Classic theme.
+            var game = fixture.StartGame(GameSettings.CreateSettings(GameStyle.Hardcore | GameStyle.Quick));
             fixture.Game.RunOneFrame();
             for (int i = 0; i < 100 && Conversation.IsActive; i++)
             {

@@ -182,21 +182,7 @@ namespace MidBoss.Tests
         [Fact]
         public void SaveFile_WrittenAndLoadedBack_GivesTheSameFloorAndPlayer()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "midboss-save-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            string oldOverride = Engine.UserFileOverridePath;
-            var oldPlayer = Engine.Player;
-            bool oldGlobal = Engine.Settings.CountsTowardsGlobalStats;
-            Engine.Settings.CountsTowardsGlobalStats = false; // no global statistics file in a test
-            // A new run's potion lore and kill list, as the run's start sets them.
-            Engine.PotionColors = new PotionRandomizer();
-            Engine.PotionLabels = new PotionRandomizer();
-            Engine.KnownPotions = new PotionKnowledge();
-            Engine.KilledMobs = new List<string> { "Rat" };
-            var oldVersion = Engine.Version;
-            Engine.Version = new Galsavel.Framework.Networking.VersionInfo(1, 3, 0); // version.txt's part at start-up
-            Engine.UserFileOverridePath = dir;
-            try
+            using (var folder = new SaveFolder())
             {
                 const int floor = 3;
                 var save = new SaveFile(null);
@@ -218,7 +204,7 @@ namespace MidBoss.Tests
 
                 save.StartSave();
                 save.FinishSave();
-                Assert.True(File.Exists(Path.Combine(dir, "save.zip")));
+                Assert.True(File.Exists(Path.Combine(folder.Dir, "save.zip")));
 
                 // A fresh game reads it back.
                 EntityReferences.Initialize();
@@ -248,33 +234,12 @@ namespace MidBoss.Tests
                 Assert.Equal(boots.Name, loadedBoots.Name);
                 Assert.Equal(boots.Bonuses.Count(), loadedBoots.Bonuses.Count());
             }
-            finally
-            {
-                Engine.UserFileOverridePath = oldOverride;
-                Engine.Player = oldPlayer;
-                Engine.Settings.CountsTowardsGlobalStats = oldGlobal;
-                Engine.Version = oldVersion;
-                try { Directory.Delete(dir, true); } catch (IOException) { }
-            }
         }
 
         [Fact]
         public void SaveFile_WhosePlayerVisitedFloor12_LoadsBackWithTheLichRoomsTiles()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "midboss-save-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            string oldOverride = Engine.UserFileOverridePath;
-            var oldPlayer = Engine.Player;
-            bool oldGlobal = Engine.Settings.CountsTowardsGlobalStats;
-            Engine.Settings.CountsTowardsGlobalStats = false;
-            Engine.PotionColors = new PotionRandomizer();
-            Engine.PotionLabels = new PotionRandomizer();
-            Engine.KnownPotions = new PotionKnowledge();
-            Engine.KilledMobs = new List<string>();
-            var oldVersion = Engine.Version;
-            Engine.Version = new Galsavel.Framework.Networking.VersionInfo(1, 3, 0);
-            Engine.UserFileOverridePath = dir;
-            try
+            using (new SaveFolder())
             {
                 // Floor 12 as LichLevelRoom leaves it: the first room's tiles, a list of points, in its meta.
                 var save = new SaveFile(null);
@@ -298,13 +263,39 @@ namespace MidBoss.Tests
                 Assert.Equal(room1Tiles, (IEnumerable<Point>)lich.Meta["room1Tiles"]);
                 Assert.Equal(12, loaded.Player.Floor);
             }
-            finally
+        }
+
+        /// <summary>
+        /// The user files in a new folder and a new run's potion lore and kill list, as the run's start sets them,
+        /// for a save written and read back; the game's statics are put back when it is disposed.
+        /// </summary>
+        sealed class SaveFolder : IDisposable
+        {
+            public readonly string Dir = Path.Combine(Path.GetTempPath(), "midboss-save-" + Guid.NewGuid().ToString("N"));
+            readonly string oldOverride = Engine.UserFileOverridePath;
+            readonly Player oldPlayer = Engine.Player;
+            readonly bool oldGlobal = Engine.Settings.CountsTowardsGlobalStats;
+            readonly Galsavel.Framework.Networking.VersionInfo oldVersion = Engine.Version;
+
+            public SaveFolder()
+            {
+                Directory.CreateDirectory(Dir);
+                Engine.Settings.CountsTowardsGlobalStats = false; // no global statistics file in a test
+                Engine.PotionColors = new PotionRandomizer();
+                Engine.PotionLabels = new PotionRandomizer();
+                Engine.KnownPotions = new PotionKnowledge();
+                Engine.KilledMobs = new List<string> { "Rat" };
+                Engine.Version = new Galsavel.Framework.Networking.VersionInfo(1, 3, 0); // version.txt's part at start-up
+                Engine.UserFileOverridePath = Dir;
+            }
+
+            public void Dispose()
             {
                 Engine.UserFileOverridePath = oldOverride;
                 Engine.Player = oldPlayer;
                 Engine.Settings.CountsTowardsGlobalStats = oldGlobal;
                 Engine.Version = oldVersion;
-                try { Directory.Delete(dir, true); } catch (IOException) { }
+                try { Directory.Delete(Dir, true); } catch (IOException) { }
             }
         }
     }

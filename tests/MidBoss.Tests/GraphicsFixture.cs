@@ -2,6 +2,12 @@ namespace MidBoss.Tests
 {
     using System;
     using System.IO;
+    using System.Linq;
+    using System.Reflection;
+    using MidBoss.Attributes;
+    using MidBoss.Entities;
+    using MidBoss.Entities.Abilities;
+    using MidBoss.GameModes;
     using MidBoss.Steam;
     using Xunit;
 
@@ -36,11 +42,50 @@ namespace MidBoss.Tests
             Game.RunOneFrame();
         }
 
+        /// <summary>A new game with these settings, made as the title screen makes it and switched to (no frame run yet).</summary>
+        public MainGame StartGame(GameSettings settings)
+        {
+            // The ability registry reflects over the entry assembly (the test host here): fill it from the game's.
+            foreach (var t in typeof(Ability).Assembly.GetTypes().Where(t => typeof(Ability).IsAssignableFrom(t) && !t.IsAbstract
+                && t.GetConstructor(new[] { typeof(IMobile) }) != null))
+            {
+                var att = t.GetCustomAttribute<AbilityAttribute>();
+                Ability.Abilities[string.IsNullOrEmpty(att?.Name) ? t.Name : att.Name] = t;
+            }
+            Engine.Settings = settings;
+            var game = new MainGame(Game, null, null, null, null, null, false, 0);
+            Game.SwitchMode(game);
+            return game;
+        }
+
         public void Dispose()
         {
             Game.Dispose();
             Engine.UserFileOverridePath = null;
             Directory.Delete(UserPath, true);
+        }
+    }
+
+    /// <summary>The game's private members that the tests read or call.</summary>
+    static class NonPublic
+    {
+        public static object Get(object o, string name)
+        {
+            for (var t = o.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
+                if (f != null)
+                    return f.GetValue(o);
+                var p = t.GetProperty(name, BindingFlags.Instance | BindingFlags.NonPublic);
+                if (p != null)
+                    return p.GetValue(o);
+            }
+            throw new MissingMemberException(name);
+        }
+
+        public static void Call(object o, string name)
+        {
+            o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic, Type.EmptyTypes).Invoke(o, null);
         }
     }
 }

@@ -2,13 +2,10 @@ namespace MidBoss.Tests
 {
     using System;
     using System.Linq;
-    using System.Reflection;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Input;
-    using MidBoss.Attributes;
     using MidBoss.Convo;
     using MidBoss.Entities;
-    using MidBoss.Entities.Abilities;
     using MidBoss.Environments;
     using MidBoss.Environments.Gods;
     using MidBoss.GameModes;
@@ -17,6 +14,7 @@ namespace MidBoss.Tests
     using MidBoss.Items.Potions;
     using MidBoss.PC;
     using Xunit;
+    using static MidBoss.Tests.NonPublic;
 
     /// <summary>
     /// Items and floors in a running game (the MainGame the title screen starts, on the shared device): the
@@ -39,25 +37,6 @@ namespace MidBoss.Tests
             fixture.Game.RunOneFrame();
         }
 
-        static object Get(object o, string name)
-        {
-            for (var t = o.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
-                if (f != null)
-                    return f.GetValue(o);
-                var p = t.GetProperty(name, BindingFlags.Instance | BindingFlags.NonPublic);
-                if (p != null)
-                    return p.GetValue(o);
-            }
-            throw new MissingMemberException(name);
-        }
-
-        static void Call(object o, string name)
-        {
-            o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic, Type.EmptyTypes).Invoke(o, null);
-        }
-
         void Frames(int n)
         {
             for (int i = 0; i < n; i++)
@@ -67,16 +46,7 @@ namespace MidBoss.Tests
         /// <summary>A new game started as the title screen starts it, its intro skipped.</summary>
         MainGame NewGame(GameSettings settings)
         {
-            // The ability registry reflects over the entry assembly (the test host here): fill it from the game's.
-            foreach (var t in typeof(Ability).Assembly.GetTypes().Where(t => typeof(Ability).IsAssignableFrom(t) && !t.IsAbstract
-                && t.GetConstructor(new[] { typeof(IMobile) }) != null))
-            {
-                var att = t.GetCustomAttribute<AbilityAttribute>();
-                Ability.Abilities[string.IsNullOrEmpty(att?.Name) ? t.Name : att.Name] = t;
-            }
-            Engine.Settings = settings;
-            var game = new MainGame(fixture.Game, null, null, null, null, null, false, 0);
-            fixture.Game.SwitchMode(game);
+            var game = fixture.StartGame(settings);
             Frames(2);
             for (int i = 0; i < 100 && Conversation.IsActive; i++)
             {

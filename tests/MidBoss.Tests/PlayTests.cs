@@ -4,22 +4,20 @@ namespace MidBoss.Tests
     using System.Diagnostics;
     using System.IO;
     using System.Linq;
-    using System.Reflection;
     using System.Threading;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Input;
-    using MidBoss.Attributes;
     using MidBoss.Audio;
     using MidBoss.Combat;
     using MidBoss.Convo;
     using MidBoss.Entities;
-    using MidBoss.Entities.Abilities;
     using MidBoss.Entities.StatusEffects;
     using MidBoss.Environments;
     using MidBoss.GameModes;
     using MidBoss.GUI;
     using MidBoss.PC;
     using Xunit;
+    using static MidBoss.Tests.NonPublic;
 
     /// <summary>
     /// Playing floor 1 in a running game (the MainGame the title screen starts, on the shared device): the wait key,
@@ -43,20 +41,6 @@ namespace MidBoss.Tests
             fixture.Game.RunOneFrame();
         }
 
-        static object Get(object o, string name)
-        {
-            for (var t = o.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
-                if (f != null)
-                    return f.GetValue(o);
-                var p = t.GetProperty(name, BindingFlags.Instance | BindingFlags.NonPublic);
-                if (p != null)
-                    return p.GetValue(o);
-            }
-            throw new MissingMemberException(name);
-        }
-
         /// <summary>Runs frames until the condition holds (at most a few seconds of them).</summary>
         void FramesUntil(Func<bool> condition)
         {
@@ -68,16 +52,7 @@ namespace MidBoss.Tests
         /// <summary>A new 1UP game started as the title screen starts it, its intro skipped, the player to move.</summary>
         MainGame NewGame()
         {
-            // The ability registry reflects over the entry assembly (the test host here): fill it from the game's.
-            foreach (var t in typeof(Ability).Assembly.GetTypes().Where(t => typeof(Ability).IsAssignableFrom(t) && !t.IsAbstract
-                && t.GetConstructor(new[] { typeof(IMobile) }) != null))
-            {
-                var att = t.GetCustomAttribute<AbilityAttribute>();
-                Ability.Abilities[string.IsNullOrEmpty(att?.Name) ? t.Name : att.Name] = t;
-            }
-            Engine.Settings = GameSettings.CreateSettings(GameStyle.OneUP | GameStyle.Quick);
-            var game = new MainGame(fixture.Game, null, null, null, null, null, false, 0);
-            fixture.Game.SwitchMode(game);
+            var game = fixture.StartGame(GameSettings.CreateSettings(GameStyle.OneUP | GameStyle.Quick));
             fixture.Game.RunOneFrame();
             for (int i = 0; i < 100 && Conversation.IsActive; i++)
             {

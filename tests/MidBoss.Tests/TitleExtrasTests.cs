@@ -5,7 +5,6 @@ namespace MidBoss.Tests
     using System.IO;
     using System.IO.Compression;
     using System.Linq;
-    using System.Reflection;
     using System.Threading;
     using System.Xml.Linq;
     using Galsavel.Framework.Xml;
@@ -14,16 +13,15 @@ namespace MidBoss.Tests
     using Galsavel.Framework.Xna.GUI.Widgets;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
-    using MidBoss.Attributes;
     using MidBoss.Convo;
     using MidBoss.Entities;
-    using MidBoss.Entities.Abilities;
     using MidBoss.Environments;
     using MidBoss.GameModes;
     using MidBoss.Graphics.DeathCard;
     using MidBoss.GUI;
     using MidBoss.PC;
     using Xunit;
+    using static MidBoss.Tests.NonPublic;
 
     /// <summary>
     /// The title screen's extras and the in-game menu's: screenshots, the options screen's sliders, the death cards window,
@@ -170,25 +168,6 @@ namespace MidBoss.Tests
             }
         }
 
-        static object Get(object o, string name)
-        {
-            for (var t = o.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
-                if (f != null)
-                    return f.GetValue(o);
-                var p = t.GetProperty(name, BindingFlags.Instance | BindingFlags.NonPublic);
-                if (p != null)
-                    return p.GetValue(o);
-            }
-            throw new MissingMemberException(name);
-        }
-
-        static void Call(object o, string name)
-        {
-            o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic, Type.EmptyTypes).Invoke(o, null);
-        }
-
         /// <summary>Runs frames until the condition holds (at most a few seconds of them), moving conversations on.</summary>
         void FramesUntil(Func<bool> condition)
         {
@@ -204,17 +183,8 @@ namespace MidBoss.Tests
         [Fact]
         public void VoidPortal_WalkedIntoAndEntered_RunsTheCreditsToAVictoryCard_AndDeletesTheSave()
         {
-            // The ability registry reflects over the entry assembly (the test host here): fill it from the game's.
-            foreach (var t in typeof(Ability).Assembly.GetTypes().Where(t => typeof(Ability).IsAssignableFrom(t) && !t.IsAbstract
-                && t.GetConstructor(new[] { typeof(IMobile) }) != null))
-            {
-                var att = t.GetCustomAttribute<AbilityAttribute>();
-                Ability.Abilities[string.IsNullOrEmpty(att?.Name) ? t.Name : att.Name] = t;
-            }
             Tutorial.Enabled = false;
-            Engine.Settings = GameSettings.CreateSettings(GameStyle.Hardcore | GameStyle.Quick);
-            var game = new MainGame(fixture.Game, null, null, null, null, null, false, 0);
-            fixture.Game.SwitchMode(game);
+            var game = fixture.StartGame(GameSettings.CreateSettings(GameStyle.Hardcore | GameStyle.Quick));
             try
             {
                 FramesUntil(() => game.TurnHandler != null && game.TurnHandler.PlayerInput);
