@@ -52,6 +52,8 @@ namespace MidBoss.Tests
                 var att = t.GetCustomAttribute<AbilityAttribute>();
                 Ability.Abilities[string.IsNullOrEmpty(att?.Name) ? t.Name : att.Name] = t;
             }
+            // An action of an earlier test's game may still be running in the shared game: the new one starts without it.
+            MidBoss.Combat.ActiveActions.Clear();
             Engine.Settings = settings;
             var game = new MainGame(Game, null, null, null, null, null, false, 0);
             Game.SwitchMode(game);

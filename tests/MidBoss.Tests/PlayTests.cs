@@ -52,7 +52,10 @@ namespace MidBoss.Tests
         /// <summary>A new 1UP game started as the title screen starts it, its intro skipped, the player to move.</summary>
         MainGame NewGame()
         {
-            var game = fixture.StartGame(GameSettings.CreateSettings(GameStyle.OneUP | GameStyle.Quick));
+            // One dungeon for every run (a fresh seed sometimes puts a creature beside the imp, which takes its turn).
+            var settings = GameSettings.CreateSettings(GameStyle.OneUP | GameStyle.Quick);
+            settings.Seed = 1;
+            var game = fixture.StartGame(settings);
             fixture.Game.RunOneFrame();
             for (int i = 0; i < 100 && Conversation.IsActive; i++)
             {
