@@ -8,7 +8,6 @@ namespace MidBoss.Tests
     using Galsavel.Framework.Xna.Input;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Input;
-    using MidBoss.Convo;
     using MidBoss.Entities;
     using MidBoss.GameModes;
     using MidBoss.Graphics.DeathCard;
@@ -43,13 +42,7 @@ namespace MidBoss.Tests
         /// </summary>
         DeathCardMode OpenCard()
         {
-            var game = fixture.StartGame(GameSettings.CreateSettings(GameStyle.Hardcore | GameStyle.Quick));
-            fixture.Game.RunOneFrame();
-            for (int i = 0; i < 100 && Conversation.IsActive; i++)
-            {
-                Conversation.Cancel();
-                fixture.Game.RunOneFrame();
-            }
+            var game = fixture.StartGameIntroSkipped(GameSettings.CreateSettings(GameStyle.Hardcore | GameStyle.Quick));
             var mode = new DeathCardMode(fixture.Game, (Environments.SaveFile)Get(game, "save"), null, Color.Red, "self");
             // RunOneFrame ends a run each frame (Manager.EndRun -> Card.Exit): the card renderer is set up again before drawing.
             var content = (Galsavel.Framework.Xna.ContentManagerEx)fixture.Game.Content;

@@ -5,6 +5,7 @@ namespace MidBoss.Tests
     using System.Linq;
     using System.Reflection;
     using MidBoss.Attributes;
+    using MidBoss.Convo;
     using MidBoss.Entities;
     using MidBoss.Entities.Abilities;
     using MidBoss.GameModes;
@@ -57,6 +58,20 @@ namespace MidBoss.Tests
             Engine.Settings = settings;
             var game = new MainGame(Game, null, null, null, null, null, false, 0);
             Game.SwitchMode(game);
+            return game;
+        }
+
+        /// <summary>A new game as StartGame makes it, run until its intro conversation has started and been skipped.</summary>
+        public MainGame StartGameIntroSkipped(GameSettings settings)
+        {
+            var game = StartGame(settings);
+            Game.RunOneFrame();
+            Game.RunOneFrame();
+            for (int i = 0; i < 100 && Conversation.IsActive; i++)
+            {
+                Conversation.Cancel();
+                Game.RunOneFrame();
+            }
             return game;
         }
 

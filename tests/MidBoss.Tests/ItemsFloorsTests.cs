@@ -43,19 +43,6 @@ namespace MidBoss.Tests
                 fixture.Game.RunOneFrame();
         }
 
-        /// <summary>A new game started as the title screen starts it, its intro skipped.</summary>
-        MainGame NewGame(GameSettings settings)
-        {
-            var game = fixture.StartGame(settings);
-            Frames(2);
-            for (int i = 0; i < 100 && Conversation.IsActive; i++)
-            {
-                Conversation.Cancel();
-                Frames(1);
-            }
-            return game;
-        }
-
         /// <summary>A left click on a point of the GUI, as the GUI reads the mouse: pressed, then released.</summary>
         static void ClickAt(Point at)
         {
@@ -74,7 +61,7 @@ namespace MidBoss.Tests
         {
             var settings = GameSettings.CreateSettings(GameStyle.Hardcore | GameStyle.Quick);
             settings.Seed = 4242;
-            var game = NewGame(settings);
+            var game = fixture.StartGameIntroSkipped(settings);
 
             Assert.Equal(4242, Engine.Seed);
             Assert.Equal(Engine.LatestGeneratorVersion, Engine.GeneratorVersion);
@@ -102,7 +89,7 @@ namespace MidBoss.Tests
         [Fact]
         public void AltarAndIdentificationScroll_TakeTheItemClickedInTheirDropDown()
         {
-            var game = NewGame(GameSettings.CreateSettings(GameStyle.Hardcore | GameStyle.Quick));
+            var game = fixture.StartGameIntroSkipped(GameSettings.CreateSettings(GameStyle.Hardcore | GameStyle.Quick));
             var player = (Player)Get(game, "player");
             var level = (Level)Get(game, "level");
             var p = player.Mobile.Position;
@@ -145,7 +132,7 @@ namespace MidBoss.Tests
         [Fact]
         public void AnItemDraggedFromTheInventoryOntoTheQuickbar_BecomesItsShortcut()
         {
-            var game = NewGame(GameSettings.CreateSettings(GameStyle.Hardcore | GameStyle.Quick));
+            var game = fixture.StartGameIntroSkipped(GameSettings.CreateSettings(GameStyle.Hardcore | GameStyle.Quick));
             var player = (Player)Get(game, "player");
             var potion = (IItem)Spawner.SpawnEntity("Health Potion", null, null);
             player.Inventory.Add(potion);

@@ -9,7 +9,6 @@ namespace MidBoss.Tests
     using Microsoft.Xna.Framework.Input;
     using MidBoss.Audio;
     using MidBoss.Combat;
-    using MidBoss.Convo;
     using MidBoss.Entities;
     using MidBoss.Entities.StatusEffects;
     using MidBoss.Environments;
@@ -55,13 +54,7 @@ namespace MidBoss.Tests
             // One dungeon for every run (a fresh seed sometimes puts a creature beside the imp, which takes its turn).
             var settings = GameSettings.CreateSettings(GameStyle.OneUP | GameStyle.Quick);
             settings.Seed = 1;
-            var game = fixture.StartGame(settings);
-            fixture.Game.RunOneFrame();
-            for (int i = 0; i < 100 && Conversation.IsActive; i++)
-            {
-                Conversation.Cancel();
-                fixture.Game.RunOneFrame();
-            }
+            var game = fixture.StartGameIntroSkipped(settings);
             FramesUntil(() => game.TurnHandler.PlayerInput);
             return game;
         }
