@@ -85,7 +85,7 @@ namespace MidBossClassic.Ai
             {
                 return false;
             }
-            if (maxDist > roughDist * 2)
+            if (roughDist > maxDist * 2)
             {
                 return false;
             }
