@@ -722,7 +722,7 @@ namespace MidBossClassic
                 Engine.Player.Health += 3;
                 var prevHealth = Engine.Player.Mobile.MaxHealth;
                 Engine.Player.Mobile.MaxHealth = Math.Min(Engine.Player.Mobile.FormHealth, Engine.Player.Health);
-                var dif = prevHealth - Engine.Player.Mobile.MaxHealth;
+                var dif = Engine.Player.Mobile.MaxHealth - prevHealth;
                 Engine.Player.Mobile.Health += dif;
             }
             else if (cursorPos == 1)
