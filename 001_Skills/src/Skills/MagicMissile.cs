@@ -16,7 +16,9 @@ namespace MidBossClassic.Skills {
         }
 
         public override SkillResult Resolve(Mobile source, Mobile target) {
-            Combat.ResolveMagicAttack(source, target, DmgScalar);
+            for (int i = 0; i < 3; i++) {
+                Combat.ResolveMagicAttack(source, target, DmgScalar);
+            }
             return base.Resolve(source, target);
         }
     }
