@@ -86,7 +86,7 @@ namespace Galsavel.Framework.Imaging
 
                 GifLogicalScreenDescriptor descriptor = new GifLogicalScreenDescriptor();
 
-                descriptor.HasGlobalColorTable = globalColorTable;
+                descriptor.HasGlobalColorTable = globalColorTable && colorTable != null;
                 if (descriptor.HasGlobalColorTable)
                 {
                     descriptor.GlobalColorTableSize = GifHelper.ColorTableSizeFromEntries(colorTable.Entries.Length);
@@ -125,7 +125,7 @@ namespace Galsavel.Framework.Imaging
                 }
                 foreach (AnimatedGifFrame frame in frames)
                 {
-                    frame.Write(writer, disposalMethod, !globalColorTable, transparency, transparentColor);
+                    frame.Write(writer, disposalMethod, !descriptor.HasGlobalColorTable, transparency, transparentColor);
                 }
 
                 writer.Write((byte)';');
