@@ -41,7 +41,7 @@ namespace Galsavel.Framework.Xml
     public static Nullable<T> FromXml<T>(this Nullable<T> nullable, XElement xml) where T : struct
     {
       KeyValuePair<String, object> pp;
-      if ((Object)nullable is Enum) pp = xml.Parse(typeof(T));
+      if (typeof(T).IsEnum) pp = xml.Parse(typeof(T));
       else pp = xml.Parse();
       if (pp.Value == null) return null;
       return (T)Convert.ChangeType(pp.Value, typeof(T));
