@@ -342,7 +342,7 @@ namespace Galsavel.Framework.Xna
 		}
 		public byte[] ToBytes(Rectangle rect)
 		{
-			return Texture.ToBytes(rect);
+			return Texture.ToBytes(GetSource(rect));
 		}
 
 		public bool IsDisposed {
