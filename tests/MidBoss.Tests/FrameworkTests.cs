@@ -155,7 +155,7 @@ namespace MidBoss.Tests
             }
 
             Assert.Null(new RectanglePacker(64, 32, items).Pack());
-            Assert.Throws<RectanglePackerException>(() => new RectanglePacker(16, 64, new List<Rectangle> { new Rectangle(0, 0, 20, 5), new Rectangle(0, 0, 10, 5) }).Pack());
+            Assert.Null(new RectanglePacker(16, 64, new List<Rectangle> { new Rectangle(0, 0, 20, 5), new Rectangle(0, 0, 10, 5) }).Pack());
         }
 
         [Fact]

@@ -106,7 +106,10 @@ namespace Galsavel.Framework.Collections
 
 			foreach(var kvp in sorted) {
 				if(rows.Count == 0) {
-					rows.Add(new Rectangle(0, 0, source.Width, (int)kvp.Value.Height));
+					rows.Add(new Rectangle(source.X, source.Y, source.Width, (int)kvp.Value.Height));
+					if(!source.Contains(rows[0])) {
+						return null;
+					}
 				}
 				bool added = false;
 				for(i = 0; i < rows.Count; i++) {
@@ -117,13 +120,13 @@ namespace Galsavel.Framework.Collections
 				}
 				if(!added) {
 
-					Rectangle row = new Rectangle(0, rows[rows.Count-1].Bottom, source.Width, kvp.Value.Height);
+					Rectangle row = new Rectangle(source.X, rows[rows.Count-1].Bottom, source.Width, kvp.Value.Height);
 					if(!source.Contains(row)) {
 						return null;
 					}
 					rows.Add(row);
 					if(!FitInRow(kvp, rows, rows.Count-1))
-						throw new RectanglePackerException(kvp.Value, source);
+						return null;
 				}
 			}
 			return items;
@@ -135,7 +138,7 @@ namespace Galsavel.Framework.Collections
 			if(kvp.Value.TryFit(row, out rec)) {
 				items[kvp.Key] = rec;
 				row.X = rec.Right;
-				row.Width = source.Width - row.X;
+				row.Width = source.Right - row.X;
 				rows[index] = row;
 				return true;
 			}
