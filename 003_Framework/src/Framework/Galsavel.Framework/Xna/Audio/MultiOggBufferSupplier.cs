@@ -54,6 +54,16 @@ namespace Galsavel.Framework.Xna.Audio
                     ReadBuffer();
                 }
 
+                if (buffers.Count == 0 && !endRead)
+                {
+                    ReadBuffer();
+                }
+
+                if (buffers.Count == 0)
+                {
+                    return new float[0];
+                }
+
                 var returned = buffers[0];
                 buffers.RemoveAt(0);
                 return returned;
@@ -65,7 +75,6 @@ namespace Galsavel.Framework.Xna.Audio
             for (int i = 0; i < oggReader.Length; i++)
             {
                 oggReader[i].DecodedTime = TimeSpan.Zero;
-                oggReader[i].DecodedTime = TimeSpan.FromSeconds(103.0);
                 buffers.Clear();
             }
         }
@@ -149,7 +158,10 @@ namespace Galsavel.Framework.Xna.Audio
             }
             set
             {
-                oggReader[0].DecodedTime = value;
+                for (int i = 0; i < oggReader.Length; i++)
+                {
+                    oggReader[i].DecodedTime = value;
+                }
             }
         }
 
