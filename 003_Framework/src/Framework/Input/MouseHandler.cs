@@ -497,9 +497,9 @@ namespace Galsavel.Framework.Xna.Input
         /// <returns>Is the combination valid?</returns>
         private bool CombiScroll(MouseCombination combi)
         {
-            if ((combi.Button == MouseButton.ScrollUp) && (this.mouseState.ScrollWheelValue > this.lastMouseState.ScrollWheelValue)
-                || (combi.Button == MouseButton.ScrollDown && (this.mouseState.ScrollWheelValue < this.lastMouseState.ScrollWheelValue
-                    && (this.CheckShift(combi.Shift))) && (this.CheckControl(combi.Control))))
+            if (((combi.Button == MouseButton.ScrollUp && this.mouseState.ScrollWheelValue > this.lastMouseState.ScrollWheelValue)
+                || (combi.Button == MouseButton.ScrollDown && this.mouseState.ScrollWheelValue < this.lastMouseState.ScrollWheelValue))
+                    && (this.CheckShift(combi.Shift)) && (this.CheckControl(combi.Control)))
             {
                 return true;
             }
