@@ -72,6 +72,13 @@ namespace Galsavel.Framework.IO
 			Cache(value);
 		}
 
+		public override void WriteLine(string value)
+		{
+			base.Write(value);
+			base.Write(CoreNewLine);
+			Cache(value + new string(CoreNewLine));
+		}
+
 		public override void Write (char value)
 		{
 			base.Write (value);
