@@ -293,7 +293,8 @@ namespace Galsavel.Framework.Xna.GUI.Widgets
 		public void BindKey(ButtonOrKey input)
         {
 			if (activeKeybindControl == null) return;
-			if (!allowDuplicateBinds) {
+			Keybind activeKb = keybinds[activeKeybindControl.Parent.Name.Substring(keybindPrefix.Length)];
+			if (!allowDuplicateBinds && !(activeKb.KeyboardOnly && input.Button != MouseButton.None)) {
 				// remove any duplicate binds
 				foreach (var kb in keybinds.Values) {
 					if (kb.Binds.Contains(input)) {
@@ -515,7 +516,7 @@ namespace Galsavel.Framework.Xna.GUI.Widgets
             {
                 if (listWidgetMethod == null)
                 {
-                    listWidgetMethod = this.GetType().GetMethod("CreateListWidget", BindingFlags.Instance | BindingFlags.NonPublic);
+                    listWidgetMethod = typeof(OptionsMenu).GetMethod("CreateListWidget", BindingFlags.Instance | BindingFlags.NonPublic);
                 }
                 var mi = listWidgetMethod.MakeGenericMethod(option.Type);
                 mi.Invoke(this, new object[] { option, optionw, optionCtrlName });
@@ -619,6 +620,14 @@ namespace Galsavel.Framework.Xna.GUI.Widgets
         public void RemoveOption(string key)
 		{
             gameOptions.Remove(key);
+            revertOptions.Remove(key);
+            Widget optionw;
+            if (widgets.TryGetValue(optionPrefix + key, out optionw))
+            {
+                if (optionw.Parent != null)
+                    optionw.Parent.RemoveChild(optionw);
+                widgets.Remove(optionPrefix + key);
+            }
 		}
 		
 		public void Reorder()
@@ -702,6 +711,10 @@ namespace Galsavel.Framework.Xna.GUI.Widgets
             else if (option.Type == typeof(string))
             {
                 parent.Add(element = IntegralToXml.ToXml((string)option.Value, option.Key));
+            }
+            else if (option.Type.IsEnum)
+            {
+                parent.Add(element = IntegralToXml.ToXml((Enum)option.Value, option.Key));
             }
             if (element != null)
             {
