@@ -8,7 +8,7 @@ namespace Galsavel.Framework.Reflection
 			object[] attributes = field.GetCustomAttributes(false);
 			
 			foreach(Attribute attr in attributes) {
-				if(attr.GetType().IsAssignableFrom(attributeType)) {
+				if(attributeType.IsAssignableFrom(attr.GetType())) {
 					return attr;
 				}
 			}
