@@ -154,7 +154,10 @@ namespace Galsavel.Framework.Xml
 				safeStream.Failed = failed;
 			}
 
-			streamWriter.Dispose();
+			if (streamWriter != null)
+			{
+				streamWriter.Dispose();
+			}
 			disposed = true;
 
 			if (!failed && safe && safeStream != null && safeStream.Failed)
