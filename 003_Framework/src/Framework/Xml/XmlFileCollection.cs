@@ -29,7 +29,12 @@ namespace Galsavel.Framework.Xml
 
 		public void Load(string file, bool safe = true)
 		{
-			Load(XmlFile.LoadFromFile(file, safe));
+			XElement xml = XmlFile.LoadFromFile(file, safe);
+
+			if (xml != null)
+			{
+				Load(xml);
+			}
 		}
 
 		public void Load(XElement xml)
@@ -46,7 +51,7 @@ namespace Galsavel.Framework.Xml
 			{
 				if (child.HasElements)
 				{
-					Add(child.Name.ToString(), child.Elements().ElementAt(0));
+					Add(child.Name.ToString(), new XElement(child.Elements().ElementAt(0)));
 				}
 				else
 				{
