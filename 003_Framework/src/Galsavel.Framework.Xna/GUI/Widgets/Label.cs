@@ -98,7 +98,14 @@ namespace Galsavel.Framework.Xna.GUI.Widgets
         {
             //resize
             base.FontSizeChanged(fromSize, toSize);
-            Resize();    
+            if (autoSize)
+            {
+                Resize();
+            }
+            else
+            {
+                spriteStr = null;
+            }
         }
 
         protected virtual void Resize()
@@ -325,6 +332,7 @@ namespace Galsavel.Framework.Xna.GUI.Widgets
             set
             {
                 this.bold = value;
+                spriteStr = null;
                 if(this.autoSize)
                 {
                     Resize();
@@ -341,6 +349,7 @@ namespace Galsavel.Framework.Xna.GUI.Widgets
             set
             {
                 this.italic = value;
+                spriteStr = null;
                 if (this.autoSize)
                 {
                     Resize();
@@ -407,6 +416,7 @@ namespace Galsavel.Framework.Xna.GUI.Widgets
             set
             {
                 this.wordWrap = value;
+                spriteStr = null;
             }
         }
 
