@@ -69,6 +69,10 @@ namespace Galsavel.Framework.Xna.GUI.Widgets
             {
                 SetHeight(closeButton.Bottom + this.WindowArea.Height - this.ClientHeight);
             }
+            else
+            {
+                SetHeight(maxHeight);
+            }
         }
 
         
