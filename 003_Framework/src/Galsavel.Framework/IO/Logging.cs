@@ -288,7 +288,9 @@ namespace Galsavel.Framework.IO {
 		}
 
 		public override void Write(LogType logType, string text) {
-			WriteString(ProcessText(logType, text));
+			using(this._lock.Enter()) {
+				WriteString(ProcessText(logType, text));
+			}
 		}
 
 		protected override void WriteString(string str) {
