@@ -12,6 +12,7 @@ namespace Galsavel.Framework.Networking
 	{
 		protected const int initialBufferSize = 1024;
 		private Socket socket;
+		private Socket listenSocket;
 		protected volatile int bufferSize;
 		protected volatile byte[] inBuffer = new byte[initialBufferSize];
 		protected volatile byte[] outBuffer = new byte[initialBufferSize];
@@ -126,10 +127,10 @@ namespace Galsavel.Framework.Networking
 			int length = inBuffer.ToInt32(0, endian);
 
 			//Increase size of buffer if too small
-			if(length > inBuffer.Length)
+			if(length + 4 > inBuffer.Length)
 			{
 				int newBufferLength = inBuffer.Length + initialBufferSize;
-				while(newBufferLength < length)
+				while(newBufferLength < length + 4)
 					newBufferLength += initialBufferSize;
 
 				byte[] tempBuffer = new byte[newBufferLength];
@@ -145,9 +146,19 @@ namespace Galsavel.Framework.Networking
 				length = inBuffer.ToInt32(i, endian);
 				if(4 + i + length <= bufferSize)
 				{
-					var message = ReadMessage(i, length+4);
+					byte[] message;
+					try
+					{
+						message = ReadMessage(i, length+4);
+					}
+					catch(ASyncSocketException)
+					{
+						Disconnected(null);
+						Receive();
+						return;
+					}
 
-					if(OnReceiveMessage != null) OnReceiveMessage(this, message);
+					if(message != null && OnReceiveMessage != null) OnReceiveMessage(this, message);
 
 					i += 4 + length;
 				}
@@ -178,6 +189,7 @@ namespace Galsavel.Framework.Networking
 			if(!SignMessages && message[4] == 1)
 			{
 				SignMismatch();
+				return null;
 			}
 
 			if(SignMessages)
@@ -186,6 +198,7 @@ namespace Galsavel.Framework.Networking
 				if(!CheckSign(message, out unsignedMsg))
 				{
 					SignMismatch();
+					return null;
 				}
 
 				return unsignedMsg;
@@ -203,8 +216,9 @@ namespace Galsavel.Framework.Networking
 			switch(behavior)
 			{
 				case SignMismatchBehavior.Disconnect:
-				case SignMismatchBehavior.Ignore:
 					Disconnected(null);
+					break;
+				case SignMismatchBehavior.Ignore:
 					break;
 				case SignMismatchBehavior.Throw:
 				default:
@@ -230,7 +244,7 @@ namespace Galsavel.Framework.Networking
 			byte[] unsigned = new byte[length+4];
 
 			//Revert the length
-			BinConverter.WriteBytes(unsigned, 0, length, Endian.Little);
+			BinConverter.WriteBytes(unsigned, 0, length, endian);
 			unsigned[4] = message[4]; //sign flag
 
 			//Copy rest of msg (sign flag is always 1)
@@ -261,7 +275,7 @@ namespace Galsavel.Framework.Networking
 			int newLength = length + hash.Length;
 
 			byte[] newData = new byte[4 + newLength];
-			BinConverter.WriteBytes(newData, 0, newLength, Endian.Little);
+			BinConverter.WriteBytes(newData, 0, newLength, endian);
 			newData[4] = data[4]; //Sign flag
 
 			//Append original hash
@@ -457,7 +471,6 @@ namespace Galsavel.Framework.Networking
 				throw new ASyncSocketException("Already connected.");
 				
 			if(connecting) return;
-			connecting = true;
 			
 			IPAddress addr;
 			if(!IPAddress.TryParse(host, out addr))
@@ -475,6 +488,7 @@ namespace Galsavel.Framework.Networking
 
 			var endPoint = new IPEndPoint(addr, port);
 
+			connecting = true;
 			socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 			socket.NoDelay = noDelay;
 
@@ -545,6 +559,7 @@ namespace Galsavel.Framework.Networking
 			var socket = new Socket(addr.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
 			socket.Bind(endPoint);
 			socket.Listen(backLog);
+			listenSocket = socket;
 
 			socket.BeginAccept(new AsyncCallback(AcceptCallback), socket);
 		}
@@ -552,7 +567,14 @@ namespace Galsavel.Framework.Networking
 		public void AcceptCallback(IAsyncResult ar)
 		{
 			Socket socket = (Socket)ar.AsyncState;
-			socket.BeginAccept(new AsyncCallback(AcceptCallback), socket);
+			try
+			{
+				socket.BeginAccept(new AsyncCallback(AcceptCallback), socket);
+			}
+			catch(ObjectDisposedException)
+			{
+				return;
+			}
 			Socket client = null;
 
 			try
@@ -576,6 +598,15 @@ namespace Galsavel.Framework.Networking
 
 		public void Dispose()
 		{
+			if(listenSocket != null)
+			{
+				try
+				{
+					listenSocket.Close();
+				}
+				catch{}
+				listenSocket = null;
+			}
 			Disconnected(null);
 		}
 		#endregion
@@ -589,7 +620,7 @@ namespace Galsavel.Framework.Networking
 
 		public bool Connected{ get{ return (socket != null)?socket.Connected:false; } }
 
-		public bool IsGarbageCollected { get { return socket == null && !gcRef.IsAlive; } }
+		public bool IsGarbageCollected { get { return socket == null && gcRef != null && !gcRef.IsAlive; } }
 
 		public bool IsDisposed { get { return isDisposed; } }
 
