@@ -19,7 +19,7 @@ namespace Galsavel.Framework.Networking
 
 		public virtual byte[] ToBinary()
 		{
-			Type type = value.GetType();
+			Type type = value != null ? value.GetType() : typeof(T);
 
 			if(type.Equals(typeof(string)))
 			{
