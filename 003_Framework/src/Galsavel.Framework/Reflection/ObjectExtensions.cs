@@ -31,7 +31,7 @@ namespace Galsavel.Framework.Reflection {
 				return false;
 			
 			// Check that they're assignable
-			if(!prop.PropertyType.IsAssignableFrom(value.GetType())) {
+			if(value != null && !prop.PropertyType.IsAssignableFrom(value.GetType())) {
 				return false;
 			}
 			
@@ -75,13 +75,13 @@ namespace Galsavel.Framework.Reflection {
 			TypeConverter convert = TypeDescriptor.GetConverter(prop.PropertyType);
 			// TypeConverter deals with IConvertibles
 			if(convert != null && convert.CanConvertFrom(typeof(string))) {
-				object value = convert.ConvertFromInvariantString(valueStr);
-				if(prop.PropertyType.IsAssignableFrom(value.GetType())) {
-					try {
+				try {
+					object value = convert.ConvertFromInvariantString(valueStr);
+					if(prop.PropertyType.IsAssignableFrom(value.GetType())) {
 						prop.SetValue(obj, value, null);
 						return true;
-					} catch {}
-				}
+					}
+				} catch {}
 			}
 			
 			return false;
