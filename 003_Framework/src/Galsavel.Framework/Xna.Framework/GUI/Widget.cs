@@ -795,6 +795,8 @@ namespace Galsavel.Framework.Xna.GUI
 		}
 
 		protected internal virtual void EndDrag() {
+			if (!this.dragging)
+				return;
 			this.dragging = false;
 			if (this.GuiManager != null && this.GuiManager.DragWidget == this)
 				this.GuiManager.EndDrag();
