@@ -67,8 +67,11 @@ namespace Galsavel.Framework.Xna.Audio
             {
                 if (buffers.Count == 0)
                     ReadBuffer();
-                buffer = buffers[0];
-                buffers.RemoveAt(0);
+                if (buffers.Count > 0)
+                {
+                    buffer = buffers[0];
+                    buffers.RemoveAt(0);
+                }
             }
             if (buffer != null)
             {
