@@ -215,7 +215,7 @@ namespace Galsavel.Framework.Xna
             {
                 var tf = TransformPosition(entity.Position * terrainScale, vpTerrain);
 
-                if (tf.Z > zNear)
+                if (tf.Z > zNear / (zFar - zNear))
                 {
                     entity.RenderMode7(spriteBatch, cameraPosition, cameraLookAt, tf);
                 }
@@ -236,7 +236,7 @@ namespace Galsavel.Framework.Xna
             double dispx = -dx * Math.Cos(angle) - dz * Math.Sin(angle);
 
             if (depth <= zNear)
-                return new Vector4(0, 0, zNear, 0);
+                return new Vector4(0, 0, zNear / (zFar - zNear), 0);
 
             double screenx = 1d / depth * dispx / aspectRatio;
             double screeny = (cameraPosition.Y - position.Y) * terrainScale / depth;
