@@ -41,6 +41,7 @@ namespace Galsavel.Framework.Xna.Particles
 
                     if (node.Value.CanOverflow)
                     {
+                        node.Value.Dead = true;
                         this.particles.Remove(node);
                     }
 
@@ -288,6 +289,7 @@ namespace Galsavel.Framework.Xna.Particles
 
                 if (node.Value.CanOverflow)
                 {
+                    node.Value.Dead = true;
                     this.particles.Remove(node);
                 }
 
