@@ -32,6 +32,7 @@ namespace Galsavel.Framework.IO
 							gzipStream.SetLevel(CompressionLevel);
 							
 							gzipStream.Write(data, 0, data.Length);
+							gzipStream.Finish();
 							
 							if(TrackCompression) {
 								compressedCount++;
