@@ -164,12 +164,17 @@ namespace Galsavel.Framework.Xna
             if (vector != -up)
             {
                 axis = Vector3.Cross(up, vector);
+                if (axis != Vector3.Zero)
+                    axis.Normalize();
                 angle = (float)Math.Acos(Vector3.Dot(up, vector));
             }
             else
             {
-                axis = Vector3.Cross(-up, vector);
-                angle = (float)Math.Acos(Vector3.Dot(-up, vector));
+                axis = Vector3.Cross(up, Vector3.UnitX);
+                if (axis == Vector3.Zero)
+                    axis = Vector3.Cross(up, Vector3.UnitY);
+                axis.Normalize();
+                angle = MathHelper.Pi;
             }
 
             return Matrix.CreateFromAxisAngle(axis, angle);
@@ -188,12 +193,13 @@ namespace Galsavel.Framework.Xna
             if (vector != -up)
             {
                 axis = Vector3D.Cross(up, vector);
+                if (axis != Vector3D.Zero)
+                    axis.Normalize();
                 angle = Math.Acos(Vector3D.Dot(up, vector));
             }
             else
             {
-                axis = Vector3D.Cross(-up, vector);
-                angle = Math.Acos(Vector3D.Dot(-up, vector));
+                return MatrixFromVector((Vector3)vector, (Vector3)up);
             }
 
             return Matrix.CreateFromAxisAngle((Vector3)axis, (float)angle);
