@@ -56,7 +56,7 @@ namespace Galsavel.Framework
 				timer = new Stopwatch();
 				timer.Start();
 			}
-			while (!paused && Tick() && (timer == null || timer.ElapsedTicks < timeLimit.Ticks) )
+			while (!paused && Tick() && (timer == null || timer.Elapsed < timeLimit) )
 			{
 				if (del != null)
 					del.Invoke(this);
