@@ -35,6 +35,7 @@ namespace Galsavel.Framework.Time
 			if (time == null)
 				time = new System.Diagnostics.Stopwatch();
 			time.Start();
+			lastTime = time.Elapsed;
 
 			stopped = false;
 
