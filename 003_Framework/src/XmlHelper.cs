@@ -162,7 +162,7 @@ namespace Galsavel.Framework.Xml
 
 			for (var index = 0; index < str.Length; index++)
 			{
-				var cInt = char.ConvertToUtf32(str, index);
+				var cInt = char.IsSurrogatePair(str, index) ? char.ConvertToUtf32(str, index) : str[index];
 
 				// Utf-16 surrogate pairs are surrogate pair aware, meaning
 				// one cannot treat them independently, must skip past 
