@@ -441,9 +441,9 @@ namespace Galsavel.Framework.Xna.Audio
         /// <param name="totalGameTime"></param>
         public static void Update(TimeSpan totalGameTime)
         {
-            if (generalManager.Volume != SoundManager.MasterVolume)
+            if (generalManager.Volume != 1f)
             {
-                generalManager.Volume = SoundManager.MasterVolume;
+                generalManager.Volume = 1f;
             }
 
             generalManager.Update(totalGameTime);
