@@ -18,7 +18,7 @@ namespace Galsavel.Framework.Xna
 
             // screen
             screen = new BlendState();
-            screen.ColorDestinationBlend = Blend.One;
+            screen.ColorDestinationBlend = Blend.InverseSourceColor;
             screen.ColorSourceBlend = Blend.One;
 
             // overlay
