@@ -55,7 +55,7 @@ namespace Galsavel.Framework.Xna
         public int Scale
         {
             get { return this.scale; }
-            set { this.scale = value; }
+            set { this.scale = value; this.screenWidth = -1; }
         }
     }
 }
