@@ -127,7 +127,7 @@ namespace Galsavel.Framework.Xna.GUI.Widgets
 		{
 			if (fading)
 			{
-				if (stayLit && !isMouseOver)
+				if (!isMouseOver)
 					SetOpacity(highOpacity, true);
 				else if (!stayLit && isMouseOver)
 					SetOpacity(1, true);
