@@ -309,7 +309,7 @@ namespace Galsavel.Framework.Xna.GUI.Widgets
 	public class WindowModeOption : GameOption<string>, IFullscreenOption
 	{
 		public WindowModeOption(string key, string defaultValue, OptionChangedHandler onChange, List<string> options, string description = null)
-			: base(key, defaultValue, onChange, options, description)
+			: base(key, "", defaultValue, onChange, options, description)
 		{
 			this.ApplyOnly = true;
 			this.ConfirmTimer = true;
@@ -475,8 +475,8 @@ namespace Galsavel.Framework.Xna.GUI.Widgets
 				else
 					closest = val;
 
-				this.Value = closest;
 				this.options = fullscreenDisplayModes.OrderBy(m => ParseMode(m).X).ThenBy(m => ParseMode(m).Y).ToList();
+				this.Value = closest;
 			}
 			else if (mode == WindowMode.FullscreenWindowed)
 				this.options = new List<string>() { desktopResolution.X + "x" + desktopResolution.Y	};
