@@ -48,6 +48,8 @@ namespace Galsavel.Framework.Xna
 			lastTime = totalGameTime;
 			accumulator += step;
 
+			Timing.SetGameTime(curGameTime + step - accumulator);
+
 			while (accumulator >= timeStep)
 			{
 				Timing.SetGameTime(Timing.GameTime + timeStep);
