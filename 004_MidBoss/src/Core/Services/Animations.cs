@@ -48,7 +48,7 @@ namespace MidBoss.Graphics
         {
             base.Animate(elapsed);
 
-            if (time >= TimeSpan.FromSeconds(0.5))
+            if (time >= jumpTime)
             {
                 var spot = Calc.Clamp((float)(time - jumpTime).Divide(fallTime), 0f, 1f);
                 Parent.Height = Calc.Round(Calc.Lerp(jumpHeight, 0, jumpEase.EaseF(spot)));
