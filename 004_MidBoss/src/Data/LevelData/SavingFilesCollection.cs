@@ -88,7 +88,8 @@ namespace MidBoss.Environments
                 }
                 catch
                 {
-                    /* ignored */
+                    zip = null;
+                    throw;
                 }
 
                 zip = null;
