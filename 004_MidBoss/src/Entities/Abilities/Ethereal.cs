@@ -21,7 +21,7 @@ namespace MidBoss.Entities.Abilities
 
         public override bool ShouldNpcUse(IMobile target)
         {
-            return !(this.Owner is null) && !this.Owner.Buffs.Contains(typeof(Ethereal));
+            return !(this.Owner is null) && !this.Owner.Buffs.Contains(typeof(StatusEffects.Ethereal));
         }
 
         public override bool Target(IAttackable target, IMobile source)
