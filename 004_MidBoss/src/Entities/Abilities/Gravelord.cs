@@ -21,7 +21,7 @@ namespace MidBoss.Entities.Abilities
 
         public override bool ShouldNpcUse(IMobile target)
         {
-            return !(this.Owner is null) && !this.Owner.Buffs.Contains(typeof(Gravelord));
+            return !(this.Owner is null) && !this.Owner.Buffs.Contains(typeof(StatusEffects.Gravelord));
         }
 
         public override bool Target(IAttackable target, IMobile source)
