@@ -146,7 +146,7 @@ namespace MidBoss.Entities
                 Report("{0}'s turn (cont)", current);
             }
 
-            if (current.IsDead)
+            if (current != null && current.IsDead)
             {
                 current.ResetTurn();
                 current = null;
