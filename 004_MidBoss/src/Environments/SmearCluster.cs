@@ -28,7 +28,7 @@ namespace MidBoss.Environments
 		private bool CanPlace(int x, int y)
 		{
 			return Room[x, y].Type == TileType.Floor
-			&& !Room.IsReserved(new Point(x + 1, y));
+			&& !Room.IsReserved(new Point(x, y));
 		}
 
 		private void TryFit(Point position, int xoff, int yoff,
