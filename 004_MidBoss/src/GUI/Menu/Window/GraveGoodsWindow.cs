@@ -97,6 +97,7 @@ namespace MidBoss.GUI {
 			: base(Engine.Colors.ItemsMenuBackground, 0, 0, 1, 1) {
 			this.content = content;
 			this.cards = cards;
+			baseUnidentifiedItems = Engine.Settings.UnidentifiedItems;
 			Initialize();
 		}
 
