@@ -497,7 +497,7 @@ public static class ItemFactory {
                         canReturn = false;
                         break;
                 }
-                if (!hasProc && classRandom.NextDouble() < (1.0 / epicChoices) + 2)
+                if (!hasProc && classRandom.NextDouble() < (1.0 / epicChoices))
                     return new() { EquipmentAttackProcBonus.RandomBonus(classRandom, EquipmentAttackProcBonus.ProcStrength.Normal) };
                 if (canReturn && classRandom.NextDouble() < 1.0 / epicChoices)
                     return new() { new EquipmentReturningBonus() };
