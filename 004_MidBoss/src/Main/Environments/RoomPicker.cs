@@ -44,7 +44,7 @@ namespace MidBoss.Environments
 		    if (this.total <= 0) return null;
 			double rand = random.NextDouble() * total;
             int j = 0;
-		    while (rand > chances[j] && j < chances.Count) rand -= chances[j++];
+		    while (j < chances.Count - 1 && rand > chances[j]) rand -= chances[j++];
             //guaranteed to terminate - so long as total is the correct size and there are no exceptions in operation, there will be a terminating condition.
 			var type = types[j];
             return (BaseRoom)Activator.CreateInstance(type, new object[] { parent, generator, x, y });
