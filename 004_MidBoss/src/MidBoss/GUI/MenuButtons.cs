@@ -54,7 +54,7 @@ namespace MidBoss.GUI
             AddChild(ItemLabelsButton);
             AddChild(RestButton);
 
-            SetSize(RestButton.Right, RestButton.Bottom);
+            SetSize(ItemLabelsButton.Right, RestButton.Bottom);
         }
 
         protected override TimeSpan? Update(TimeSpan currentTime)
