@@ -94,7 +94,7 @@ namespace MidBoss
                 if (LevelSize == 5)
                     ExpMultiplier = 2;
                 else
-                    ExpMultiplier = (Default.LevelSize * Default.LevelSize) / (LevelSize * LevelSize) * Default.ExpMultiplier;
+                    ExpMultiplier = (double)(Default.LevelSize * Default.LevelSize) / (LevelSize * LevelSize) * Default.ExpMultiplier;
             }
         }
 
