@@ -288,7 +288,7 @@ namespace MidBoss.Entities
                 }
                 else if (God.HatesGod(icon.God))
                 {
-                    delta -= 0.25d;
+                    a -= 0.25d;
                 }
             }
             var consumable = item as Consumable;
