@@ -247,7 +247,7 @@ namespace MidBoss.Items.Potions
             {
                 if (String.IsNullOrEmpty(base.CustomName))
                 {
-                    if (!Engine.KnownPotions[PotionType] || !Engine.PotionDiscovery)
+                    if (Engine.PotionDiscovery && !Engine.KnownPotions[PotionType])
                         return "Potion";
                 }
                 return base.CustomName;

@@ -246,7 +246,7 @@ namespace MidBoss.Entities.AI
 				removedPotion = true;
 				
 				// Indicate that the Mobile used the Potion
-				GameLog.Write(Engine.Colors.DetrimentalLog, Entity.FormatName(Mobile) + " used a " + potion.CustomName.ToLowerInvariant() + ".");
+				GameLog.Write(Engine.Colors.DetrimentalLog, Entity.FormatName(Mobile) + " used a " + potion.DisplayName.ToLowerInvariant() + ".");
 				wrotePotionMessage = true;
 				
 				// Take a turn if the potion was consumable
