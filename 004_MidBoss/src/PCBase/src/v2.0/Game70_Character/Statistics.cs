@@ -1996,7 +1996,7 @@ namespace MidBoss.PC
 							Log.WriteException(LogType.System, ex, true);
 						}
 
-						lock (saveLock) saveAction = null;
+						lock (saveLock) Statistics.saveAction = null;
 						isSaving = false;
 					}
 					else Thread.Sleep(1);
