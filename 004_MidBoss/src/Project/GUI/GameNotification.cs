@@ -421,9 +421,9 @@ namespace MidBoss.GUI
 
             Rectangle area = GetScreenArea();
             if (area.X < 0)
-                SetX(X + area.X);
+                SetX(X - area.X);
             if (area.Y < 0)
-                SetY(Y + area.Y);
+                SetY(Y - area.Y);
 
             if (area.Right > GuiManager.ScreenWidth)
                 SetX(X - (area.Right - GuiManager.ScreenWidth));
