@@ -163,7 +163,7 @@ namespace MidBoss.GameModes {
 
       // If escape is pressed, and we would otherwise eat the event, pass the
       // event along anyway. This allows windows to close.
-      if (key != Keys.Escape || !eat) {
+      if (key == Keys.Escape || !eat) {
         // Pass the event along to the callback.
         callback(totalGameTime, input, info, eventType);
       }
