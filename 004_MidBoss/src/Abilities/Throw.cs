@@ -68,6 +68,12 @@ namespace MidBoss.Entities.Abilities
 			int equipSlot = isEquipped ? Engine.Player.Equipment.IndexOf(Item) : 0;
 			
 			action.Next = aoe;
+			action.OnFinish += a =>
+				{
+					// If dropping failed, the throw animation was cancelled: cancel the attack too.
+					if (getItem() == null)
+						aoe.Cancel();
+				};
 			aoe.OnStart += a => Started(aoe, source);
 			aoe.OnFinish += a =>
 				{

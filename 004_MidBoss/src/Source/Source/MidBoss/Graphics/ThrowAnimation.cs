@@ -256,7 +256,7 @@ namespace MidBoss.Graphics
 				Parent.Rotation = Calc.Lerp(-0.4f, 0, reboundEase.EaseF(progress));
 			}
 
-			if (this.stage >= 1)
+			if (this.stage >= 1 && !cancelled)
 			{
 				AnimateItem(time - windUpDuration);
 			}
@@ -287,6 +287,8 @@ namespace MidBoss.Graphics
 			base.Finish();
 
 			Parent.Rotation = 0;
+
+			if (item == null) { return; }
 
 			if (cancelled && !item.Returning)
 			{
