@@ -87,7 +87,8 @@ namespace MidBoss.Entities.StatusEffects
                 }
             }
 
-            emitter.Done = true;
+            if (emitter != null)
+                emitter.Done = true;
             return removed;
         }
 
