@@ -299,7 +299,7 @@ namespace MidBoss.PC
 			}
 
 			foreach (IItem item2 in unequippedItems.Distinct())
-				if (item2 != null)
+				if (item2 != null && items.Contains(item2))
 					item2.OnUnequip(player.Mobile);
 			return unequippedItems;
 		}
@@ -437,7 +437,7 @@ namespace MidBoss.PC
 			}
 
 			foreach (IItem item2 in unequippedItems.Distinct())
-				if (item2 != null)
+				if (item2 != null && items.Contains(item2))
 					item2.OnUnequip(player.Mobile);
 			reason = null;
 			return true;
