@@ -375,7 +375,7 @@ namespace OpenTypeDotNet.Tables
 
                     if ((flags & 8) != 0)
                     {
-                        c.XScale = c.YScale * p.ParseF2Dot14();
+                        c.XScale = c.YScale = p.ParseF2Dot14();
                     }
                     else if ((flags & 64) != 0)
                     {
@@ -455,24 +455,12 @@ namespace OpenTypeDotNet.Tables
                 }
             }
 
+            HashSet<int> resolved = new HashSet<int>();
             for (int i = 0; i < glyphs.Count; i++)
             {
                 Glyph g = glyphs[i];
 
-                if (g.IsComposite)
-                {
-                    for (int j = 0; j < g.Components.Count; j++)
-                    {
-                        GlyphComponent c = g.Components[j];
-                        Glyph comp = glyphs[c.Index];
-
-                        if (comp.Points != null)
-                        {
-                            List<ContourPoint> transformedPoints = TransformPoints(comp.Points, c);
-                            g.Points.AddRange(transformedPoints);
-                        }
-                    }
-                }
+                ResolveComposite(glyphs, i, resolved);
 
                 g.Path = GetPath(g.Points);
             }
@@ -481,6 +469,29 @@ namespace OpenTypeDotNet.Tables
             gt.glyphs = glyphs;
 
             return gt;
+        }
+
+        private static void ResolveComposite(List<Glyph> glyphs, int index, HashSet<int> resolved)
+        {
+            Glyph g = glyphs[index];
+
+            if (!g.IsComposite || !resolved.Add(index))
+            {
+                return;
+            }
+
+            for (int j = 0; j < g.Components.Count; j++)
+            {
+                GlyphComponent c = g.Components[j];
+                ResolveComposite(glyphs, c.Index, resolved);
+                Glyph comp = glyphs[c.Index];
+
+                if (comp.Points != null)
+                {
+                    List<ContourPoint> transformedPoints = TransformPoints(comp.Points, c);
+                    g.Points.AddRange(transformedPoints);
+                }
+            }
         }
     }
 }
