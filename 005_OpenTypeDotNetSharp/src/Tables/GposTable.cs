@@ -136,6 +136,23 @@ namespace OpenTypeDotNet.Tables
 			return null;
 		}
 
+		private static short ParseValueRecordXAdvance(Parser p, ushort valueFormat)
+		{
+			short xAdvance = 0;
+			for (int bit = 0; bit < 8; bit++)
+			{
+				if ((valueFormat & (1 << bit)) != 0)
+				{
+					short value = p.ParseShort();
+					if (bit == 2)
+					{
+						xAdvance = value;
+					}
+				}
+			}
+			return xAdvance;
+		}
+
 		/// <summary>
 		/// Parses a pair adjustment sub table.
 		/// </summary>
@@ -194,16 +211,8 @@ namespace OpenTypeDotNet.Tables
                         {
                             ushort secondGlyph = p.ParseUShort();
 
-                            short xAdvance = 0;
-                            if (valueFormat1 != 0)
-                            {
-                                xAdvance = p.ParseShort();
-                            }
-
-                            if (valueFormat2 != 0)
-                            {
-                                p.ParseShort();
-                            }
+                            short xAdvance = ParseValueRecordXAdvance(p, valueFormat1);
+                            ParseValueRecordXAdvance(p, valueFormat2);
 
                             setAdvMap[secondGlyph] = xAdvance;
                         }
@@ -242,16 +251,8 @@ namespace OpenTypeDotNet.Tables
 				{
 					for (int j = 0; j < class2Count; j++)
 					{
-						short advance = 0;
-						if (valueFormat1 != 0)
-						{
-							advance = p.ParseShort();
-						}
-
-						if (valueFormat2 != 0)
-						{
-							p.ParseShort();
-						}
+						short advance = ParseValueRecordXAdvance(p, valueFormat1);
+						ParseValueRecordXAdvance(p, valueFormat2);
 
 						kerningMatrix[i, j] = advance;
 					}
@@ -327,7 +328,7 @@ namespace OpenTypeDotNet.Tables
 
 			double version = p.ParseFixed();
 
-			Check.Argument(version == 1.0, "Unsupported GPOS table version.");
+			Check.Argument(version >= 1.0 && version < 2.0, "Unsupported GPOS table version.");
 
 			ParseTaggedListTable(data, start + p.ParseUShort());
 			ParseTaggedListTable(data, start + p.ParseUShort());
