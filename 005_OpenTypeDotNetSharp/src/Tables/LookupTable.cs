@@ -40,10 +40,10 @@ namespace OpenTypeDotNet.Tables
 		/// <returns></returns>
 		public int GetKerningValue(int leftGlyph, int rightGlyph)
 		{
-			int subTableIndex = Subtables.Count;
+			int subTableIndex = -1;
 
 			int? kerningValue;
-			while (subTableIndex-- > 0)
+			while (++subTableIndex < Subtables.Count)
 			{
 				kerningValue = Subtables[subTableIndex].GetAdvance(leftGlyph, rightGlyph);
 				if (kerningValue != null)
