@@ -54,8 +54,10 @@ namespace MidBoss.Entities.StatusEffects {
         }
 
         public override bool End(bool possessing) {
-            sparkleEmitter.Done = true;
-            shieldEmitter.Done = true;
+            if (sparkleEmitter != null)
+                sparkleEmitter.Done = true;
+            if (shieldEmitter != null)
+                shieldEmitter.Done = true;
             return base.End(possessing);
         }
 

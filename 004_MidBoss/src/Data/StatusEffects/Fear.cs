@@ -61,7 +61,8 @@ namespace MidBoss.Entities.StatusEffects {
                     }
                 }
             }
-            emitter.Done = true;
+            if (emitter != null)
+                emitter.Done = true;
             return endedNaturally;
         }
 

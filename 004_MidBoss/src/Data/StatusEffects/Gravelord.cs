@@ -33,7 +33,8 @@ namespace MidBoss.Entities.StatusEffects {
         }
 
         public override bool End(bool possessing) {
-            emitter.Done = true;
+            if (emitter != null)
+                emitter.Done = true;
             return base.End(possessing);
         }
 
