@@ -40,6 +40,11 @@ namespace MidBoss.Tests
             public void SetVolume(int layer, double volume) { }
         }
 
+        class AlwaysHits : Random
+        {
+            public override double NextDouble() => 0;
+        }
+
         class Provider : IGameProvider, IContentProvider, IInputProvider, IFontProvider, IFont, IDisplay, IDBProvider, IDBTable, IFileSystemProvider
         {
             public IContentProvider Content => this;
@@ -181,6 +186,18 @@ namespace MidBoss.Tests
         }
 
         [Fact]
+        public void MagicMissileCastsThreeMissilesOfAThirdScalarEach()
+        {
+            Rng.Generator = new AlwaysHits();
+            var liche = new Liche(1, 1);     // Mag 40
+            var balrog = new Balrog(2, 1);   // Wil 92, 95 HP
+
+            Combat.ResolveSkill(new MagicMissile(), liche, balrog);
+            // three times round(0.33 * 40 * 40 / (40 + 92)) = 3 * 4
+            Assert.Equal(balrog.MaxHealth - 12, balrog.Health);
+        }
+
+        [Fact]
         public void AStarFindsAPathThroughTheGapInAWall()
         {
             // a wall at x = 5 from y = 0 to y = 8, open below
@@ -230,6 +247,28 @@ namespace MidBoss.Tests
             Assert.IsType<Imp>(Engine.Player.Mobile);
             Assert.Equal(vessel.Position, Engine.Player.Mobile.Position);
             Assert.False(game.Level.Mobiles.ContainsKey(vessel.ID));
+        }
+
+        [Fact]
+        public void AStatPointOnHealthRaisesHealthWithMaxHealth()
+        {
+            Rng.Generator = new Random(3);
+            var game = new Game();
+            game.StartGame();
+            var imp = Engine.Player.Mobile;
+            var minotaur = new Minotaur(imp.X, imp.Y);   // 30 HP, more than the imp's 20
+            game.Level.AddMobile(minotaur);
+            Combat.InflictCondition(imp, minotaur, "Vessel");
+            minotaur.TakeDamage(minotaur.Health, imp);
+            game.Possess(minotaur);
+            game.BeginTurn();
+            Assert.Equal(20, minotaur.Health);
+            Assert.True(Engine.Player.StatPoints > 0);
+
+            game.OpenStatsPane(KeyEvent.Down, -1, null);
+            game.Confirm(KeyEvent.Down, -1, null);
+            Assert.Equal(23, minotaur.MaxHealth);
+            Assert.Equal(23, minotaur.Health);
         }
     }
 }
