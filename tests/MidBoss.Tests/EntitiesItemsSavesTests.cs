@@ -132,6 +132,31 @@ namespace MidBoss.Tests
             }
         }
 
+        [Fact]
+        public void Poison_LoadedFromASave_ExpiresWithoutErrorAndIsGone()
+        {
+            var source = Spawn("Rat");
+            var victim = Spawn("Rat");
+            var oldParticles = Engine.ParticleSystem;
+            Engine.ParticleSystem = EmitterOnlyParticleSystem();
+            try
+            {
+                Assert.True(victim.Buffs.Add(new Poison(TimeSpan.FromSeconds(2), source)));
+
+                // The save writes the creature's buffs and loading reads them into a creature again.
+                var loaded = Spawn("Rat");
+                loaded.Buffs.FromXml(victim.Buffs.ToXml());
+                Assert.True(loaded.Buffs.Contains(typeof(Poison)));
+
+                Assert.Null(Record.Exception(() => loaded.Buffs.Tick(TimeSpan.FromSeconds(2))));
+                Assert.False(loaded.Buffs.Contains(typeof(Poison)));
+            }
+            finally
+            {
+                Engine.ParticleSystem = oldParticles;
+            }
+        }
+
         static int StatBoostMin(int hazard) => Math.Max(1, (1 + Galsavel.Framework.Calc.Round(hazard * 1.25)) / 2);
         static int StatBoostMax(int hazard) => Math.Max(1, 2 * ((1 + Galsavel.Framework.Calc.Round(hazard * 1.25)) / 2));
 
@@ -176,6 +201,25 @@ namespace MidBoss.Tests
                 Assert.Equal(hazard, item.Hazard);
                 var stat = Assert.IsType<EquipmentAttributeBonus>(Assert.Single(item.Bonuses));
                 Assert.InRange(stat.Modifier.Value, StatBoostMin(hazard), StatBoostMax(hazard));
+            }
+        }
+
+        [Fact]
+        public void Potion_WithPotionDiscoveryOff_IsCalledByItsRealName()
+        {
+            bool oldDiscovery = Engine.PotionDiscovery;
+            var oldKnown = Engine.KnownPotions;
+            try
+            {
+                Engine.PotionDiscovery = false;
+                Engine.KnownPotions = new PotionKnowledge();
+                var potion = (IItem)Spawner.SpawnEntity("Mana Potion");
+                Assert.Equal("Mana Potion", potion.DisplayName);
+            }
+            finally
+            {
+                Engine.PotionDiscovery = oldDiscovery;
+                Engine.KnownPotions = oldKnown;
             }
         }
 
