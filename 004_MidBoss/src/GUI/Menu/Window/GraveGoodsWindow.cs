@@ -98,6 +98,7 @@ namespace MidBoss.GUI {
 			this.content = content;
 			this.cards = cards;
 			baseUnidentifiedItems = Engine.Settings.UnidentifiedItems;
+			Font = Engine.GUI.DefaultFont;
 			Initialize();
 		}
 
