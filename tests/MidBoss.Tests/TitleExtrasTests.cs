@@ -110,6 +110,67 @@ namespace MidBoss.Tests
         }
 
         [Fact]
+        public void WindowModeOptionIsWindowedByDefaultAndSwitchesToAFullscreenResolution()
+        {
+            var game = fixture.Game;
+            // The options screen made anew on a 720p desktop, the screen's fullscreen mode larger than it
+            Options.CreateMenu(game.GUI, game.Content, game, source => { }, new Point(1280, 720), null);
+            try
+            {
+                var mode = Options.Menu.Options.Single(o => o.Key == "Window mode");
+                Assert.Equal("Window mode", mode.Text);
+                Assert.Equal("Windowed", mode.Value);
+                mode.Value = "Fullscreen";
+                Assert.Contains(Options.Resolution.Value, Options.Resolution.Options);
+            }
+            finally
+            {
+                Options.CreateMenu(game.GUI, game.Content, game, source => { }, new Point(1280, 720), null);
+            }
+        }
+
+        [Fact]
+        public void CustomGameOnAutoExperienceScalesTheMultiplierDownForLargerLevels()
+        {
+            // The title screen's custom game window, experience left on Auto, the level size moved to 8
+            var levelSize = (Slider)Get(GameSettings.CustomGameWindow, "levelSizeSlider");
+            double size = levelSize.Value;
+            try
+            {
+                levelSize.Value = 8;
+                // The default 7x7 rooms' experience spread over 8x8
+                Assert.Equal(49.0 / 64 * GameSettings.Default.ExpMultiplier, GameSettings.CustomGameWindow.Settings.ExpMultiplier, 6);
+            }
+            finally
+            {
+                levelSize.Value = size;
+            }
+        }
+
+        [Fact]
+        public void GraveGoodsWindowCancelledKeepsTheRunsUnidentifiedItems()
+        {
+            var gui = fixture.Game.GUI;
+            var settings = Engine.Settings;
+            Engine.Settings = GameSettings.CreateSettings(GameStyle.Hardcore | GameStyle.Quick);
+            // As the title's SelectGraveGoods shows it before a new run
+            var window = new GraveGoodsWindow(fixture.Game.Content, new List<CardInfo>());
+            gui.Add(window);
+            window.Hide(false);
+            window.Show();
+            try
+            {
+                Button(window, "Cancel").Click();
+                Assert.True(Engine.Settings.UnidentifiedItems);
+            }
+            finally
+            {
+                Engine.Settings = settings;
+                gui.Remove(window);
+            }
+        }
+
+        [Fact]
         public void DeathCardsWindowShowsAVictoryCardReplaysItAsNewGamePlusAndDeletesIt()
         {
             // A victory card as the death card screen saves it: the run's header with name, date and cause, hidden in its pixels
