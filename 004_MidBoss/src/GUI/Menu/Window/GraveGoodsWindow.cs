@@ -97,6 +97,8 @@ namespace MidBoss.GUI {
 			: base(Engine.Colors.ItemsMenuBackground, 0, 0, 1, 1) {
 			this.content = content;
 			this.cards = cards;
+			baseUnidentifiedItems = Engine.Settings.UnidentifiedItems;
+			Font = Engine.GUI.DefaultFont;
 			Initialize();
 		}
 
