@@ -11,7 +11,7 @@ namespace MidBoss.Tests
     using ClassicGame = MidBossClassic.Game;
 
     /// <summary>
-    /// Issue 10: MidBoss Classic hosted as MBClassicContainer hosts it: MBCGameProvider over the game's device
+    /// MidBoss Classic hosted as MBClassicContainer hosts it: MBCGameProvider over the game's device
     /// and its "MidBoss Classic" font, key events as the container sends them, one frame at a time.
     /// </summary>
     [Collection("Graphics")]

@@ -9,7 +9,7 @@ namespace MidBoss.Tests
     using Xunit;
 
     /// <summary>
-    /// Issue 11: every asset the title screen loads (Manager.Initialize, the options menu, the cursors, the death
+    /// Every asset the title screen loads (Manager.Initialize, the options menu, the cursors, the death
     /// card renderer, the title screen and its windows) is read again from its placeholder in Content/, through a
     /// fresh ContentManagerEx (so nothing comes from the game's cache) and the game's Resources.
     /// </summary>

@@ -16,7 +16,7 @@ namespace MidBoss.Tests
     using static MidBoss.Tests.NonPublic;
 
     /// <summary>
-    /// Issue 16: the death card screen after a Hardcore death, in a running game.
+    /// The death card screen after a Hardcore death, in a running game.
     /// </summary>
     [Collection("Graphics")]
     public class DeathCardTests : IDisposable

@@ -18,7 +18,7 @@ namespace MidBoss.Tests
     using Xunit;
 
     /// <summary>
-    /// Issue 8b: the game's entities, items and saves at work without a window.
+    /// The game's entities, items and saves at work without a window.
     /// </summary>
     [Collection("MidBoss engine")]
     public class EntitiesItemsSavesTests

@@ -12,7 +12,7 @@ namespace MidBoss.Tests
     using Xunit;
 
     /// <summary>
-    /// Issue 9: death cards, emitters and windows, over the game's device (no screen is looked at).
+    /// Death cards, emitters and windows, over the game's device (no screen is looked at).
     /// </summary>
     [Collection("Graphics")]
     public class GraphicsGuiTests

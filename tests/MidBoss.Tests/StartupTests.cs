@@ -12,7 +12,7 @@ namespace MidBoss.Tests
     using Xunit;
 
     /// <summary>
-    /// Issue 7: what the game's start rests on, its command line switches and options.xml; issue 14: its crash window.
+    /// What the game's start rests on: its command line switches and options.xml, and its crash window.
     /// </summary>
     [Collection("Graphics")]
     public class StartupTests : IDisposable
