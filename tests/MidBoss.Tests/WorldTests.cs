@@ -134,16 +134,16 @@ namespace MidBoss.Tests
         public void PlayerSteppingOntoTheStairsDown_ZonesToTheNextFloor()
         {
             var level = SmallFloor(4);
-            var imp = (IMobile)Spawner.SpawnEntity("Rat", level, 2, 2);
-            imp.Control();
+            var rat = (IMobile)Spawner.SpawnEntity("Rat", level, 2, 2);
+            rat.Control();
 
             var zones = new List<int>();
             level.OnZone += (from, to) => zones.Add(to);
-            Assert.True(imp.TryMoveTo(new Point(3, 2)));
+            Assert.True(rat.TryMoveTo(new Point(3, 2)));
 
             Assert.Equal(new[] { 5 }, zones);
-            Assert.Contains(imp, level[3, 2].Entities);
-            Assert.DoesNotContain(imp, level[2, 2].Entities);
+            Assert.Contains(rat, level[3, 2].Entities);
+            Assert.DoesNotContain(rat, level[2, 2].Entities);
         }
     }
 }

@@ -481,12 +481,12 @@ namespace MidBoss.Convo
 			{
 				return null;
 			}
-			Vector3? position = Game.FindCharacter(Character);
-			if (position == null)
+			Vector3? screenPosition = Game.FindCharacter(Character);
+			if (screenPosition == null)
 			{
 				return null;
 			}
-			var point = new Point((int)position.Value.X, (int)position.Value.Y);
+			var point = new Point((int)screenPosition.Value.X, (int)screenPosition.Value.Y);
 			if (offset.HasValue)
 			{
 				var scale = window.GuiManager.ScreenHeight / 480f;

@@ -11,12 +11,12 @@ namespace Blobator.Tileset
     /// of one image. The data (JSON, or XML through FromXmlFile) names the image, the bit of each
     /// neighbour, and the tiles: a source rectangle and the neighbour masks that use it.
     /// </summary>
-    public abstract class BlobTileset<TTexture, TMask> : BlobTileset
+    public abstract class BlobTileset<TTexture, TRegion> : BlobTileset
     {
         private static readonly string[] neighbours = { "topLeft", "top", "topRight", "right", "bottomRight", "bottom", "bottomLeft", "left" };
 
         private Dictionary<string, int> bits = new Dictionary<string, int>();
-        private Dictionary<int, TMask> tiles = new Dictionary<int, TMask>();
+        private Dictionary<int, TRegion> tiles = new Dictionary<int, TRegion>();
 
         protected TTexture Image;
 
@@ -38,7 +38,7 @@ namespace Blobator.Tileset
 
         protected abstract TTexture LoadImage(string path);
 
-        protected abstract TMask LoadRegion(TTexture image, int x, int y, int width, int height);
+        protected abstract TRegion LoadRegion(TTexture image, int x, int y, int width, int height);
 
         protected void ImageFromJson(Dictionary<string, object> json)
         {
@@ -65,7 +65,7 @@ namespace Blobator.Tileset
                 var source = tile == null ? null : Get(tile, "source") as Dictionary<string, object>;
                 if (source == null)
                     throw new TilesetDataException("Tileset tile has no source");
-                TMask region = LoadRegion(Image, ToInt(Get(source, "x")), ToInt(Get(source, "y")), ToInt(Get(source, "width")), ToInt(Get(source, "height")));
+                TRegion region = LoadRegion(Image, ToInt(Get(source, "x")), ToInt(Get(source, "y")), ToInt(Get(source, "width")), ToInt(Get(source, "height")));
                 var indices = Get(tile, "indices");
                 var values = indices as List<object> ?? Convert.ToString(indices, CultureInfo.InvariantCulture)
                     .Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries).Cast<object>().ToList();
@@ -110,13 +110,13 @@ namespace Blobator.Tileset
         /// <summary>
         /// The region for a mask, through GetTile (the default where none is set).
         /// </summary>
-        public TMask this[int index]
+        public TRegion this[int index]
         {
-            get { TMask region; return GetTile(index, out region) ? region : default(TMask); }
+            get { TRegion region; return GetTile(index, out region) ? region : default(TRegion); }
             set { tiles[index] = value; }
         }
 
-        public virtual bool GetTile(int index, out TMask region)
+        public virtual bool GetTile(int index, out TRegion region)
         {
             return tiles.TryGetValue(index, out region);
         }
@@ -124,9 +124,9 @@ namespace Blobator.Tileset
         /// <summary>
         /// The region for these matching neighbours (the default where none is set).
         /// </summary>
-        public TMask GetTile(bool topLeft, bool top, bool topRight, bool right, bool bottomRight, bool bottom, bool bottomLeft, bool left)
+        public TRegion GetTile(bool topLeft, bool top, bool topRight, bool right, bool bottomRight, bool bottom, bool bottomLeft, bool left)
         {
-            TMask region;
+            TRegion region;
             GetTile(IndexFromTiles(topLeft, top, topRight, right, bottomRight, bottom, bottomLeft, left), out region);
             return region;
         }

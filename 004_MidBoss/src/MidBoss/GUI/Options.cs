@@ -258,44 +258,44 @@ namespace MidBoss.GUI
 
 		private static void AddKeybinds()
 		{
-			const string move = "Controls";
-			Menu.AddKeybind(new Keybind(InputTypes.Up, "Move up", move, K(Keys.W), K(Keys.NumPad8)));
-			Menu.AddKeybind(new Keybind(InputTypes.Down, "Move down", move, K(Keys.S), K(Keys.NumPad2)));
-			Menu.AddKeybind(new Keybind(InputTypes.Left, "Move left", move, K(Keys.A), K(Keys.NumPad4)));
-			Menu.AddKeybind(new Keybind(InputTypes.Right, "Move right", move, K(Keys.D), K(Keys.NumPad6)));
-			Menu.AddKeybind(new Keybind(InputTypes.UpLeft, "Move up left", move, K(Keys.Q), K(Keys.NumPad7)));
-			Menu.AddKeybind(new Keybind(InputTypes.UpRight, "Move up right", move, K(Keys.E), K(Keys.NumPad9)));
-			Menu.AddKeybind(new Keybind(InputTypes.DownLeft, "Move down left", move, K(Keys.Z), K(Keys.NumPad1)));
-			Menu.AddKeybind(new Keybind(InputTypes.DownRight, "Move down right", move, K(Keys.C), K(Keys.NumPad3)));
-			Menu.AddKeybind(new Keybind(InputTypes.Pass, "Wait", move, K(Keys.Space), K(Keys.NumPad5)));
-			Menu.AddKeybind(new Keybind(InputTypes.Rest, "Rest", move, K(Keys.R)));
-			Menu.AddKeybind(new Keybind(InputTypes.FastTravel, "Fast travel", move, K(Keys.T)));
-			Menu.AddKeybind(new Keybind(InputTypes.PreviewMoveHold, "Preview move (hold)", move, K(Keys.LeftShift)));
-			Menu.AddKeybind(new Keybind(InputTypes.PreviewMoveToggle, "Preview move (toggle)", move));
-			Menu.AddKeybind(new Keybind(InputTypes.Confirm, "Confirm", move, K(Keys.Enter)));
-			Menu.AddKeybind(new Keybind(InputTypes.ConfirmTarget, "Confirm target", move, K(Keys.Enter), K(Keys.F)));
-			Menu.AddKeybind(new Keybind(InputTypes.CancelTarget, "Cancel target", move, K(Keys.Back)));
-			Menu.AddKeybind(new Keybind(InputTypes.Possess, "Possess", move, K(Keys.X)));
-			Menu.AddKeybind(new Keybind(InputTypes.Depossess, "Depossess", move, K(Keys.B)));
-			Menu.AddKeybind(new Keybind(InputTypes.DrainSoul, "Drain soul", move, K(Keys.H)));
+			const string c = "Controls";
+			Menu.AddKeybind(new Keybind(InputTypes.Up, "Move up", c, K(Keys.W), K(Keys.NumPad8)));
+			Menu.AddKeybind(new Keybind(InputTypes.Down, "Move down", c, K(Keys.S), K(Keys.NumPad2)));
+			Menu.AddKeybind(new Keybind(InputTypes.Left, "Move left", c, K(Keys.A), K(Keys.NumPad4)));
+			Menu.AddKeybind(new Keybind(InputTypes.Right, "Move right", c, K(Keys.D), K(Keys.NumPad6)));
+			Menu.AddKeybind(new Keybind(InputTypes.UpLeft, "Move up left", c, K(Keys.Q), K(Keys.NumPad7)));
+			Menu.AddKeybind(new Keybind(InputTypes.UpRight, "Move up right", c, K(Keys.E), K(Keys.NumPad9)));
+			Menu.AddKeybind(new Keybind(InputTypes.DownLeft, "Move down left", c, K(Keys.Z), K(Keys.NumPad1)));
+			Menu.AddKeybind(new Keybind(InputTypes.DownRight, "Move down right", c, K(Keys.C), K(Keys.NumPad3)));
+			Menu.AddKeybind(new Keybind(InputTypes.Pass, "Wait", c, K(Keys.Space), K(Keys.NumPad5)));
+			Menu.AddKeybind(new Keybind(InputTypes.Rest, "Rest", c, K(Keys.R)));
+			Menu.AddKeybind(new Keybind(InputTypes.FastTravel, "Fast travel", c, K(Keys.T)));
+			Menu.AddKeybind(new Keybind(InputTypes.PreviewMoveHold, "Preview move (hold)", c, K(Keys.LeftShift)));
+			Menu.AddKeybind(new Keybind(InputTypes.PreviewMoveToggle, "Preview move (toggle)", c));
+			Menu.AddKeybind(new Keybind(InputTypes.Confirm, "Confirm", c, K(Keys.Enter)));
+			Menu.AddKeybind(new Keybind(InputTypes.ConfirmTarget, "Confirm target", c, K(Keys.Enter), K(Keys.F)));
+			Menu.AddKeybind(new Keybind(InputTypes.CancelTarget, "Cancel target", c, K(Keys.Back)));
+			Menu.AddKeybind(new Keybind(InputTypes.Possess, "Possess", c, K(Keys.X)));
+			Menu.AddKeybind(new Keybind(InputTypes.Depossess, "Depossess", c, K(Keys.B)));
+			Menu.AddKeybind(new Keybind(InputTypes.DrainSoul, "Drain soul", c, K(Keys.H)));
 			Keys[] abilityKeys = { Keys.D1, Keys.D2, Keys.D3, Keys.D4, Keys.D5, Keys.D6, Keys.D7, Keys.D8, Keys.D9, Keys.D0, Keys.OemMinus, Keys.OemPlus };
 			for (int i = 0; i < abilityKeys.Length; i++)
 			{
-				Menu.AddKeybind(new Keybind(InputTypes.Ability1 + i, "Ability " + (i + 1).ToStringInvariant(), move, K(abilityKeys[i])));
+				Menu.AddKeybind(new Keybind(InputTypes.Ability1 + i, "Ability " + (i + 1).ToStringInvariant(), c, K(abilityKeys[i])));
 			}
-			Menu.AddKeybind(new Keybind(InputTypes.PickupDrop, "Pick up / drop", move, K(Keys.G)));
-			Menu.AddKeybind(new Keybind(InputTypes.UseEquip, "Use / equip", move, K(Keys.U)));
-			Menu.AddKeybind(new Keybind(InputTypes.Favorite, "Favorite item", move, K(Keys.J)));
-			Menu.AddKeybind(new Keybind(InputTypes.Salvage, "Salvage item", move, K(Keys.Delete)));
-			Menu.AddKeybind(new Keybind(InputTypes.QuickItemHold, "Quick items (hold)", move, K(Keys.LeftControl)));
-			Menu.AddKeybind(new Keybind(InputTypes.QuickItemSequence, "Quick items (sequence)", move));
-			Menu.AddKeybind(new Keybind(InputTypes.ItemLabelsHold, "Item labels (hold)", move, K(Keys.LeftAlt)));
-			Menu.AddKeybind(new Keybind(InputTypes.ItemLabelsToggle, "Item labels (toggle)", move, K(Keys.Tab)));
-			Menu.AddKeybind(new Keybind(InputTypes.ToggleMap, "Map", move, K(Keys.M)));
-			Menu.AddKeybind(new Keybind(InputTypes.StatusWindow, "Attributes", move, K(Keys.V)));
-			Menu.AddKeybind(new Keybind(InputTypes.FormsWindow, "Forms", move, K(Keys.K)));
-			Menu.AddKeybind(new Keybind(InputTypes.EquipWindow, "Items", move, K(Keys.I)));
-			Menu.AddKeybind(new Keybind(InputTypes.Screenshot, "Screenshot", move, K(Keys.F12)));
+			Menu.AddKeybind(new Keybind(InputTypes.PickupDrop, "Pick up / drop", c, K(Keys.G)));
+			Menu.AddKeybind(new Keybind(InputTypes.UseEquip, "Use / equip", c, K(Keys.U)));
+			Menu.AddKeybind(new Keybind(InputTypes.Favorite, "Favorite item", c, K(Keys.J)));
+			Menu.AddKeybind(new Keybind(InputTypes.Salvage, "Salvage item", c, K(Keys.Delete)));
+			Menu.AddKeybind(new Keybind(InputTypes.QuickItemHold, "Quick items (hold)", c, K(Keys.LeftControl)));
+			Menu.AddKeybind(new Keybind(InputTypes.QuickItemSequence, "Quick items (sequence)", c));
+			Menu.AddKeybind(new Keybind(InputTypes.ItemLabelsHold, "Item labels (hold)", c, K(Keys.LeftAlt)));
+			Menu.AddKeybind(new Keybind(InputTypes.ItemLabelsToggle, "Item labels (toggle)", c, K(Keys.Tab)));
+			Menu.AddKeybind(new Keybind(InputTypes.ToggleMap, "Map", c, K(Keys.M)));
+			Menu.AddKeybind(new Keybind(InputTypes.StatusWindow, "Attributes", c, K(Keys.V)));
+			Menu.AddKeybind(new Keybind(InputTypes.FormsWindow, "Forms", c, K(Keys.K)));
+			Menu.AddKeybind(new Keybind(InputTypes.EquipWindow, "Items", c, K(Keys.I)));
+			Menu.AddKeybind(new Keybind(InputTypes.Screenshot, "Screenshot", c, K(Keys.F12)));
 		}
 
 		#endregion
@@ -410,8 +410,7 @@ namespace MidBoss.GUI
 		public static void AdapterChanged(Point desktopResolution)
 		{
 			Resolution.SetDisplayModes(Manager.GraphicsDevice, desktopResolution, MinimumWidth, MinimumHeight);
-			int index = GraphicsAdapter.Adapters.IndexOf(Manager.GraphicsDevice.Adapter);
-			Menu.SetOption("Monitor index", index);
+			Menu.SetOption("Monitor index", GraphicsAdapter.Adapters.IndexOf(Manager.GraphicsDevice.Adapter));
 		}
 
 		#endregion
