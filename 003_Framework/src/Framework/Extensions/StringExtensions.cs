@@ -30,9 +30,6 @@ namespace Galsavel.Framework
         }
 
         /// <summary>
-        /// Writes a value the same way whatever the culture of the machine.
-        /// </summary>
-        /// <summary>
         /// True for the printable ASCII characters, space to tilde.
         /// </summary>
         public static bool IsPrintableAscii(this char value)
@@ -40,6 +37,9 @@ namespace Galsavel.Framework
             return value >= ' ' && value <= '~';
         }
 
+        /// <summary>
+        /// Writes a value the same way whatever the culture of the machine.
+        /// </summary>
         public static string ToStringInvariant(this object value)
         {
             return Convert.ToString(value, CultureInfo.InvariantCulture);
