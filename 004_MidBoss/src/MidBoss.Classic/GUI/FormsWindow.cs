@@ -67,7 +67,7 @@ namespace MidBoss.GUI
 			: base(color, 0, 0, 1, 1)
 		{
 			const int columnWidth = 220;
-			const int equippedSlots = 3;
+			const int equippedSlots = Form.EquipSlots;
 			const int learnedRows = 8;
 
 			this.player = player;

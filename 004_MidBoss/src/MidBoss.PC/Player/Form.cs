@@ -19,7 +19,7 @@ namespace MidBoss.PC
 		/// <summary>
 		/// The number of ability slots of a form.
 		/// </summary>
-		public const int EquipSlots = 3;
+		public const int EquipSlots = Engine.AbilitySlots;
 
 		/// <summary>
 		/// Form points needed per ability, per point of hazard of the creature.

@@ -63,7 +63,7 @@ namespace MidBoss.GUI
             : base(color, 0, 0, 1, 1)
         {
             const int slotPadding = 10;
-            const int formSlots = 4;
+            const int formSlots = Player.FormSlots;
             const int rows = 3;
 
             this.target = target;
