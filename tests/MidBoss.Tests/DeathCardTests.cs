@@ -45,8 +45,7 @@ namespace MidBoss.Tests
             var game = fixture.StartGameIntroSkipped(GameSettings.CreateSettings(GameStyle.Hardcore | GameStyle.Quick));
             var mode = new DeathCardMode(fixture.Game, (Environments.SaveFile)Get(game, "save"), null, Color.Red, "self");
             // RunOneFrame ends a run each frame (Manager.EndRun -> Card.Exit): the card renderer is set up again before drawing.
-            var content = (Galsavel.Framework.Xna.ContentManagerEx)fixture.Game.Content;
-            Card.Init(content);
+            Card.Init(fixture.Game.Content);
             fixture.Game.SwitchMode(mode);
             fixture.Game.RunOneFrame();
             // Escape skips the card's intro.
@@ -63,11 +62,10 @@ namespace MidBoss.Tests
             if (!Engine.TotalsStats.UnlockedThemes.Contains("MidBoss Classic"))
                 Engine.TotalsStats.UnlockedThemes.Add("MidBoss Classic");
             var mode = OpenCard();
-            var content = (Galsavel.Framework.Xna.ContentManagerEx)fixture.Game.Content;
 
             // The name typed, the theme picked from the list, Save.
             var container = (Widget)Get(mode, "widgetContainer");
-            Card.Init(content);
+            Card.Init(fixture.Game.Content);
             var themes = container.Children.OfType<LockingListWidget<string>>().Single();
             themes.SetValue("MidBoss Classic");
             Assert.Equal("MidBoss Classic", themes.Value);

@@ -188,8 +188,7 @@ namespace MidBoss.Tests
 
             // The depossess key asks first; accepted, the imp comes back with them.
             player.StartDepossess();
-            var master = Engine.GUI.Widgets.OfType<MasterWindow>().Single(w => w.Visible);
-            master.Accept();
+            Engine.GUI.Widgets.OfType<MasterWindow>().Single(w => w.Visible).Accept();
             FramesUntil(() => player.Mobile is Imp && game.TurnHandler.PlayerInput);
             Assert.Equal(2, (int)player.Mobile.Level);
             Assert.Equal(imp.Violence.BaseValue, player.Mobile.Violence.BaseValue);

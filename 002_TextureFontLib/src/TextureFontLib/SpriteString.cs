@@ -104,8 +104,7 @@ namespace TextureFontLib
 
         public void Draw(SpriteBatch batch, TimeSpan gameTime)
         {
-            TimeSpan drawTime;
-            Draw(batch, gameTime, out drawTime);
+            Draw(batch, gameTime, out _);
         }
 
         /// <summary>

@@ -727,7 +727,7 @@ namespace MidBoss.Environments
 
             var metaInfo = new MetaInformation();
             foreach (var pair in meta)
-                metaInfo[pair.Key] = (object)pair.Value;
+                metaInfo[pair.Key] = pair.Value;
             root.Add(metaInfo.ToXml("meta"));
 
             var ents = new XElement("Entities");
@@ -764,8 +764,7 @@ namespace MidBoss.Environments
             {
                 for (int x = 0; x < tw; x++)
                 {
-                    var t = new Tile((TileType)bytes[i]) { Graphics = (TileGraphic)bytes[i + 1], Explored = bytes[i + 2] != 0 };
-                    tiles[x, y] = t;
+                    tiles[x, y] = new Tile((TileType)bytes[i]) { Graphics = (TileGraphic)bytes[i + 1], Explored = bytes[i + 2] != 0 };
                     i += 3;
                 }
             }

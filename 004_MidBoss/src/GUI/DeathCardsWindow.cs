@@ -169,10 +169,8 @@ namespace MidBoss.GUI
 			AddChild(shown);
 			string cause;
 			bool victory, charge;
-			VersionInfo version;
 			string name, dateString;
-			DateTime date;
-			GetNameDateTimeCauseVersionCharge("Unknown", card.Texture, out name, out date, out dateString, out cause, out victory, out version, out charge);
+			GetNameDateTimeCauseVersionCharge("Unknown", card.Texture, out name, out _, out dateString, out cause, out victory, out _, out charge);
 			infoLabel.SetPosition(width + 12, 0);
 			infoLabel.SetSize(ClientWidth - width - 12, height);
 			infoLabel.Text = name + "\n" + dateString + "\n\n" + cause + (charge ? "\n\nGrave goods available" : "");
@@ -237,8 +235,7 @@ namespace MidBoss.GUI
 				OnReplay?.Invoke(settings, null, null, null, null, false, 0);
 				return;
 			}
-			int lives = settings.Lives;
-			var dialog = new NewGamePlusDialog(content, settings, lives);
+			var dialog = new NewGamePlusDialog(content, settings, settings.Lives);
 			dialog.OnConfirm += (keepItems, keepForms, boost, randomizeSeed, resetLives) =>
 			{
 				if (randomizeSeed)

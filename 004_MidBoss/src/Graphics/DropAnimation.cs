@@ -44,7 +44,7 @@ namespace MidBoss.Graphics
 		{
 			base.Animate(elapsed);
 			hop.Update(elapsed);
-			Parent.Height = (int)Calc.Floor(hop.Height);
+			Parent.Height = Calc.Floor(hop.Height);
 		}
 
 		public override void Finish()

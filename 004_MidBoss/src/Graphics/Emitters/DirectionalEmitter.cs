@@ -89,7 +89,7 @@ namespace MidBoss.Graphics
                     offset -= axis * Vector3.Dot(offset, axis);
                 }
 
-                particle.Position += (Vector3D)(offset * Spread);
+                particle.Position += offset * Spread;
                 particle.LastPosition = particle.Position;
             }
 

@@ -71,7 +71,7 @@ namespace MidBoss.Items
 
 		public ItemAttributeModifier Clone()
 		{
-			var clone = new ItemAttributeModifier(Type, BaseValue)
+			return new ItemAttributeModifier(Type, BaseValue)
 			{
 				BaseMultiplier = BaseMultiplier,
 				MinimumValue = MinimumValue,
@@ -79,7 +79,6 @@ namespace MidBoss.Items
 				cursed = cursed,
 				hidden = hidden
 			};
-			return clone;
 		}
 
 		public override bool Equals(AttributeMod mod)

@@ -138,8 +138,7 @@ namespace MidBoss.Graphics.DeathCard
 				var pixels = new XnaColor[card.Width * card.Height];
 				card.GetData<XnaColor>(null, pixels, 0, pixels.Length);
 				copy.SetData(pixels);
-				var copyTexture = new SourceTexture(copy);
-				using (var bitmap = new EncoderBitmapData(copyTexture))
+				using (var bitmap = new EncoderBitmapData(new SourceTexture(copy)))
 				{
 					PNGBinEncoder.Encoder.Encode(bitmap, data);
 				}
