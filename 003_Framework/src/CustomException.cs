@@ -1,13 +1,26 @@
 using System;
-namespace Galsavel.Framework.Xml
+
+namespace Galsavel.Framework
 {
-	public class XmlToCollectionException : CustomException
-	{
-		public XmlToCollectionException(
-			string message,
-			Exception innerException = null)
-			: base(message, innerException)
-		{
-		}
-	}
+    [Serializable()]
+    public class CustomException : Exception
+    {
+        public CustomException(string errorMessage)
+            : base(errorMessage)
+        {
+        }
+
+        public CustomException(string errorMessage, Exception innerEx)
+            : base(errorMessage, innerEx)
+        {
+        }
+
+        public string ErrorMessage
+        {
+            get
+            {
+                return Message.ToString();
+            }
+        }
+    }
 }

@@ -454,7 +454,7 @@ def effects():
 def tilesets():
     """carpet.xml and cobble.xml: the blob layout of MidBoss Classic's DummyTileset (7 x 7 tiles, the
     neighbour masks of each) with 64 x 32 tiles, in the XML form Blobator's BlobTileset.FromXmlFile reads."""
-    with open(os.path.join(REPO, '001_Skills/src/MidBossClassic/Bindings/DummyTileset.cs')) as f:
+    with open(os.path.join(REPO, '001_Skills/src/DummyTileset.cs')) as f:
         dummy = f.read()
     tiles = re.findall(r'"x", (\d+) \}, \{ "y", (\d+) \}.*?"indices", new List<object> \{ ([\d, ]+) \}', dummy, re.S)
     covered = sorted(int(i) for _, _, indices in tiles for i in indices.split(','))
@@ -530,7 +530,7 @@ def data():
 
 def classic():
     """MidBoss Classic's files under Content/MBClassic: blank images, silent sounds and music, Vera."""
-    text = open(os.path.join(REPO, '001_Skills/src/Engine/Content.cs')).read()
+    text = open(os.path.join(REPO, '001_Skills/src/Content.cs')).read()
     lists = dict(re.findall(r'(\w+)Names =\s*\{([^}]*)\}', text))
     for folder in ('images', 'sounds', 'misc'):
         os.makedirs(os.path.join(CONTENT, 'MBClassic', folder), exist_ok=True)
