@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Galsavel.Framework;
 using Galsavel.Framework.IO;
 using MidBoss.Items;
@@ -298,9 +297,6 @@ namespace MidBoss.PC
 				item.OnEquip(player.Mobile);
 			}
 
-			foreach (IItem item2 in unequippedItems.Distinct())
-				if (item2 != null && items.Contains(item2))
-					item2.OnUnequip(player.Mobile);
 			return unequippedItems;
 		}
 
@@ -436,9 +432,6 @@ namespace MidBoss.PC
 				item.OnEquip(player.Mobile);
 			}
 
-			foreach (IItem item2 in unequippedItems.Distinct())
-				if (item2 != null && items.Contains(item2))
-					item2.OnUnequip(player.Mobile);
 			reason = null;
 			return true;
 		}
