@@ -186,6 +186,26 @@ namespace MidBoss.Tests
         }
 
         [Fact]
+        public void ALastPoisonTickThatKillsIsThePoisonersKill()
+        {
+            var level = new Level(1, 8, 1, 1);
+            var skeleton = new Skeleton(1, 1);
+            var rat = new PlagueRat(2, 1);
+            level.AddMobile(skeleton);
+            level.AddMobile(rat);
+            Mobile killer = null;
+            level.OnMobileDeath += (mob, source) => killer = source;
+            rat.AddCondition("Poison");
+            rat.PoisonStrength = rat.Health;
+            rat.PoisonDuration = 1;
+            rat.PoisonSource = skeleton;
+
+            rat.UpdateStatus();
+            Assert.True(rat.Dead);
+            Assert.Same(skeleton, killer);
+        }
+
+        [Fact]
         public void MagicMissileCastsThreeMissilesOfAThirdScalarEach()
         {
             Rng.Generator = new AlwaysHits();

@@ -235,12 +235,12 @@ namespace MidBossClassic.Mobs
             if (HasCondition("Poison"))
             {
                 PoisonedTime++;
+                TakeDamage(PoisonStrength, PoisonSource);
                 if (PoisonedTime >= PoisonDuration)
                 {
                     Conditions.Remove("Poison");
                     PoisonSource = null;
                 }
-                TakeDamage(PoisonStrength, PoisonSource);
                 if (Dead)
                     return;
             }
