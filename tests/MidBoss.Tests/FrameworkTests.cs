@@ -68,6 +68,14 @@ namespace MidBoss.Tests
                 File.WriteAllText(file, "<XmlFile><Save turn=");
                 Assert.Equal("1", XmlFile.LoadFromFile(file).Element("Save").Attribute("turn").Value);
                 Assert.Null(XmlFile.LoadFromFile(Path.Combine(dir, "missing.xml")));
+
+                // Two saves not put in place leave their temporary files, numbered in turn: the newer is read
+                XmlFile.SaveToFile(file, new XElement("Save", new XAttribute("turn", 3)));
+                File.Copy(file, Path.Combine(dir, "save_tmp.xml"));
+                XmlFile.SaveToFile(file, new XElement("Save", new XAttribute("turn", 4)));
+                File.Copy(file, Path.Combine(dir, "save_tmp1.xml"));
+                File.WriteAllText(file, "<XmlFile><Save turn=");
+                Assert.Equal("4", XmlFile.LoadFromFile(file).Element("Save").Attribute("turn").Value);
             }
             finally
             {

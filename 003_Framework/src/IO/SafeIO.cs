@@ -30,14 +30,21 @@ namespace Galsavel.Framework.IO
         }
 
         /// <summary>
-        /// The files a safe save leaves beside a file, newest first: the temporary file of a save that was not
-        /// put in place, then the backup of the file before the last save.
+        /// The files a safe save leaves beside a file, newest first: the temporary files of saves that were not
+        /// put in place (numbered in turn by <see cref="PathHelper.MakeTemporary"/>), then the backup of the file
+        /// before the last save.
         /// </summary>
         public static IEnumerable<string> FindSafePaths(string fileName)
         {
+            var temps = new Stack<string>();
             string temp = PathHelper.InsertBeforeExt(fileName, "_tmp");
-            if (File.Exists(temp))
-                yield return temp;
+            for (int i = 1; File.Exists(temp); i++)
+            {
+                temps.Push(temp);
+                temp = PathHelper.InsertBeforeExt(fileName, "_tmp" + i);
+            }
+            foreach (string path in temps)
+                yield return path;
             string old = PathHelper.InsertBeforeExt(fileName, "_old");
             if (File.Exists(old))
                 yield return old;
