@@ -173,8 +173,15 @@ namespace MidBoss.Tests
         [Fact]
         public void DeathCardsWindowShowsAVictoryCardReplaysItAsNewGamePlusAndDeletesIt()
         {
-            // A victory card as the death card screen saves it: the run's header with name, date and cause, hidden in its pixels
-            var root = new XElement("Save", new XAttribute("seed", 4321), Engine.Settings.ToXml());
+            // A victory card as the death card screen saves it: the run's header with name, date and cause, hidden in its pixels;
+            // its game had two extra lives, and its player a rat's form and an upgrade
+            var cardSettings = Engine.Settings.Clone();
+            cardSettings.Style = GameStyle.Custom;
+            cardSettings.CanRespawn = true;
+            cardSettings.Lives = 2;
+            string upgrade = "Backpack";
+            var root = new XElement("Save", new XAttribute("seed", 4321), cardSettings.ToXml(),
+                new XElement("Player", new XElement("Forms", new Form(new Rat()).ToXml()), new XElement("Upgrades", new XElement("Upgrade", upgrade))));
             root.Add("Boss".ToXml("playerName"));
             root.Add(new DateTime(2024, 5, 6, 7, 8, 0, DateTimeKind.Utc).ToXml("gameDate"));
             var cause = DeathCardMode.GetCauseOfDeath("victory").ToXml("causeOfDeath");
@@ -210,10 +217,19 @@ namespace MidBoss.Tests
                 Assert.True(info.X + info.Width <= window.ClientWidth);
 
                 bool? newGamePlus = null;
-                window.OnReplay += (settings, equipment, inventory, upgrades, forms, plus, boost) => newGamePlus = plus;
+                GameSettings replayed = null;
+                List<MidBoss.Items.IItem> keptUpgrades = null;
+                List<Form> keptForms = null;
+                window.OnReplay += (settings, equipment, inventory, upgrades, forms, plus, boost) =>
+                    (newGamePlus, replayed, keptUpgrades, keptForms) = (plus, settings, upgrades, forms);
                 Button(window, "New Game+").Click();
-                Button(gui.Widgets.OfType<NewGamePlusDialog>().Single(), "OK").Click();
+                var dialog = gui.Widgets.OfType<NewGamePlusDialog>().Single();
+                dialog.Children.SelectMany(c => c.Children).OfType<Label>().Single(l => l.Text == "Reset lives, currently 2").Click();
+                Button(dialog, "OK").Click();
                 Assert.True(newGamePlus);
+                Assert.Equal(GameSettings.Standard.Lives, replayed.Lives);
+                Assert.Equal(upgrade, Assert.Single(keptUpgrades).Name);
+                Assert.Equal("Rat", Assert.Single(keptForms).FormName);
 
                 Button(window, "Delete").Click();
                 Assert.False(File.Exists(path));

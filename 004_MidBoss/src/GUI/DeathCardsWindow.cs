@@ -14,8 +14,10 @@ using Galsavel.Framework.Xna.Fonts;
 using Galsavel.Framework.Xna.GUI;
 using Galsavel.Framework.Xna.GUI.Widgets;
 using Microsoft.Xna.Framework;
+using MidBoss.GameModes;
 using MidBoss.Graphics.DeathCard;
 using MidBoss.Items;
+using MidBoss.Items.Upgrades;
 using MidBoss.PC;
 
 namespace MidBoss.GUI
@@ -243,13 +245,23 @@ namespace MidBoss.GUI
 					settings.Seed = null;
 					settings.TextSeed = null;
 				}
+				// The card's items, upgrades and forms are made here, at the title: their graphics and references first, as grave goods make them
+				MainGame.InitializeGraphics(content.GetGraphicsDevice(), content);
+				Entities.EntityReferences.Initialize();
+				if (resetLives)
+				{
+					settings.Lives = GameSettings.Standard.Lives;
+				}
 				Equipment equipment = null;
 				Inventory inventory = null;
+				List<IItem> upgrades = null;
 				if (keepItems)
 				{
 					ReadItems(xml, out equipment, out inventory);
+					upgrades = xml.Element("Player")?.Element("Upgrades")?.Elements("Upgrade").Where(u => Upgrade.Upgrades.ContainsKey(u.Value)).Select(u => (IItem)Upgrade.Upgrades[u.Value]).ToList();
 				}
-				OnReplay?.Invoke(settings, equipment, inventory, null, null, true, boost);
+				List<Form> forms = keepForms ? xml.Element("Player")?.Element("Forms")?.Elements("Form").Select(Form.FromXml).ToList() : null;
+				OnReplay?.Invoke(settings, equipment, inventory, upgrades, forms, true, boost);
 			};
 			Engine.GUI.Add(dialog);
 			dialog.ShowDialog(true);
