@@ -8,6 +8,7 @@ namespace MidBoss.Tests
     using Microsoft.Xna.Framework.Graphics;
     using MidBoss.Graphics;
     using MidBoss.Graphics.DeathCard;
+    using MidBoss.GameModes;
     using MidBoss.GUI;
     using Xunit;
 
@@ -99,6 +100,34 @@ namespace MidBoss.Tests
             Assert.Equal(to.Z, particle.Position.Z, 4);
             Assert.True(highest > from.Y, "the egg is thrown in an arc");
             Assert.Equal(0, egg.Count);
+        }
+
+        [Fact]
+        public void CandlestickSprayMadeForAnEntityStartsAtItAndIsAttachedToIt()
+        {
+            MainGame.InitializeGraphics(fixture.Game.GraphicsDevice, fixture.Game.Content);
+            var candlestick = new MidBoss.Entities.CopperTallCandlestick();
+            candlestick.SetPosition(new Point(3, 4));
+            var spray = new CandlestickSprayEmitter(candlestick, Resources.GetTexture("particle_candlestick_copper_top"), Resources.GetTexture("particle_candlestick_copper_bottom"));
+
+            Assert.Equal(Renderer.EntityToWorld(candlestick), spray.Position);
+            Assert.Same(candlestick, spray.Tag);
+            Assert.Equal(2, spray.Count);
+        }
+
+        [Fact]
+        public void EmptyShopSlotLeavesTheBatchToTheWidgetsDrawnAfterIt()
+        {
+            var slot = new ShopItem(Engine.GUI.DefaultFont, 0, 0, 200, 10);
+            Engine.GUI.Add(slot);
+            try
+            {
+                fixture.Game.RunOneFrame();
+            }
+            finally
+            {
+                Engine.GUI.Remove(slot);
+            }
         }
 
         [Fact]

@@ -8,7 +8,7 @@ namespace MidBoss.Graphics
 	public class CandlestickSprayEmitter: SequentialSprayEmitter
 	{
 		public CandlestickSprayEmitter(IEntity entity, SourceTexture top, SourceTexture bottom): 
-			this(true, top, bottom)
+			base(entity, top, bottom)
 		{
 		}
 		public CandlestickSprayEmitter(SourceTexture top, SourceTexture bottom):

@@ -13,6 +13,9 @@ namespace MidBoss.Graphics
 		public SequentialSprayEmitter(IEntity entity, params SourceTexture[] textures):
 			this(true, textures)
 		{
+			Position = Renderer.EntityToWorld(entity);
+			entity.AttachEmitter(this);
+			Start();
 		}
 
 		public SequentialSprayEmitter(params SourceTexture[] textures):
