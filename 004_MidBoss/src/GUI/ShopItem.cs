@@ -196,8 +196,8 @@ namespace MidBoss.GUI {
 
 			base.Render(batch, x, y);
 
-			batch.End();
 			if(item != null) {
+				batch.End();
 				float alpha2 = item.Alpha;
 				item.Alpha *= alpha;
 				batch.Begin(SpriteSortMode.Immediate, item.Palettized ? paletteEffect : null);
