@@ -59,10 +59,9 @@ namespace MidBoss.Entities
                 Sprite.Mirrored ? SpriteEffects.FlipHorizontally : SpriteEffects.None,
                 z);
 
+            batch.End();
             if (!(priorEffect is ShadowShader))
             {
-                batch.End();
-
                 var cutoff = new DepthStencilState();
                 cutoff.CopyFrom(stencilState);
                 cutoff.StencilEnable = true;
