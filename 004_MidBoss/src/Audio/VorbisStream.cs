@@ -52,7 +52,8 @@ namespace MidBoss.Audio
 
         ~VorbisStream()
         {
-            this.Dispose();
+            if (vorbisFile != IntPtr.Zero)
+                Vorbisfile.ov_clear(ref vorbisFile);
         }
 
         public void Prepare()
@@ -129,6 +130,7 @@ namespace MidBoss.Audio
             this.Stop();
             if (vorbisFile != IntPtr.Zero)
                 Vorbisfile.ov_clear(ref vorbisFile);
+            GC.SuppressFinalize(this);
         }
     }
 }
