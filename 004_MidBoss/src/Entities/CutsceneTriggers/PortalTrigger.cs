@@ -15,7 +15,7 @@ namespace MidBoss.Entities.CutsceneTriggers
 
         public override CutsceneType CutsceneType
         {
-            get { return CutsceneType.CratefishKing; }
+            get { return CutsceneType.VoidPortal; }
         }
     }
 }
