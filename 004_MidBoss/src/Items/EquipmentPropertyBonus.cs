@@ -57,8 +57,8 @@ namespace MidBoss.Items
             if (retVal) {
 				if (GetRawUnidentified() && !bonus.GetRawUnidentified()) {
 					Unidentified = false;
-					MergeWith((EquipmentPropertyBonus)bonus);
 				}
+				MergeWith((EquipmentPropertyBonus)bonus);
 			}
 			return retVal;
         }
