@@ -6,9 +6,9 @@ namespace MidBoss.Tests
     using Galsavel.Framework.Xna;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
+    using MidBoss.GameModes;
     using MidBoss.Graphics;
     using MidBoss.Graphics.DeathCard;
-    using MidBoss.GameModes;
     using MidBoss.GUI;
     using Xunit;
 
